@@ -1,0 +1,529 @@
+using System;
+using System.Collections.Generic;
+using PlayerSDKLib.SDKWrapper;
+
+namespace PlayerSDKLib.Player
+{
+    public class MZMPlayer : RealPlayerBase 
+    {
+        /// <summary>
+        /// One login per device IP is shared by every MZMPlayer in the process, so a second Login
+        /// to the same IP reuses the handle instead of opening another session.
+        /// </summary>
+        static List<LoginedItem> LoginedList = new List<LoginedItem>();
+        /// <summary>
+        /// Next free decode port, handed out one per Login call and never returned, so each
+        /// instance gets its own port even when instances share one device login.
+        /// </summary>
+        static int port = 1;
+        /// <summary>
+        /// Kept in a field so the delegate given to the native SDK stays alive while streaming; a
+        /// temporary delegate could be collected while native code still calls it.
+        /// </summary>
+        MZMSDK.DataPlayCallBack dataBack;
+        /// <summary>
+        /// This instance's decode port; every playback, sound, capture and speed call goes through
+        /// it.
+        /// </summary>
+        int ttPort = 1;
+        /// <summary>
+        /// Keyed by the strings QueryFile returns, so PlayBackByRecordFile and DownloadByRecordFile
+        /// only accept keys from the latest query.
+        /// </summary>
+        Dictionary<string, MZMSDK.FILE_INFO> fileList = new Dictionary<string, MZMSDK.FILE_INFO>();
+        /// <summary>
+        /// Unix epoch; the SDK gives record times as seconds since this moment.
+        /// </summary>
+        DateTime subTime = new DateTime(1970, 1, 1, 0, 0, 0);
+        public MZMPlayer()
+        {
+            // The SDK is set up before the exception callback is registered, since that
+            // registration is a native SDK call.
+            InitSDK();
+            dataBack = new MZMSDK.DataPlayCallBack(RealBack);
+            // A failed registration is kept only in LastErrorCode; construction still goes on.
+            bool ret = MZMSDK.NS_NET_ExceptionCallBack(0, IntPtr.Zero, MZMNetExceptionCallBack, IntPtr.Zero);
+            if (!ret)
+            {
+                LastErrorCode = MZMSDK.NS_NET_GetLastErr();
+            }
+            this.PlayerBrand = PlayerBrand.MZM;
+        }
+        public void MZMNetExceptionCallBack(int Type, int UserID, int Handle, IntPtr pUser)
+        {
+
+        }
+        public override bool InitSDK()
+        {
+            if (!IsInited)
+            {
+                IsInited = MZMSDK.NS_NET_Initate();
+
+            }
+            return IsInited;
+        }
+        /// <summary>
+        /// Gets stream data for live view and for playback and passes it to this instance's decode
+        /// port.
+        /// </summary>
+        void RealBack(int PlayHandle, int DataType, IntPtr pBuffer, int BufferSize, IntPtr pUser)
+        {
+            try
+            {
+                // Retries every 500 ms for as long as the decoder refuses the data, which blocks
+                // the SDK thread calling in; the same buffer is sent again each time.
+                while (!MZMPlaySDK.OV_Play_InputData(ttPort, pBuffer, BufferSize))
+                {
+                    System.Threading.Thread.Sleep(500);
+                }
+
+            }
+            catch (Exception)
+            { }
+
+
+        }
+        public override void CleanSDK()
+        {
+            if (IsInited)
+            {
+                bool ret = MZMSDK.NS_NET_Clear();
+                // The shared login list is emptied only when the SDK clear succeeds; IsInited is
+                // reset either way.
+                if (ret)
+                {
+                    LoginedList.Clear();
+                }
+                IsInited = false;
+            }
+
+        }
+
+        public override bool Login(string ip, int port, string userName, string userPwd)
+        {
+            MZMSDK.USER_PRIVILEGE userPrivilege = new MZMSDK.USER_PRIVILEGE();
+            MZMSDK.NVR_SYS_INFO sysInfo = new MZMSDK.NVR_SYS_INFO();
+            // Devices are matched by IP alone, so a second Login to the same IP with another port
+            // or other credentials still reuses the first session.
+            LoginedItem item = LoginedList.Find((ee)=>{return ee.Ip==ip; });
+            if (item==null)
+            {
+                int tryCount = 0;
+                int loginHandle=-1;
+                while(true)
+                {
+                    loginHandle = MZMSDK.NS_NET_Login(ip, port, userName, userPwd, ref userPrivilege, ref sysInfo);
+                    // A handle of 0 means the login failed.
+                    if(loginHandle!=0)
+                    {
+                        break; 
+                    }
+                    LastErrorCode = MZMSDK.NS_NET_GetLastErr();
+                    // Only error codes 2116 and 2117 are retried, with no delay between tries, and
+                    // the method gives up after the fifth; any other error returns false at once.
+                    if (LastErrorCode==2116||LastErrorCode==2117)
+                    {
+                        tryCount++;
+                        if(tryCount>=5)
+                        {
+                            return false;
+                        }
+                    }
+                    else
+                        return false;
+                }
+                // The shared counter moves forward on every successful Login, so ports keep going
+                // up for the life of the process: 1, 2, 3 and so on.
+                ttPort = MZMPlayer.port;
+                MZMPlayer.port++;
+                LoginHandle = loginHandle;
+
+                item = new LoginedItem();
+                item.Ip = ip;
+                item.LoginHandle = LoginHandle;
+                item.PlayedList = new List<PlayedItem>();
+                LoginedList.Add(item);
+                return true;
+            }
+            else
+            {
+                ttPort = MZMPlayer.port;
+                MZMPlayer.port++;
+                LoginHandle = item.LoginHandle;
+                return true;
+            }
+       
+        }
+
+        public override void Logout()
+        {
+            LoginedItem item = LoginedList.Find((ee) => { return ee.LoginHandle == LoginHandle; });
+            if (item != null)
+            {
+                // A session that still has live streams is left open, so Logout does nothing until
+                // each of them has been stopped with Stop.
+                if (item.PlayedList.Count > 0)
+                    return;
+                bool ret = MZMSDK.NS_NET_Logout(LoginHandle);
+                if (!ret)
+                {
+                    LastErrorCode = MZMSDK.NS_NET_GetLastErr();
+                    return;
+                }
+                LoginedList.Remove(item);
+            }
+        }
+
+        public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
+        {
+            // For this vendor playProperty must convert to the channel number.
+            int channel = Convert.ToInt32(playProperty);
+
+            LoginedItem item = LoginedList.Find((ee) => { return ee.LoginHandle == LoginHandle; });
+            // Main stream is rate_type 0 and sub stream is 1.
+            int streamType = 0;//默认主码流打开
+            if(isMainStream)
+                streamType = 0;
+            else
+                streamType=1;
+            MZMSDK.TRANSPOND_INFO trans_info = new MZMSDK.TRANSPOND_INFO();
+            trans_info.channel = channel;
+            trans_info.rate_type = streamType;
+            // Stream data arrives through dataBack into RealBack, which feeds ttPort; the decoder
+            // on that port is opened only after this call returns.
+            RealHandle = MZMSDK.NS_NET_VideoTranspondStart(LoginHandle, dataBack, ref trans_info, hWnd, IntPtr.Zero);
+            if (RealHandle == 0)
+            {
+                LastErrorCode = MZMSDK.NS_NET_GetLastErr();
+                // Error 2113 means the session is no longer logged in, so it is dropped from the
+                // shared list and the next Login to that IP opens a new one.
+                if (LastErrorCode == 2113)//未登录错误 直接退出本次登录
+                {
+                    MZMSDK.NS_NET_Logout(LoginHandle);
+                    LoginedList.Remove(item);
+
+
+                }
+
+                return false;
+            }
+
+            // Only the result of OV_Play_Play is returned; earlier failures are overwritten.
+            bool b = MZMPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)MZMPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_REALTIME);
+            // Opens the stream with a 2 MB (2 * 1024 * 1024 = 2097152 bytes) buffer.
+            b = MZMPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            b = MZMPlaySDK.OV_Play_Play(ttPort, hWnd);
+
+            PlayedItem played = new PlayedItem();
+            played.PlayedChanel = channel;
+            played.Player = this;
+            // The stream is recorded against the shared login, and Logout will not log out while
+            // this entry stays in the list.
+            item.PlayedList.Add(played);
+            return b;
+        }
+
+        public override bool Stop()
+        {
+
+            bool ret = MZMSDK.NS_NET_VideoTranspondStop(RealHandle);
+            if (ret)
+            {
+                LoginedItem item = LoginedList.Find((ee) => { return ee.LoginHandle == LoginHandle; });
+                // Found by RealHandle, so Stop only removes the entry belonging to this instance's
+                // current stream.
+                PlayedItem played = item.PlayedList.Find((ee) => { return ee.Player.RealHandle == RealHandle; });
+                if (played != null)
+                    item.PlayedList.Remove(played);
+                if (OnPlayStoped != null)
+                    OnPlayStoped(this, null);
+            }
+            // The decoder port is stopped even when the network stop fails.
+            MZMPlaySDK.OV_Play_Stop(ttPort);
+            return ret;
+        }
+
+        public override bool CaptureImage(string fileName)
+        {
+            return MZMPlaySDK.OV_Play_GetCurrentImage(ttPort, fileName);
+        }
+
+        public override bool OpenSound()
+        {
+            return MZMPlaySDK.OV_Play_PlaySound(ttPort);
+        }
+
+        public override bool CloseSound()
+        {
+            return MZMPlaySDK.OV_Play_StopSound(ttPort);
+        }
+
+        public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetDvrTime(DateTime time)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
+        {
+            MZMSDK.SEARCH_COND cond = new MZMSDK.SEARCH_COND();
+            cond.channel = Convert.ToInt32(playProperty);
+            // Converted to whole seconds since the epoch with no time zone change: 1970-01-02
+            // 00:00:00 gives 86400.
+            cond.start_time = (int)startTime.Subtract(subTime).TotalSeconds;
+            cond.end_time = (int)endTime.Subtract(subTime).TotalSeconds;
+            // Type 0 asks for every kind of recording.
+            cond.type = 0;//0:全部 1：定时录像 2：报警录像 3：手动录像
+
+            // Clearing here means keys from any earlier query stop working after this call.
+            QueryHandle = MZMSDK.NS_NET_SearchFile(LoginHandle, ref cond);
+            fileList.Clear();
+            int index = 0;
+            while (true)
+            {
+                MZMSDK.FILE_INFO info = new MZMSDK.FILE_INFO();
+                int result = MZMSDK.NS_NET_SearchNextFile(QueryHandle, ref info);
+                // Result 0 means a file was returned, 2 means keep asking, and anything else ends
+                // the loop.
+                if (result == 0)//成功
+                {
+                    // The first time in each key is built from file_no and the second from
+                    // start_time, both read as epoch seconds.
+                    TimeSpan timeSpanEnd = TimeSpan.FromSeconds(info.file_no);
+                    DateTime endTm = subTime + timeSpanEnd;
+
+                    TimeSpan timeSpanTuple = TimeSpan.FromSeconds(info.start_time);
+                    DateTime timeTuple = subTime + timeSpanTuple;
+                    // Key format is "index,first time,second time", for example "0,2020-01-01
+                    // 08:00:00,2020-01-01 07:00:00"; the index makes each key unique, so Add never
+                    // throws on a duplicate.
+                    string ss = index + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss") + "," + timeTuple.ToString("yyyy-MM-dd HH:mm:ss");
+                    fileList.Add(ss, info);
+                    index++;
+                }
+                else if (result != 2)
+                {
+                    break;
+                }
+
+            }
+
+
+            MZMSDK.NS_NET_SearchFileClose(QueryHandle);
+            return fileList.Keys;
+        }
+
+        public override bool PlayBackByRecordFile(string recordFileInfoKey, IntPtr hWnd)
+        {
+            // Any earlier playback is stopped first, since FileHandle holds only one.
+            if (FileHandle != 0)
+            {
+                MZMSDK.NS_NET_PlayBackStop(FileHandle);
+            }
+            // Throws KeyNotFoundException when the key did not come from the latest QueryFile.
+            MZMSDK.FILE_INFO info = fileList[recordFileInfoKey];
+            FileHandle = MZMSDK.NS_NET_PlayBackStartByName(LoginHandle, ref info, 0, dataBack, hWnd, IntPtr.Zero);
+
+            // A playback start failure here is -1, while live view treats 0 as failure.
+            if (FileHandle == -1)
+            {
+                // On success the decoder is switched to playback mode on the same port that
+                // RealBack feeds.
+                LastErrorCode = MZMSDK.NS_NET_GetLastErr();
+                return false;
+            }
+            bool b = MZMPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)MZMPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_PLAYBACK);
+            b = MZMPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            b = MZMPlaySDK.OV_Play_Play(ttPort, hWnd);
+            return b;
+        }
+
+        public override bool StopPlayBack()
+        {
+            bool ret = MZMSDK.NS_NET_PlayBackStop(FileHandle);
+            return ret;
+        }
+
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            MZMSDK.FILE_INFO info = fileList[recordFileInfoKey];
+            // Data goes to fileName; the callback given here does nothing.
+            DownloadHandle = MZMSDK.NS_NET_DownloadStart(LoginHandle, ref info, DataPlayCallBack, fileName, IntPtr.Zero);
+
+            // Only -1 counts as failure.
+            if (DownloadHandle == -1)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        void DataPlayCallBack(int PlayHandle, int DataType, IntPtr pBuffer, int BufferSize, IntPtr pUser)
+        {
+
+        }
+        public override bool StopDownload()
+        {
+            return MZMSDK.NS_NET_DownloadStop(DownloadHandle);
+        }
+
+        public override bool PausePlayBack(bool isPause)
+        {
+            return MZMPlaySDK.OV_Play_Pause(ttPort, isPause);
+        }
+
+
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool StepPlayBack(bool IsStop)
+        {
+            return MZMPlaySDK.OV_Play_FrameStep(ttPort);
+        }
+
+        public override bool FastPlayBack()
+        {
+
+            return MZMPlaySDK.OV_Play_SetPlaySpeed(ttPort, MZMPlaySDK.OV_PLAY_SPEED.OV_SPEED_FAST_2);
+        }
+
+        public override bool SlowPlayBack()
+        {
+            return MZMPlaySDK.OV_Play_SetPlaySpeed(ttPort, MZMPlaySDK.OV_PLAY_SPEED.OV_SPEED_SLOW_2);
+        }
+
+        public override bool NormalPlayBack()
+        {
+            return MZMPlaySDK.OV_Play_SetPlaySpeed(ttPort, MZMPlaySDK.OV_PLAY_SPEED.OV_SPEED_NORMAL);
+        }
+
+        /// <summary>
+        /// 实时预览图片抓拍
+        /// </summary>
+        /// <param name="sPicFileName">抓拍文件存储路径</param>
+        /// <returns>成功返回true，失败返回false</returns>
+        public override bool RealCapturePicture(string sPicFileName)
+        {
+
+            // A path ending in a backslash is taken as a folder, and a name such as
+            // MZM_20240101120000.bmp is added from the local time.
+            if (sPicFileName.LastIndexOf("\\") == sPicFileName.Length - 1)
+                return MZMPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+            else
+                return MZMPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName);
+
+        }
+        /// <summary>
+        /// 抓拍后获取文件总时长
+        /// </summary>
+        /// <returns>文件播放总时长s</returns>
+        public override int GetPlayFileTotalTime()
+        {
+            return MZMPlaySDK.OV_Play_GetFileTime(ttPort);
+        }
+        /// <summary>
+        /// 抓拍后获取文件当前时长
+        /// </summary>
+        /// <returns>文件播放当前时长</returns>
+        public override int GetPlayFileCurrentTime()
+        {
+            return MZMPlaySDK.OV_Play_GetPlayedTime(ttPort);
+        }
+        public override bool SetPlayFilePos(float pos)
+        {
+            // The fraction of pos is dropped: 37.9 becomes 37.
+            return MZMSDK.NS_NET_SetPlayBackPos(FileHandle, (int)pos);
+        }
+
+        public override int GetPlayFilePos()
+        {
+            // Gives a percentage: 30 played out of 120 total gives 25.
+            float playPos = MZMPlaySDK.OV_Play_GetPlayedTime(ttPort);
+            float fileTotalTime = MZMPlaySDK.OV_Play_GetFileTime(ttPort);
+            // If the total time is 0 the float division gives NaN or infinity, and the int cast of
+            // that is undefined.
+            float pos = playPos / fileTotalTime * 100;
+            return (int)pos;
+        }
+
+        public override DateTime GetPlayBackOsdTime()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetAudioMode(SoundMode mode)
+        {
+            throw new NotImplementedException();
+        }
+
+        #region 本地录像文件播放
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            // Local files use the same decode port as live view and playback, so one instance
+            // can't do more than one of these at once.
+            bool b = MZMPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)MZMPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_FILE);
+            b = MZMPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            // Only the file open result decides whether playback starts.
+            bool bNeedPlay = MZMPlaySDK.OV_Play_OpenFile(ttPort, filePath);
+            if (bNeedPlay)
+            {
+                bool ret = MZMPlaySDK.OV_Play_Play(ttPort, hWnd);
+                return ret;
+            }
+            else
+                return false;
+       }
+
+        #endregion
+
+        public override bool PlayBackByTime(int channel, System.DateTime beg, System.DateTime end, IntPtr hWnd)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// One shared device session: its IP, its handle and the streams open on it.
+        /// </summary>
+        private class LoginedItem
+        {
+            public string Ip;
+            public int LoginHandle;
+            public List<PlayedItem> PlayedList;
+        }
+
+        /// <summary>
+        /// One open live stream, held so Logout can tell whether the session is still in use.
+        /// </summary>
+        private class PlayedItem
+        {
+            public int PlayedChanel;
+            public RealPlayerBase Player;
+        }
+    }
+}

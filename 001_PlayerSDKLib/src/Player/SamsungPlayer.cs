@@ -1,0 +1,370 @@
+using static PlayerSDKLib.SDKWrapper.SamsungSDK;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace PlayerSDKLib.Player
+{
+    /// <summary>
+    /// Adapter for one vendor SDK. Login handles are shared across instances per IP, while search
+    /// results and the playback and real-time handles belong to each instance.
+    /// </summary>
+    public class SamsungPlayer : RealPlayerBase
+    {
+        /// <summary>
+        /// 存储登录中获得的句柄和IP地址讯息
+        /// </summary>
+        private static Dictionary<string, Int32> LoginDictionary = new Dictionary<string, Int32>();
+        /// <summary>
+        /// Sequence number that keeps search result keys unique when two files have the same start
+        /// and stop times. It is reset by each QueryFile.
+        /// </summary>
+        private int nCount = 0;
+        /// <summary>
+        /// 姿势兰板卡的回放文件讯息集合
+        /// </summary>
+        private Dictionary<string, LPXNS_DEV_FILECOND> fileList = new Dictionary<string, LPXNS_DEV_FILECOND>();
+
+        public SamsungPlayer()
+        {
+            InitSDK();
+            this.PlayerBrand = PlayerBrand.SAMSUNG;
+            // The SDK reports search results through this callback, so it must be registered
+            // before QueryFile is called.
+            XNS_DEV_SetMessCallBack(CBMessage, null);
+        }
+
+        /// <summary>
+        /// Only search-result messages are handled. Each one adds one file to fileList, under a key
+        /// shaped like "0,2020-01-01 08:00:00,2020-01-01 09:00:00".
+        /// </summary>
+        private void CBMessage(int dwType, uint nDeviceHandle, int nChannel, int nError, int nParam1, int nParam2)
+        {
+            if (dwType == (int)LPXNSconst.XNS_DEV_CALLBACK_SEARCHRET)
+            {
+                // The value -1 in nParam1 carries no file. Any other value is read as the address
+                // of a file structure.
+                if (nParam1 != -1)
+                {
+                    IntPtr pData = new IntPtr(nParam1);
+                    LPXNS_DEV_FILECOND struFile = (LPXNS_DEV_FILECOND)Marshal.PtrToStructure(pData, typeof(LPXNS_DEV_FILECOND));
+
+                    // The channel reported by the callback overwrites the one in the structure, so
+                    // playback uses the channel the result arrived on.
+                    struFile.lChannel = nChannel;
+                    DateTime dStartTime = StructToDateTime(struFile.struStartTime);
+                    DateTime dStopTime = StructToDateTime(struFile.struStopTime);
+                    string strKey = nCount + "," + dStartTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + dStopTime.ToString("yyyy-MM-dd HH:mm:ss");
+
+                    // Add throws on a duplicate key. The count prefix is what prevents that.
+                    fileList.Add(strKey, struFile);
+
+                    nCount++;
+                }
+            }
+        }
+
+        #region RealPlayerBase 成员
+
+        public override bool InitSDK()
+        {
+            if (!IsInited)
+            {
+                IsInited = XNS_DEV_Init();
+                if (!IsInited)
+                {
+                    LastErrorCode = XNS_DEV_GetLastError();
+                    string error = XNS_DEV_ErrorString(LastErrorCode);
+                }
+            }
+
+            return IsInited;
+        }
+
+        public override void CleanSDK()
+        {
+            if (IsInited)
+            {
+                // The cached logins are dropped only if cleanup succeeds. On failure, both the
+                // dictionary and IsInited keep their state.
+                bool result = XNS_DEV_Cleanup();
+                if (result)
+                {
+                    LoginDictionary.Clear();
+                    IsInited = false;
+                }
+            }
+        }
+
+        public override bool Login(string ip, int port, string userName, string userPwd)
+        {
+            if (!LoginDictionary.ContainsKey(ip))
+            {
+                LPXNS_DEV_DEVICEINFO struDeviceInfo = new LPXNS_DEV_DEVICEINFO();
+
+                // 80 is passed as the final argument to the SDK login, after the flag set to true.
+                LoginHandle = XNS_DEV_Login(ip, (ushort)port, userName, userPwd, null, IntPtr.Zero, ref struDeviceInfo, true, 80);
+                // Zero means the login failed. The IP is not cached, so the next call tries again.
+                if (LoginHandle == 0)
+                {
+                    LastErrorCode = XNS_DEV_GetLastError();
+                    string error = XNS_DEV_ErrorString(LastErrorCode);
+                    return false;
+                }
+                LoginDictionary.Add(ip, LoginHandle);
+            }
+            else
+            {
+                LoginHandle = LoginDictionary[ip];
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// On success this clears every cached login, not only this instance's IP. Other players
+        /// then log in again on their next Login call.
+        /// </summary>
+        public override void Logout()
+        {
+            bool result = XNS_DEV_Logout(LoginHandle);
+            if (result)
+            {
+                // The entries are copied first, because removing from a Dictionary while
+                // enumerating it throws.
+                ArrayList tmpList = new ArrayList(LoginDictionary);
+                for (int i = tmpList.Count - 1; i > -1; i--)
+                {
+                    KeyValuePair<string, Int32> keyVal = (KeyValuePair<string, Int32>)tmpList[i];
+                    LoginDictionary.Remove(keyVal.Key);
+                }
+            }
+        }
+
+        public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
+        {
+            int channel = Convert.ToInt32(playProperty);
+            // The handle is not checked, so this always reports success even when the stream did
+            // not start.
+            RealHandle = XNS_DEV_StartRealPlay(LoginHandle, channel, hWnd);
+            return true;
+        }
+
+        public override bool Stop()
+        {
+            return XNS_DEV_StopRealPlay(RealHandle);
+        }
+
+        public override bool CaptureImage(string fileName)
+        {
+            return XNS_DEV_SaveSnapshot(RealHandle, fileName, 0);
+        }
+
+        public override bool OpenSound()
+        {
+            return XNS_DEV_OpenSound(RealHandle);
+        }
+
+        public override bool CloseSound()
+        {
+            return XNS_DEV_CloseSound(RealHandle);
+        }
+
+        /// <summary>
+        /// 按文件查询录像文件
+        /// </summary>
+        /// <param name="playProperty">查询属性</param>
+        /// <param name="startTime">起始时间</param>
+        /// <param name="endTime">结束时间</param>
+        /// <returns>录像文件信息的键列表</returns>
+        public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
+        {
+            // Earlier results are discarded. Any key returned by a previous query stops resolving
+            // in PlayBackByRecordFile.
+            fileList.Clear();
+            nCount = 0;
+
+            //开始查询
+            LPXNS_DEV_FILECOND mFindFileCond = new LPXNS_DEV_FILECOND();
+            // 0xff asks for every recording type.
+            mFindFileCond.dwFileType = 0xff;//全部录像
+            mFindFileCond.lChannel = Convert.ToInt32(playProperty);//通过参数传入通道号
+            mFindFileCond.struStartTime = DateTimeToStruct(startTime);
+            mFindFileCond.struStopTime = DateTimeToStruct(endTime);
+
+            // Results arrive asynchronously through CBMessage, not from this call.
+            bool result = XNS_DEV_SearchFileByDay(LoginHandle, ref mFindFileCond);
+
+            if (result)
+            {
+                // Waits a fixed second for callbacks to fill fileList. Files that arrive later are
+                // missing from the returned keys.
+                System.Threading.Thread.Sleep(1000);
+                // This is the live key collection, not a copy, so its contents change if more
+                // callbacks arrive later.
+                return fileList.Keys;
+            }
+            // Returns null, not an empty collection, when the search request fails.
+            return null;
+        }
+
+
+        public override bool PlayBackByRecordFile(string recordFileInfoKey, IntPtr hWnd)
+        {
+            // Any playback already running on this instance is stopped first, so only one remote
+            // playback per player is active.
+            if (FileHandle > 0)
+            {
+                XNS_DEV_PlayBackRemoteStop(FileHandle);
+            }
+            // The key must come from the latest QueryFile on this instance, otherwise
+            // KeyNotFoundException is thrown.
+            LPXNS_DEV_FILECOND mFindFileCond = fileList[recordFileInfoKey];
+            FileHandle = XNS_DEV_PlayBackRemoteFile(LoginHandle, mFindFileCond.lChannel, mFindFileCond.struStartTime, mFindFileCond.struStopTime, hWnd);
+            if (FileHandle == 0)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return false;
+            }
+            // The playback is explicitly started. The data callback is only attached if that start
+            // succeeds, but true is returned either way.
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_START, 1);
+            if (result)
+            {
+                XNS_DEV_SetPlaybackDataCallBack(FileHandle, PlayBackCallBack, IntPtr.Zero, mFindFileCond.struStartTime, mFindFileCond.struStopTime);
+            }
+            return true;
+        }
+
+        private void PlayBackCallBack(IntPtr pContext, int uDeviceHandle, int lChannel, int lHeaderSize, byte[] pData, int lMediaType, int lFrameType, int lFrameTime, int lDataSize, int uTimeStamp)
+        {
+        }
+
+        /// <summary>
+        /// 停止录像回放
+        /// </summary>
+        /// <returns>操作结果</returns>
+        public override bool StopPlayBack()
+        {
+            return XNS_DEV_PlayBackRemoteStop(FileHandle);
+        }
+
+        public override bool PausePlayBack(bool isPause)
+        {
+            // Always sends pause with 0. The isPause argument is ignored.
+            return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_PAUSE, 0);
+        }
+
+
+        public override bool PlayBackByTime(int channel, DateTime startTime, DateTime endTime, IntPtr hWnd)
+        {
+            LPXNS_DEV_TIME struStartTime = DateTimeToStruct(startTime);
+            LPXNS_DEV_TIME struEndTime = DateTimeToStruct(endTime);
+            // Unlike PlayBackByRecordFile, this does not stop an earlier playback or send a start
+            // control.
+            FileHandle = XNS_DEV_PlayBackRemoteFile(LoginHandle, channel, struStartTime, struEndTime, hWnd);
+            if (FileHandle == 0)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return false;
+            }
+            return true;
+        }
+
+        public override bool StopDownload()
+        {
+            return XNS_DEV_StopGetFile(DownloadHandle);
+        }
+
+        /// <summary>
+        /// 录像回放单步
+        /// </summary>
+        /// <param name="IsStop">是否停止，如果停止则传0</param>
+        /// <returns>操作结果</returns>
+        public override bool StepPlayBack(bool IsStop)
+        {
+            // IsStop is ignored. Every call sends a single-step command with 1.
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_SINGLE, 1);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 录像回放快放
+        /// </summary>
+        /// <returns>操作结果</returns>
+        public override bool FastPlayBack()
+        {
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_FAST, 1);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 录像回放慢放
+        /// </summary>
+        /// <returns>操作结果</returns>
+        public override bool SlowPlayBack()
+        {
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_SLOW, 1);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 录像回放正常播放
+        /// </summary>
+        /// <returns>操作结果</returns>
+        public override bool NormalPlayBack()
+        {
+            // Normal speed is restored by sending the same start control that begins playback.
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_START, 1);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 实时截图
+        /// </summary>
+        /// <param name="sPicFileName">截图保存的路径</param>
+        /// <returns></returns>
+        public override bool RealCapturePicture(string sPicFileName)
+        {
+            // The path is used as a prefix, e.g. "C:\\pic\\" becomes
+            // "C:\\pic\\SS_20240101123000.bmp", so it needs its trailing separator.
+            return XNS_DEV_SaveSnapshot(RealHandle, sPicFileName + "SS_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp", 0);
+        }
+
+        /// <summary>
+        /// 设置回放文件播放进度
+        /// </summary>
+        /// <param name="pos">文件播放百分比</param>
+        /// <returns>操作结果</returns>
+        public override bool SetPlayFilePos(float pos)
+        {
+            // The float is passed unchanged, as a percentage of the file.
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_SETPOS, pos);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
+        }
+
+        #endregion
+
+    }
+}

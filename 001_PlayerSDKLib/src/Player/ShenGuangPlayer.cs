@@ -1,0 +1,543 @@
+using static PlayerSDKLib.SDKWrapper.ShenGuangSDK;
+using System;
+using System.Collections.Generic;
+using static PlayerSDKLib.SDKWrapper.ShenGuangPlaySDK;
+using System.Threading;
+
+namespace PlayerSDKLib.Player
+{
+    /// <summary>
+    /// Adapter for the second vendor SDK. The network SDK carries the stream and the OV_Play
+    /// decoder renders it on the decoder port ttPort.
+    /// </summary>
+    public class ShenGuangPlayer : RealPlayerBase
+    {
+        /// <summary>
+        /// 登陆项
+        /// </summary>
+        private class LoginedItem
+        {
+            /// <summary>
+            /// IP地址
+            /// </summary>
+            public string Ip;
+            /// <summary>
+            /// 登陆句柄
+            /// </summary>
+            public int LoginHandle;
+            /// <summary>
+            /// 已登陆各通道视频传送列表
+            /// </summary>
+            public List<PlayedItem> PlayedList;
+        }
+        /// <summary>
+        /// 视频传送通道项
+        /// </summary>
+        private class PlayedItem
+        {
+            /// <summary>
+            /// 录像通道
+            /// </summary>
+            public int PlayedChanel;
+            /// <summary>
+            /// 通道播放器实例
+            /// </summary>
+            public RealPlayerBase Player;
+        }
+
+        /// <summary>
+        /// 获取已登陆项集合
+        /// </summary>
+        private static List<LoginedItem> LoginedList = new List<LoginedItem>();
+
+        /// <summary>
+        /// Kept in a field so the delegate given to native code stays reachable and is not
+        /// collected while streaming.
+        /// </summary>
+        private DataPlayCallBack dataBack = null;
+        //通道
+        private int ttPort = 1;
+        /// <summary>
+        /// Static counter handing each Login a new decoder port. It only increases, so ports are
+        /// never reused.
+        /// </summary>
+        private static int port = 1;
+
+        private Dictionary<string, FILE_INFO> fileList = new Dictionary<string, FILE_INFO>();
+
+
+        /// <summary>
+        /// Unix epoch. The SDK's search times are whole seconds from this.
+        /// </summary>
+        private DateTime subTime = new DateTime(1970, 1, 1, 0, 0, 0);
+
+
+        public ShenGuangPlayer()
+        {
+            InitSDK();
+
+            // One delegate instance is reused for live, playback and download data.
+            dataBack = new DataPlayCallBack(RealBack);
+
+            bool result = NS_NET_ExceptionCallBack(0, IntPtr.Zero, MZMNetExceptionCallBack,
+                  System.IntPtr.Zero);
+
+            if (!result)
+                LastErrorCode = NS_NET_GetLastErr();
+
+            this.PlayerBrand = PlayerBrand.MZM;
+        }
+
+        public void MZMNetExceptionCallBack(int Type, int UserID, int Handle, IntPtr pUser)
+        {
+
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        public override bool InitSDK()
+        {
+            if (!IsInited)
+            {
+                IsInited = NS_NET_Initate();
+            }
+            return IsInited;
+        }
+
+        /// <summary>
+        /// 实时流回调方法
+        /// </summary>
+        /// <param name="PlayHandle"></param>
+        /// <param name="DataType"></param>
+        /// <param name="pBuffer"></param>
+        /// <param name="BufferSize"></param>
+        /// <param name="pUser"></param>
+        private void RealBack(int PlayHandle, int DataType, IntPtr pBuffer, int BufferSize, IntPtr pUser)
+        {
+            // Retries every 500 ms until the decoder accepts the buffer. This blocks the SDK
+            // callback thread while the decoder stays full.
+            while (!OV_Play_InputData(ttPort, pBuffer, BufferSize))
+            {
+                Thread.Sleep(500);
+            }
+        }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        public override void CleanSDK()
+        {
+            if (IsInited)
+            {
+                bool result = NS_NET_Clear();
+                if (result)
+                {
+                    LoginedList.Clear();
+                }
+                // Unlike the other adapter, this is cleared even if NS_NET_Clear fails, while the
+                // cached logins are kept.
+                IsInited = false;
+            }
+        }
+
+        /// <summary>
+        /// 登录设备
+        /// </summary>
+        /// <param name="ip"></param>
+        /// <param name="port"></param>
+        /// <param name="userName"></param>
+        /// <param name="userPwd"></param>
+        public override bool Login(string ip, int port, string userName, string userPwd)
+        {
+            USER_PRIVILEGE user_info = new USER_PRIVILEGE();
+            NVR_SYS_INFO sys_info = new NVR_SYS_INFO();
+
+            LoginedItem loginItem = LoginedList.Find(ee => ee.Ip == ip);
+            if (loginItem == null)
+            {
+                int Num = 0;
+                int loginHandle = 0;
+                // When the device reports "already logged on", retries up to 3 more times. Any
+                // other error returns at once.
+                do
+                {
+                    loginHandle = NS_NET_Login(ip, port, userName, userPwd, ref user_info, ref sys_info);
+
+                    if (loginHandle == 0)
+                    {
+                        LastErrorCode = NS_NET_GetLastErr();
+                        //已登录
+                        if (LastErrorCode == (int)SDK_ErrorCode.NET_DVR_USER_LOGON)
+                        {
+                            //需要重试登录
+                            if (Num < 3)
+                            {
+                                Num++;
+                                continue;
+                            }
+                        }
+                        return false;
+                    }
+                    else
+                    {
+                        break;
+                    }
+                } while (Num < 3);
+
+                if (loginHandle == 0)
+                {
+                    return false;
+                }
+
+
+                // Each Login, whether new or reused, moves this instance to a fresh decoder port.
+                ttPort = ShenGuangPlayer.port;
+                ShenGuangPlayer.port++;
+                LoginHandle = loginHandle;
+
+                loginItem = new LoginedItem();
+                loginItem.Ip = ip;
+                loginItem.LoginHandle = LoginHandle;
+                loginItem.PlayedList = new List<PlayedItem>();
+                LoginedList.Add(loginItem);
+            }
+            else
+            {
+                ttPort = ShenGuangPlayer.port;
+                ShenGuangPlayer.port++;
+                LoginHandle = loginItem.LoginHandle;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 反登录设备
+        /// </summary>
+        public override void Logout()
+        {
+            //如果该登出句柄还有通道被播放，则不执行。
+            LoginedItem loginItem = LoginedList.Find(ee => ee.LoginHandle == LoginHandle);
+            if (loginItem != null)
+            {
+                // Logout is skipped while any channel on this login is still being played, because
+                // the handle is shared.
+                if (loginItem.PlayedList.Count > 0)
+                {
+                    return;
+                }
+                bool result = NS_NET_Logout(LoginHandle);
+                if (!result)
+                {
+                    LastErrorCode = NS_NET_GetLastErr();
+                    return;
+                }
+                LoginedList.Remove(loginItem);
+            }
+        }
+
+        /// <summary>
+        /// 播放实时流
+        /// </summary>
+        /// <param name="playProperty">通道号</param>
+        /// <param name="hWnd">视频播放窗口(当为IntPtr.Zero时，则只是获取封装的流数据）</param>
+        /// <returns></returns>
+        public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
+        {
+            int channel = Convert.ToInt32(playProperty);
+
+            LoginedItem loginItem = LoginedList.Find(ee => ee.LoginHandle == LoginHandle);
+
+            if (loginItem == null)
+            {
+                return false;
+            }
+            // A channel that is already playing on this login is stopped through its owning player
+            // before it is restarted.
+            PlayedItem playedItem = loginItem.PlayedList.Find(ee => ee.PlayedChanel == channel);
+            if (playedItem != null)
+            {
+                playedItem.Player.Stop();
+            }
+
+            int rate_type = 0;
+            if (isMainStream)
+            {
+                rate_type = 0;
+            }
+            else
+            {
+                rate_type = 1;//子码流
+            }
+            TRANSPOND_INFO info = new TRANSPOND_INFO();
+            info.channel = channel;
+            info.rate_type = rate_type;
+
+            //设置流传输
+            RealHandle = NS_NET_VideoTranspondStart(LoginHandle, dataBack, ref info, hWnd,
+                   System.IntPtr.Zero);
+
+            if (RealHandle == 0)
+            {
+                LastErrorCode = NS_NET_GetLastErr();
+                //如果句柄非法，则移除已登陆列表里的句柄。
+                if (LastErrorCode == (int)SDK_ErrorCode.NET_DVR_INVALID_HANDLE)
+                {
+                    NS_NET_Logout(LoginHandle);
+                    LoginedList.Remove(loginItem);
+                }
+                return false;
+            }
+            // 设置流模式
+            bool result = OV_Play_SetStreamOpenMode(ttPort, 0);
+
+            // 开启码流
+            result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
+
+            // 开始播放
+            result = OV_Play_Play(ttPort, hWnd);
+
+            // This channel is recorded as in use, which blocks Logout until Stop removes it.
+            PlayedItem item = new PlayedItem();
+            item.PlayedChanel = channel;
+            item.Player = this;
+            loginItem.PlayedList.Add(item);
+
+            // Only the final decoder Play result is returned. Earlier decoder failures are
+            // overwritten.
+            return result;
+        }
+
+        /// <summary>
+        /// 停止播放实时流
+        /// </summary>
+        /// <returns></returns>
+        public override bool Stop()
+        {
+            //停止传输
+            bool result = NS_NET_VideoTranspondStop(RealHandle);
+
+            if (result)
+            {
+                // loginItem is not null-checked. If the login was already removed, this line
+                // throws.
+                LoginedItem loginItem = LoginedList.Find(ee => ee.LoginHandle == LoginHandle);
+                PlayedItem playedItem = loginItem.PlayedList.Find(ee => ee.Player.RealHandle == RealHandle);
+                if (playedItem != null)
+                {
+                    loginItem.PlayedList.Remove(playedItem);
+                }
+                if (OnPlayStoped != null)
+                {
+                    OnPlayStoped(this, null);
+                }
+            }
+
+            //停止解码播放
+            OV_Play_Stop(ttPort);
+
+            return result;
+        }
+
+        /// <summary>
+        /// 截图
+        /// </summary>
+        /// <param name="fileName">保存文件名(.bmp)</param>
+        /// <returns></returns>
+        public override bool CaptureImage(string fileName)
+        {
+            return OV_Play_GetCurrentImage(ttPort, fileName);
+        }
+
+        /// <summary>
+        /// 打开声音
+        /// </summary>
+        /// <returns></returns>
+        public override bool OpenSound()
+        {
+            return OV_Play_PlaySound(ttPort);
+        }
+
+        /// <summary>
+        /// 关闭声音
+        /// </summary>
+        /// <returns></returns>
+        public override bool CloseSound()
+        {
+            return OV_Play_StopSound(ttPort);
+        }
+
+        /// <summary>
+        /// 查询文件
+        /// </summary>
+        /// <param name="playProperty"></param>
+        /// <param name="startTime"></param>
+        /// <param name="endTime"></param>
+        /// <returns></returns>
+        public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
+        {
+            SEARCH_COND SearchCond = new SEARCH_COND();
+            SearchCond.channel = Convert.ToInt32(playProperty);//通道号
+            // Seconds since the epoch. For example, 1970-01-02 00:00:00 gives 86400. The cast to
+            // int limits the range.
+            SearchCond.start_time = (int)((TimeSpan)(startTime - subTime)).TotalSeconds;
+            SearchCond.end_time = (int)((TimeSpan)(endTime - subTime)).TotalSeconds;           
+            SearchCond.type = 0;// 0所有
+
+            QueryHandle = NS_NET_SearchFile(LoginHandle, ref SearchCond);
+            fileList.Clear();
+            int count = 0;
+
+            while (true)
+            {
+                FILE_INFO fileInfo = new FILE_INFO();
+                // Result 0 means one file was returned and 2 means keep polling. Any other value
+                // ends the loop.
+                int result = NS_NET_SearchNextFile(QueryHandle, ref fileInfo);
+                if (result == 0)
+                {
+                    // Key times are built from file_no and start_time as seconds since the epoch.
+                    TimeSpan ts = TimeSpan.FromSeconds(fileInfo.file_no);
+                    DateTime strDateTime = subTime + ts;
+                    TimeSpan ts1 = TimeSpan.FromSeconds(fileInfo.start_time);
+                    DateTime endDateTime = subTime + ts1;
+
+                    string strKey = count + "," + strDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + endDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+                    fileList.Add(strKey, fileInfo);
+                    count++;
+                }
+                else if (result != 2)
+                {
+                    break;
+                }
+            }
+            NS_NET_SearchFileClose(QueryHandle);
+            return fileList.Keys;
+        }
+
+        /// <summary>
+        /// 录像回放
+        /// </summary>
+        /// <param name="recordFileInfoKey"></param>
+        /// <param name="hWnd"></param>
+        /// <returns></returns>
+        public override bool PlayBackByRecordFile(string recordFileInfoKey, IntPtr hWnd)
+        {
+            if (FileHandle != 0)
+            {
+                NS_NET_PlayBackStop(FileHandle);
+            }
+            FILE_INFO fileInfo = fileList[recordFileInfoKey];
+            FileHandle = NS_NET_PlayBackStartByName(LoginHandle, ref fileInfo, 0, dataBack, hWnd,
+                    System.IntPtr.Zero);
+
+            // Failure here is -1, not 0, even though the check before the stop call treats nonzero
+            // as a live handle.
+            if (FileHandle == -1)
+            {
+                LastErrorCode = NS_NET_GetLastErr();
+                return false;
+            }
+
+            bool result = OV_Play_SetStreamOpenMode(ttPort, 1);
+            result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
+            result = OV_Play_Play(ttPort, hWnd);
+
+            return result;
+        }
+
+        public override bool StopPlayBack()
+        {
+            bool result = NS_NET_PlayBackStop(FileHandle);
+            return result;
+        }
+
+        /// <summary>
+        /// 根据文件开始下载
+        /// </summary>
+        /// <param name="recordFileInfoKey">文件标识</param>
+        /// <param name="fileName">下载后文件保存路径+文件名(.mp4)</param>
+        /// <returns></returns>
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            FILE_INFO fileInfo = fileList[recordFileInfoKey];
+
+            DownloadHandle = NS_NET_DownloadStart(LoginHandle, ref fileInfo, DataPlayCallBack, fileName,
+                    System.IntPtr.Zero);
+
+            if (DownloadHandle == -1)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        private void DataPlayCallBack(int PlayHandle, int DataType, IntPtr pBuffer, int BufferSize, IntPtr pUser)
+        {
+
+        }
+
+        public override bool StopDownload()
+        {
+            return NS_NET_DownloadStop(DownloadHandle);
+        }
+
+        public override bool PausePlayBack(bool isPause)
+        {
+            return OV_Play_Pause(ttPort, isPause);
+        }
+
+        public override bool StepPlayBack(bool IsStop)
+        {
+            return OV_Play_FrameStep(ttPort);
+        }
+
+        public override bool FastPlayBack()
+        {
+            return OV_Play_SetPlaySpeed(ttPort, OV_PLAY_SPEED.OV_SPEED_FAST_2);
+        }
+
+        public override bool SlowPlayBack()
+        {
+            return OV_Play_SetPlaySpeed(ttPort, OV_PLAY_SPEED.OV_SPEED_SLOW_2);
+        }
+
+        public override bool NormalPlayBack()
+        {
+            return OV_Play_SetPlaySpeed(ttPort, OV_PLAY_SPEED.OV_SPEED_NORMAL);
+        }
+
+        public override bool RealCapturePicture(string sPicFileName)
+        {
+            return OV_Play_GetCurrentImage(ttPort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+        }
+
+        public override int GetPlayFileTotalTime()
+        {
+            return OV_Play_GetFileTime(ttPort);
+        }
+
+        public override int GetPlayFileCurrentTime()
+        {
+            return OV_Play_GetPlayedTime(ttPort);
+        }
+
+        public override bool SetPlayFilePos(float pos)
+        {
+            // The position is truncated to an int before it is sent to the network SDK.
+            return NS_NET_SetPlayBackPos(FileHandle, (int)pos);
+        }
+
+        public override int GetPlayFilePos()
+        {
+            float playedtime = OV_Play_GetPlayedTime(ttPort);
+            float filetime = OV_Play_GetFileTime(ttPort);
+            // Played time as a percentage of total file time. For example, 30 of 120 gives 25. If
+            // the file time is 0 the float result is not finite, and the int cast gives an
+            // undefined value.
+            float ss = playedtime / filetime * 100;
+            return (int)ss;
+        }
+
+    }
+}
