@@ -7,7 +7,6 @@ using System.Security;
 using static PlayerSDKLib.SDKWrapper.HowellSDK;
 using WpfResourceToolkit.Windows;
 using System.Threading;
-using PlayerSDKLib.Model;
 using System.IO;
 using System.Collections;
 
@@ -366,6 +365,60 @@ namespace PlayerSDKLib.Player
             return true;
         }
 
+        public override bool CaptureImage(string fileName)
+        {
+            return hwplay_save_to_jpg(fileName, 100);
+        }
+
+        public override bool RealCapturePicture(string sPicFileName)
+        {
+            return hwplay_save_to_jpg(sPicFileName, 100);
+        }
+
+        #endregion
+
+        #region For Device Settings
+
+        public override bool SetDvrTime(DateTime time)
+        {
+            HowellSDK.SYSTEMTIME sysTime = new HowellSDK.SYSTEMTIME();
+            sysTime.wYear = (UInt16)time.Year;
+            sysTime.wMonth = (UInt16)time.Month;
+            sysTime.wDayOfWeek = (UInt16)time.DayOfWeek;
+            sysTime.wDay = (UInt16)time.Day;
+            sysTime.wHour = (UInt16)time.Hour;
+            sysTime.wMinute = (UInt16)time.Minute;
+            sysTime.wSecond = (UInt16)time.Second;
+            return HW_NET_SET_SetSystime(LoginHandle, ref sysTime);
+        }
+
+        /// <summary>
+        /// Reads the channel's title settings first, so only the name changes.
+        /// </summary>
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            HowellSDK.tOsdChannel osdChannel = new HowellSDK.tOsdChannel();
+            osdChannel.slot = channel;
+            HW_NET_SET_GetChannelName(LoginHandle, ref osdChannel);
+            osdChannel.slot = channel;
+            osdChannel.name = channelName;
+            return HW_NET_SET_SetChannelName(LoginHandle, ref osdChannel);
+        }
+
+        /// <summary>
+        /// Colour of the picture being played, as set with SetVideoEffect.
+        /// </summary>
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            bright = contrast = saturation = hue = 0;
+            return hwplay_get_color_value(m_p_handle, ref bright, ref contrast, ref saturation, ref hue);
+        }
+
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            return hwplay_set_color_value(m_p_handle, bright, contrast, saturation, hue);
+        }
+
         #endregion
 
         #region For Play Options
@@ -382,11 +435,26 @@ namespace PlayerSDKLib.Player
             return true;
         }
 
+        /// <summary>
+        /// The player has a single sound mode source; the mode is only kept.
+        /// </summary>
+        public override bool SetAudioMode(SoundMode mode)
+        {
+            AudioSoundMode = mode;
+            return true;
+        }
+
         #endregion
 
         #region PTZ
 
         public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            MessageBoxController.Show("不支持此功能", false);
+            return true;
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
         {
             MessageBoxController.Show("不支持此功能", false);
             return true;
@@ -809,6 +877,72 @@ namespace PlayerSDKLib.Player
         public override int GetPlayFileTotalTime()
         {
             return 0;
+        }
+
+        /// <summary>
+        /// Played time of the current playback, in seconds.
+        /// </summary>
+        public override int GetPlayFileCurrentTime()
+        {
+            int msec = 0;
+            hwplay_get_played_msec(ref msec);
+            return msec / 1000;
+        }
+
+        /// <summary>
+        /// Position in percent of the file.
+        /// </summary>
+        public override int GetPlayFilePos()
+        {
+            int pos = 0;
+            hwplay_get_pos(ref pos);
+            return pos;
+        }
+
+        public override bool SetPlayFilePos(float pos)
+        {
+            return hwplay_set_pos((int)pos);
+        }
+
+        /// <summary>
+        /// offsettime is in seconds from the start of the file; the player is positioned by percent
+        /// of its length.
+        /// </summary>
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            int totalmsec = 0;
+            if (!hwplay_get_total_msec(ref totalmsec) || totalmsec <= 0)
+            {
+                return false;
+            }
+            return hwplay_set_pos((int)(offsettime * 1000L * 100 / totalmsec));
+        }
+
+        public override bool NormalPlayBack()
+        {
+            speed = 1.0f;
+            return HowellSDK.hwplay_set_speed(m_p_handle, speed);
+        }
+
+        public override DateTime GetPlayBackOsdTime()
+        {
+            return hwplay_get_osd();
+        }
+
+        /// <summary>
+        /// Stops the download started by DownloadByRecordFile and closes its file.
+        /// </summary>
+        public override bool StopDownload()
+        {
+            HW_NET_SET_StopDownload(m_download_handle);
+            m_download_handle = INVALID_HANDLE;
+            if (fs != null)
+            {
+                fs.Flush();
+                fs.Close();
+                fs = null;
+            }
+            return true;
         }
 
         private bool isPlayingBack = false;

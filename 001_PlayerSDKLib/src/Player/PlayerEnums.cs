@@ -72,4 +72,24 @@ namespace PlayerSDKLib.Player
         Single = 1,
         Share = 2
     }
+    /// <summary>
+    /// 云台命令
+    /// </summary>
+    public enum PTZCommand
+    {
+        Left = 0,
+        LeftUp = 1,
+        Up = 2,
+        RightUp = 3,
+        Right = 4,
+        RightDown = 5,
+        Down = 6,
+        LeftDown = 7,
+        ZoomIn = 8,
+        ZoomOut = 9,
+        IrisOpen = 10,
+        IrisClose = 11,
+        FocusFar = 12,
+        FocusNear = 13
+    }
 }
