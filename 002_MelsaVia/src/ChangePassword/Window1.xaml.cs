@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PlayerSDKLib.DeviceConfig;
-using PlayerSDKLib.Environment;
-using MelsaVia.MsgProcess;
 
 namespace MelsaVia.ChangePassword
 {

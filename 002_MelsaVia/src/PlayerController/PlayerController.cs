@@ -321,7 +321,7 @@ namespace MelsaVia.PlayerController
         /// </summary>
         /// <param name="comboBox"></param>
         /// <param name="count"></param>
-        public static void GetDrop_Rate(ComboBox comboBox,int? count)
+        public static void GetDrop_Rate(ComboBox comboBox,int? count = null)
         {
 
             comboBox.Items.Clear();

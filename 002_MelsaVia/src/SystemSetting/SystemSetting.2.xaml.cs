@@ -1,28 +1,13 @@
 using MelsaVia.Business;
-using MelsaVia.EF;
 using MelsaVia.PlayerController;
-using MelsaVia.View.CustomControl;
-using MelsaVia.View.P2PSetting;
-using MelsaVia.ViewModel;
-using GB28181.Interface;
-using Howell.CommonClass.FileSystem;
-using HWStream;
-using HWStreamType;
-using HWUtility.Model.Biz;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Npoi.Mapper;
-using Npoi.Mapper.Attributes;
-using Npoi.Mapper.Conventions;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
 using PlayerSDKLib;
 using PlayerSDKLib.Player;
-using PlayerSDKLib.SDKWrapper.GB28181Wrapper;
-using PlayerSDKLib.SDKWrapper.HowellSDK;
-using PlayerSDKLib.SDKWrapper.HowellSDK.onvif;
-using PTZControl;
+using static PlayerSDKLib.SDKWrapper.HowellSDK;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,12 +22,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Utility;
-using Utility.Helper;
-using Utility.Moods.ContorlAttachedProperty;
-using WpfResourceToolkit.Helpers;
 using WpfResourceToolkit.Windows;
-using static MelsaVia.SystemSetting.SetIPAddress;
 
 namespace MelsaVia.SystemSetting
 {

@@ -2,7 +2,7 @@ using MelsaVia.PlayerController;
 using Newtonsoft.Json;
 using PlayerSDKLib;
 using PlayerSDKLib.Player;
-using PlayerSDKLib.SDKWrapper.HowellSDK;
+using static PlayerSDKLib.SDKWrapper.HowellSDK;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,6 +14,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using WpfResourceToolkit.Windows;
+using MelsaVia.SystemConfig;
+using MelsaVia.SystemSetting.SysSetting;
 
 namespace MelsaVia.SystemSetting
 {
@@ -92,7 +94,7 @@ namespace MelsaVia.SystemSetting
             // Process.Start launches a new instance by process name. This instance is not closed
             // here.
             MessageBox.Show(txt_IPv4ADDRESS.Text + LanguageHelper.GetMsgTip("SetNetWorkSucess"));
-            Process.Start(Process.GetCurrentProcess().ProcessName);
+            System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
         }
         private void But_SaveDispaly_Click(object sender, RoutedEventArgs e)
         {
@@ -272,7 +274,7 @@ namespace MelsaVia.SystemSetting
                             tNetworkSetInfo = howellConfig.NETWORK;
                             player.HW_NET_SET_SetNetworkSetting(player.LoginHandle, ref tNetworkSetInfo);
                             MessageBox.Show(txt_IPv4ADDRESS.Text + LanguageHelper.GetMsgTip("SetNetWorkSucess"));
-                            Process.Start(Process.GetCurrentProcess().ProcessName);
+                            System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
                         }
                         catch (Exception)
                         {

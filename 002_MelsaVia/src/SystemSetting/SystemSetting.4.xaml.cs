@@ -10,28 +10,15 @@ using System.Windows.Documents;
 using System.Threading;
 using System.Runtime.InteropServices;
 using WpfResourceToolkit.Windows;
+using MelsaVia.SystemSetting.SysSetting;
 using System.Diagnostics;
-using MelsaVia.PlayerController.ONVIFClass;
-using Utility.Tool.Controls;
 using WpfResourceToolkit.Controls;
 using System.Windows.Threading;
 using System.IO;
-using MelsaVia.PlayerController.PTZDevice;
 using System.Timers;
 using System.Threading.Tasks;
-using MelsaVia.NetDiagnoseMoudle;
-using MelsaVia.DataCenter;
-using Key.Tool.Helper;
-using MelsaVia.Models;
-using Key.Tool;
-using MelsaVia.PlayerController.UILanguage;
-using MelsaVia.CloudManage.Modules.BasicSettings.ViewModel;
-using MelsaVia.PlayerController.DevConfig;
 using System.IO.Compression;
-using CompressionResultUtility;
 using Newtonsoft.Json;
-using MelsaVia.CloudManage.Modules.BasicSettings.Models;
-using MelsaVia.PlayerController.ONVIFClass.onvifService;
 
 namespace MelsaVia.SystemSetting
 {

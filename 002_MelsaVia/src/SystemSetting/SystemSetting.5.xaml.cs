@@ -16,7 +16,6 @@ using NPOI.HSSF.UserModel;
 using PlayerSDKLib;
 using PlayerSDKLib.Player;
 using PlayerSDKLib.SDKWrapper;
-using Utility.Tool;
 using WpfResourceToolkit.Windows;
 using Point = System.Windows.Point;
 using Timer = System.Timers.Timer;

@@ -1,6 +1,5 @@
 using MelsaVia.PlayerController;
-using MelsaVia.Tools;
-using PlayerSDKLib;
+using Player = PlayerSDKLib.Player;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,11 +1,6 @@
-using MelsaVia.CustomEventArgs;
-using MelsaVia.Helper;
 using MelsaVia.PlayerController;
-using MelsaVia.PublicClass;
 using MelsaVia.RealPlay;
 using MelsaVia.SystemConfig;
-using MelsaVia.SystemSetting.NetSetting;
-using MelsaVia.SystemSetting.OsdSetting;
 using MelsaVia.SystemSetting.SysSetting;
 using MelsaVia.SystemSetting.Voide;
 using System;

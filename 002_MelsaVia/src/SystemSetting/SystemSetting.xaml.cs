@@ -1,6 +1,4 @@
-using MelsaVia.CameraControler;
-using PlayerSDKLib.DataControl;
-using PlayerSDKLib.SDKWrapper.HowellSDK;
+using static PlayerSDKLib.SDKWrapper.HowellSDK;
 using System;
 using System.IO.Ports;
 using System.Security.Permissions;
@@ -12,9 +10,6 @@ using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.UserModel;
 using PlayerSDKLib.Player;
-using MelsaVia.Wpf_MessageBox;
-using MelsaVia.Video;
-using MelsaVia.Tool;
 using System.Windows.Interop;
 
 namespace MelsaVia.SystemSetting

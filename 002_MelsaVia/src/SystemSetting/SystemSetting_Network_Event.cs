@@ -9,9 +9,9 @@ using System.Windows.Threading;
 using MelsaVia.PlayerController;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PlayerSDKLib;
+using Player = PlayerSDKLib.Player;
 using PlayerSDKLib.Player;
-using PlayerSDKLib.SDKWrapper.HowellSDK;
+using static PlayerSDKLib.SDKWrapper.HowellSDK;
 
 namespace MelsaVia.SystemSetting
 {
