@@ -584,10 +584,11 @@ namespace PlayerSDKLib.Player
 			// The name is encoded with the system code page, and its length is passed in bytes,
 			// not characters.
 			byte[] name = Encoding.Default.GetBytes(channelName);
-			bool result = SDKWrapper.DaHuaSDK.CLIENT_SetupChannelName(LoginHandle, name, name.Length);
+			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetChannelName(nPDLLHandle, name, name.Length, new IntPtr(10000));
+			bool result = new IntPtr(0) == logRes;
 			if (!result)
 			{
-				LastErrorCode = SDKWrapper.DaHuaSDK.CLIENT_GetLastError();
+				LastErrorCode = logRes.ToInt32();
 			}
 			return result;
 		}
@@ -597,9 +598,10 @@ namespace PlayerSDKLib.Player
 		{
 			// Each value is truncated to a byte, so values outside 0..255 wrap; for example, 256
 			// becomes 0. The native call takes hue before saturation.
-			bool result = SDKWrapper.DaHuaSDK.CLIENT_ClientSetVideoEffect(RealHandle, (byte)bright, (byte)contrast, (byte)hue, (byte)saturation);
+			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetVideoEffectBySeq(nPDLLHandle, realseq, (byte)bright, (byte)contrast, (byte)hue, (byte)saturation);
+			bool result = new IntPtr(0) == logRes;
 			if (!result)
-				LastErrorCode = SDKWrapper.DaHuaSDK.CLIENT_GetLastError();
+				LastErrorCode = logRes.ToInt32();
 			return result;
 		}
 
@@ -616,10 +618,11 @@ namespace PlayerSDKLib.Player
 			byte nConLevel;
 			byte nSatLevel;
 			byte nHueLevel;
-			bool result = SDKWrapper.DaHuaSDK.CLIENT_ClientGetVideoEffect(RealHandle, out nBriLevel, out nConLevel, out nHueLevel, out nSatLevel);
+			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_GetVideoEffectBySeq(nPDLLHandle, realseq, out nBriLevel, out nConLevel, out nHueLevel, out nSatLevel);
+			bool result = new IntPtr(0) == logRes;
 			if (!result)
 			{
-				LastErrorCode = SDKWrapper.DaHuaSDK.CLIENT_GetLastError();
+				LastErrorCode = logRes.ToInt32();
 			}
 			else
 			{
@@ -727,12 +730,11 @@ namespace PlayerSDKLib.Player
 				_queryInfo.nRight = SDKWrapper.DaHuaDssSDK.dpsdk_check_right_e.DPSDK_CORE_NOT_CHECK_RIGHT;
 				_queryInfo.nSource = SDKWrapper.DaHuaDssSDK.dpsdk_recsource_type_e.DPSDK_CORE_PB_RECSOURCE_DEVICE;    //存储类型
 				_queryInfo.nRecordType = SDKWrapper.DaHuaDssSDK.dpsdk_record_type_e.DPSDK_CORE_PB_RECORD_UNKONWN;    //录像类型
-				// Seconds are counted from 1970-01-01 08:00 on the local clock. For example, a
-				// begin of 1970-01-01 08:00:10 gives uBeginTime 10. Times earlier than that
-				// reference give a negative value, which Convert.ToUInt64 rejects with an
-				// OverflowException.
-				_queryInfo.uBeginTime = Convert.ToUInt64((nBegin.Subtract(Convert.ToDateTime("1970-1-1 8:00:00"))).TotalSeconds);
-				_queryInfo.uEndTime = Convert.ToUInt64((nEnd.Subtract(Convert.ToDateTime("1970-1-1 8:00:00"))).TotalSeconds);
+				// Seconds since 1970-01-01 00:00 UTC, the same count ConvertIntDateTime turns back
+				// into the keys below. Earlier times give a negative value, which Convert.ToUInt64
+				// rejects with an OverflowException.
+				_queryInfo.uBeginTime = Convert.ToUInt64(ConvertDateTimeInt(nBegin));
+				_queryInfo.uEndTime = Convert.ToUInt64(ConvertDateTimeInt(nEnd));
 				int count = 0;
 				int logRes = SDKWrapper.DaHuaDssSDK.DPSDK_QueryRecord(nPDLLHandle,
 																	ref _queryInfo,    //录像参数
@@ -815,7 +817,7 @@ namespace PlayerSDKLib.Player
 
         public override bool StopPlayBack()
         {
-			return true;
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_StopPlaybackBySeq(nPDLLHandle, playbackseq, new IntPtr(10000));
         }
 
 		public override bool PlayBackByRecordFile(String recordFileInfoKey, IntPtr hWnd)
@@ -845,27 +847,27 @@ namespace PlayerSDKLib.Player
 
 		public override bool PausePlayBack(bool isPause)
 		{
-			return SDKWrapper.DaHuaSDK.CLIENT_PausePlayBack(FileHandle, Convert.ToInt32(isPause));
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_PausePlaybackBySeq(nPDLLHandle, playbackseq, Convert.ToInt32(isPause), new IntPtr(10000));
 		}
 
 		public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
 		{
-			return SDKWrapper.DaHuaSDK.CLIENT_SeekPlayBack(FileHandle, offsettime, offsetbyte);
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_SeekPlaybackBySeq(nPDLLHandle, playbackseq, offsettime, offsetbyte, new IntPtr(10000));
 		}
 
 		public override bool StepPlayBack(bool IsStop)
 		{
-			return SDKWrapper.DaHuaSDK.CLIENT_StepPlayBack(FileHandle, IsStop);
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_StepPlaybackBySeq(nPDLLHandle, playbackseq, IsStop, new IntPtr(10000));
 		}
 
 		public override bool FastPlayBack()
 		{
-			return SDKWrapper.DaHuaSDK.CLIENT_FastPlayBack(FileHandle);
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_FastPlaybackBySeq(nPDLLHandle, playbackseq, new IntPtr(10000));
 		}
 
 		public override bool SlowPlayBack()
 		{
-			return SDKWrapper.DaHuaSDK.CLIENT_SlowPlayBack(FileHandle);
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_SlowPlaybackBySeq(nPDLLHandle, playbackseq, new IntPtr(10000));
 		}
 
 		public override bool RealCapturePicture(string sPicFileName)
@@ -874,7 +876,7 @@ namespace PlayerSDKLib.Player
 			// prefix therefore needs a trailing separator, for example "C:\\pics\\" becomes
 			// "C:\\pics\\DaHua_yyyyMMddHHmmss.bmp". Two captures within the same second get the
 			// same name.
-			bool results = SDKWrapper.DaHuaSDK.CLIENT_CapturePicture(RealHandle, sPicFileName + "DaHua_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+			bool results = new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_CapturePictureBySeq(nPDLLHandle, realseq, sPicFileName + "DaHua_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
 
 			return results;
 		}
@@ -886,19 +888,122 @@ namespace PlayerSDKLib.Player
 		/// <returns></returns>
 		public override DateTime GetPlayBackOsdTime()
 		{
-			SDKWrapper.DaHuaSDK.NET_TIME startTime = new SDKWrapper.DaHuaSDK.NET_TIME();
-			SDKWrapper.DaHuaSDK.NET_TIME stopTime = new SDKWrapper.DaHuaSDK.NET_TIME();
-			SDKWrapper.DaHuaSDK.NET_TIME osdTime = new SDKWrapper.DaHuaSDK.NET_TIME();
-			bool results = SDKWrapper.DaHuaSDK.CLIENT_GetPlayBackOsdTime(FileHandle, ref startTime, ref stopTime, ref osdTime);
+			UInt64 startTime;
+			UInt64 stopTime;
+			UInt64 osdTime;
+			bool results = new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_GetPlaybackTimeBySeq(nPDLLHandle, playbackseq, out osdTime, out startTime, out stopTime);
 			if (results)
 			{
-				return SDKWrapper.DaHuaSDK.StructToDateTime(startTime);
+				return ConvertIntDateTime(osdTime);
 			}
 			else
 			{
 				// On failure this returns DateTime.MinValue, so callers can test for that value.
 				return DateTime.MinValue;
 			}
+		}
+
+		/// <summary>
+		/// Plays the camera named by the channel number between beg and end; the sequence goes to
+		/// playbackseq, as for PlayBackByRecordFile.
+		/// </summary>
+		public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
+		{
+			SDKWrapper.DaHuaDssSDK.Get_RecordStream_Time_Info_t recordTimeStreamInfo = new SDKWrapper.DaHuaDssSDK.Get_RecordStream_Time_Info_t();
+			recordTimeStreamInfo.szCameraId = channel.ToString();
+			recordTimeStreamInfo.nRight = SDKWrapper.DaHuaDssSDK.dpsdk_check_right_e.DPSDK_CORE_NOT_CHECK_RIGHT;
+			recordTimeStreamInfo.nMode = SDKWrapper.DaHuaDssSDK.dpsdk_pb_mode_e.DPSDK_CORE_PB_MODE_NORMAL;
+			recordTimeStreamInfo.nSource = SDKWrapper.DaHuaDssSDK.dpsdk_recsource_type_e.DPSDK_CORE_PB_RECSOURCE_DEVICE;
+			recordTimeStreamInfo.uBeginTime = Convert.ToUInt64(ConvertDateTimeInt(beg));
+			recordTimeStreamInfo.uEndTime = Convert.ToUInt64(ConvertDateTimeInt(end));
+			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_StartPlaybackByTime(nPDLLHandle, out playbackseq, ref recordTimeStreamInfo, hWnd, new IntPtr(10000));
+			return new IntPtr(0) == logRes;
+		}
+
+		public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+		{
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_StartPlaybackByLocalFile(nPDLLHandle, out playbackseq, filePath, hWnd);
+		}
+
+		public override bool NormalPlayBack()
+		{
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_NormalPlaybackBySeq(nPDLLHandle, playbackseq, new IntPtr(10000));
+		}
+
+		/// <summary>
+		/// Downloads a record of the latest QueryFile to fileName; the download callbacks report its
+		/// progress and end under downloadSeq.
+		/// </summary>
+		public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+		{
+			SDKWrapper.DaHuaDssSDK.Single_Record_Info_t recordInfo = fileList[recordFileInfoKey];
+			SDKWrapper.DaHuaDssSDK.Get_RecordStream_Time_Info_t recordTimeStreamInfo = new SDKWrapper.DaHuaDssSDK.Get_RecordStream_Time_Info_t();
+			recordTimeStreamInfo.szCameraId = cameraIdList[recordFileInfoKey];
+			recordTimeStreamInfo.nRight = SDKWrapper.DaHuaDssSDK.dpsdk_check_right_e.DPSDK_CORE_NOT_CHECK_RIGHT;
+			recordTimeStreamInfo.nMode = SDKWrapper.DaHuaDssSDK.dpsdk_pb_mode_e.DPSDK_CORE_PB_MODE_NORMAL;
+			recordTimeStreamInfo.nSource = SDKWrapper.DaHuaDssSDK.dpsdk_recsource_type_e.DPSDK_CORE_PB_RECSOURCE_DEVICE;
+			recordTimeStreamInfo.uBeginTime = recordInfo.uBeginTime;
+			recordTimeStreamInfo.uEndTime = recordInfo.uEndTime;
+			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_DownloadRecordByTime(nPDLLHandle, out downloadSeq, ref recordTimeStreamInfo, fileName, new IntPtr(10000));
+			return new IntPtr(0) == logRes;
+		}
+
+		public override bool StopDownload()
+		{
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_StopDownloadBySeq(nPDLLHandle, downloadSeq, new IntPtr(10000));
+		}
+
+		/// <summary>
+		/// Length of the playback in seconds.
+		/// </summary>
+		public override int GetPlayFileTotalTime()
+		{
+			UInt64 osdTime, beginTime, endTime;
+			if (new IntPtr(0) != SDKWrapper.DaHuaDssSDK.DPSDK_GetPlaybackTimeBySeq(nPDLLHandle, playbackseq, out osdTime, out beginTime, out endTime))
+				return 0;
+			return (int)(endTime - beginTime);
+		}
+
+		/// <summary>
+		/// Seconds played since the start of the playback.
+		/// </summary>
+		public override int GetPlayFileCurrentTime()
+		{
+			UInt64 osdTime, beginTime, endTime;
+			if (new IntPtr(0) != SDKWrapper.DaHuaDssSDK.DPSDK_GetPlaybackTimeBySeq(nPDLLHandle, playbackseq, out osdTime, out beginTime, out endTime))
+				return 0;
+			return (int)(osdTime - beginTime);
+		}
+
+		/// <summary>
+		/// Moves playback to pos percent of its length.
+		/// </summary>
+		public override bool SetPlayFilePos(float pos)
+		{
+			int totalTime = GetPlayFileTotalTime();
+			if (totalTime <= 0)
+				return false;
+			return SeekPlayBack((uint)(pos / 100.0f * totalTime), 0);
+		}
+
+		/// <summary>
+		/// Position in percent of the playback's length.
+		/// </summary>
+		public override int GetPlayFilePos()
+		{
+			int totalTime = GetPlayFileTotalTime();
+			if (totalTime <= 0)
+				return 0;
+			return GetPlayFileCurrentTime() * 100 / totalTime;
+		}
+
+		/// <summary>
+		/// The platform has no sound mode to set; the mode is only kept.
+		/// </summary>
+		public override bool SetAudioMode(SoundMode mode)
+		{
+			AudioSoundMode = mode;
+			return true;
 		}
 
 	}

@@ -426,18 +426,17 @@ namespace PlayerSDKLib.Player
 				int freeCount = 0;
 				if (buff != IntPtr.Zero)
 				{
-					// Channel 3 is passed here regardless of playProperty; the last numeric
-					// argument is a 5000 ms wait.
-					bRet = CLIENT_QueryRecordFile(LoginHandle, 3, (int)recordType, ref beginTime, ref finishTime, null, buff, buffLen, out nFindCount, 5000, false);
+					// playProperty is the channel, as in Play; the last numeric argument is a
+					// 5000 ms wait.
+					bRet = CLIENT_QueryRecordFile(LoginHandle, Convert.ToInt32(playProperty), (int)recordType, ref beginTime, ref finishTime, null, buff, buffLen, out nFindCount, 5000, false);
 
 					IntPtr[] pBuff = new IntPtr[nFindCount];
 					freeCount = nFindCount <= recordFileList.Length ? nFindCount : recordFileList.Length;
 					for (int i = 0; i < freeCount; i++)
 					{
 						// Reads record i at offset i times the struct size; for example, with a
-						// 100-byte struct, record 2 starts at buff+200. The cast to int truncates
-						// the pointer on 64-bit processes.
-						var fileInfo = (NET_RECORDFILE_INFO)Marshal.PtrToStructure((IntPtr)((int)buff + Marshal.SizeOf(typeof(NET_RECORDFILE_INFO)) * i), typeof(NET_RECORDFILE_INFO));
+						// 100-byte struct, record 2 starts at buff+200.
+						var fileInfo = (NET_RECORDFILE_INFO)Marshal.PtrToStructure((IntPtr)((long)buff + Marshal.SizeOf(typeof(NET_RECORDFILE_INFO)) * i), typeof(NET_RECORDFILE_INFO));
 						DateTime time1 = StructToDateTime(fileInfo.starttime);
 						DateTime time2 = StructToDateTime(fileInfo.endtime);
 						// The index prefix keeps keys unique when two records share the same start
@@ -571,6 +570,122 @@ namespace PlayerSDKLib.Player
 			}
 			// DateTime.MinValue signals that the OSD time could not be read.
 			return DateTime.MinValue;
+		}
+
+		/// <summary>
+		/// 按时间回放
+		/// </summary>
+		public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
+		{
+			var startTime = ToNetTime(beg);
+			var stopTime = ToNetTime(end);
+			FileHandle = CLIENT_PlayBackByTime(LoginHandle, channel, ref startTime, ref stopTime, hWnd, null, IntPtr.Zero);
+			return FileHandle != 0;
+		}
+
+		/// <summary>
+		/// 回放本地文件; the playback handle is FileHandle, as for a recorder file.
+		/// </summary>
+		public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+		{
+			FileHandle = CLIENT_PlayBackByLocalFile(filePath, hWnd);
+			return FileHandle != 0;
+		}
+
+		/// <summary>
+		/// 正常速度回放
+		/// </summary>
+		public override bool NormalPlayBack()
+		{
+			return CLIENT_NormalPlayBack(FileHandle);
+		}
+
+		/// <summary>
+		/// 下载录像文件; the key must come from the latest QueryFile.
+		/// </summary>
+		public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+		{
+			var fileInfo = fileList[recordFileInfoKey];
+			DownloadHandle = CLIENT_DownloadByRecordFile(LoginHandle, ref fileInfo, fileName, null, IntPtr.Zero);
+			if (DownloadHandle == 0)
+			{
+				LastErrorCode = CLIENT_GetLastError();
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// 停止下载
+		/// </summary>
+		public override bool StopDownload()
+		{
+			return CLIENT_StopDownload(DownloadHandle);
+		}
+
+		/// <summary>
+		/// Length of the file being played back, in seconds, from its OSD start and end times.
+		/// </summary>
+		public override int GetPlayFileTotalTime()
+		{
+			NET_TIME currentTime = new NET_TIME();
+			NET_TIME starttime = new NET_TIME();
+			NET_TIME endtime = new NET_TIME();
+			if (CLIENT_GetPlayBackOsdTime(FileHandle, ref currentTime, ref starttime, ref endtime))
+			{
+				return (int)(StructToDateTime(endtime) - StructToDateTime(starttime)).TotalSeconds;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Seconds played since the start of the file.
+		/// </summary>
+		public override int GetPlayFileCurrentTime()
+		{
+			NET_TIME currentTime = new NET_TIME();
+			NET_TIME starttime = new NET_TIME();
+			NET_TIME endtime = new NET_TIME();
+			if (CLIENT_GetPlayBackOsdTime(FileHandle, ref currentTime, ref starttime, ref endtime))
+			{
+				return (int)(StructToDateTime(currentTime) - StructToDateTime(starttime)).TotalSeconds;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Moves playback to pos percent of the file's length.
+		/// </summary>
+		public override bool SetPlayFilePos(float pos)
+		{
+			int totalTime = GetPlayFileTotalTime();
+			if (totalTime <= 0)
+			{
+				return false;
+			}
+			return CLIENT_SeekPlayBack(FileHandle, (uint)(pos / 100.0f * totalTime), 0);
+		}
+
+		/// <summary>
+		/// Position in percent of the file's length.
+		/// </summary>
+		public override int GetPlayFilePos()
+		{
+			int totalTime = GetPlayFileTotalTime();
+			if (totalTime <= 0)
+			{
+				return 0;
+			}
+			return GetPlayFileCurrentTime() * 100 / totalTime;
+		}
+
+		/// <summary>
+		/// The library opens sound for one stream at a time (OpenSound); the mode is only kept.
+		/// </summary>
+		public override bool SetAudioMode(SoundMode mode)
+		{
+			AudioSoundMode = mode;
+			return true;
 		}
 	}
 }

@@ -413,6 +413,18 @@ namespace PlayerSDKLib.SDKWrapper
 		public static extern bool CLIENT_SlowPlayBack(Int32 lPlayHandle);
 
 		[DllImport(DaHuaNETSDKDLL)]
+		public static extern bool CLIENT_NormalPlayBack(Int32 lPlayHandle);
+
+		[DllImport(DaHuaNETSDKDLL)]
+		public static extern Int32 CLIENT_PlayBackByLocalFile(string pchFileName, IntPtr hWnd);
+
+		[DllImport(DaHuaNETSDKDLL)]
+		public static extern Int32 CLIENT_DownloadByRecordFile(Int32 lLoginID, ref NET_RECORDFILE_INFO lpRecordFile, string sSavedFileName, fDownLoadPosCallBack cbDownLoadPos, IntPtr dwUserData);
+
+		[DllImport(DaHuaNETSDKDLL)]
+		public static extern bool CLIENT_StopDownload(Int32 lFileHandle);
+
+		[DllImport(DaHuaNETSDKDLL)]
 		public static extern bool CLIENT_GetPlayBackOsdTime(Int32 lPlayHandle, ref NET_TIME lpOsdTime, ref NET_TIME lpStartTime, ref NET_TIME lpEndTime);
 
 		#endregion DLLImport
