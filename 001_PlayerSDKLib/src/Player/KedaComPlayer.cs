@@ -29,8 +29,8 @@ namespace PlayerSDKLib.Player
                 mcuHandle = PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_CreateMcuSdk();
                 _IsInit = (PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_Init(mcuHandle) == 1);
                 uint pUserData = 0;
-                PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetDevStatusCallback(mcuHandle, cb, pUserData);
                 cb = new PlayerSDKLib.SDKWrapper.KedaComSDK.cbFreshDevStatusD(cbFreshDevStatus);
+                PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetDevStatusCallback(mcuHandle, cb, pUserData);
             }
             return _IsInit;
         }
@@ -41,7 +41,9 @@ namespace PlayerSDKLib.Player
             return 0;
         }
 
-        PlayerSDKLib.SDKWrapper.KedaComSDK.cbFreshDevStatusD cb;
+        // Static like the SDK handle it is registered with, so the delegate outlives the player
+        // that created it.
+        static PlayerSDKLib.SDKWrapper.KedaComSDK.cbFreshDevStatusD cb;
         public override void CleanSDK()
         {
             if (_IsInit)
@@ -211,6 +213,7 @@ namespace PlayerSDKLib.Player
                     return false;
                 }
             }
+            _playChannel = channel;
             PlayedItem pi = new PlayedItem();
             pi.PlayId = playId;
             pi.Player = this;
@@ -501,6 +504,232 @@ namespace PlayerSDKLib.Player
                     return false;
                 }
             } while (true);
+            return true;
+        }
+
+        /// <summary>
+        /// Plays beg..end from the recordings of the channel of the last QueryFile, on its record
+        /// task; the platform names a device by its id, which channel does not give.
+        /// </summary>
+        public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
+        {
+            TRecordInfo recordInfo = new TRecordInfo();
+            recordInfo.m_tRecPeriod.m_dwStartTime = KedaComSDK.DateTimeConvetToMktime(beg);
+            recordInfo.m_tRecPeriod.m_dwEndTime = KedaComSDK.DateTimeConvetToMktime(end);
+            _recordInfo = recordInfo;
+            _isBackPlay = true;
+            var sparam = new SPARAM();
+            sparam.m_wHighDefinition = 1;
+            sparam.m_byRecordType = Convert.ToUInt32(eRecordType.emIpcRecord);
+            sparam.m_pDrawWnd = hWnd;
+            sparam.m_startTime = recordInfo.m_tRecPeriod.m_dwStartTime;
+            sparam.m_endTime = recordInfo.m_tRecPeriod.m_dwEndTime;
+            CB_SDKMEDIA sdkmediaCBProc = new CB_SDKMEDIA();
+            sdkmediaCBProc.m_dwSDKUserData = 0;
+            uint errorCode = 0;
+            recordPlayId = KedaComSDK.Kdm_StartRecordPlay(mcuHandle, g_dwRecTaskID, sparam.m_startTime,
+                sparam, sdkmediaCBProc, ref errorCode);
+            if (errorCode == 0) return true;
+            LastErrorCode = Convert.ToInt32(errorCode);
+            return false;
+        }
+
+        /// <summary>
+        /// The platform SDK plays recordings of the platform only; it has no local file player.
+        /// </summary>
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The record play control has no single frame step (see RecordPlayCtrlType).
+        /// </summary>
+        public override bool StepPlayBack(bool IsStop)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The time the record play shows, or 0 when it can't be got.
+        /// </summary>
+        private uint recordPlayTime()
+        {
+            uint errorCode = 0;
+            uint time = 0;
+            uint ret = KedaComSDK.Kdm_GetRecordPlayTime(mcuHandle, recordPlayId, ref time, ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+                return 0;
+            }
+            return time;
+        }
+
+        public override DateTime GetPlayBackOsdTime()
+        {
+            uint time = recordPlayTime();
+            if (time == 0) return DateTime.MinValue;
+            return KedaComSDK.MktimeConvetToDateTime(time);
+        }
+
+        /// <summary>
+        /// Length of the record being played, in seconds.
+        /// </summary>
+        public override int GetPlayFileTotalTime()
+        {
+            return (int)(_recordInfo.m_tRecPeriod.m_dwEndTime - _recordInfo.m_tRecPeriod.m_dwStartTime);
+        }
+
+        /// <summary>
+        /// Seconds played from the start of the record.
+        /// </summary>
+        public override int GetPlayFileCurrentTime()
+        {
+            uint time = recordPlayTime();
+            if (time < _recordInfo.m_tRecPeriod.m_dwStartTime) return 0;
+            return (int)(time - _recordInfo.m_tRecPeriod.m_dwStartTime);
+        }
+
+        /// <summary>
+        /// Position in percent of the record, as SetPlayFilePos takes it as a fraction.
+        /// </summary>
+        public override int GetPlayFilePos()
+        {
+            int total = GetPlayFileTotalTime();
+            if (total <= 0) return 0;
+            return (int)(GetPlayFileCurrentTime() * 100L / total);
+        }
+
+        /// <summary>
+        /// Saves a record found by the last QueryFile into fileName.
+        /// </summary>
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            TRecordInfo recordInfo = fileList[recordFileInfoKey];
+            var sparam = new SPARAM();
+            sparam.m_byRecordType = Convert.ToUInt32(eRecordType.emIpcRecord);
+            sparam.m_dwDownloadStartTime = recordInfo.m_tRecPeriod.m_dwStartTime;
+            sparam.m_dwDownloadEndTime = recordInfo.m_tRecPeriod.m_dwEndTime;
+            sparam.m_dwDownloadFirstPlayTime = recordInfo.m_tRecPeriod.m_dwStartTime;
+            var by = stringToBytes(fileName, 257);
+            uint errorCode = 0;
+            uint downloadId = KedaComSDK.Kdm_StartRecordDownload(mcuHandle, g_dwRecTaskID, sparam, by, ref errorCode);
+            if (errorCode == 0)
+            {
+                DownloadHandle = Convert.ToInt32(downloadId);
+                return true;
+            }
+            LastErrorCode = Convert.ToInt32(errorCode);
+            return false;
+        }
+
+        public override bool StopDownload()
+        {
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_StopRecordDownload(mcuHandle, Convert.ToUInt32(DownloadHandle), ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        /// <summary>
+        /// The channel and the device of the last live play; PTZ and the device settings go to it.
+        /// </summary>
+        DEVCHN _playChannel;
+
+        /// <summary>
+        /// Channel number channel of the device of the last live play (the platform names a device by
+        /// its id, which only Play receives).
+        /// </summary>
+        private DEVCHN playChannel(int channel)
+        {
+            DEVCHN devChn = _playChannel;
+            devChn.nChn = (ushort)channel;
+            devChn.nSrc = (ushort)channel;
+            return devChn;
+        }
+
+        public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_PtzControl(mcuHandle, playChannel(channel), (uint)command, (uint)speed,
+                isStop ? 1u : 0u, ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+        {
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_PtzPreset(mcuHandle, playChannel(channel), (uint)preset, (uint)presetIndex, ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        /// <summary>
+        /// Sets the clock of the device of the last live play.
+        /// </summary>
+        public override bool SetDvrTime(DateTime time)
+        {
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_SetDeviceTime(mcuHandle, _playChannel.deviceID, KedaComSDK.DateTimeConvetToMktime(time), ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            var by = stringToBytes(channelName, 257);
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_SetChannelName(mcuHandle, playChannel(channel), by, ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_SetVideoEffect(mcuHandle, playChannel(channel), bright, contrast, saturation, hue, ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            bright = contrast = saturation = hue = 0;
+            uint errorCode = 0;
+            uint ret = KedaComSDK.Kdm_GetVideoEffect(mcuHandle, playChannel(channel), ref bright, ref contrast, ref saturation, ref hue, ref errorCode);
+            if (ret != 1)
+            {
+                LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            return ret == 1;
+        }
+
+        /// <summary>
+        /// The SDK has no sound mode to set (sound is switched per play); the mode is only kept.
+        /// </summary>
+        public override bool SetAudioMode(SoundMode mode)
+        {
+            AudioSoundMode = mode;
             return true;
         }
 

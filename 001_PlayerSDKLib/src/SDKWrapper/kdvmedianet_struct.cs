@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using IDs = System.UInt32;
 
 namespace PlayerSDKLib.SDKWrapper
 {
@@ -249,6 +248,68 @@ namespace PlayerSDKLib.SDKWrapper
         /// Platform2.0业务
         /// </summary>
         emPlat2BS
+    }
+
+    /// <summary>
+    /// A channel of a device: the device's id, its domain's id and the channel and source numbers.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct DEVCHN
+    {
+        public IDs deviceID;
+        public IDs domainID;
+        public UInt16 nChn;
+        public UInt16 nSrc;
+    }
+
+    /// <summary>
+    /// A time span, both ends in the form of KedaComSDK.DateTimeConvetToMktime.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct TPeriod
+    {
+        public UInt32 m_dwStartTime;
+        public UInt32 m_dwEndTime;
+    }
+
+    /// <summary>
+    /// Media data callbacks of a play; only the user data is given here (the picture goes to the
+    /// window of SPARAM.m_pDrawWnd).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct CB_SDKMEDIA
+    {
+        public UInt32 m_dwSDKUserData;
+    }
+
+    /// <summary>
+    /// Control of a record play: m_byCtrlType is a RecordPlayCtrlType; m_dwRange is the time to go to
+    /// for CTRL_SEEK and the speed step for CTRL_SCALE (0 normal, +n faster, -n slower).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct TREPCTLINFO
+    {
+        public byte m_byCtrlType;
+        public UInt32 m_dwPlayId;
+        public int m_dwRange;
+    }
+
+    /// <summary>
+    /// An I420 video frame (argument of StreamYuv_Callback). Nothing here reads its members, so none
+    /// are declared.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct PFRAMEYUV
+    {
+    }
+
+    /// <summary>
+    /// The stream addresses offered to SelectStreamUrl_Callback. Nothing here reads its members, so
+    /// none are declared.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct URLLIST
+    {
     }
 
     /// <summary>
