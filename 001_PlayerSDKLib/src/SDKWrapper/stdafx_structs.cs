@@ -81,7 +81,8 @@ namespace PlayerSDKLib.SDKWrapper
 
     /// <summary>
     /// A media source of a device (element of DeviceInfo.aDevSrcChn). Nothing here reads its
-    /// members, so none are declared.
+    /// members, so none are declared; nothing here marshals DeviceInfo either, whose fields after
+    /// aDevSrcChn would need VIDSRC's native size.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
     public struct VIDSRC
