@@ -72,7 +72,7 @@ namespace PlayerSDKLib.Player
             {
                 // Retries every 500 ms for as long as the decoder refuses the data, which blocks
                 // the SDK thread calling in; the same buffer is sent again each time.
-                while (!MZMPlaySDK.OV_Play_InputData(ttPort, pBuffer, BufferSize))
+                while (!ShenGuangPlaySDK.OV_Play_InputData(ttPort, pBuffer, BufferSize))
                 {
                     System.Threading.Thread.Sleep(500);
                 }
@@ -209,10 +209,10 @@ namespace PlayerSDKLib.Player
             }
 
             // Only the result of OV_Play_Play is returned; earlier failures are overwritten.
-            bool b = MZMPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)MZMPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_REALTIME);
+            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_REALTIME);
             // Opens the stream with a 2 MB (2 * 1024 * 1024 = 2097152 bytes) buffer.
-            b = MZMPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
-            b = MZMPlaySDK.OV_Play_Play(ttPort, hWnd);
+            b = ShenGuangPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            b = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
 
             PlayedItem played = new PlayedItem();
             played.PlayedChanel = channel;
@@ -239,23 +239,23 @@ namespace PlayerSDKLib.Player
                     OnPlayStoped(this, null);
             }
             // The decoder port is stopped even when the network stop fails.
-            MZMPlaySDK.OV_Play_Stop(ttPort);
+            ShenGuangPlaySDK.OV_Play_Stop(ttPort);
             return ret;
         }
 
         public override bool CaptureImage(string fileName)
         {
-            return MZMPlaySDK.OV_Play_GetCurrentImage(ttPort, fileName);
+            return ShenGuangPlaySDK.OV_Play_GetCurrentImage(ttPort, fileName);
         }
 
         public override bool OpenSound()
         {
-            return MZMPlaySDK.OV_Play_PlaySound(ttPort);
+            return ShenGuangPlaySDK.OV_Play_PlaySound(ttPort);
         }
 
         public override bool CloseSound()
         {
-            return MZMPlaySDK.OV_Play_StopSound(ttPort);
+            return ShenGuangPlaySDK.OV_Play_StopSound(ttPort);
         }
 
         public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
@@ -311,17 +311,16 @@ namespace PlayerSDKLib.Player
                 // the loop.
                 if (result == 0)//成功
                 {
-                    // The first time in each key is built from file_no and the second from
-                    // start_time, both read as epoch seconds.
-                    TimeSpan timeSpanEnd = TimeSpan.FromSeconds(info.file_no);
+                    // Start and end times of the recording, both read as epoch seconds.
+                    TimeSpan timeSpanEnd = TimeSpan.FromSeconds(info.end_time);
                     DateTime endTm = subTime + timeSpanEnd;
 
                     TimeSpan timeSpanTuple = TimeSpan.FromSeconds(info.start_time);
                     DateTime timeTuple = subTime + timeSpanTuple;
-                    // Key format is "index,first time,second time", for example "0,2020-01-01
-                    // 08:00:00,2020-01-01 07:00:00"; the index makes each key unique, so Add never
+                    // Key format is "index,start,end", for example "0,2020-01-01
+                    // 07:00:00,2020-01-01 08:00:00"; the index makes each key unique, so Add never
                     // throws on a duplicate.
-                    string ss = index + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss") + "," + timeTuple.ToString("yyyy-MM-dd HH:mm:ss");
+                    string ss = index + "," + timeTuple.ToString("yyyy-MM-dd HH:mm:ss") + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss");
                     fileList.Add(ss, info);
                     index++;
                 }
@@ -356,9 +355,9 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = MZMSDK.NS_NET_GetLastErr();
                 return false;
             }
-            bool b = MZMPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)MZMPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_PLAYBACK);
-            b = MZMPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
-            b = MZMPlaySDK.OV_Play_Play(ttPort, hWnd);
+            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_PLAYBACK);
+            b = ShenGuangPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            b = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
             return b;
         }
 
@@ -393,7 +392,7 @@ namespace PlayerSDKLib.Player
 
         public override bool PausePlayBack(bool isPause)
         {
-            return MZMPlaySDK.OV_Play_Pause(ttPort, isPause);
+            return ShenGuangPlaySDK.OV_Play_Pause(ttPort, isPause);
         }
 
 
@@ -404,23 +403,23 @@ namespace PlayerSDKLib.Player
 
         public override bool StepPlayBack(bool IsStop)
         {
-            return MZMPlaySDK.OV_Play_FrameStep(ttPort);
+            return ShenGuangPlaySDK.OV_Play_FrameStep(ttPort);
         }
 
         public override bool FastPlayBack()
         {
 
-            return MZMPlaySDK.OV_Play_SetPlaySpeed(ttPort, MZMPlaySDK.OV_PLAY_SPEED.OV_SPEED_FAST_2);
+            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(ttPort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_FAST_2);
         }
 
         public override bool SlowPlayBack()
         {
-            return MZMPlaySDK.OV_Play_SetPlaySpeed(ttPort, MZMPlaySDK.OV_PLAY_SPEED.OV_SPEED_SLOW_2);
+            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(ttPort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_SLOW_2);
         }
 
         public override bool NormalPlayBack()
         {
-            return MZMPlaySDK.OV_Play_SetPlaySpeed(ttPort, MZMPlaySDK.OV_PLAY_SPEED.OV_SPEED_NORMAL);
+            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(ttPort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_NORMAL);
         }
 
         /// <summary>
@@ -434,9 +433,9 @@ namespace PlayerSDKLib.Player
             // A path ending in a backslash is taken as a folder, and a name such as
             // MZM_20240101120000.bmp is added from the local time.
             if (sPicFileName.LastIndexOf("\\") == sPicFileName.Length - 1)
-                return MZMPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+                return ShenGuangPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
             else
-                return MZMPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName);
+                return ShenGuangPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName);
 
         }
         /// <summary>
@@ -445,7 +444,7 @@ namespace PlayerSDKLib.Player
         /// <returns>文件播放总时长s</returns>
         public override int GetPlayFileTotalTime()
         {
-            return MZMPlaySDK.OV_Play_GetFileTime(ttPort);
+            return ShenGuangPlaySDK.OV_Play_GetFileTime(ttPort);
         }
         /// <summary>
         /// 抓拍后获取文件当前时长
@@ -453,7 +452,7 @@ namespace PlayerSDKLib.Player
         /// <returns>文件播放当前时长</returns>
         public override int GetPlayFileCurrentTime()
         {
-            return MZMPlaySDK.OV_Play_GetPlayedTime(ttPort);
+            return ShenGuangPlaySDK.OV_Play_GetPlayedTime(ttPort);
         }
         public override bool SetPlayFilePos(float pos)
         {
@@ -464,8 +463,8 @@ namespace PlayerSDKLib.Player
         public override int GetPlayFilePos()
         {
             // Gives a percentage: 30 played out of 120 total gives 25.
-            float playPos = MZMPlaySDK.OV_Play_GetPlayedTime(ttPort);
-            float fileTotalTime = MZMPlaySDK.OV_Play_GetFileTime(ttPort);
+            float playPos = ShenGuangPlaySDK.OV_Play_GetPlayedTime(ttPort);
+            float fileTotalTime = ShenGuangPlaySDK.OV_Play_GetFileTime(ttPort);
             // If the total time is 0 the float division gives NaN or infinity, and the int cast of
             // that is undefined.
             float pos = playPos / fileTotalTime * 100;
@@ -487,13 +486,13 @@ namespace PlayerSDKLib.Player
         {
             // Local files use the same decode port as live view and playback, so one instance
             // can't do more than one of these at once.
-            bool b = MZMPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)MZMPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_FILE);
-            b = MZMPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_FILE);
+            b = ShenGuangPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
             // Only the file open result decides whether playback starts.
-            bool bNeedPlay = MZMPlaySDK.OV_Play_OpenFile(ttPort, filePath);
+            bool bNeedPlay = ShenGuangPlaySDK.OV_Play_OpenFile(ttPort, filePath);
             if (bNeedPlay)
             {
-                bool ret = MZMPlaySDK.OV_Play_Play(ttPort, hWnd);
+                bool ret = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
                 return ret;
             }
             else

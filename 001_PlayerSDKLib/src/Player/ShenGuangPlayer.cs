@@ -1,4 +1,4 @@
-using static PlayerSDKLib.SDKWrapper.ShenGuangSDK;
+using static PlayerSDKLib.SDKWrapper.MZMSDK;
 using System;
 using System.Collections.Generic;
 using static PlayerSDKLib.SDKWrapper.ShenGuangPlaySDK;
@@ -85,7 +85,7 @@ namespace PlayerSDKLib.Player
             if (!result)
                 LastErrorCode = NS_NET_GetLastErr();
 
-            this.PlayerBrand = PlayerBrand.MZM;
+            this.PlayerBrand = PlayerBrand.ShenGuang;
         }
 
         public void MZMNetExceptionCallBack(int Type, int UserID, int Handle, IntPtr pUser)
@@ -396,10 +396,10 @@ namespace PlayerSDKLib.Player
                 int result = NS_NET_SearchNextFile(QueryHandle, ref fileInfo);
                 if (result == 0)
                 {
-                    // Key times are built from file_no and start_time as seconds since the epoch.
-                    TimeSpan ts = TimeSpan.FromSeconds(fileInfo.file_no);
+                    // Key times are start_time and end_time as seconds since the epoch.
+                    TimeSpan ts = TimeSpan.FromSeconds(fileInfo.start_time);
                     DateTime strDateTime = subTime + ts;
-                    TimeSpan ts1 = TimeSpan.FromSeconds(fileInfo.start_time);
+                    TimeSpan ts1 = TimeSpan.FromSeconds(fileInfo.end_time);
                     DateTime endDateTime = subTime + ts1;
 
                     string strKey = count + "," + strDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + endDateTime.ToString("yyyy-MM-dd HH:mm:ss");
@@ -537,6 +537,72 @@ namespace PlayerSDKLib.Player
             // undefined value.
             float ss = playedtime / filetime * 100;
             return (int)ss;
+        }
+
+        public override DateTime GetPlayBackOsdTime()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetAudioMode(SoundMode mode)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetDvrTime(DateTime time)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            throw new NotImplementedException();
+        }
+
+        #region 本地录像文件播放
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            // The same decoder port as live view and playback; only the file open result decides
+            // whether playback starts.
+            bool result = OV_Play_SetStreamOpenMode(ttPort, (int)OV_PLAY_MODE.OV_STREAM_MODE_FILE);
+            result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
+            bool bNeedPlay = OV_Play_OpenFile(ttPort, filePath);
+            if (bNeedPlay)
+            {
+                return OV_Play_Play(ttPort, hWnd);
+            }
+            return false;
+        }
+        #endregion
+
+        public override bool PlayBackByTime(int channel, System.DateTime beg, System.DateTime end, IntPtr hWnd)
+        {
+            throw new NotImplementedException();
         }
 
     }

@@ -152,6 +152,17 @@ namespace PlayerSDKLib.SDKWrapper
 
         #endregion
 
+        /// <summary>
+        /// Codes of NS_NET_GetLastErr that ShenGuangPlayer acts on. MZMPlayer tests the same cases
+        /// by number: 2113 (not logged in) drops the session, 2116 is one of the codes a login is
+        /// retried on.
+        /// </summary>
+        public enum SDK_ErrorCode
+        {
+            NET_DVR_INVALID_HANDLE = 2113,  //未登录，句柄无效
+            NET_DVR_USER_LOGON = 2116       //已登录
+        }
+
 
         /// <summary>
         /// 异常回调函数（异常包括：网络断线，预览断线，开启解码失败，录像下载数据写磁盘失败）

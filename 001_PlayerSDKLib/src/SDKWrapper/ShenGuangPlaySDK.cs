@@ -28,6 +28,16 @@ namespace PlayerSDKLib.SDKWrapper
         public const int OV_PLAY_MODE_LOCALFILE = 2;
 
         /// <summary>
+        /// The same three modes under the names MZMPlayer gives them.
+        /// </summary>
+        public enum OV_PLAY_MODE
+        {
+            OV_STREAM_MODE_REALTIME = OV_PLAY_MODE_LIVESTREAM,
+            OV_STREAM_MODE_PLAYBACK = OV_PLAY_MODE_FILESTREAM,
+            OV_STREAM_MODE_FILE = OV_PLAY_MODE_LOCALFILE
+        }
+
+        /// <summary>
         /// Codes 100 to 107 are those reported by OV_Play_GetLastError after a call returns false.
         /// </summary>
         public const int OV_PLAY_ERROR_BAD_PARAMETER = 100;
@@ -54,6 +64,12 @@ namespace PlayerSDKLib.SDKWrapper
         /// </summary>
         [DllImport(ShenGuangPLAYSDKDLL,CallingConvention = CallingConvention.StdCall)]
         public static extern bool OV_Play_OpenStream(int lPort, IntPtr pcHeaderBuf, int nSize, int nBufPoolSize );
+
+        /// <summary>
+        /// Opens a local file on a port set to OV_PLAY_MODE_LOCALFILE; OV_Play_Play then plays it.
+        /// </summary>
+        [DllImport(ShenGuangPLAYSDKDLL,CallingConvention = CallingConvention.StdCall)]
+        public static extern bool OV_Play_OpenFile(int lPort, string szFileName);
 
         /// <summary>
         /// Returns false with OV_PLAY_ERROR_BUFFER_FULL when the pool has no room for dwSize more
