@@ -317,9 +317,9 @@ namespace PlayerSDKLib.Player
 
                     TimeSpan timeSpanTuple = TimeSpan.FromSeconds(info.start_time);
                     DateTime timeTuple = subTime + timeSpanTuple;
-                    // Key format is "index,start,end", for example "0,2020-01-01
-                    // 07:00:00,2020-01-01 08:00:00"; the index makes each key unique, so Add never
-                    // throws on a duplicate.
+                    // Key format is "index,start,end", for example
+                    // "0,2020-01-01 07:00:00,2020-01-01 08:00:00"; the index makes each key unique,
+                    // so Add never throws on a duplicate.
                     string ss = index + "," + timeTuple.ToString("yyyy-MM-dd HH:mm:ss") + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss");
                     fileList.Add(ss, info);
                     index++;
