@@ -190,7 +190,7 @@ namespace PlayerSDKLib.Player
                 return true;
             }
 
-            LastErrorCode = DaHuaSDK.CLIENT_GetLastError();
+            LastErrorCode = HW_NET_GetLastError();
 
             return false;
         }
@@ -321,7 +321,7 @@ namespace PlayerSDKLib.Player
             // The native buffer is copied into managed memory before it is written. The buffer is
             // only lent for the duration of the callback.
             byte[] data = new byte[bufferLength];
-            IntPtr source = (IntPtr)(buffer.ToInt32());
+            IntPtr source = buffer;
             Marshal.Copy(source, data, 0, data.Length);
             if (fs != null && IsSaveing)
             {
@@ -352,7 +352,7 @@ namespace PlayerSDKLib.Player
         {
             if (m_s_handle != INVALID_HANDLE && m_p_handle != INVALID_HANDLE)
             {
-                bool b = HW_NET_CloseVideo(m_p_handle);
+                bool b = HowellSDK.hwplay_stop(m_p_handle);
                 b = HW_NET_CloseVideo(m_s_handle);
             }
             IsPreview = false;
@@ -361,7 +361,7 @@ namespace PlayerSDKLib.Player
         [SecurityCritical]
         public bool CloseBackFileVideo()
         {
-            bool b = HW_NET_CloseVideo(m_p_handle);
+            bool b = HowellSDK.hwplay_stop(m_p_handle);
             return true;
         }
 
@@ -708,7 +708,7 @@ namespace PlayerSDKLib.Player
             m_download_handle = INVALID_HANDLE;
 
 
-            LastErrorCode = DaHuaSDK.CLIENT_GetLastError();
+            LastErrorCode = HW_NET_GetLastError();
 
             return false;
         }
@@ -791,7 +791,7 @@ namespace PlayerSDKLib.Player
         public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
         {
             HowellSDK.tRecFile recFile = fileList[recordFileInfoKey];
-            m_download_handle = HW_NET_SET_DownloadFileEx(LoginHandle, ref recFile, DownloadProcess, 0);
+            m_download_handle = HW_NET_SET_DownloadFileEx(LoginHandle, ref recFile, record_data = DownloadProcess, 0);
             if (m_download_handle != INVALID_HANDLE)
             {
                 IntPtr ptr;
@@ -825,7 +825,7 @@ namespace PlayerSDKLib.Player
         {
             if (len != 40)
             {
-                IntPtr a = (IntPtr)(buf.ToInt32());
+                IntPtr a = buf;
                 Byte[] array = new Byte[len];
                 Marshal.Copy(a, array, 0, len);
                 fs.Write(array, 0, array.Length);
@@ -1330,7 +1330,7 @@ namespace PlayerSDKLib.Player
         /// <returns></returns>
         public bool HW_NET_SET_GetSubChannelSet(int lUserID, ref HowellSDK.tSubChannelSet pSubChannelSet)
         {
-            return HowellSDK.HW_NET_SET_GetSSubChannelSet(lUserID, ref pSubChannelSet);
+            return HowellSDK.HW_NET_SET_GetSubChannelSet(lUserID, ref pSubChannelSet);
         }
         /// <summary>
         /// 设置主码流全部通道的视频标准
@@ -1340,7 +1340,7 @@ namespace PlayerSDKLib.Player
         /// <returns></returns>
         public bool HW_NET_SET_SetSubChannelSet(int lUserID, ref HowellSDK.tSubChannelSet setpSubChannelSet)
         {
-            return HowellSDK.HW_NET_SET_SetSSubChannelSet(lUserID, ref setpSubChannelSet);
+            return HowellSDK.HW_NET_SET_SetSubChannelSet(lUserID, ref setpSubChannelSet);
         }
         /// <summary>
         /// 获取子码流全部通道的视频标准
@@ -1466,7 +1466,7 @@ namespace PlayerSDKLib.Player
         }
         public int HW_NET_LoginEx(string sIP, int port, ref HowellSDK._kx_tLogin plogin)
         {
-            return HowellSDK.HW_NET_LoginEx(sIP, port, ref plogin);
+            return LoginHandle = HowellSDK.HW_NET_LoginEx(sIP, port, ref plogin);
         }
 
         public bool HW_NET_CHANGE_PWD(int lUserID, ref HowellSDK._kx_tUser pUser)

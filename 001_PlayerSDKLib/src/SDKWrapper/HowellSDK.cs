@@ -526,6 +526,12 @@ namespace PlayerSDKLib.SDKWrapper
         public static extern bool HW_NET_SET_SetVideoQuality(int lUserID, ref tVideoQuality pVideoQuality);
 
         [DllImport(HowellNETSDKDLL)]
+        public static extern bool HW_NET_SET_GetSubChannelSet(int lUserID, ref tSubChannelSet pSubChannelSet);
+
+        [DllImport(HowellNETSDKDLL)]
+        public static extern bool HW_NET_SET_SetSubChannelSet(int lUserID, ref tSubChannelSet pSubChannelSet);
+
+        [DllImport(HowellNETSDKDLL)]
         public static extern bool HW_NET_SET_GetSSubChannelSet(int lUserID, ref tSubChannelSet pSubChannelSet);
 
         [DllImport(HowellNETSDKDLL)]

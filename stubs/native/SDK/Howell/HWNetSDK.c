@@ -5,6 +5,12 @@
  * (HW_NET_LoginEx with ntype 1) sets its user and password. Until then the stand-ins' account
  * (STANDIN_USER / STANDIN_PASSWORD) logs in. Private text commands (HW_NET_KX_Command) store what
  * is set; a get never set answers from kx_defaults.txt beside this library.
+ * Settings structs are kept per device as set (a get before any set gives zeros, or the device's
+ * own values where zeros would not do); the device clock runs from the time set. A record search
+ * finds one recording per hour of the asked window. Live streams and downloads call the data
+ * callback on a thread: first the 40-byte stream header (frame type 0), then synthetic frames
+ * (type 1); a download stops after DOWNLOAD_FRAMES frames, spread over the recording's time, and
+ * reports its end with an empty buffer. The header tells HWPlay.c the time of each frame.
  */
 #include "../../standin.h"
 
@@ -37,6 +43,29 @@ typedef struct {
     char value[1024];
 } kx_value;
 
+#define MAX_SETTINGS 128
+#define SETTING_SIZE 256
+#define SLOTS 4
+#define LOG_SIZE 4096
+#define KX_MEM_MAX_LEN (20 * 1024)
+#define UPLOAD_MAX (768 * 1024)
+
+/* A settings struct as the device keeps it: by name, and by channel where it is per channel. */
+typedef struct {
+    char name[32];
+    int slot;
+    unsigned char data[SETTING_SIZE];
+} setting;
+
+/* A configuration transfer of HW_NET_KX_Setting, one at a time per device. */
+typedef struct {
+    int active;
+    int upload;
+    char *data;
+    int len;
+    int offset;
+} transfer;
+
 typedef struct {
     char ip[64];
     int activated;
@@ -45,6 +74,14 @@ typedef struct {
     int fails;
     int value_count;
     kx_value values[MAX_VALUES];
+    int setting_count;
+    setting settings[MAX_SETTINGS];
+    time_t clock_offset;
+    int recording[SLOTS];
+    int upgrade_state; /* 0 idle, 2 sending, 1 done */
+    int firm_received;
+    transfer xfer;
+    char log[LOG_SIZE];
 } device;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -96,6 +133,29 @@ static device *session_device(int handle)
     return devices[sessions[handle] - 1];
 }
 
+static time_t device_now(device *d)
+{
+    return standin_now() + d->clock_offset;
+}
+
+/* Appends a line to the device's log (read back with HW_NET_KX_Setting "DownloadLog"). */
+static void device_log(device *d, const char *what, const char *detail)
+{
+    char line[256];
+    struct tm t = standin_tm(device_now(d));
+    size_t used = strlen(d->log);
+    snprintf(line, sizeof line, "%04d-%02d-%02d %02d:%02d:%02d %s %s\n", t.tm_year + 1900, t.tm_mon + 1, t.tm_mday,
+             t.tm_hour, t.tm_min, t.tm_sec, what, detail ? detail : "");
+    if (used + strlen(line) >= sizeof d->log) {
+        char *cut = strchr(d->log + used / 2, '\n');
+        if (cut)
+            memmove(d->log, cut + 1, strlen(cut + 1) + 1);
+        else
+            d->log[0] = 0;
+    }
+    strncat(d->log, line, sizeof d->log - strlen(d->log) - 1);
+}
+
 static int account_ok(device *d, const char *user, const char *password)
 {
     if (!d->activated)
@@ -125,11 +185,13 @@ static int login(const char *ip, const char *user, const char *password)
     if (d->fails < LOCK_AFTER && account_ok(d, user, password)) {
         d->fails = 0;
         handle = open_session(d);
+        device_log(d, "login", user);
     } else {
         if (d->fails < LOCK_AFTER)
             d->fails++;
         handle = -(d->fails + 1);
         last_error = ERR_LOGIN;
+        device_log(d, "login refused", user);
     }
     pthread_mutex_unlock(&lock);
     return handle;
@@ -300,6 +362,8 @@ static int kx_command(int handle, KXCmdInfo *info)
                 standin_copy(d->values[i].key, sizeof d->values[i].key, key);
                 standin_copy(d->values[i].value, sizeof d->values[i].value, info->str);
                 ok = 1;
+                if (strcmp(key, "WriteFirmStart") == 0)
+                    d->firm_received = 0;
             }
         } else if (i < d->value_count) {
             standin_copy(info->str, sizeof info->str, d->values[i].value);
@@ -319,4 +383,873 @@ static int kx_command(int handle, KXCmdInfo *info)
 EXPORT int HW_NET_KX_Command(int handle, KXCmdInfo *info)
 {
     return kx_command(handle, info);
+}
+
+/* ---- Settings structs, laid out as PlayerSDKLib.SDKWrapper.HowellSDK declares them ---- */
+
+typedef struct {
+    unsigned short wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds;
+} SYSTEMTIME;
+
+typedef struct {
+    int slot;
+    SYSTEMTIME beg;
+    SYSTEMTIME end;
+    int type;
+} tRecFile;
+
+typedef struct {
+    int noffset;
+    unsigned char str[KX_MEM_MAX_LEN];
+    int strlen;
+} KXMemInfo;
+
+enum { STATUS_REQUEST, STATUS_READY, STATUS_PROCESS, STATUS_TURN, STATUS_GETDATA, STATUS_DONE, STATUS_OK, STATUS_ABORT };
+
+typedef struct {
+    char cmd[128];
+    int cmdlen;
+    int bdirect;
+    int nstatus;
+    int datalen;
+    int noffset;
+    int strlen;
+    unsigned char databuf[KX_MEM_MAX_LEN];
+    char uuidstr[64];
+} KXSettingInfo;
+
+typedef struct { char tz[64]; } KXTimeZone;
+
+typedef struct {
+    int enable;
+    char server_id[32], server_domain[32], server_ip[32];
+    int server_port;
+    char device_id[32], password[32];
+    int expires, heartbeat;
+    char channel_id[32];
+    int reserved;
+} TGBInfo;
+
+typedef struct { int Enable; char Name[32]; char Password[32]; } TonvifInfo;
+typedef struct { int onvif_svr_port; int rstp_svr_port; } kx_tAppPorts;
+typedef struct { int width, height, framerate, bitrate; } encode_video_t;
+typedef struct { int profile, gop; } h264_t;
+typedef struct { int samplerate, channels, bits; } encode_audio_t;
+typedef struct { int slot, state; } kx_tRecordState;
+typedef struct { int ftp_port, http_port; } net_td_t;
+typedef struct { int benable; char svrip[64]; unsigned port, cycletime; } ntp_info_t;
+typedef struct { int slot, mode; } tAutoFocus1;
+typedef struct { int slot_count; char reserve[64]; } tDevConfig;
+typedef struct { int encodetype, resolution0, resolution1, resolution2, framerate, bitratectrl, qualitylev, intervaliframe; } tEncodeInfo;
+
+typedef struct {
+    char sDvrIp[16], sDvrMaskIp[16], gateway[16], sMultiCastIP[16], dns[16];
+    int port, is_dhcp, need_reboot;
+    unsigned char byMACAddr[6];
+} tNetworkSetInfo;
+
+typedef struct { int slot, enable; char name[32]; } tOsdChannel;
+typedef struct { int slot, enable, format; } tOsdDate;
+typedef struct { int slot, type; } tStreamType;
+typedef struct { int video_standard, resolution; } tSubChannelSet;
+typedef struct { int slot, quality; } tVideoQuality;
+
+typedef struct {
+    encode_video_t video;
+    h264_t h264;
+    encode_audio_t audio;
+} encode_set;
+
+#define DVR_VERSION 30000
+#define DEVICE_PORT 5198
+
+static int valid_slot(int slot)
+{
+    if (slot >= 0 && slot < SLOTS)
+        return 1;
+    last_error = ERR_PARAM;
+    return 0;
+}
+
+/* Values a device reports before anything is set, where zeros would not describe it. */
+static void setting_default(device *d, const char *name, void *out)
+{
+    if (strcmp(name, "NetworkSetting") == 0) {
+        tNetworkSetInfo *n = out;
+        struct in_addr a;
+        unsigned char *b = (unsigned char *)&a.s_addr;
+        inet_pton(AF_INET, d->ip, &a);
+        snprintf(n->sDvrIp, sizeof n->sDvrIp, "%.15s", d->ip);
+        standin_copy(n->sDvrMaskIp, sizeof n->sDvrMaskIp, "255.255.255.0");
+        snprintf(n->gateway, sizeof n->gateway, "%d.%d.%d.1", b[0], b[1], b[2]);
+        n->port = DEVICE_PORT;
+        n->byMACAddr[0] = 0x02;
+        memcpy(n->byMACAddr + 2, b, 4);
+    } else if (strcmp(name, "DevConfig") == 0) {
+        ((tDevConfig *)out)->slot_count = SLOTS;
+    } else if (strcmp(name, "Td") == 0) {
+        ((net_td_t *)out)->ftp_port = 21;
+        ((net_td_t *)out)->http_port = 80;
+    }
+}
+
+static setting *find_setting(device *d, const char *name, int slot, int create)
+{
+    int i;
+    for (i = 0; i < d->setting_count; i++)
+        if (d->settings[i].slot == slot && strcmp(d->settings[i].name, name) == 0)
+            return &d->settings[i];
+    if (!create || d->setting_count == MAX_SETTINGS)
+        return NULL;
+    standin_copy(d->settings[i].name, sizeof d->settings[i].name, name);
+    d->settings[i].slot = slot;
+    d->setting_count++;
+    return &d->settings[i];
+}
+
+/* A settings get: the struct as last set, else the default. A per-channel struct keeps its slot. */
+static int get_setting(int handle, const char *name, int slot, void *out, size_t size)
+{
+    device *d;
+    setting *s;
+    if (!out || size > SETTING_SIZE) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    pthread_mutex_lock(&lock);
+    d = session_device(handle);
+    if (d) {
+        s = find_setting(d, name, slot, 0);
+        if (s) {
+            memcpy(out, s->data, size);
+        } else {
+            memset(out, 0, size);
+            setting_default(d, name, out);
+        }
+    }
+    pthread_mutex_unlock(&lock);
+    return d != NULL;
+}
+
+static int set_setting(int handle, const char *name, int slot, const void *in, size_t size)
+{
+    device *d;
+    setting *s = NULL;
+    if (!in || size > SETTING_SIZE) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    pthread_mutex_lock(&lock);
+    d = session_device(handle);
+    if (d) {
+        s = find_setting(d, name, slot, 1);
+        if (s)
+            memcpy(s->data, in, size);
+        else
+            last_error = ERR_STATE;
+    }
+    pthread_mutex_unlock(&lock);
+    return s != NULL;
+}
+
+/* Exports the get and set of a struct kept per device, or per channel (by its slot field). */
+#define DEVICE_SETTING(name, type)                                                   \
+    EXPORT int HW_NET_SET_Get##name(int handle, type *v)                             \
+    {                                                                                \
+        return get_setting(handle, #name, -1, v, sizeof *v);                         \
+    }                                                                                \
+    EXPORT int HW_NET_SET_Set##name(int handle, type *v)                             \
+    {                                                                                \
+        return set_setting(handle, #name, -1, v, sizeof *v);                         \
+    }
+
+#define SLOT_SETTING(name, type)                                                     \
+    EXPORT int HW_NET_SET_Get##name(int handle, type *v)                             \
+    {                                                                                \
+        int slot = v ? v->slot : -1;                                                 \
+        if (!valid_slot(slot) || !get_setting(handle, #name, slot, v, sizeof *v))    \
+            return 0;                                                                \
+        v->slot = slot;                                                              \
+        return 1;                                                                    \
+    }                                                                                \
+    EXPORT int HW_NET_SET_Set##name(int handle, type *v)                             \
+    {                                                                                \
+        return v && valid_slot(v->slot) && set_setting(handle, #name, v->slot, v, sizeof *v); \
+    }
+
+DEVICE_SETTING(Onvif, TonvifInfo)
+DEVICE_SETTING(TimeZone, KXTimeZone)
+DEVICE_SETTING(GB, TGBInfo)
+DEVICE_SETTING(NetworkSetting, tNetworkSetInfo)
+DEVICE_SETTING(EncodeInfo, tEncodeInfo)
+DEVICE_SETTING(NTPInfo, ntp_info_t)
+DEVICE_SETTING(AppPorts, kx_tAppPorts)
+DEVICE_SETTING(SubChannelSet, tSubChannelSet)
+DEVICE_SETTING(SSubChannelSet, tSubChannelSet)
+SLOT_SETTING(OsdDate, tOsdDate)
+SLOT_SETTING(ChannelName, tOsdChannel)
+SLOT_SETTING(StreamType, tStreamType)
+SLOT_SETTING(VideoQuality, tVideoQuality)
+
+EXPORT int HW_NET_SET_GetDevConfig(int handle, tDevConfig *v)
+{
+    return get_setting(handle, "DevConfig", -1, v, sizeof *v);
+}
+
+EXPORT int HW_NET_SET_GetTd(int handle, net_td_t *v)
+{
+    return get_setting(handle, "Td", -1, v, sizeof *v);
+}
+
+EXPORT int HW_NET_SET_GetDvrVersion(int handle, int *version)
+{
+    device *d;
+    pthread_mutex_lock(&lock);
+    d = session_device(handle);
+    pthread_mutex_unlock(&lock);
+    if (d && version)
+        *version = DVR_VERSION;
+    return d && version;
+}
+
+EXPORT int HW_NET_SET_GetEncode(int handle, int slot, int stream, encode_video_t *video, h264_t *h264, encode_audio_t *audio, char *audio_arg)
+{
+    encode_set e;
+    if (!video || !h264 || !audio || !valid_slot(slot) || stream < 0 || stream > 1 || !get_setting(handle, "Encode", slot * 2 + stream, &e, sizeof e))
+        return 0;
+    *video = e.video;
+    *h264 = e.h264;
+    *audio = e.audio;
+    return 1;
+}
+
+EXPORT int HW_NET_SET_SetEncode(int handle, int slot, int stream, encode_video_t *video, h264_t *h264, encode_audio_t *audio, char *audio_arg)
+{
+    encode_set e;
+    if (!video || !h264 || !audio || !valid_slot(slot) || stream < 0 || stream > 1)
+        return 0;
+    e.video = *video;
+    e.h264 = *h264;
+    e.audio = *audio;
+    return set_setting(handle, "Encode", slot * 2 + stream, &e, sizeof e);
+}
+
+/* ---- Device clock, record state, reboot, focus ---- */
+
+static time_t from_systime(const SYSTEMTIME *t)
+{
+    return standin_mktime(t->wYear, t->wMonth, t->wDay, t->wHour, t->wMinute, t->wSecond);
+}
+
+static void to_systime(time_t value, SYSTEMTIME *t)
+{
+    struct tm m = standin_tm(value);
+    t->wYear = (unsigned short)(m.tm_year + 1900);
+    t->wMonth = (unsigned short)(m.tm_mon + 1);
+    t->wDayOfWeek = (unsigned short)m.tm_wday;
+    t->wDay = (unsigned short)m.tm_mday;
+    t->wHour = (unsigned short)m.tm_hour;
+    t->wMinute = (unsigned short)m.tm_min;
+    t->wSecond = (unsigned short)m.tm_sec;
+    t->wMilliseconds = 0;
+}
+
+static int valid_systime(const SYSTEMTIME *t)
+{
+    return t && t->wYear >= 1970 && t->wMonth >= 1 && t->wMonth <= 12 && t->wDay >= 1 && t->wDay <= 31 &&
+           t->wHour < 24 && t->wMinute < 60 && t->wSecond < 60;
+}
+
+/* The device locked to a session, or NULL with the lock released. */
+static device *lock_device(int handle)
+{
+    device *d;
+    pthread_mutex_lock(&lock);
+    d = session_device(handle);
+    if (!d)
+        pthread_mutex_unlock(&lock);
+    return d;
+}
+
+EXPORT int HW_NET_SET_GetSystime(int handle, SYSTEMTIME *t)
+{
+    device *d;
+    if (!t || !(d = lock_device(handle)))
+        return 0;
+    to_systime(device_now(d), t);
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+/* The clock keeps running from the time set. */
+EXPORT int HW_NET_SET_SetSystime(int handle, SYSTEMTIME *t)
+{
+    device *d;
+    if (!valid_systime(t)) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    if (!(d = lock_device(handle)))
+        return 0;
+    d->clock_offset = from_systime(t) - standin_now();
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+static int set_recording(int handle, int slot, int on)
+{
+    device *d;
+    if (!valid_slot(slot) || !(d = lock_device(handle)))
+        return 0;
+    d->recording[slot] = on;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+EXPORT int HW_NET_SET_StartRecord(int handle, int slot)
+{
+    return set_recording(handle, slot, 1);
+}
+
+EXPORT int HW_NET_SET_StopRecord(int handle, int slot)
+{
+    return set_recording(handle, slot, 0);
+}
+
+EXPORT int HW_NET_KX_GetRecordState(int handle, kx_tRecordState *rs)
+{
+    device *d;
+    if (!rs || !valid_slot(rs->slot) || !(d = lock_device(handle)))
+        return 0;
+    rs->state = d->recording[rs->slot];
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+EXPORT int HW_NET_SET_IPCAM_AutoFocusStart(int handle, tAutoFocus1 *focus)
+{
+    device *d;
+    if (!focus || !valid_slot(focus->slot) || !(d = lock_device(handle)))
+        return 0;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+EXPORT int HW_NET_SET_ForceIFrame(int handle, int slot)
+{
+    device *d;
+    if (!valid_slot(slot) || !(d = lock_device(handle)))
+        return 0;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+/* A reboot ends every session of the device; its settings stay. */
+EXPORT int HW_NET_Reboot(int handle)
+{
+    device *d;
+    int i, index;
+    if (!(d = lock_device(handle)))
+        return 0;
+    index = sessions[handle];
+    for (i = 0; i < MAX_SESSIONS; i++)
+        if (sessions[i] == index)
+            sessions[i] = 0;
+    device_log(d, "reboot", NULL);
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+/* ---- Firmware upgrade: a tar.gz file sent whole, or a .dat file sent in chunks ---- */
+
+EXPORT int HW_NET_SET_UpgradeRequest(int handle, int *ready)
+{
+    device *d;
+    if (!ready || !(d = lock_device(handle)))
+        return 0;
+    *ready = d->upgrade_state == 2 ? 1 : 0;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+EXPORT int HW_NET_SET_SendUpgradeFile(int handle, const char *file)
+{
+    device *d;
+    int ok = 0;
+    if (standin_file_size(file) <= 0) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    if (!(d = lock_device(handle)))
+        return 0;
+    if (d->upgrade_state != 2) {
+        d->upgrade_state = 2;
+        device_log(d, "upgrade file", file);
+        ok = 1;
+    } else {
+        last_error = ERR_STATE;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* 2 while the file is taken in (one query), then 1 when it is done; 0 when no upgrade runs. */
+EXPORT int HW_NET_SET_GetUpgradeState(int handle, int *state)
+{
+    device *d;
+    if (!state || !(d = lock_device(handle)))
+        return 0;
+    *state = d->upgrade_state;
+    if (d->upgrade_state == 2) {
+        d->upgrade_state = 1;
+        device_log(d, "upgrade done", NULL);
+    }
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+EXPORT int HW_NET_SET_StopSendUpgFile(int handle)
+{
+    device *d;
+    if (!(d = lock_device(handle)))
+        return 0;
+    d->upgrade_state = 0;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+/* A chunk of the firmware announced by "SetWriteFirmStart" (its length), taken in order. */
+EXPORT int HW_NET_KX_Memdata(int handle, KXMemInfo *info)
+{
+    device *d;
+    char key[128];
+    int i, total = -1, ok = 0;
+    if (!info || info->strlen <= 0 || info->strlen > KX_MEM_MAX_LEN) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    if (!(d = lock_device(handle)))
+        return 0;
+    command_key("SetWriteFirmStart", key, sizeof key);
+    for (i = 0; i < d->value_count; i++)
+        if (strcmp(d->values[i].key, key) == 0)
+            total = atoi(d->values[i].value);
+    if (info->noffset == d->firm_received && info->noffset + info->strlen <= total) {
+        d->firm_received += info->strlen;
+        ok = 1;
+    } else {
+        last_error = ERR_STATE;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/*
+ * Configuration transfers. bdirect 0 reads from the device: "DownloadSetting" gives the private
+ * command values as NAME=VALUE lines, "DownloadLog" the device's log; REQUEST prepares the data,
+ * PROCESS answers DONE, each GETDATA hands the next chunk. bdirect 1 ("UploadSetting") sends
+ * datalen bytes: REQUEST answers READY, GETDATA chunks are placed at noffset, PROCESS answers OK
+ * once every byte came (the NAME=VALUE lines then become the command values) or ABORT.
+ */
+static void apply_upload(device *d, char *data)
+{
+    char *line, *save = NULL;
+    for (line = strtok_r(data, "\r\n", &save); line; line = strtok_r(NULL, "\r\n", &save)) {
+        char *eq = strchr(line, '=');
+        int i;
+        if (!eq || eq == line)
+            continue;
+        *eq = 0;
+        for (i = 0; i < d->value_count && strcmp(d->values[i].key, line) != 0; i++)
+            ;
+        if (i == MAX_VALUES)
+            continue;
+        if (i == d->value_count)
+            d->value_count++;
+        standin_copy(d->values[i].key, sizeof d->values[i].key, line);
+        standin_copy(d->values[i].value, sizeof d->values[i].value, eq + 1);
+    }
+}
+
+static int setting_request(device *d, KXSettingInfo *info)
+{
+    transfer *x = &d->xfer;
+    int i;
+    free(x->data);
+    memset(x, 0, sizeof *x);
+    if (info->bdirect) {
+        if (info->datalen <= 0 || info->datalen > UPLOAD_MAX)
+            return 0;
+        x->data = calloc(1, info->datalen + 1);
+        x->len = info->datalen;
+        x->upload = 1;
+        info->nstatus = STATUS_READY;
+    } else if (strcmp(info->cmd, "DownloadSetting") == 0) {
+        x->data = calloc(d->value_count + 1, sizeof(kx_value) + 2);
+        for (i = 0; i < d->value_count; i++)
+            x->len += sprintf(x->data + x->len, "%s=%s\n", d->values[i].key, d->values[i].value);
+    } else if (strcmp(info->cmd, "DownloadLog") == 0) {
+        x->data = strdup(d->log);
+        x->len = (int)strlen(d->log);
+    } else {
+        return 0;
+    }
+    x->active = 1;
+    return 1;
+}
+
+static int setting_step(device *d, KXSettingInfo *info)
+{
+    transfer *x = &d->xfer;
+    int n;
+    if (info->nstatus == STATUS_REQUEST)
+        return setting_request(d, info);
+    if (!x->active)
+        return 0;
+    if (info->nstatus == STATUS_GETDATA && x->upload) {
+        if (info->noffset < 0 || info->strlen <= 0 || info->strlen > KX_MEM_MAX_LEN || info->noffset + info->strlen > x->len)
+            return 0;
+        memcpy(x->data + info->noffset, info->databuf, info->strlen);
+        x->offset += info->strlen;
+        return 1;
+    }
+    if (info->nstatus == STATUS_GETDATA) {
+        n = x->len - x->offset < KX_MEM_MAX_LEN ? x->len - x->offset : KX_MEM_MAX_LEN;
+        memcpy(info->databuf, x->data + x->offset, n);
+        info->noffset = x->offset;
+        info->strlen = n;
+        info->datalen = x->len;
+        x->offset += n;
+        return 1;
+    }
+    if (info->nstatus != STATUS_PROCESS)
+        return 0;
+    if (!x->upload) {
+        info->nstatus = STATUS_DONE;
+        return 1;
+    }
+    info->nstatus = x->offset == x->len ? STATUS_OK : STATUS_ABORT;
+    if (info->nstatus == STATUS_OK) {
+        apply_upload(d, x->data);
+        device_log(d, "settings uploaded", NULL);
+    }
+    x->active = 0;
+    return 1;
+}
+
+EXPORT int HW_NET_KX_Setting(int handle, KXSettingInfo *info)
+{
+    device *d;
+    int ok;
+    if (!info) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    if (!(d = lock_device(handle)))
+        return 0;
+    ok = setting_step(d, info);
+    if (!ok)
+        last_error = ERR_COMMAND;
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* ---- Record search ---- */
+
+#define MAX_SEARCHES 32
+#define MAX_FOUND 256
+#define FIND_FILE 1000
+#define FIND_WAIT 1002
+#define FIND_OVER 1004
+
+typedef struct {
+    int handle;
+    int polled;
+    int count;
+    int next;
+    tRecFile files[MAX_FOUND];
+} search;
+
+static search *searches[MAX_SEARCHES];
+static int next_handle;
+
+/* A free slot of a table for a new handle; handles are not reused, so a stale one finds nothing. */
+static int new_handle(void **table, int size)
+{
+    int tries;
+    for (tries = 0; tries < size; tries++) {
+        int h = next_handle++ & 0x7fffffff;
+        if (!table[h % size])
+            return h;
+    }
+    return -1;
+}
+
+EXPORT int HW_NET_PLAY_FindFile(int handle, tRecFile *rec)
+{
+    device *d;
+    search *s;
+    time_t starts[MAX_FOUND], ends[MAX_FOUND];
+    int i, h;
+    if (!rec || !valid_slot(rec->slot) || !valid_systime(&rec->beg) || !valid_systime(&rec->end) ||
+        from_systime(&rec->end) <= from_systime(&rec->beg)) {
+        last_error = ERR_PARAM;
+        return -1;
+    }
+    if (!(d = lock_device(handle)))
+        return -1;
+    h = new_handle((void **)searches, MAX_SEARCHES);
+    if (h >= 0) {
+        s = calloc(1, sizeof *s);
+        s->handle = h;
+        s->count = standin_recordings(from_systime(&rec->beg), from_systime(&rec->end), starts, ends, MAX_FOUND);
+        for (i = 0; i < s->count; i++) {
+            s->files[i].slot = rec->slot;
+            to_systime(starts[i], &s->files[i].beg);
+            to_systime(ends[i], &s->files[i].end);
+            s->files[i].type = 1;
+        }
+        searches[h % MAX_SEARCHES] = s;
+    } else {
+        last_error = ERR_STATE;
+    }
+    pthread_mutex_unlock(&lock);
+    return h;
+}
+
+/* 1002 on the first call (searching), then 1000 with each file, then 1004. */
+EXPORT int HW_NET_PLAY_FindNextFile(int handle, tRecFile *rec)
+{
+    search *s;
+    int code = -1;
+    pthread_mutex_lock(&lock);
+    s = handle >= 0 ? searches[handle % MAX_SEARCHES] : NULL;
+    if (s && s->handle == handle && rec) {
+        if (!s->polled) {
+            s->polled = 1;
+            code = FIND_WAIT;
+        } else if (s->next < s->count) {
+            *rec = s->files[s->next++];
+            code = FIND_FILE;
+        } else {
+            code = FIND_OVER;
+        }
+    } else {
+        last_error = ERR_HANDLE;
+    }
+    pthread_mutex_unlock(&lock);
+    return code;
+}
+
+EXPORT int HW_NET_PLAY_FindFileClose(int handle)
+{
+    search *s;
+    pthread_mutex_lock(&lock);
+    s = handle >= 0 ? searches[handle % MAX_SEARCHES] : NULL;
+    if (s && s->handle == handle)
+        searches[handle % MAX_SEARCHES] = NULL;
+    else
+        s = NULL;
+    pthread_mutex_unlock(&lock);
+    free(s);
+    if (!s)
+        last_error = ERR_HANDLE;
+    return s != NULL;
+}
+
+/* ---- Live streams and downloads ---- */
+
+#define MAX_STREAMS 64
+#define HEAD_LEN 40
+#define HEAD_MAGIC 0x31445748 /* "HWD1" */
+#define DOWNLOAD_FRAMES (2 * STANDIN_GOP)
+
+typedef void (*stream_callback)(int handle, unsigned char *buffer, int len, int frame_type, int token);
+
+/*
+ * The 40-byte stream header, as HWPlay.c reads it: magic, frame length, frames per second, the
+ * time of frame 0 (low and high 32 bits, recorder wall time), milliseconds of recording per frame,
+ * frame count (0: live, no end), channel.
+ */
+typedef struct {
+    standin_stream s; /* first: the thread helper hands this pointer back */
+    int handle;
+    int download;
+    stream_callback callback;
+    int token;
+    int head[HEAD_LEN / 4];
+} vstream;
+
+static vstream *streams[MAX_STREAMS];
+static unsigned char end_of_stream[1];
+
+static void stream_emit(standin_stream *s, unsigned char *frame, int len, int index)
+{
+    vstream *v = (vstream *)s;
+    if (index == 0)
+        v->callback(v->handle, (unsigned char *)v->head, HEAD_LEN, 0, v->token);
+    v->callback(v->handle, frame, len, 1, v->token);
+}
+
+static void stream_done(standin_stream *s)
+{
+    vstream *v = (vstream *)s;
+    v->callback(v->handle, end_of_stream, 0, 1, v->token);
+}
+
+static int open_stream(int login, int slot, time_t begin, int frame_ms, int frames, stream_callback callback, int token, int start)
+{
+    vstream *v;
+    int h;
+    if (!callback || !valid_slot(slot) || !lock_device(login))
+        return -1;
+    h = new_handle((void **)streams, MAX_STREAMS);
+    if (h < 0) {
+        last_error = ERR_STATE;
+        pthread_mutex_unlock(&lock);
+        return -1;
+    }
+    v = calloc(1, sizeof *v);
+    v->handle = v->s.handle = h;
+    v->download = frames > 0;
+    v->callback = callback;
+    v->token = token;
+    v->s.limit = frames;
+    v->s.emit = stream_emit;
+    v->s.done = v->download ? stream_done : NULL;
+    v->head[0] = HEAD_MAGIC;
+    v->head[1] = STANDIN_FRAME_LEN;
+    v->head[2] = STANDIN_FPS;
+    v->head[3] = (int)((long long)begin & 0xffffffff);
+    v->head[4] = (int)((long long)begin >> 32);
+    v->head[5] = frame_ms;
+    v->head[6] = frames;
+    v->head[7] = slot;
+    streams[h % MAX_STREAMS] = v;
+    pthread_mutex_unlock(&lock);
+    if (start && !standin_stream_start(&v->s)) {
+        pthread_mutex_lock(&lock);
+        streams[h % MAX_STREAMS] = NULL;
+        pthread_mutex_unlock(&lock);
+        free(v);
+        return -1;
+    }
+    return h;
+}
+
+/* The stream of a handle, of the given kind, or NULL (caller holds the lock). */
+static vstream *find_stream(int handle, int download)
+{
+    vstream *v = handle >= 0 ? streams[handle % MAX_STREAMS] : NULL;
+    if (v && v->handle == handle && v->download == download)
+        return v;
+    last_error = ERR_HANDLE;
+    return NULL;
+}
+
+static int close_stream(int handle, int download)
+{
+    vstream *v;
+    pthread_mutex_lock(&lock);
+    v = find_stream(handle, download);
+    if (v)
+        streams[handle % MAX_STREAMS] = NULL;
+    pthread_mutex_unlock(&lock);
+    if (!v)
+        return 0;
+    standin_stream_stop(&v->s);
+    /* Closed from its own callback, the thread still runs on this memory: leave it. */
+    if (!pthread_equal(pthread_self(), v->s.thread))
+        free(v);
+    return 1;
+}
+
+static int stream_head(int handle, int download, void *head, int len, int *head_len)
+{
+    vstream *v;
+    pthread_mutex_lock(&lock);
+    v = find_stream(handle, download);
+    if (v && head && len >= HEAD_LEN) {
+        memcpy(head, v->head, HEAD_LEN);
+        if (head_len)
+            *head_len = HEAD_LEN;
+    } else if (v) {
+        last_error = ERR_PARAM;
+        v = NULL;
+    }
+    pthread_mutex_unlock(&lock);
+    return v != NULL;
+}
+
+/* A live stream from the device clock's time on, until it is closed. */
+EXPORT int HW_NET_OpenVideoEx2(int login, int slot, int stream_type, int family, stream_callback callback, int token)
+{
+    device *d;
+    time_t now;
+    if (stream_type < 0 || stream_type > 1 || family < 0 || family > 1) {
+        last_error = ERR_PARAM;
+        return -1;
+    }
+    if (!(d = lock_device(login)))
+        return -1;
+    now = device_now(d);
+    pthread_mutex_unlock(&lock);
+    return open_stream(login, slot, now, 1000 / STANDIN_FPS, 0, callback, token, 1);
+}
+
+EXPORT int HW_NET_GetVideoHead(int handle, void *head, int len, int *head_len)
+{
+    return stream_head(handle, 0, head, len, head_len);
+}
+
+EXPORT int HW_NET_CloseVideo(int handle)
+{
+    return close_stream(handle, 0);
+}
+
+/* Sound is rendered by the player; there is nothing to close here. */
+EXPORT int HW_NET_CloseSound(int handle)
+{
+    return 1;
+}
+
+/*
+ * A recording from rec->beg to rec->end: real time when it is short, else DOWNLOAD_FRAMES frames
+ * spread over it. It starts with HW_NET_SET_StartDownloadCapture.
+ */
+EXPORT int HW_NET_SET_DownloadFileEx(int login, tRecFile *rec, stream_callback callback, int token)
+{
+    time_t beg, end;
+    long long frames;
+    if (!rec || !valid_systime(&rec->beg) || !valid_systime(&rec->end) || (end = from_systime(&rec->end)) <= (beg = from_systime(&rec->beg))) {
+        last_error = ERR_PARAM;
+        return -1;
+    }
+    frames = (long long)(end - beg) * STANDIN_FPS;
+    if (frames > DOWNLOAD_FRAMES)
+        frames = DOWNLOAD_FRAMES;
+    return open_stream(login, rec->slot, beg, (int)((end - beg) * 1000LL / frames), (int)frames, callback, token, 0);
+}
+
+EXPORT int HW_NET_SET_GetDownloadHead(int handle, void *head, int len, int *head_len)
+{
+    return stream_head(handle, 1, head, len, head_len);
+}
+
+EXPORT int HW_NET_SET_StartDownloadCapture(int handle)
+{
+    vstream *v;
+    int ok;
+    pthread_mutex_lock(&lock);
+    v = find_stream(handle, 1);
+    ok = v && !v->s.started && standin_stream_start(&v->s);
+    if (v && !ok)
+        last_error = ERR_STATE;
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+EXPORT int HW_NET_SET_StopDownload(int handle)
+{
+    return close_stream(handle, 1);
 }
