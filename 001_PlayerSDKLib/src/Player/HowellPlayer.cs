@@ -263,10 +263,10 @@ namespace PlayerSDKLib.Player
         /// </summary>
         public bool StartPcRecord()
         {
+            fs = File.Open(SavingFileFullPath, FileMode.Append);
             IsSaveing = true;
             if (IsSaveing)
             {
-                fs = File.Open(SavingFileFullPath, FileMode.Append);
                 return true;
             }
             return false;
