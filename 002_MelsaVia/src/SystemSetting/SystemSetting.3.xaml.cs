@@ -267,7 +267,7 @@ namespace MelsaVia.SystemSetting
                             // The command settings are saved on the camera before the reboot, then
                             // the code waits 20 s for it to come back up.
                             SetCMDValue(kxIDD.kx_id_save_param, "");
-                            player.HW_NET_Reboot(player.m_p_handle);
+                            player.HW_NET_Reboot(player.LoginHandle);
                             Thread.Sleep(20000);
 
                             //以太网配置

@@ -711,7 +711,7 @@ namespace MelsaVia.SystemSetting
                 var t1 = new Thread(() =>
                    {
                        SetCMDValue(kxIDD.kxIDD_REBOOT, "");
-                       player.HW_NET_Reboot(player.m_p_handle);
+                       player.HW_NET_Reboot(player.LoginHandle);
                        // The 20-second sleep keeps the modal loading window up while the camera
                        // restarts. Cancel is disabled for this window.
                        Thread.Sleep(20000);
