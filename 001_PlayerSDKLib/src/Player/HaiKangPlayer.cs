@@ -601,7 +601,7 @@ namespace PlayerSDKLib.Player
             bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(17), 0, ref dwOutValue);
             if (!ret)
             {
-                LastErrorCode = GetLastError();
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
             }
             return (int)dwOutValue;
         }
@@ -612,7 +612,7 @@ namespace PlayerSDKLib.Player
             bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(14), 0, ref dwOutValue);
             if (!ret)
             {
-                LastErrorCode = GetLastError();
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
             }
             return (int)dwOutValue;
         }
@@ -645,6 +645,108 @@ namespace PlayerSDKLib.Player
             }
             // DateTime.MinValue marks a failed read and should not be taken for a real time.
             return DateTime.MinValue;
+        }
+
+        public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
+        {
+            if (FileHandle > 0)
+            {
+                HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
+            }
+            HaiKangSDK.NET_DVR_TIME struStartTime = ConvertFromDate(beg);
+            HaiKangSDK.NET_DVR_TIME struStopTime = ConvertFromDate(end);
+            FileHandle = HaiKangSDK.NET_DVR_PlayBackByTime(LoginHandle, channel, ref struStartTime, ref struStopTime, hWnd);
+            if (FileHandle < 0)
+            {
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
+                return false;
+            }
+            // Like playback by name, it opens paused until control code 1 starts it.
+            return PlayBackControl(1, 0);
+        }
+
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            if (FileHandle > 0)
+            {
+                HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
+            }
+            FileHandle = HaiKangSDK.NET_DVR_PlayBackLocalFile(filePath, hWnd);
+            if (FileHandle < 0)
+            {
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
+                return false;
+            }
+            return PlayBackControl(1, 0);
+        }
+
+        /// <summary>
+        /// Sends a control code to the current playback: 3 pause, 4 resume, 5 faster, 6 slower,
+        /// 7 normal speed, 8 one frame, 18 jump to a played time in seconds.
+        /// </summary>
+        private bool PlayBackControl(uint controlCode, uint inValue)
+        {
+            uint dwOutValue = 0;
+            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, controlCode, inValue, ref dwOutValue);
+            if (!ret)
+            {
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
+            }
+            return ret;
+        }
+
+        public override bool PausePlayBack(bool isPause)
+        {
+            return PlayBackControl(isPause ? 3u : 4u, 0);
+        }
+
+        public override bool FastPlayBack()
+        {
+            return PlayBackControl(5, 0);
+        }
+
+        public override bool SlowPlayBack()
+        {
+            return PlayBackControl(6, 0);
+        }
+
+        public override bool NormalPlayBack()
+        {
+            return PlayBackControl(7, 0);
+        }
+
+        public override bool StepPlayBack(bool IsStop)
+        {
+            // Each call shows one more frame; IsStop leaves single frame mode and plays on.
+            return PlayBackControl(IsStop ? 4u : 8u, 0);
+        }
+
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            // The recorder seeks by time only; offsetbyte is not used.
+            return PlayBackControl(18, offsettime);
+        }
+
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            HaiKangSDK.NET_DVR_FINDDATA_V30 pFindData = fileList[recordFileInfoKey];
+            DownloadHandle = HaiKangSDK.NET_DVR_DownloadByName(LoginHandle, pFindData.sFileName, fileName);
+            if (DownloadHandle < 0)
+            {
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
+                return false;
+            }
+            return true;
+        }
+
+        public override bool StopDownload()
+        {
+            bool ret = HaiKangSDK.NET_DVR_StopDownload(DownloadHandle);
+            if (!ret)
+            {
+                LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
+            }
+            return ret;
         }
 
         public override bool SetAudioMode(SoundMode mode)

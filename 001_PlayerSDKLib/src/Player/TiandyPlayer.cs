@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using PlayerSDKLib.SDKWrapper;
 
@@ -301,6 +302,262 @@ namespace PlayerSDKLib.Player
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// The open playback and download, uint.MaxValue when there is none (like uiConID).
+        /// </summary>
+        uint uiPlayID = uint.MaxValue;
+        uint uiDownID = uint.MaxValue;
+
+        /// <summary>
+        /// The recordings of the last QueryFile by key.
+        /// </summary>
+        private Dictionary<string, NVSSDK.NVS_RECORDFILE> fileList = new Dictionary<string, NVSSDK.NVS_RECORDFILE>();
+
+        private NVSSDK.NVS_DATETIME ConvertFromDate(DateTime date)
+        {
+            NVSSDK.NVS_DATETIME tTime = new NVSSDK.NVS_DATETIME();
+            tTime.m_iYear = date.Year;
+            tTime.m_iMonth = date.Month;
+            tTime.m_iDay = date.Day;
+            tTime.m_iHour = date.Hour;
+            tTime.m_iMinute = date.Minute;
+            tTime.m_iSecond = date.Second;
+            return tTime;
+        }
+
+        private DateTime ConvertToDate(NVSSDK.NVS_DATETIME tTime)
+        {
+            return new DateTime(tTime.m_iYear, tTime.m_iMonth, tTime.m_iDay, tTime.m_iHour, tTime.m_iMinute, tTime.m_iSecond);
+        }
+
+        /// <summary>
+        /// 查询录像文件; keys are "index,start,end" as for the other brands.
+        /// </summary>
+        public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
+        {
+            fileList.Clear();
+            NVSSDK.NVS_DATETIME tBegin = ConvertFromDate(startTime);
+            NVSSDK.NVS_DATETIME tEnd = ConvertFromDate(endTime);
+            int count = NVSSDK.NetClient_FindFile(LoginHandle, Convert.ToInt32(playProperty), ref tBegin, ref tEnd);
+            if (count < 0)
+            {
+                return null;
+            }
+            for (int i = 0; i < count; i++)
+            {
+                NVSSDK.NVS_RECORDFILE file = new NVSSDK.NVS_RECORDFILE();
+                if (NVSSDK.NetClient_GetFoundFile(LoginHandle, i, ref file) < 0)
+                {
+                    return null;
+                }
+                string key = string.Concat(i, ",", ConvertToDate(file.m_tBegin).ToString("yyyy-MM-dd HH:mm:ss"), ",", ConvertToDate(file.m_tEnd).ToString("yyyy-MM-dd HH:mm:ss"));
+                fileList.Add(key, file);
+            }
+            return fileList.Keys;
+        }
+
+        /// <summary>
+        /// 按文件回放; a playback still open is stopped first.
+        /// </summary>
+        public override bool PlayBackByRecordFile(string recordFileInfoKey, IntPtr hWnd)
+        {
+            StopPlayBack();
+            NVSSDK.NVS_RECORDFILE file = fileList[recordFileInfoKey];
+            if (NVSSDK.NetClient_PlayBackByFile(ref uiPlayID, LoginHandle, file.m_cFileName, hWnd) < 0)
+            {
+                uiPlayID = uint.MaxValue;
+                return false;
+            }
+            return true;
+        }
+
+        public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
+        {
+            StopPlayBack();
+            NVSSDK.NVS_DATETIME tBegin = ConvertFromDate(beg);
+            NVSSDK.NVS_DATETIME tEnd = ConvertFromDate(end);
+            if (NVSSDK.NetClient_PlayBackByTime(ref uiPlayID, LoginHandle, channel, ref tBegin, ref tEnd, hWnd) < 0)
+            {
+                uiPlayID = uint.MaxValue;
+                return false;
+            }
+            return true;
+        }
+
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            StopPlayBack();
+            if (NVSSDK.NetClient_PlayBackLocalFile(ref uiPlayID, filePath, hWnd) < 0)
+            {
+                uiPlayID = uint.MaxValue;
+                return false;
+            }
+            return true;
+        }
+
+        public override bool StopPlayBack()
+        {
+            if (uiPlayID == uint.MaxValue)
+            {
+                return false;
+            }
+            int nRet = NVSSDK.NetClient_StopPlayBack(uiPlayID);
+            uiPlayID = uint.MaxValue;
+            return nRet >= 0;
+        }
+
+        /// <summary>
+        /// Sends one of NVSSDK's PLAYCTRL codes to the open playback; outValue stays 0 on failure.
+        /// </summary>
+        private bool PlayBackControl(int code, int inValue, out int outValue)
+        {
+            outValue = 0;
+            return NVSSDK.NetClient_PlayBackControl(uiPlayID, code, inValue, ref outValue) >= 0;
+        }
+
+        public override bool PausePlayBack(bool isPause)
+        {
+            return PlayBackControl(isPause ? NVSSDK.PLAYCTRL_PAUSE : NVSSDK.PLAYCTRL_RESUME, 0, out _);
+        }
+
+        public override bool FastPlayBack()
+        {
+            return PlayBackControl(NVSSDK.PLAYCTRL_FAST, 0, out _);
+        }
+
+        public override bool SlowPlayBack()
+        {
+            return PlayBackControl(NVSSDK.PLAYCTRL_SLOW, 0, out _);
+        }
+
+        public override bool NormalPlayBack()
+        {
+            return PlayBackControl(NVSSDK.PLAYCTRL_NORMAL, 0, out _);
+        }
+
+        /// <summary>
+        /// Each call shows one more frame; IsStop leaves single frame mode and plays on.
+        /// </summary>
+        public override bool StepPlayBack(bool IsStop)
+        {
+            return PlayBackControl(IsStop ? NVSSDK.PLAYCTRL_RESUME : NVSSDK.PLAYCTRL_STEP, 0, out _);
+        }
+
+        /// <summary>
+        /// Seeks by time only; offsetbyte is not used.
+        /// </summary>
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            return PlayBackControl(NVSSDK.PLAYCTRL_SEEK, (int)offsettime, out _);
+        }
+
+        public override bool SetPlayFilePos(float pos)
+        {
+            return PlayBackControl(NVSSDK.PLAYCTRL_SETPOS, (int)pos, out _);
+        }
+
+        public override int GetPlayFilePos()
+        {
+            PlayBackControl(NVSSDK.PLAYCTRL_GETPOS, 0, out int pos);
+            return pos;
+        }
+
+        public override int GetPlayFileCurrentTime()
+        {
+            PlayBackControl(NVSSDK.PLAYCTRL_GETTIME, 0, out int seconds);
+            return seconds;
+        }
+
+        public override int GetPlayFileTotalTime()
+        {
+            PlayBackControl(NVSSDK.PLAYCTRL_GETTOTALTIME, 0, out int seconds);
+            return seconds;
+        }
+
+        /// <summary>
+        /// DateTime.MinValue when the time cannot be read.
+        /// </summary>
+        public override DateTime GetPlayBackOsdTime()
+        {
+            NVSSDK.NVS_DATETIME tOsd = new NVSSDK.NVS_DATETIME();
+            if (NVSSDK.NetClient_GetPlayBackOsdTime(uiPlayID, ref tOsd) < 0)
+            {
+                return DateTime.MinValue;
+            }
+            return ConvertToDate(tOsd);
+        }
+
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            NVSSDK.NVS_RECORDFILE file = fileList[recordFileInfoKey];
+            if (NVSSDK.NetClient_DownloadFile(ref uiDownID, LoginHandle, file.m_cFileName, fileName) < 0)
+            {
+                uiDownID = uint.MaxValue;
+                return false;
+            }
+            return true;
+        }
+
+        public override bool StopDownload()
+        {
+            if (uiDownID == uint.MaxValue)
+            {
+                return false;
+            }
+            int nRet = NVSSDK.NetClient_StopDownload(uiDownID);
+            uiDownID = uint.MaxValue;
+            return nRet >= 0;
+        }
+
+        public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            return NVSSDK.NetClient_PTZControl(LoginHandle, channel, (int)command, speed, isStop ? 1 : 0) >= 0;
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+        {
+            return NVSSDK.NetClient_PTZPreset(LoginHandle, channel, (int)preset, presetIndex) >= 0;
+        }
+
+        public override bool SetDvrTime(DateTime time)
+        {
+            NVSSDK.NVS_DATETIME tTime = ConvertFromDate(time);
+            return NVSSDK.NetClient_SetDeviceTime(LoginHandle, ref tTime) >= 0;
+        }
+
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            return NVSSDK.NetClient_SetChannelName(LoginHandle, channel, channelName) >= 0;
+        }
+
+        /// <summary>
+        /// Reads the channel's video parameters first, so only the four levels change.
+        /// </summary>
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            STR_VideoParam param = new STR_VideoParam();
+            if (NVSSDK.NetClient_GetVideoParam(LoginHandle, channel, ref param) < 0)
+            {
+                return false;
+            }
+            param.m_ustBrightness = (ushort)bright;
+            param.m_ustContrast = (ushort)contrast;
+            param.m_ustSaturation = (ushort)saturation;
+            param.m_usHue = (ushort)hue;
+            return NVSSDK.NetClient_SetVideoParam(LoginHandle, channel, ref param) >= 0;
+        }
+
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            STR_VideoParam param = new STR_VideoParam();
+            int nRet = NVSSDK.NetClient_GetVideoParam(LoginHandle, channel, ref param);
+            bright = param.m_ustBrightness;
+            contrast = param.m_ustContrast;
+            saturation = param.m_ustSaturation;
+            hue = param.m_usHue;
+            return nRet >= 0;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
-using IDs = System.UInt32;
 
 namespace PlayerSDKLib.SDKWrapper
 {
@@ -67,6 +66,27 @@ namespace PlayerSDKLib.SDKWrapper
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
         public Byte[] m_btBuf;
         public int m_iCount;
+    }
+
+    /// <summary>
+    /// Id of a device, domain or group of the platform: a zero-terminated UTF-8 string of up to 128
+    /// bytes in a 129-byte field.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct IDs
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 129, ArraySubType = UnmanagedType.I1)]
+        public byte[] szID;
+    }
+
+    /// <summary>
+    /// A media source of a device (element of DeviceInfo.aDevSrcChn). Nothing here reads its
+    /// members, so none are declared; nothing here marshals DeviceInfo either, whose fields after
+    /// aDevSrcChn would need VIDSRC's native size.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    public struct VIDSRC
+    {
     }
 
     /// <summary>
