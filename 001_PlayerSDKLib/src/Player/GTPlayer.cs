@@ -365,5 +365,48 @@ namespace PlayerSDKLib.Player
 			}
 			return DateTime.MinValue;
 		}
+
+		// The GT SDK has no local file player, PTZ, sound mode, device time, channel name or video
+		// colour calls, so these report that the job is not supported.
+		public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+		{
+			return false;
+		}
+
+		public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+		{
+			return false;
+		}
+
+		public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+		{
+			return false;
+		}
+
+		public override bool SetAudioMode(SoundMode mode)
+		{
+			return false;
+		}
+
+		public override bool SetDvrTime(DateTime time)
+		{
+			return false;
+		}
+
+		public override bool SetChannelName(int channel, string channelName)
+		{
+			return false;
+		}
+
+		public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+		{
+			return false;
+		}
+
+		public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+		{
+			bright = contrast = saturation = hue = 0;
+			return false;
+		}
 	}
 }

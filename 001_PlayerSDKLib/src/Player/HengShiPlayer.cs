@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayerSDKLib.SDKWrapper;
 
 namespace PlayerSDKLib.Player
@@ -29,9 +30,8 @@ namespace PlayerSDKLib.Player
         {
             if (IsInited)
             {
-                // Unlike the other player, this assigns the cleanup result directly, so a
-                // successful cleanup leaves IsInited true and a failed one clears it.
-                IsInited = HengShiSDK.ANTS_NET_DVR_Cleanup();
+                // A successful cleanup clears IsInited, so InitSDK sets the SDK up again.
+                IsInited = !HengShiSDK.ANTS_NET_DVR_Cleanup();
             }
         }
         #endregion
@@ -140,6 +140,159 @@ namespace PlayerSDKLib.Player
             return HengShiSDK.ANTS_NET_DVR_CloseSound();
         }
 
+        /// <summary>
+        ///     声音模式
+        /// </summary>
+        /// <param name="mode"></param>
+        /// <returns></returns>
+        public override bool SetAudioMode(SoundMode mode)
+        {
+            // The enum value is passed straight through as the SDK's audio mode.
+            if (HengShiSDK.ANTS_NET_DVR_SetAudioMode((int)mode))
+            {
+                AudioSoundMode = mode;
+                return true;
+            }
+            LastErrorCode = HengShiSDK.ANTS_NET_DVR_GetLastError();
+            return false;
+        }
+
+        /// <summary>
+        ///     实时预览图片抓拍
+        /// </summary>
+        /// <param name="sPicFileName"></param>
+        /// <returns></returns>
+        public override bool RealCapturePicture(string sPicFileName)
+        {
+            // The name is appended directly, so sPicFileName should end with a path separator.
+            return HengShiSDK.ANTS_NET_DVR_CapturePicture(RealHandle, sPicFileName + "HS_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+        }
+
+        #endregion
+
+        #region 不支持
+        // The SDK has no record search, playback, download, PTZ, device time, channel name or video
+        // colour calls, so these report that the job is not supported.
+        public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
+        {
+            return null;
+        }
+
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            return false;
+        }
+
+        public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
+        {
+            return false;
+        }
+
+        public override bool PlayBackByRecordFile(string recordFileInfoKey, IntPtr hWnd)
+        {
+            return false;
+        }
+
+        public override bool StopPlayBack()
+        {
+            return false;
+        }
+
+        public override bool PausePlayBack(bool isPause)
+        {
+            return false;
+        }
+
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            return false;
+        }
+
+        public override bool StopDownload()
+        {
+            return false;
+        }
+
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            return false;
+        }
+
+        public override bool StepPlayBack(bool IsStop)
+        {
+            return false;
+        }
+
+        public override bool FastPlayBack()
+        {
+            return false;
+        }
+
+        public override bool SlowPlayBack()
+        {
+            return false;
+        }
+
+        public override bool NormalPlayBack()
+        {
+            return false;
+        }
+
+        public override int GetPlayFileTotalTime()
+        {
+            return 0;
+        }
+
+        public override int GetPlayFileCurrentTime()
+        {
+            return 0;
+        }
+
+        public override bool SetPlayFilePos(float pos)
+        {
+            return false;
+        }
+
+        public override int GetPlayFilePos()
+        {
+            return 0;
+        }
+
+        public override DateTime GetPlayBackOsdTime()
+        {
+            return DateTime.MinValue;
+        }
+
+        public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            return false;
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+        {
+            return false;
+        }
+
+        public override bool SetDvrTime(DateTime time)
+        {
+            return false;
+        }
+
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            return false;
+        }
+
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            return false;
+        }
+
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            bright = contrast = saturation = hue = 0;
+            return false;
+        }
         #endregion
     }
 }

@@ -26,6 +26,11 @@ namespace PlayerSDKLib.Player
         /// 姿势兰板卡的回放文件讯息集合
         /// </summary>
         private Dictionary<string, LPXNS_DEV_FILECOND> fileList = new Dictionary<string, LPXNS_DEV_FILECOND>();
+        /// <summary>
+        /// Kept in fields so the delegates stay referenced while the SDK holds them.
+        /// </summary>
+        private CallBackMessage messageCallBack;
+        private CallBackStream playBackCallBack;
 
         public SamsungPlayer()
         {
@@ -33,14 +38,16 @@ namespace PlayerSDKLib.Player
             this.PlayerBrand = PlayerBrand.SAMSUNG;
             // The SDK reports search results through this callback, so it must be registered
             // before QueryFile is called.
-            XNS_DEV_SetMessCallBack(CBMessage, null);
+            messageCallBack = new CallBackMessage(CBMessage);
+            playBackCallBack = new CallBackStream(PlayBackCallBack);
+            XNS_DEV_SetMessCallBack(messageCallBack, null);
         }
 
         /// <summary>
         /// Only search-result messages are handled. Each one adds one file to fileList, under a key
         /// shaped like "0,2020-01-01 08:00:00,2020-01-01 09:00:00".
         /// </summary>
-        private void CBMessage(int dwType, uint nDeviceHandle, int nChannel, int nError, int nParam1, int nParam2)
+        private void CBMessage(int dwType, uint nDeviceHandle, int nChannel, int nError, IntPtr nParam1, int nParam2)
         {
             if (dwType == (int)LPXNSconst.XNS_DEV_CALLBACK_SEARCHRET)
             {
@@ -232,7 +239,7 @@ namespace PlayerSDKLib.Player
             bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_START, 1);
             if (result)
             {
-                XNS_DEV_SetPlaybackDataCallBack(FileHandle, PlayBackCallBack, IntPtr.Zero, mFindFileCond.struStartTime, mFindFileCond.struStopTime);
+                XNS_DEV_SetPlaybackDataCallBack(FileHandle, playBackCallBack, IntPtr.Zero, mFindFileCond.struStartTime, mFindFileCond.struStopTime);
             }
             return true;
         }
@@ -265,6 +272,19 @@ namespace PlayerSDKLib.Player
             // control.
             FileHandle = XNS_DEV_PlayBackRemoteFile(LoginHandle, channel, struStartTime, struEndTime, hWnd);
             if (FileHandle == 0)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return false;
+            }
+            return true;
+        }
+
+        public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
+        {
+            // The recording is fetched by its channel and time span from the latest QueryFile.
+            LPXNS_DEV_FILECOND mFindFileCond = fileList[recordFileInfoKey];
+            DownloadHandle = XNS_DEV_GetFileByTime(LoginHandle, mFindFileCond.lChannel, mFindFileCond.struStartTime, mFindFileCond.struStopTime, fileName, mFindFileCond.dwFileType);
+            if (DownloadHandle == 0)
             {
                 LastErrorCode = XNS_DEV_GetLastError();
                 return false;
@@ -362,6 +382,75 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = XNS_DEV_GetLastError();
             }
             return result;
+        }
+
+        // The SDK has no call for the played position or OSD time of a remote playback, seeking by
+        // time, local files, PTZ, sound mode, device time, channel name or video colour, so these
+        // report that the job is not supported.
+        public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
+        {
+            return false;
+        }
+
+        public override int GetPlayFileTotalTime()
+        {
+            return 0;
+        }
+
+        public override int GetPlayFileCurrentTime()
+        {
+            return 0;
+        }
+
+        public override int GetPlayFilePos()
+        {
+            return 0;
+        }
+
+        public override DateTime GetPlayBackOsdTime()
+        {
+            return DateTime.MinValue;
+        }
+
+        public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
+        {
+            return false;
+        }
+
+        public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
+        {
+            return false;
+        }
+
+        public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
+        {
+            return false;
+        }
+
+        public override bool SetAudioMode(SoundMode mode)
+        {
+            return false;
+        }
+
+        public override bool SetDvrTime(DateTime time)
+        {
+            return false;
+        }
+
+        public override bool SetChannelName(int channel, string channelName)
+        {
+            return false;
+        }
+
+        public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
+        {
+            return false;
+        }
+
+        public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
+        {
+            bright = contrast = saturation = hue = 0;
+            return false;
         }
 
         #endregion

@@ -36,6 +36,21 @@ namespace PlayerSDKLib.SDKWrapper
         public const int XNS_DEV_PLAYNORMAL  = 7; //正常播放
 
         /// <summary>
+        /// The names SamsungPlayer uses: the XNS_DEV_PlayBackControl codes above, and the message
+        /// type of a search result in the message callback.
+        /// </summary>
+        public enum LPXNSconst
+        {
+            XNS_DEV_PLAYBACK_START = XNS_DEV_PLAY,
+            XNS_DEV_PLAYBACK_PAUSE = XNS_DEV_PLAYPAUSE,
+            XNS_DEV_PLAYBACK_SINGLE = XNS_DEV_PLAYFRAME,
+            XNS_DEV_PLAYBACK_FAST = XNS_DEV_PLAYFAST,
+            XNS_DEV_PLAYBACK_SLOW = XNS_DEV_PLAYSLOW,
+            XNS_DEV_PLAYBACK_SETPOS = XNS_DEV_SETPOS,
+            XNS_DEV_CALLBACK_SEARCHRET = 100
+        }
+
+        /// <summary>
         /// The record types are single bits (1, 2, 4, 8, 16), so they can be combined. For example,
         /// MOTION | ALARM = 3, and ALL = 255 covers every bit.
         /// </summary>
@@ -137,7 +152,7 @@ namespace PlayerSDKLib.SDKWrapper
         /// are registered, or the garbage collector may free them while native code still calls
         /// them.
         /// </summary>
-        public delegate void CallBackMessage(int dwType, uint nDeviceHandle, int nChannel, int nError, int nParam1, int nParam2);
+        public delegate void CallBackMessage(int dwType, uint nDeviceHandle, int nChannel, int nError, IntPtr nParam1, int nParam2);
         public delegate void CallBackDetect(string szVendorName, string szModelName, string szDeviceName, string szIP, string szSubnetMask, string szGateway, string szMac, int nPort, int nHttpPort, bool bSupportIpInstall);
         public delegate void CallBackStream(IntPtr pContext, int uDeviceHandle, int lChannel, int lHeaderSize, byte[] pData, int lMediaType, int lFrameType, int lFrameTime, int lDataSize, int uTimeStamp);
 
