@@ -1,0 +1,432 @@
+/*
+ * Stand-in for the Samsung recorders' network library (SDK\Samsung\SSNetSDK.dll, the XNS_DEV_*
+ * functions of PlayerSDKLib.SDKWrapper.SamsungSDK that SamsungPlayer calls). The recorder is not
+ * here: each device address is a recorder with DEVICE_CHANNELS channels that accepts the stand-ins'
+ * account. A search reports one recording per hour of the asked window through the message
+ * callback (type SEARCHRET, nParam1 the address of the file, then -1 for the end); a playback keeps
+ * the state its control codes set and hands frames to the playback data callback; a download
+ * writes a bounded number of frames to the file it is given. Failures return 0 (FALSE or a 0
+ * handle); XNS_DEV_GetLastError tells why.
+ */
+#include "../../standin.h"
+#include <stdint.h>
+
+#define MAX_DEVICES 64
+#define MAX_HANDLES 256
+#define MAX_FOUND 64
+#define DEVICE_CHANNELS 4
+#define DOWNLOAD_FRAMES 25
+#define SPEED_NORMAL 16 /* speed in sixteenths */
+#define CALLBACK_SEARCHRET 100
+#define REC_TYPE_CONTINUOS 16
+
+/* Control codes of XNS_DEV_PlayBackControl. */
+enum { PLAY = 1, PLAYSTOP, PLAYPAUSE, PLAYRESTART, PLAYFAST, PLAYSLOW, PLAYNORMAL, PLAYFRAME, SETPOS };
+
+typedef struct {
+    unsigned char sVersion[128];
+    unsigned char byAlarmInPortNum, byAlarmOutPortNum, byDvr, byNetCam, byChanNum, byEncoderNum, byIPChanNum;
+    unsigned char byRes1[24];
+} LPXNS_DEV_DEVICEINFO;
+
+typedef struct {
+    int dwYear, dwMonth, dwDay, dwHour, dwMinute, dwSecond;
+} LPXNS_DEV_TIME;
+
+typedef struct {
+    int lChannel;
+    int dwFileType;
+    LPXNS_DEV_TIME struStartTime;
+    LPXNS_DEV_TIME struStopTime;
+} LPXNS_DEV_FILECOND;
+
+typedef void (*CallBackMessage)(int type, unsigned int device, int channel, int error, intptr_t param1, int param2);
+typedef void (*CallBackDetect)(void);
+typedef void (*CallBackStream)(void *context, int device, int channel, int headerSize, unsigned char *data,
+                               int mediaType, int frameType, int frameTime, int dataSize, int timeStamp);
+
+enum { FREE, LOGIN, LIVE, PLAYBACK, DOWNLOAD };
+
+typedef struct {
+    int kind;
+    int owner; /* LOGIN: device index; others: login handle */
+    int channel;
+    time_t begin, end;
+    long pos_ms;
+    int speed, paused, sound;
+    CallBackStream data;
+    void *context;
+    FILE *file;
+    standin_stream stream;
+} handle_t;
+
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static char devices[MAX_DEVICES][64];
+static int device_count;
+static handle_t *handles[MAX_HANDLES]; /* handle value = index + 1 */
+static int inited;
+static CallBackMessage message;
+static __thread int last_error;
+
+#define ERR_NOT_INIT 1
+#define ERR_PARAM 2
+#define ERR_PASSWORD 3
+#define ERR_HANDLE 4
+#define ERR_CHANNEL 5
+#define ERR_FILE 6
+
+static const char *error_text[] = { "no error", "not initialised", "bad parameter", "wrong user or password",
+                                    "bad handle", "no such channel", "cannot write the file" };
+
+static int new_handle(int kind, int owner)
+{
+    int i;
+    for (i = 0; i < MAX_HANDLES; i++)
+        if (!handles[i]) {
+            handles[i] = calloc(1, sizeof(handle_t));
+            handles[i]->kind = kind;
+            handles[i]->owner = owner;
+            handles[i]->speed = SPEED_NORMAL;
+            handles[i]->stream.handle = i + 1;
+            return i + 1;
+        }
+    last_error = ERR_PARAM;
+    return 0;
+}
+
+/* The open handle of that kind, or NULL (caller holds the lock). */
+static handle_t *get(int handle, int kind)
+{
+    if (handle < 1 || handle > MAX_HANDLES || !handles[handle - 1] || handles[handle - 1]->kind != kind) {
+        last_error = ERR_HANDLE;
+        return NULL;
+    }
+    return handles[handle - 1];
+}
+
+/* Closes a handle; its thread is stopped outside the lock. */
+static int close_handle(int handle, int kind)
+{
+    handle_t *h;
+    pthread_mutex_lock(&lock);
+    h = get(handle, kind);
+    if (h)
+        handles[handle - 1] = NULL;
+    pthread_mutex_unlock(&lock);
+    if (!h)
+        return 0;
+    standin_stream_stop(&h->stream);
+    if (h->file)
+        fclose(h->file);
+    free(h);
+    return 1;
+}
+
+static time_t to_time(LPXNS_DEV_TIME t)
+{
+    return standin_mktime(t.dwYear, t.dwMonth, t.dwDay, t.dwHour, t.dwMinute, t.dwSecond);
+}
+
+static LPXNS_DEV_TIME from_time(time_t value)
+{
+    struct tm t = standin_tm(value);
+    LPXNS_DEV_TIME r = { t.tm_year + 1900, t.tm_mon + 1, t.tm_mday, t.tm_hour, t.tm_min, t.tm_sec };
+    return r;
+}
+
+/* A login handle's channel, checked (caller holds the lock). */
+static int channel_ok(int login, int channel)
+{
+    if (!get(login, LOGIN))
+        return 0;
+    if (channel < 0 || channel >= DEVICE_CHANNELS) {
+        last_error = ERR_CHANNEL;
+        return 0;
+    }
+    return 1;
+}
+
+EXPORT int XNS_DEV_Init(void)
+{
+    inited = 1;
+    return 1;
+}
+
+EXPORT int XNS_DEV_Cleanup(void)
+{
+    if (!inited) {
+        last_error = ERR_NOT_INIT;
+        return 0;
+    }
+    inited = 0;
+    return 1;
+}
+
+EXPORT int XNS_DEV_GetLastError(void)
+{
+    return last_error;
+}
+
+/* The caller's marshaller frees the returned text, so it is a fresh copy. */
+EXPORT char *XNS_DEV_ErrorString(int error)
+{
+    return strdup(error >= 0 && error <= ERR_FILE ? error_text[error] : "unknown error");
+}
+
+EXPORT int XNS_DEV_SetMessCallBack(CallBackMessage cbMessage, CallBackDetect cbDetect)
+{
+    message = cbMessage;
+    return 1;
+}
+
+EXPORT int XNS_DEV_Login(const char *ip, unsigned short port, const char *user, const char *password, const char *model,
+                         void *context, LPXNS_DEV_DEVICEINFO *info, int block, unsigned short httpPort)
+{
+    int i, handle = 0;
+    last_error = !inited ? ERR_NOT_INIT : !standin_valid_ip(ip) ? ERR_PARAM : !standin_account_ok(user, password) ? ERR_PASSWORD : 0;
+    if (last_error)
+        return 0;
+    pthread_mutex_lock(&lock);
+    for (i = 0; i < device_count && strcmp(devices[i], ip) != 0; i++)
+        ;
+    if (i == device_count && device_count < MAX_DEVICES)
+        standin_copy(devices[device_count++], sizeof devices[0], ip);
+    if (i < device_count)
+        handle = new_handle(LOGIN, i);
+    else
+        last_error = ERR_PARAM;
+    pthread_mutex_unlock(&lock);
+    if (handle && info) {
+        memset(info, 0, sizeof *info);
+        snprintf((char *)info->sVersion, sizeof info->sVersion, "stand-in 1.0");
+        info->byChanNum = info->byEncoderNum = DEVICE_CHANNELS;
+        info->byDvr = 1;
+    }
+    return handle;
+}
+
+EXPORT int XNS_DEV_Logout(int login)
+{
+    return close_handle(login, LOGIN);
+}
+
+EXPORT int XNS_DEV_StartRealPlay(int login, int channel, void *hwnd)
+{
+    int handle = 0;
+    pthread_mutex_lock(&lock);
+    if (channel_ok(login, channel) && (handle = new_handle(LIVE, login)))
+        handles[handle - 1]->channel = channel;
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+EXPORT int XNS_DEV_StopRealPlay(int handle)
+{
+    return close_handle(handle, LIVE);
+}
+
+EXPORT int XNS_DEV_SaveSnapshot(int handle, const char *path, int format)
+{
+    int ok;
+    pthread_mutex_lock(&lock);
+    ok = get(handle, LIVE) != NULL;
+    pthread_mutex_unlock(&lock);
+    if (ok && !(ok = standin_write_file(path, "Samsung snapshot")))
+        last_error = ERR_FILE;
+    return ok;
+}
+
+static int set_sound(int handle, int on)
+{
+    handle_t *h;
+    pthread_mutex_lock(&lock);
+    h = get(handle, LIVE);
+    if (h)
+        h->sound = on;
+    pthread_mutex_unlock(&lock);
+    return h != NULL;
+}
+
+EXPORT int XNS_DEV_OpenSound(int handle)
+{
+    return set_sound(handle, 1);
+}
+
+EXPORT int XNS_DEV_CloseSound(int handle)
+{
+    return set_sound(handle, 0);
+}
+
+/* The recordings of the window, each reported to the message callback before this returns. */
+EXPORT int XNS_DEV_SearchFileByDay(int login, LPXNS_DEV_FILECOND *cond)
+{
+    time_t starts[MAX_FOUND], ends[MAX_FOUND];
+    CallBackMessage cb;
+    int i, n, ok;
+    if (!cond) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    pthread_mutex_lock(&lock);
+    ok = channel_ok(login, cond->lChannel);
+    cb = message;
+    pthread_mutex_unlock(&lock);
+    if (!ok)
+        return 0;
+    n = standin_recordings(to_time(cond->struStartTime), to_time(cond->struStopTime), starts, ends, MAX_FOUND);
+    for (i = 0; cb && i < n; i++) {
+        LPXNS_DEV_FILECOND file = { cond->lChannel, REC_TYPE_CONTINUOS, from_time(starts[i]), from_time(ends[i]) };
+        cb(CALLBACK_SEARCHRET, (unsigned int)login, cond->lChannel, 0, (intptr_t)&file, 0);
+    }
+    if (cb)
+        cb(CALLBACK_SEARCHRET, (unsigned int)login, cond->lChannel, 0, -1, 0);
+    return 1;
+}
+
+/* A playing stream: moves the position on and hands each frame to the data callback. */
+static void play_frame(standin_stream *s, unsigned char *frame, int len, int index)
+{
+    handle_t *h;
+    CallBackStream data = NULL;
+    void *context = NULL;
+    int device = 0, channel = 0;
+    long pos = 0;
+    pthread_mutex_lock(&lock);
+    h = handles[s->handle - 1];
+    if (h && &h->stream == s && !h->paused) {
+        h->pos_ms += 1000L / STANDIN_FPS * h->speed / SPEED_NORMAL;
+        if (h->pos_ms > (long)(h->end - h->begin) * 1000)
+            h->pos_ms = (long)(h->end - h->begin) * 1000;
+        data = h->data;
+        context = h->context;
+        device = h->owner;
+        channel = h->channel;
+        pos = h->pos_ms;
+    }
+    pthread_mutex_unlock(&lock);
+    if (data)
+        data(context, device, channel, 0, frame, 1, index % STANDIN_GOP == 0, 1000 / STANDIN_FPS, len, (int)pos);
+}
+
+EXPORT int XNS_DEV_PlayBackRemoteFile(int login, int channel, LPXNS_DEV_TIME start, LPXNS_DEV_TIME stop, void *hwnd)
+{
+    int handle = 0;
+    handle_t *h;
+    if (to_time(stop) <= to_time(start)) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    pthread_mutex_lock(&lock);
+    if (channel_ok(login, channel) && (handle = new_handle(PLAYBACK, login))) {
+        h = handles[handle - 1];
+        h->channel = channel;
+        h->begin = to_time(start);
+        h->end = to_time(stop);
+        h->stream.emit = play_frame;
+        standin_stream_start(&h->stream);
+    }
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+EXPORT int XNS_DEV_SetPlaybackDataCallBack(int handle, CallBackStream cb, void *user, LPXNS_DEV_TIME start, LPXNS_DEV_TIME stop)
+{
+    handle_t *h;
+    pthread_mutex_lock(&lock);
+    h = get(handle, PLAYBACK);
+    if (h) {
+        h->data = cb;
+        h->context = user;
+    }
+    pthread_mutex_unlock(&lock);
+    return h != NULL;
+}
+
+/* param: a position in percent for SETPOS; the other codes take none. PLAYPAUSE toggles. */
+EXPORT int XNS_DEV_PlayBackControl(int handle, int code, double param)
+{
+    handle_t *h;
+    int ok = 1;
+    pthread_mutex_lock(&lock);
+    h = get(handle, PLAYBACK);
+    if (!h) {
+        ok = 0;
+    } else {
+        long length = (long)(h->end - h->begin) * 1000;
+        switch (code) {
+        case PLAY: h->paused = 0; h->speed = SPEED_NORMAL; break;
+        case PLAYSTOP: h->paused = 1; h->pos_ms = 0; break;
+        case PLAYPAUSE: h->paused = !h->paused; break;
+        case PLAYRESTART: h->paused = 0; h->pos_ms = 0; break;
+        case PLAYFAST: if (h->speed < SPEED_NORMAL * 16) h->speed *= 2; break;
+        case PLAYSLOW: if (h->speed > 1) h->speed /= 2; break;
+        case PLAYNORMAL: h->speed = SPEED_NORMAL; break;
+        case PLAYFRAME:
+            h->paused = 1;
+            if (h->pos_ms + 1000 / STANDIN_FPS <= length)
+                h->pos_ms += 1000 / STANDIN_FPS;
+            break;
+        case SETPOS:
+            if (param < 0 || param > 100)
+                ok = 0;
+            else
+                h->pos_ms = (long)(param * length / 100);
+            break;
+        default: ok = 0;
+        }
+        if (!ok)
+            last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+EXPORT int XNS_DEV_PlayBackRemoteStop(int handle)
+{
+    return close_handle(handle, PLAYBACK);
+}
+
+/* A downloading stream: writes each frame to the file until DOWNLOAD_FRAMES are out. */
+static void download_frame(standin_stream *s, unsigned char *frame, int len, int index)
+{
+    handle_t *h;
+    pthread_mutex_lock(&lock);
+    h = handles[s->handle - 1];
+    if (h && &h->stream == s) {
+        fwrite(frame, 1, len, h->file);
+        fflush(h->file);
+    }
+    pthread_mutex_unlock(&lock);
+}
+
+EXPORT int XNS_DEV_GetFileByTime(int login, int channel, LPXNS_DEV_TIME start, LPXNS_DEV_TIME stop, const char *path, int type)
+{
+    int handle = 0;
+    handle_t *h;
+    FILE *f;
+    if (!path || !*path || to_time(stop) <= to_time(start)) {
+        last_error = ERR_PARAM;
+        return 0;
+    }
+    pthread_mutex_lock(&lock);
+    if (channel_ok(login, channel)) {
+        if (!(f = fopen(path, "wb"))) {
+            last_error = ERR_FILE;
+        } else if (!(handle = new_handle(DOWNLOAD, login))) {
+            fclose(f);
+        } else {
+            h = handles[handle - 1];
+            h->file = f;
+            h->stream.limit = DOWNLOAD_FRAMES;
+            h->stream.emit = download_frame;
+            standin_stream_start(&h->stream);
+        }
+    }
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+EXPORT int XNS_DEV_StopGetFile(int handle)
+{
+    return close_handle(handle, DOWNLOAD);
+}
