@@ -5,8 +5,8 @@ using PlayerSDKLib.SDKWrapper;
 namespace PlayerSDKLib.Player
 {
     /// <summary>
-    /// This vendor supports only login, live preview, snapshot and sound; everything else comes
-    /// from RealPlayerBase.
+    /// This vendor supports only login, live preview, snapshot and sound; everything else reports
+    /// that it is not supported.
     /// </summary>
     public class HengShiPlayer : RealPlayerBase
     {
