@@ -45,6 +45,11 @@ namespace PlayerDemo
             {
                 Thread.Sleep(1000);
                 Step("Stop", () => player.Stop());
+                if (brand == PlayerBrand.DaHuaDss)
+                {
+                    // DaHuaDSSPlayer.Stop also logs out.
+                    Step("Login again", () => player.Login(args[1], port, args[3], args[4]));
+                }
             }
 
             ICollection<string> records = null;
