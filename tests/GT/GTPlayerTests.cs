@@ -91,5 +91,56 @@ namespace MelsaVia.Tests.GT
             Assert.Equal(25 * 512, new FileInfo(file).Length);
             Assert.False(player.StopDownload());
         }
+
+        [Fact]
+        public void LocalFilePlayback()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory("gt").FullName, "local.dav");
+            File.WriteAllBytes(file, new byte[3 * 25 * 512]);
+            File.SetLastWriteTime(file, Day.AddHours(8));
+            var player = LoggedIn("127.0.16.5");
+            Assert.True(player.PlayBackByLocalFile(file, IntPtr.Zero));
+            Assert.True(player.PausePlayBack(true));
+            Assert.Equal(3, player.GetPlayFileTotalTime());
+            Assert.True(player.SeekPlayBack(2, 0));
+            Assert.Equal(Day.AddHours(8).AddSeconds(2), player.GetPlayBackOsdTime());
+            Assert.Equal(66, player.GetPlayFilePos());
+            Assert.False(player.SetPlayFilePos(10));
+            Assert.True(player.StopPlayBack());
+            Assert.False(player.PlayBackByLocalFile(file + ".missing", IntPtr.Zero));
+        }
+
+        [Fact]
+        public void PtzAndPreset()
+        {
+            var player = LoggedIn("127.0.16.6");
+            Assert.True(player.PTZControl(1, PTZCommand.LeftUp, 4, false));
+            Assert.True(player.PTZControl(1, PTZCommand.LeftUp, 4, true));
+            Assert.False(player.PTZControl(1, PTZCommand.ZoomIn, 0, false));
+            Assert.False(player.PTZPreset(1, PresetCommand.GotoPreset, 3));
+            Assert.True(player.PTZPreset(1, PresetCommand.SetPreset, 3));
+            Assert.True(player.PTZPreset(1, PresetCommand.GotoPreset, 3));
+            Assert.False(player.PTZPreset(2, PresetCommand.GotoPreset, 3));
+        }
+
+        /// <summary>
+        /// The device prints its channel name and clock on a picture, so a snapshot shows both.
+        /// </summary>
+        [Fact]
+        public void DeviceTimeChannelNameAndVideoEffect()
+        {
+            var player = LoggedIn("127.0.16.7");
+            Assert.True(player.SetDvrTime(new DateTime(2031, 5, 6, 7, 8, 0)));
+            Assert.True(player.SetChannelName(1, "Gate"));
+            Assert.True(player.Play(1, IntPtr.Zero, true));
+            var file = Path.Combine(Directory.CreateTempSubdirectory("gt").FullName, "osd.bmp");
+            Assert.True(player.CaptureImage(file));
+            Assert.StartsWith("stand-in GT snapshot 127.0.16.7 channel 1 Gate 2031-05-06 07:08:0", File.ReadAllText(file));
+
+            Assert.True(player.SetVideoEffect(1, 10, 20, 30, 40));
+            Assert.True(player.GetVideoEffect(1, out int bright, out int contrast, out int saturation, out int hue));
+            Assert.Equal((10, 20, 30, 40), (bright, contrast, saturation, hue));
+            Assert.False(player.SetVideoEffect(1, 300, 20, 30, 40));
+        }
     }
 }

@@ -366,47 +366,134 @@ namespace PlayerSDKLib.Player
 			return DateTime.MinValue;
 		}
 
-		// The GT SDK has no local file player, PTZ, sound mode, device time, channel name or video
-		// colour calls, so these report that the job is not supported.
+		/// <summary>
+		/// 回放本地文件; the playback handle is FileHandle, as for a recorder file. A local file has no
+		/// search key, so SetPlayFilePos refuses it; SeekPlayBack moves it by seconds.
+		/// </summary>
 		public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
 		{
-			return false;
+			FileHandle = SDK_PlayBackByLocalFile(filePath, hWnd);
+			currentFileKey = "";
+			if (FileHandle == 0)
+			{
+				LastErrorCode = SDK_GetLastError();
+				return false;
+			}
+			return true;
 		}
 
+		/// <summary>
+		/// 云台控制
+		/// </summary>
 		public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
 		{
-			return false;
+			bool ret = SDK_PTZControl(LoginHandle, channel, ConvertPTZCommand(command), speed, isStop);
+			if (!ret)
+			{
+				LastErrorCode = SDK_GetLastError();
+			}
+			return ret;
 		}
 
+		/// <summary>
+		/// 预置点控制
+		/// </summary>
 		public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
 		{
-			return false;
+			var command = preset == PresetCommand.SetPreset ? RV_PTZ_ControlType.RV_PTZ_SETPRESET : RV_PTZ_ControlType.RV_PTZ_GOTOPRESET;
+			bool ret = SDK_PTZControl(LoginHandle, channel, command, presetIndex, false);
+			if (!ret)
+			{
+				LastErrorCode = SDK_GetLastError();
+			}
+			return ret;
 		}
 
+		/// <summary>
+		/// Maps the shared PTZCommand onto the GT command codes.
+		/// </summary>
+		private RV_PTZ_ControlType ConvertPTZCommand(PTZCommand command)
+		{
+			switch (command)
+			{
+				case PTZCommand.Left: return RV_PTZ_ControlType.RV_PTZ_LEFT;
+				case PTZCommand.LeftUp: return RV_PTZ_ControlType.RV_PTZ_LEFTUP;
+				case PTZCommand.Up: return RV_PTZ_ControlType.RV_PTZ_UP;
+				case PTZCommand.RightUp: return RV_PTZ_ControlType.RV_PTZ_RIGHTUP;
+				case PTZCommand.Right: return RV_PTZ_ControlType.RV_PTZ_RIGHT;
+				case PTZCommand.RightDown: return RV_PTZ_ControlType.RV_PTZ_RIGHTDOWN;
+				case PTZCommand.Down: return RV_PTZ_ControlType.RV_PTZ_DOWN;
+				case PTZCommand.LeftDown: return RV_PTZ_ControlType.RV_PTZ_LEFTDOWN;
+				case PTZCommand.ZoomIn: return RV_PTZ_ControlType.RV_PTZ_ZOOMIN;
+				case PTZCommand.ZoomOut: return RV_PTZ_ControlType.RV_PTZ_ZOOMOUT;
+				case PTZCommand.IrisOpen: return RV_PTZ_ControlType.RV_PTZ_IRISOPEN;
+				case PTZCommand.IrisClose: return RV_PTZ_ControlType.RV_PTZ_IRISCLOSE;
+				case PTZCommand.FocusFar: return RV_PTZ_ControlType.RV_PTZ_FOCUSFAR;
+				case PTZCommand.FocusNear: return RV_PTZ_ControlType.RV_PTZ_FOCUSNEAR;
+				default: return (RV_PTZ_ControlType)(-1);
+			}
+		}
+
+		/// <summary>
+		/// The SDK opens sound for no stream here (OpenSound reports false); the mode is only kept.
+		/// </summary>
 		public override bool SetAudioMode(SoundMode mode)
 		{
-			return false;
+			AudioSoundMode = mode;
+			return true;
 		}
 
+		/// <summary>
+		/// 设置系统时间
+		/// </summary>
 		public override bool SetDvrTime(DateTime time)
 		{
-			return false;
+			RVNET_TIME devTime = ConvertToStruct(time);
+			bool ret = SDK_SetupDeviceTime(LoginHandle, ref devTime);
+			if (!ret)
+			{
+				LastErrorCode = SDK_GetLastError();
+			}
+			return ret;
 		}
 
+		/// <summary>
+		/// 设置通道名称
+		/// </summary>
 		public override bool SetChannelName(int channel, string channelName)
 		{
-			return false;
+			bool ret = SDK_SetupChannelName(LoginHandle, channel, channelName);
+			if (!ret)
+			{
+				LastErrorCode = SDK_GetLastError();
+			}
+			return ret;
 		}
 
+		/// <summary>
+		/// 设置视频参数
+		/// </summary>
 		public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
 		{
-			return false;
+			bool ret = SDK_SetVideoEffect(LoginHandle, channel, bright, contrast, saturation, hue);
+			if (!ret)
+			{
+				LastErrorCode = SDK_GetLastError();
+			}
+			return ret;
 		}
 
+		/// <summary>
+		/// 获取视频参数
+		/// </summary>
 		public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
 		{
-			bright = contrast = saturation = hue = 0;
-			return false;
+			bool ret = SDK_GetVideoEffect(LoginHandle, channel, out bright, out contrast, out saturation, out hue);
+			if (!ret)
+			{
+				LastErrorCode = SDK_GetLastError();
+			}
+			return ret;
 		}
 	}
 }

@@ -79,6 +79,27 @@ namespace PlayerSDKLib.SDKWrapper
         RV_RType_Multiplay_6 = 11,      // 6画面预览
         RV_RType_Multiplay_12 = 12,	    // 12画面预览
     }
+
+    // PTZ command codes of SDK_PTZControl
+    public enum RV_PTZ_ControlType
+    {
+        RV_PTZ_UP = 0,
+        RV_PTZ_DOWN = 1,
+        RV_PTZ_LEFT = 2,
+        RV_PTZ_RIGHT = 3,
+        RV_PTZ_ZOOMIN = 4,
+        RV_PTZ_ZOOMOUT = 5,
+        RV_PTZ_FOCUSNEAR = 6,
+        RV_PTZ_FOCUSFAR = 7,
+        RV_PTZ_IRISOPEN = 8,
+        RV_PTZ_IRISCLOSE = 9,
+        RV_PTZ_GOTOPRESET = 10,     // dwParam: preset number
+        RV_PTZ_SETPRESET = 11,      // dwParam: preset number
+        RV_PTZ_LEFTUP = 32,
+        RV_PTZ_RIGHTUP = 33,
+        RV_PTZ_LEFTDOWN = 34,
+        RV_PTZ_RIGHTDOWN = 35,
+    }
    
 
     public const int RV_SERIALNO_LEN = 48;
@@ -252,6 +273,35 @@ namespace PlayerSDKLib.SDKWrapper
     [DllImport(GTSDKDLL)]
     public static extern bool SDK_CapturePicture(int hPlayHandle,
                                string pchPicFileName);
+
+    /// <summary>
+    /// Plays a recording file on this machine. The handle takes the same playback calls as one
+    /// from SDK_PlayBackByRecordFile.
+    /// </summary>
+    [DllImport(GTSDKDLL)]
+    public static extern int SDK_PlayBackByLocalFile(string pchFileName, IntPtr hWnd);
+
+    /// <summary>
+    /// A move, zoom, focus or iris command runs with the speed in dwParam until it is sent again
+    /// with dwStop; the preset commands take the preset number in dwParam.
+    /// </summary>
+    [DllImport(GTSDKDLL)]
+    public static extern bool SDK_PTZControl(int lLoginID, int nChannelID, RV_PTZ_ControlType dwPTZCommand,
+                int dwParam, bool dwStop);
+
+    [DllImport(GTSDKDLL)]
+    public static extern bool SDK_SetupDeviceTime(int lLoginID, ref RVNET_TIME pDeviceTime);
+
+    [DllImport(GTSDKDLL)]
+    public static extern bool SDK_SetupChannelName(int lLoginID, int nChannelID, string pchName);
+
+    [DllImport(GTSDKDLL)]
+    public static extern bool SDK_SetVideoEffect(int lLoginID, int nChannelID, int nBrightness, int nContrast,
+                int nSaturation, int nHue);
+
+    [DllImport(GTSDKDLL)]
+    public static extern bool SDK_GetVideoEffect(int lLoginID, int nChannelID, out int nBrightness, out int nContrast,
+                out int nSaturation, out int nHue);
 
 
     // convert the custom date time to the SDK native date time

@@ -3,7 +3,10 @@
  * PlayerSDKLib.SDKWrapper.GTSDK that GTPlayer calls). The recorder is not here: each device address
  * is a recorder with DEVICE_CHANNELS channels that accepts the stand-ins' account. A search finds one
  * recording per hour of the asked window; a playback keeps its position, speed and pause state and
- * moves on while it plays; a download writes a bounded number of frames to the file it is given.
+ * moves on while it plays; a local file plays by reading it, one second per BYTES_PER_SECOND bytes,
+ * from its modification time on; a download writes a bounded number of frames to the file it is
+ * given. PTZ presets, the device clock, channel names and video effects (0 to 255) are kept per
+ * device, and a snapshot shows the channel name and the device time.
  * Failures follow the vendor's convention: login returns 0 (error in its out parameter), live view
  * -1, playback, download and search 0; SDK_GetLastError tells why.
  */
@@ -16,6 +19,8 @@
 #define BYTES_PER_SECOND (STANDIN_FRAME_LEN * STANDIN_FPS)
 #define DOWNLOAD_FRAMES 25
 #define SPEED_NORMAL 16 /* speed in sixteenths */
+#define PRESETS 256
+#define NAME_LEN 64
 
 typedef struct {
     unsigned char sSerialNumber[48];
@@ -49,17 +54,26 @@ typedef int (*PFDataCallBack)(int handle, int type, unsigned char *buffer, int s
 
 enum { FREE, LOGIN, LIVE, PLAYBACK, DOWNLOAD, FIND };
 
+/* One recorder: its settings per channel and its clock (an offset from this machine's). */
+typedef struct {
+    char ip[64];
+    long clock_offset;
+    char name[DEVICE_CHANNELS][NAME_LEN];
+    int effect[DEVICE_CHANNELS][4];
+    unsigned char preset[DEVICE_CHANNELS][PRESETS];
+} device_t;
+
 typedef struct {
     int kind;
     int owner; /* LOGIN: device index; others: login handle */
-    int channel;
+    int device, channel; /* LIVE */
     time_t begin, end;
     long pos_ms;
     int speed;
     int paused;
     int count, next; /* FIND */
     RVNET_RECORDFILE_INFO found[MAX_FOUND];
-    FILE *file; /* DOWNLOAD */
+    FILE *file; /* DOWNLOAD, or a local file played */
     PFDataCallBack data;
     PFDownloadPosCallBack progress;
     int user;
@@ -67,7 +81,7 @@ typedef struct {
 } handle_t;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static char devices[MAX_DEVICES][64];
+static device_t devices[MAX_DEVICES];
 static int device_count;
 static handle_t *handles[MAX_HANDLES]; /* handle value = index + 1 */
 static int inited;
@@ -148,6 +162,12 @@ static int channel_ok(int login, int channel)
     return 1;
 }
 
+/* The recorder of a login handle whose channel is checked, or NULL (caller holds the lock). */
+static device_t *channel_device(int login, int channel)
+{
+    return channel_ok(login, channel) ? &devices[handles[login - 1]->owner] : NULL;
+}
+
 EXPORT int SDK_Init(PFDisConnect cb, int user)
 {
     inited = 1;
@@ -171,10 +191,10 @@ EXPORT int SDK_Login(const char *ip, int port, const char *user, const char *pas
     last_error = !inited ? ERR_NOT_INIT : !standin_valid_ip(ip) ? ERR_PARAM : !standin_account_ok(user, password) ? ERR_PASSWORD : 0;
     if (!last_error) {
         pthread_mutex_lock(&lock);
-        for (i = 0; i < device_count && strcmp(devices[i], ip) != 0; i++)
+        for (i = 0; i < device_count && strcmp(devices[i].ip, ip) != 0; i++)
             ;
         if (i == device_count && device_count < MAX_DEVICES)
-            standin_copy(devices[device_count++], sizeof devices[0], ip);
+            standin_copy(devices[device_count++].ip, sizeof devices[0].ip, ip);
         if (i < device_count)
             handle = new_handle(LOGIN, i);
         else
@@ -201,8 +221,10 @@ EXPORT int SDK_RealPlay(int login, int channel, void *hwnd, int type, int net)
 {
     int handle = 0;
     pthread_mutex_lock(&lock);
-    if (channel_ok(login, channel) && (handle = new_handle(LIVE, login)))
+    if (channel_ok(login, channel) && (handle = new_handle(LIVE, login))) {
+        handles[handle - 1]->device = handles[login - 1]->owner;
         handles[handle - 1]->channel = channel;
+    }
     pthread_mutex_unlock(&lock);
     return handle ? handle : -1;
 }
@@ -212,15 +234,27 @@ EXPORT int SDK_StopRealPlay(int handle)
     return close_handle(handle, LIVE);
 }
 
+/* The picture shows the device, the channel, its name and the device time. */
 EXPORT int SDK_CapturePicture(int handle, const char *path)
 {
-    int ok;
+    handle_t *h;
+    char what[256];
     pthread_mutex_lock(&lock);
-    ok = get(handle, LIVE) != NULL;
+    h = get(handle, LIVE);
+    if (h) {
+        device_t *d = &devices[h->device];
+        struct tm t = standin_tm(standin_now() + d->clock_offset);
+        snprintf(what, sizeof what, "GT snapshot %s channel %d %s %04d-%02d-%02d %02d:%02d:%02d", d->ip, h->channel,
+                 d->name[h->channel], t.tm_year + 1900, t.tm_mon + 1, t.tm_mday, t.tm_hour, t.tm_min, t.tm_sec);
+    }
     pthread_mutex_unlock(&lock);
-    if (ok && !(ok = standin_write_file(path, "GT snapshot")))
+    if (!h)
+        return 0;
+    if (!standin_write_file(path, what)) {
         last_error = ERR_FILE;
-    return ok;
+        return 0;
+    }
+    return 1;
 }
 
 EXPORT int SDK_FindFile(int login, int channel, int type, const char *card, RVNET_TIME *begin, RVNET_TIME *end,
@@ -281,6 +315,8 @@ static void play_frame(standin_stream *s, unsigned char *frame, int len, int ind
     pthread_mutex_lock(&lock);
     h = handles[s->handle - 1];
     if (h && &h->stream == s && !h->paused) {
+        if (h->file && fseek(h->file, h->pos_ms / (1000 / STANDIN_FPS) * len, SEEK_SET) == 0)
+            fread(frame, 1, (size_t)len, h->file);
         h->pos_ms += 1000L / STANDIN_FPS * h->speed / SPEED_NORMAL;
         if (h->pos_ms > (long)(h->end - h->begin) * 1000)
             h->pos_ms = (long)(h->end - h->begin) * 1000;
@@ -333,6 +369,35 @@ EXPORT int SDK_PlayBackByTime(int login, int channel, RVNET_TIME *begin, RVNET_T
         return 0;
     }
     return start_playback(login, channel, to_time(begin), to_time(end), data, dataUser);
+}
+
+/* A local file lasts one second per BYTES_PER_SECOND bytes begun and starts at its modification time. */
+EXPORT int SDK_PlayBackByLocalFile(const char *path, void *hwnd)
+{
+    long size = standin_file_size(path);
+    int handle = 0;
+    handle_t *h;
+    struct stat st;
+    struct tm local;
+    FILE *f = size > 0 && stat(path, &st) == 0 ? fopen(path, "rb") : NULL;
+    if (!f) {
+        last_error = ERR_FILE;
+        return 0;
+    }
+    localtime_r(&st.st_mtime, &local);
+    pthread_mutex_lock(&lock);
+    if ((handle = new_handle(PLAYBACK, 0))) {
+        h = handles[handle - 1];
+        h->begin = standin_mktime(local.tm_year + 1900, local.tm_mon + 1, local.tm_mday, local.tm_hour, local.tm_min, local.tm_sec);
+        h->end = h->begin + (size + BYTES_PER_SECOND - 1) / BYTES_PER_SECOND;
+        h->file = f;
+        h->stream.emit = play_frame;
+        standin_stream_start(&h->stream);
+    }
+    pthread_mutex_unlock(&lock);
+    if (!handle)
+        fclose(f);
+    return handle;
 }
 
 EXPORT int SDK_StopPlayBack(int handle)
@@ -475,4 +540,98 @@ EXPORT int SDK_DownloadByRecordFile(int login, RVNET_RECORDFILE_INFO *file, cons
 EXPORT int SDK_StopDownload(int handle)
 {
     return close_handle(handle, DOWNLOAD);
+}
+
+/*
+ * Commands 0-9 (move, zoom, focus, iris) and 32-35 (diagonal moves) start with a speed of 1 to 8 in
+ * param, or stop; 11 sets the preset param (1 to 255), 10 goes to it once it is set.
+ */
+EXPORT int SDK_PTZControl(int login, int channel, int command, int param, int stop)
+{
+    device_t *d;
+    int ok = 0;
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    if (d) {
+        if ((command >= 0 && command <= 9) || (command >= 32 && command <= 35))
+            ok = stop || (param >= 1 && param <= 8);
+        else if ((command == 10 || command == 11) && param >= 1 && param < PRESETS) {
+            ok = command == 11 || d->preset[channel][param];
+            if (command == 11)
+                d->preset[channel][param] = 1;
+        }
+        if (!ok)
+            last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* Sets the device clock, which then runs on from the time set. */
+EXPORT int SDK_SetupDeviceTime(int login, RVNET_TIME *t)
+{
+    handle_t *h;
+    int ok = 0;
+    pthread_mutex_lock(&lock);
+    h = get(login, LOGIN);
+    if (h && t && t->dwYear >= 1970 && t->dwMonth >= 1 && t->dwMonth <= 12 && t->dwDay >= 1 && t->dwDay <= 31 &&
+        t->dwHour >= 0 && t->dwHour < 24 && t->dwMinute >= 0 && t->dwMinute < 60 && t->dwSecond >= 0 && t->dwSecond < 60) {
+        devices[h->owner].clock_offset = (long)(to_time(t) - standin_now());
+        ok = 1;
+    } else if (h) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+EXPORT int SDK_SetupChannelName(int login, int channel, const char *name)
+{
+    device_t *d;
+    int ok = 0;
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    if (d && name && *name && strlen(name) < NAME_LEN) {
+        standin_copy(d->name[channel], NAME_LEN, name);
+        ok = 1;
+    } else if (d) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* Brightness, contrast, saturation and hue, each 0 to 255. */
+EXPORT int SDK_SetVideoEffect(int login, int channel, int bright, int contrast, int saturation, int hue)
+{
+    device_t *d;
+    int i, ok = 0, value[4] = { bright, contrast, saturation, hue };
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    for (i = 0; d && i < 4 && value[i] >= 0 && value[i] <= 255; i++)
+        ;
+    if (d && i == 4) {
+        memcpy(d->effect[channel], value, sizeof value);
+        ok = 1;
+    } else if (d) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+EXPORT int SDK_GetVideoEffect(int login, int channel, int *bright, int *contrast, int *saturation, int *hue)
+{
+    device_t *d;
+    int value[4] = { 0, 0, 0, 0 };
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    if (d)
+        memcpy(value, d->effect[channel], sizeof value);
+    pthread_mutex_unlock(&lock);
+    *bright = value[0];
+    *contrast = value[1];
+    *saturation = value[2];
+    *hue = value[3];
+    return d != NULL;
 }
