@@ -60,12 +60,22 @@ namespace MelsaVia.Tests.Samsung
             Assert.True(player.FastPlayBack());
             Assert.True(player.SlowPlayBack());
             Assert.True(player.NormalPlayBack());
+            Assert.True(player.PausePlayBack(true));
             Assert.True(player.SetPlayFilePos(50));
             Assert.False(player.SetPlayFilePos(150));
+            Assert.Equal(Day.AddHours(11.5), player.GetPlayBackOsdTime());
+            Assert.Equal(1800, player.GetPlayFileCurrentTime());
+            Assert.Equal(3600, player.GetPlayFileTotalTime());
+            Assert.Equal(50, player.GetPlayFilePos());
+            Assert.True(player.SeekPlayBack(600, 0));
+            Assert.Equal(Day.AddHours(11).AddMinutes(10), player.GetPlayBackOsdTime());
             Assert.True(player.StopPlayBack());
             Assert.False(player.FastPlayBack());
+            Assert.Equal(DateTime.MinValue, player.GetPlayBackOsdTime());
+            Assert.Equal(0, player.GetPlayFileTotalTime());
 
             Assert.True(player.PlayBackByTime(0, Day.AddHours(10.25), Day.AddHours(10.75), IntPtr.Zero));
+            Assert.Equal(1800, player.GetPlayFileTotalTime());
             Assert.True(player.StopPlayBack());
             Assert.False(player.PlayBackByTime(0, Day.AddHours(11), Day.AddHours(10), IntPtr.Zero));
         }
@@ -83,6 +93,57 @@ namespace MelsaVia.Tests.Samsung
             }
             Assert.True(player.StopDownload());
             Assert.Equal(25 * 512, new FileInfo(file).Length);
+        }
+
+        [Fact]
+        public void LocalFilePlayback()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory("ss").FullName, "local.sec");
+            File.WriteAllBytes(file, new byte[3 * 25 * 512]);
+            File.SetLastWriteTime(file, Day.AddHours(8));
+            var player = new SamsungPlayer();
+            Assert.True(player.PlayBackByLocalFile(file, IntPtr.Zero));
+            Assert.True(player.PausePlayBack(true));
+            Assert.Equal(3, player.GetPlayFileTotalTime());
+            Assert.True(player.SeekPlayBack(2, 0));
+            Assert.Equal(Day.AddHours(8).AddSeconds(2), player.GetPlayBackOsdTime());
+            Assert.Equal(2, player.GetPlayFileCurrentTime());
+            Assert.Equal(66, player.GetPlayFilePos());
+            Assert.True(player.StopPlayBack());
+            Assert.False(player.PlayBackByLocalFile(file + ".missing", IntPtr.Zero));
+        }
+
+        [Fact]
+        public void PtzAndPreset()
+        {
+            var player = LoggedIn("127.0.17.6");
+            Assert.True(player.PTZControl(1, PTZCommand.RightDown, 4, false));
+            Assert.True(player.PTZControl(1, PTZCommand.RightDown, 4, true));
+            Assert.False(player.PTZControl(1, PTZCommand.FocusFar, 0, false));
+            Assert.False(player.PTZPreset(1, PresetCommand.GotoPreset, 5));
+            Assert.True(player.PTZPreset(1, PresetCommand.SetPreset, 5));
+            Assert.True(player.PTZPreset(1, PresetCommand.GotoPreset, 5));
+            Assert.False(player.PTZPreset(2, PresetCommand.GotoPreset, 5));
+        }
+
+        /// <summary>
+        /// The device prints its channel name and clock on a picture, so a snapshot shows both.
+        /// </summary>
+        [Fact]
+        public void DeviceTimeChannelNameAndVideoEffect()
+        {
+            var player = LoggedIn("127.0.17.7");
+            Assert.True(player.SetDvrTime(new DateTime(2031, 5, 6, 7, 8, 0)));
+            Assert.True(player.SetChannelName(2, "Yard"));
+            Assert.True(player.Play(2, IntPtr.Zero, true));
+            var file = Path.Combine(Directory.CreateTempSubdirectory("ss").FullName, "osd.bmp");
+            Assert.True(player.CaptureImage(file));
+            Assert.StartsWith("stand-in Samsung snapshot 127.0.17.7 channel 2 Yard 2031-05-06 07:08:0", File.ReadAllText(file));
+
+            Assert.True(player.SetVideoEffect(2, 10, 20, 30, 40));
+            Assert.True(player.GetVideoEffect(2, out int bright, out int contrast, out int saturation, out int hue));
+            Assert.Equal((10, 20, 30, 40), (bright, contrast, saturation, hue));
+            Assert.False(player.SetVideoEffect(2, 300, 20, 30, 40));
         }
     }
 }

@@ -31,6 +31,10 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private CallBackMessage messageCallBack;
         private CallBackStream playBackCallBack;
+        /// <summary>
+        /// Start and stop time of what FileHandle plays, for the position and time members.
+        /// </summary>
+        private LPXNS_DEV_TIME playStartTime, playStopTime;
 
         public SamsungPlayer()
         {
@@ -234,6 +238,8 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = XNS_DEV_GetLastError();
                 return false;
             }
+            playStartTime = mFindFileCond.struStartTime;
+            playStopTime = mFindFileCond.struStopTime;
             // The playback is explicitly started. The data callback is only attached if that start
             // succeeds, but true is returned either way.
             bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_START, 1);
@@ -276,6 +282,8 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = XNS_DEV_GetLastError();
                 return false;
             }
+            playStartTime = struStartTime;
+            playStopTime = struEndTime;
             return true;
         }
 
@@ -384,73 +392,200 @@ namespace PlayerSDKLib.Player
             return result;
         }
 
-        // The SDK has no call for the played position or OSD time of a remote playback, seeking by
-        // time, local files, PTZ, sound mode, device time, channel name or video colour, so these
-        // report that the job is not supported.
+        /// <summary>
+        /// 按时间定位回放: offsettime is seconds from the start; the SDK moves by percent (SETPOS),
+        /// so offsetbyte is not used.
+        /// </summary>
         public override bool SeekPlayBack(uint offsettime, uint offsetbyte)
         {
-            return false;
+            int totalTime = GetPlayFileTotalTime();
+            if (totalTime <= 0)
+            {
+                return false;
+            }
+            bool result = XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_SETPOS, offsettime * 100.0 / totalTime);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
+        /// <summary>
+        /// Length of what is playing, in seconds; 0 when nothing plays.
+        /// </summary>
         public override int GetPlayFileTotalTime()
         {
-            return 0;
+            if (GetPlayBackOsdTime() == DateTime.MinValue)
+            {
+                return 0;
+            }
+            return (int)(StructToDateTime(playStopTime) - StructToDateTime(playStartTime)).TotalSeconds;
         }
 
+        /// <summary>
+        /// Seconds played since the start.
+        /// </summary>
         public override int GetPlayFileCurrentTime()
         {
-            return 0;
+            DateTime osdTime = GetPlayBackOsdTime();
+            if (osdTime == DateTime.MinValue)
+            {
+                return 0;
+            }
+            return (int)(osdTime - StructToDateTime(playStartTime)).TotalSeconds;
         }
 
+        /// <summary>
+        /// Position in percent of the length.
+        /// </summary>
         public override int GetPlayFilePos()
         {
-            return 0;
+            int totalTime = GetPlayFileTotalTime();
+            if (totalTime <= 0)
+            {
+                return 0;
+            }
+            return GetPlayFileCurrentTime() * 100 / totalTime;
         }
 
         public override DateTime GetPlayBackOsdTime()
         {
-            return DateTime.MinValue;
+            LPXNS_DEV_TIME struOsdTime = new LPXNS_DEV_TIME();
+            if (!XNS_DEV_GetPlayBackOsdTime(FileHandle, ref struOsdTime))
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return DateTime.MinValue;
+            }
+            return StructToDateTime(struOsdTime);
         }
 
+        /// <summary>
+        /// 本地录像文件回放; the file's start and stop time come from the SDK, and the playback then
+        /// takes the same controls as a remote one.
+        /// </summary>
         public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
         {
-            return false;
+            FileHandle = XNS_DEV_PlayBackLocalFile(filePath, hWnd);
+            if (FileHandle == 0 || XNS_DEV_PlayBackLocalFileGetTime(FileHandle, ref playStartTime, ref playStopTime) == 0)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return false;
+            }
+            return true;
         }
 
+        /// <summary>
+        /// 云台控制
+        /// </summary>
         public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
         {
-            return false;
+            bool result = XNS_DEV_PTZControl(LoginHandle, channel, ConvertPTZCommand(command), speed, isStop);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 预置点控制
+        /// </summary>
         public override bool PTZPreset(int channel, PresetCommand preset, int presetIndex)
         {
-            return false;
+            int command = preset == PresetCommand.SetPreset ? XNS_DEV_PTZ_SETPRESET : XNS_DEV_PTZ_GOTOPRESET;
+            bool result = XNS_DEV_PTZControl(LoginHandle, channel, command, presetIndex, false);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
+        /// <summary>
+        /// Maps the shared PTZCommand onto the XNS_DEV_PTZControl codes; -1 for anything else.
+        /// </summary>
+        private int ConvertPTZCommand(PTZCommand command)
+        {
+            switch (command)
+            {
+                case PTZCommand.Left: return XNS_DEV_PTZ_LEFT;
+                case PTZCommand.LeftUp: return XNS_DEV_PTZ_LEFTUP;
+                case PTZCommand.Up: return XNS_DEV_PTZ_UP;
+                case PTZCommand.RightUp: return XNS_DEV_PTZ_RIGHTUP;
+                case PTZCommand.Right: return XNS_DEV_PTZ_RIGHT;
+                case PTZCommand.RightDown: return XNS_DEV_PTZ_RIGHTDOWN;
+                case PTZCommand.Down: return XNS_DEV_PTZ_DOWN;
+                case PTZCommand.LeftDown: return XNS_DEV_PTZ_LEFTDOWN;
+                case PTZCommand.ZoomIn: return XNS_DEV_PTZ_ZOOMIN;
+                case PTZCommand.ZoomOut: return XNS_DEV_PTZ_ZOOMOUT;
+                case PTZCommand.IrisOpen: return XNS_DEV_PTZ_IRISOPEN;
+                case PTZCommand.IrisClose: return XNS_DEV_PTZ_IRISCLOSE;
+                case PTZCommand.FocusFar: return XNS_DEV_PTZ_FOCUSFAR;
+                case PTZCommand.FocusNear: return XNS_DEV_PTZ_FOCUSNEAR;
+                default: return -1;
+            }
+        }
+
+        /// <summary>
+        /// Sound is opened per live stream (OpenSound); the mode is only kept.
+        /// </summary>
         public override bool SetAudioMode(SoundMode mode)
         {
-            return false;
+            AudioSoundMode = mode;
+            return true;
         }
 
+        /// <summary>
+        /// 设置设备时间
+        /// </summary>
         public override bool SetDvrTime(DateTime time)
         {
-            return false;
+            bool result = XNS_DEV_SetDevTime(LoginHandle, DateTimeToStruct(time));
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 设置通道名称
+        /// </summary>
         public override bool SetChannelName(int channel, string channelName)
         {
-            return false;
+            bool result = XNS_DEV_SetChannelName(LoginHandle, channel, channelName);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 设置视频参数
+        /// </summary>
         public override bool SetVideoEffect(int channel, int bright, int contrast, int saturation, int hue)
         {
-            return false;
+            bool result = XNS_DEV_SetVideoEffect(LoginHandle, channel, bright, contrast, saturation, hue);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
+        /// <summary>
+        /// 获取视频参数
+        /// </summary>
         public override bool GetVideoEffect(int channel, out int bright, out int contrast, out int saturation, out int hue)
         {
-            bright = contrast = saturation = hue = 0;
-            return false;
+            bool result = XNS_DEV_GetVideoEffect(LoginHandle, channel, out bright, out contrast, out saturation, out hue);
+            if (!result)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+            }
+            return result;
         }
 
         #endregion

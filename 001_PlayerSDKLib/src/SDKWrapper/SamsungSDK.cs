@@ -36,6 +36,27 @@ namespace PlayerSDKLib.SDKWrapper
         public const int XNS_DEV_PLAYNORMAL  = 7; //正常播放
 
         /// <summary>
+        /// Codes for XNS_DEV_PTZControl. A move, zoom, focus or iris code takes a speed in nParam
+        /// and runs until it is sent again with bStop; the preset codes take the preset number.
+        /// </summary>
+        public const int XNS_DEV_PTZ_UP        = 1;
+        public const int XNS_DEV_PTZ_DOWN      = 2;
+        public const int XNS_DEV_PTZ_LEFT      = 3;
+        public const int XNS_DEV_PTZ_RIGHT     = 4;
+        public const int XNS_DEV_PTZ_LEFTUP    = 5;
+        public const int XNS_DEV_PTZ_LEFTDOWN  = 6;
+        public const int XNS_DEV_PTZ_RIGHTUP   = 7;
+        public const int XNS_DEV_PTZ_RIGHTDOWN = 8;
+        public const int XNS_DEV_PTZ_ZOOMIN    = 9;
+        public const int XNS_DEV_PTZ_ZOOMOUT   = 10;
+        public const int XNS_DEV_PTZ_FOCUSNEAR = 11;
+        public const int XNS_DEV_PTZ_FOCUSFAR  = 12;
+        public const int XNS_DEV_PTZ_IRISOPEN  = 13;
+        public const int XNS_DEV_PTZ_IRISCLOSE = 14;
+        public const int XNS_DEV_PTZ_SETPRESET = 15; //设置预置点
+        public const int XNS_DEV_PTZ_GOTOPRESET = 16; //调用预置点
+
+        /// <summary>
         /// The names SamsungPlayer uses: the XNS_DEV_PlayBackControl codes above, and the message
         /// type of a search result in the message callback.
         /// </summary>
@@ -238,8 +259,21 @@ namespace PlayerSDKLib.SDKWrapper
 
         [DllImport( NETSDKDLL, CallingConvention = CallingConvention.StdCall )]
         public static extern bool XNS_DEV_StopGetFile( int ulDownloadHandle );
+
+        /// <summary>
+        /// The recorder time of the frame a remote or local playback shows.
+        /// </summary>
+        [DllImport( NETSDKDLL, CallingConvention = CallingConvention.StdCall )]
+        public static extern bool XNS_DEV_GetPlayBackOsdTime(int ulPlayHandle, ref LPXNS_DEV_TIME lpOsdTime);
         //============================================
         // 本地录像文件回放
+        /// <summary>
+        /// The handle takes the XNS_DEV_PlayBackControl codes and XNS_DEV_PlayBackRemoteStop like a
+        /// remote playback.
+        /// </summary>
+        [DllImport( NETSDKDLL, CallingConvention = CallingConvention.StdCall )]
+        public static extern int XNS_DEV_PlayBackLocalFile(string szFile, IntPtr hPlayWnd);
+
         [DllImport( NETSDKDLL, CallingConvention = CallingConvention.StdCall )]
         public static extern int XNS_DEV_PlayBackLocalFileGetTime(int ulFileHandle, ref LPXNS_DEV_TIME lpStartTime, ref LPXNS_DEV_TIME lpStopTime);
 
@@ -272,6 +306,22 @@ namespace PlayerSDKLib.SDKWrapper
 
         [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
         public static extern bool XNS_DEV_SetPlaybackDataCallBack(int ulRealHandle, CallBackStream cbPlaybackDataCallBack, IntPtr pUser,LPXNS_DEV_TIME starttime, LPXNS_DEV_TIME stoptime);
+        //============================================
+        // 云台控制与设备设置
+        [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
+        public static extern bool XNS_DEV_PTZControl(int ulDeviceHandle, int lChannel, int dwPTZCommand, int nParam, bool bStop);
+
+        [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
+        public static extern bool XNS_DEV_SetDevTime(int ulDeviceHandle, LPXNS_DEV_TIME struTime);
+
+        [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
+        public static extern bool XNS_DEV_SetChannelName(int ulDeviceHandle, int lChannel, string szName);
+
+        [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
+        public static extern bool XNS_DEV_SetVideoEffect(int ulDeviceHandle, int lChannel, int nBright, int nContrast, int nSaturation, int nHue);
+
+        [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
+        public static extern bool XNS_DEV_GetVideoEffect(int ulDeviceHandle, int lChannel, out int nBright, out int nContrast, out int nSaturation, out int nHue);
 
         //==============================DEFINE===============================
         public static DateTime StructToDateTime(LPXNS_DEV_TIME struTime)

@@ -4,9 +4,12 @@
  * here: each device address is a recorder with DEVICE_CHANNELS channels that accepts the stand-ins'
  * account. A search reports one recording per hour of the asked window through the message
  * callback (type SEARCHRET, nParam1 the address of the file, then -1 for the end); a playback keeps
- * the state its control codes set and hands frames to the playback data callback; a download
- * writes a bounded number of frames to the file it is given. Failures return 0 (FALSE or a 0
- * handle); XNS_DEV_GetLastError tells why.
+ * the state its control codes set and hands frames to the playback data callback; a local file
+ * plays by reading it, one second per BYTES_PER_SECOND bytes begun, from its modification time on;
+ * a download writes a bounded number of frames to the file it is given. PTZ presets, the device
+ * clock, channel names and video effects (0 to 255) are kept per device, and a snapshot shows the
+ * channel name and the device time. Failures return 0 (FALSE or a 0 handle);
+ * XNS_DEV_GetLastError tells why.
  */
 #include "../../standin.h"
 #include <stdint.h>
@@ -19,9 +22,14 @@
 #define SPEED_NORMAL 16 /* speed in sixteenths */
 #define CALLBACK_SEARCHRET 100
 #define REC_TYPE_CONTINUOS 16
+#define BYTES_PER_SECOND (STANDIN_FRAME_LEN * STANDIN_FPS)
+#define PRESETS 256
+#define NAME_LEN 64
 
 /* Control codes of XNS_DEV_PlayBackControl. */
 enum { PLAY = 1, PLAYSTOP, PLAYPAUSE, PLAYRESTART, PLAYFAST, PLAYSLOW, PLAYNORMAL, PLAYFRAME, SETPOS };
+/* Codes of XNS_DEV_PTZControl: 1-14 move, zoom, focus and iris; then the presets. */
+enum { PTZ_FIRST = 1, PTZ_LAST = 14, PTZ_SETPRESET, PTZ_GOTOPRESET };
 
 typedef struct {
     unsigned char sVersion[128];
@@ -47,21 +55,30 @@ typedef void (*CallBackStream)(void *context, int device, int channel, int heade
 
 enum { FREE, LOGIN, LIVE, PLAYBACK, DOWNLOAD };
 
+/* One recorder: its settings per channel and its clock (an offset from this machine's). */
+typedef struct {
+    char ip[64];
+    long clock_offset;
+    char name[DEVICE_CHANNELS][NAME_LEN];
+    int effect[DEVICE_CHANNELS][4];
+    unsigned char preset[DEVICE_CHANNELS][PRESETS];
+} device_t;
+
 typedef struct {
     int kind;
     int owner; /* LOGIN: device index; others: login handle */
-    int channel;
+    int device, channel; /* device: LIVE */
     time_t begin, end;
     long pos_ms;
     int speed, paused, sound;
     CallBackStream data;
     void *context;
-    FILE *file;
+    FILE *file; /* DOWNLOAD, or a local file played */
     standin_stream stream;
 } handle_t;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static char devices[MAX_DEVICES][64];
+static device_t devices[MAX_DEVICES];
 static int device_count;
 static handle_t *handles[MAX_HANDLES]; /* handle value = index + 1 */
 static int inited;
@@ -146,6 +163,12 @@ static int channel_ok(int login, int channel)
     return 1;
 }
 
+/* The recorder of a login handle whose channel is checked, or NULL (caller holds the lock). */
+static device_t *channel_device(int login, int channel)
+{
+    return channel_ok(login, channel) ? &devices[handles[login - 1]->owner] : NULL;
+}
+
 EXPORT int XNS_DEV_Init(void)
 {
     inited = 1;
@@ -187,10 +210,10 @@ EXPORT int XNS_DEV_Login(const char *ip, unsigned short port, const char *user, 
     if (last_error)
         return 0;
     pthread_mutex_lock(&lock);
-    for (i = 0; i < device_count && strcmp(devices[i], ip) != 0; i++)
+    for (i = 0; i < device_count && strcmp(devices[i].ip, ip) != 0; i++)
         ;
     if (i == device_count && device_count < MAX_DEVICES)
-        standin_copy(devices[device_count++], sizeof devices[0], ip);
+        standin_copy(devices[device_count++].ip, sizeof devices[0].ip, ip);
     if (i < device_count)
         handle = new_handle(LOGIN, i);
     else
@@ -214,8 +237,10 @@ EXPORT int XNS_DEV_StartRealPlay(int login, int channel, void *hwnd)
 {
     int handle = 0;
     pthread_mutex_lock(&lock);
-    if (channel_ok(login, channel) && (handle = new_handle(LIVE, login)))
+    if (channel_ok(login, channel) && (handle = new_handle(LIVE, login))) {
+        handles[handle - 1]->device = handles[login - 1]->owner;
         handles[handle - 1]->channel = channel;
+    }
     pthread_mutex_unlock(&lock);
     return handle;
 }
@@ -225,15 +250,27 @@ EXPORT int XNS_DEV_StopRealPlay(int handle)
     return close_handle(handle, LIVE);
 }
 
+/* The picture shows the device, the channel, its name and the device time. */
 EXPORT int XNS_DEV_SaveSnapshot(int handle, const char *path, int format)
 {
-    int ok;
+    handle_t *h;
+    char what[256];
     pthread_mutex_lock(&lock);
-    ok = get(handle, LIVE) != NULL;
+    h = get(handle, LIVE);
+    if (h) {
+        device_t *d = &devices[h->device];
+        struct tm t = standin_tm(standin_now() + d->clock_offset);
+        snprintf(what, sizeof what, "Samsung snapshot %s channel %d %s %04d-%02d-%02d %02d:%02d:%02d", d->ip, h->channel,
+                 d->name[h->channel], t.tm_year + 1900, t.tm_mon + 1, t.tm_mday, t.tm_hour, t.tm_min, t.tm_sec);
+    }
     pthread_mutex_unlock(&lock);
-    if (ok && !(ok = standin_write_file(path, "Samsung snapshot")))
+    if (!h)
+        return 0;
+    if (!standin_write_file(path, what)) {
         last_error = ERR_FILE;
-    return ok;
+        return 0;
+    }
+    return 1;
 }
 
 static int set_sound(int handle, int on)
@@ -294,6 +331,8 @@ static void play_frame(standin_stream *s, unsigned char *frame, int len, int ind
     pthread_mutex_lock(&lock);
     h = handles[s->handle - 1];
     if (h && &h->stream == s && !h->paused) {
+        if (h->file && fseek(h->file, h->pos_ms / (1000 / STANDIN_FPS) * len, SEEK_SET) == 0)
+            fread(frame, 1, (size_t)len, h->file);
         h->pos_ms += 1000L / STANDIN_FPS * h->speed / SPEED_NORMAL;
         if (h->pos_ms > (long)(h->end - h->begin) * 1000)
             h->pos_ms = (long)(h->end - h->begin) * 1000;
@@ -370,7 +409,7 @@ EXPORT int XNS_DEV_PlayBackControl(int handle, int code, double param)
             if (param < 0 || param > 100)
                 ok = 0;
             else
-                h->pos_ms = (long)(param * length / 100);
+                h->pos_ms = (long)(param * length / 100 + 0.5);
             break;
         default: ok = 0;
         }
@@ -381,6 +420,66 @@ EXPORT int XNS_DEV_PlayBackControl(int handle, int code, double param)
     return ok;
 }
 
+/* The recorder time of the frame shown. */
+EXPORT int XNS_DEV_GetPlayBackOsdTime(int handle, LPXNS_DEV_TIME *osd)
+{
+    handle_t *h;
+    pthread_mutex_lock(&lock);
+    h = get(handle, PLAYBACK);
+    if (h && osd)
+        *osd = from_time(h->begin + h->pos_ms / 1000);
+    pthread_mutex_unlock(&lock);
+    return h && osd;
+}
+
+/* A local file lasts one second per BYTES_PER_SECOND bytes begun and starts at its modification time. */
+EXPORT int XNS_DEV_PlayBackLocalFile(const char *path, void *hwnd)
+{
+    long size = standin_file_size(path);
+    int handle = 0;
+    handle_t *h;
+    struct stat st;
+    struct tm local;
+    FILE *f = size > 0 && stat(path, &st) == 0 ? fopen(path, "rb") : NULL;
+    if (!f) {
+        last_error = ERR_FILE;
+        return 0;
+    }
+    localtime_r(&st.st_mtime, &local);
+    pthread_mutex_lock(&lock);
+    if ((handle = new_handle(PLAYBACK, 0))) {
+        h = handles[handle - 1];
+        h->begin = standin_mktime(local.tm_year + 1900, local.tm_mon + 1, local.tm_mday, local.tm_hour, local.tm_min, local.tm_sec);
+        h->end = h->begin + (size + BYTES_PER_SECOND - 1) / BYTES_PER_SECOND;
+        h->file = f;
+        h->stream.emit = play_frame;
+        standin_stream_start(&h->stream);
+    }
+    pthread_mutex_unlock(&lock);
+    if (!handle)
+        fclose(f);
+    return handle;
+}
+
+/* Start and stop time of a local file being played; nonzero on success. */
+EXPORT int XNS_DEV_PlayBackLocalFileGetTime(int handle, LPXNS_DEV_TIME *start, LPXNS_DEV_TIME *stop)
+{
+    handle_t *h;
+    int ok;
+    pthread_mutex_lock(&lock);
+    h = get(handle, PLAYBACK);
+    ok = h && h->file && start && stop;
+    if (ok) {
+        *start = from_time(h->begin);
+        *stop = from_time(h->end);
+    } else if (h) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* Stops a remote playback or a local file. */
 EXPORT int XNS_DEV_PlayBackRemoteStop(int handle)
 {
     return close_handle(handle, PLAYBACK);
@@ -429,4 +528,98 @@ EXPORT int XNS_DEV_GetFileByTime(int login, int channel, LPXNS_DEV_TIME start, L
 EXPORT int XNS_DEV_StopGetFile(int handle)
 {
     return close_handle(handle, DOWNLOAD);
+}
+
+/*
+ * Codes 1-14 start a move, zoom, focus or iris change with a speed of 1 to 8 in param, or stop it;
+ * PTZ_SETPRESET sets the preset param (1 to 255), PTZ_GOTOPRESET goes to it once it is set.
+ */
+EXPORT int XNS_DEV_PTZControl(int login, int channel, int command, int param, int stop)
+{
+    device_t *d;
+    int ok = 0;
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    if (d) {
+        if (command >= PTZ_FIRST && command <= PTZ_LAST)
+            ok = stop || (param >= 1 && param <= 8);
+        else if ((command == PTZ_SETPRESET || command == PTZ_GOTOPRESET) && param >= 1 && param < PRESETS) {
+            ok = command == PTZ_SETPRESET || d->preset[channel][param];
+            if (command == PTZ_SETPRESET)
+                d->preset[channel][param] = 1;
+        }
+        if (!ok)
+            last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* Sets the device clock, which then runs on from the time set. */
+EXPORT int XNS_DEV_SetDevTime(int login, LPXNS_DEV_TIME t)
+{
+    handle_t *h;
+    int ok = 0;
+    pthread_mutex_lock(&lock);
+    h = get(login, LOGIN);
+    if (h && t.dwYear >= 1970 && t.dwMonth >= 1 && t.dwMonth <= 12 && t.dwDay >= 1 && t.dwDay <= 31 && t.dwHour >= 0 &&
+        t.dwHour < 24 && t.dwMinute >= 0 && t.dwMinute < 60 && t.dwSecond >= 0 && t.dwSecond < 60) {
+        devices[h->owner].clock_offset = (long)(to_time(t) - standin_now());
+        ok = 1;
+    } else if (h) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+EXPORT int XNS_DEV_SetChannelName(int login, int channel, const char *name)
+{
+    device_t *d;
+    int ok = 0;
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    if (d && name && *name && strlen(name) < NAME_LEN) {
+        standin_copy(d->name[channel], NAME_LEN, name);
+        ok = 1;
+    } else if (d) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+/* Brightness, contrast, saturation and hue, each 0 to 255. */
+EXPORT int XNS_DEV_SetVideoEffect(int login, int channel, int bright, int contrast, int saturation, int hue)
+{
+    device_t *d;
+    int i, ok = 0, value[4] = { bright, contrast, saturation, hue };
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    for (i = 0; d && i < 4 && value[i] >= 0 && value[i] <= 255; i++)
+        ;
+    if (d && i == 4) {
+        memcpy(d->effect[channel], value, sizeof value);
+        ok = 1;
+    } else if (d) {
+        last_error = ERR_PARAM;
+    }
+    pthread_mutex_unlock(&lock);
+    return ok;
+}
+
+EXPORT int XNS_DEV_GetVideoEffect(int login, int channel, int *bright, int *contrast, int *saturation, int *hue)
+{
+    device_t *d;
+    int value[4] = { 0, 0, 0, 0 };
+    pthread_mutex_lock(&lock);
+    d = channel_device(login, channel);
+    if (d)
+        memcpy(value, d->effect[channel], sizeof value);
+    pthread_mutex_unlock(&lock);
+    *bright = value[0];
+    *contrast = value[1];
+    *saturation = value[2];
+    *hue = value[3];
+    return d != NULL;
 }
