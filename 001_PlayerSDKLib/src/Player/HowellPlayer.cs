@@ -436,7 +436,7 @@ namespace PlayerSDKLib.Player
         }
 
         /// <summary>
-        /// The player has a single sound mode source; the mode is only kept.
+        /// The recorder offers no sound modes; the mode is only kept.
         /// </summary>
         public override bool SetAudioMode(SoundMode mode)
         {
