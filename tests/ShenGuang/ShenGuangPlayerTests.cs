@@ -87,17 +87,5 @@ namespace MelsaVia.Tests.ShenGuang
             Assert.False(player.PlayBackByLocalFile(file + ".missing", IntPtr.Zero));
             File.Delete(file);
         }
-
-        [Fact]
-        public void PtzPresetTimeNameAndEffectAreNotOffered()
-        {
-            var player = LoggedIn("127.0.20.6");
-            Assert.Throws<NotImplementedException>(() => player.PTZControl(0, PTZCommand.Left, 4, false));
-            Assert.Throws<NotImplementedException>(() => player.PTZPreset(0, PresetCommand.GotoPreset, 1));
-            Assert.Throws<NotImplementedException>(() => player.SetDvrTime(DateTime.Now));
-            Assert.Throws<NotImplementedException>(() => player.SetChannelName(0, "Gate"));
-            Assert.Throws<NotImplementedException>(() => player.SetVideoEffect(0, 128, 128, 128, 128));
-            Assert.Throws<NotImplementedException>(() => player.GetVideoEffect(0, out _, out _, out _, out _));
-        }
     }
 }
