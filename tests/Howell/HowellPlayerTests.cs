@@ -119,11 +119,14 @@ namespace MelsaVia.Tests.Howell
             Assert.Equal(frame, CurrentFrame(player));
             Assert.True(player.StepPlayBack(true));
             Assert.Equal(frame + 1, CurrentFrame(player));
-            // The hour comes as 50 frames, 72 s apart.
-            Assert.Equal(osd.AddSeconds(72), player.hwplay_get_osd());
+            Assert.True(player.hwplay_get_osd() > osd);
+
+            // The hour comes as 50 frames, the last at its end, where the playback page moves on.
+            WaitFor(() => player.hwplay_is_idx_end(player.m_p_handle));
+            Assert.True(player.hwplay_set_frame(50));
+            Assert.Equal(Day.AddHours(11), player.hwplay_get_osd());
 
             // Once the whole record is in, eight times the speed plays 20 frames in 100 ms.
-            WaitFor(() => player.hwplay_is_idx_end(player.m_p_handle));
             Assert.True(player.FastPlayBack(8f));
             Assert.True(player.hwplay_set_frame(1));
             Assert.True(player.PausePlayBack(false));
@@ -239,14 +242,13 @@ namespace MelsaVia.Tests.Howell
         }
 
         [Fact]
-        public void RebootEndsTheSession()
+        public void RebootKeepsTheSession()
         {
             var player = Login("127.0.11.10");
             int handle = player.LoginHandle;
             Assert.True(player.HW_NET_Reboot(handle));
             var time = new HowellSDK.SYSTEMTIME();
-            Assert.False(player.HW_NET_SET_GetSystime(handle, ref time));
-            Login("127.0.11.10", 0);
+            Assert.True(player.HW_NET_SET_GetSystime(handle, ref time));
         }
     }
 }

@@ -4,13 +4,14 @@
  * is a recorder kept in memory. A new address is a device that is not activated yet; activation
  * (HW_NET_LoginEx with ntype 1) sets its user and password. Until then the stand-ins' account
  * (STANDIN_USER / STANDIN_PASSWORD) logs in. Private text commands (HW_NET_KX_Command) store what
- * is set; a get never set answers from kx_defaults.txt beside this library.
- * Settings structs are kept per device as set (a get before any set gives zeros, or the device's
- * own values where zeros would not do); the device clock runs from the time set. A record search
- * finds one recording per hour of the asked window. Live streams and downloads call the data
- * callback on a thread: first the 40-byte stream header (frame type 0), then synthetic frames
- * (type 1); a download stops after DOWNLOAD_FRAMES frames, spread over the recording's time, and
- * reports its end with an empty buffer. The header tells HWPlay.c the time of each frame.
+ * is set; kx_defaults.txt beside this library names each setting's names and what a new device
+ * answers. Settings structs are kept per device as set (a get before any set gives zeros, or the
+ * device's own values where zeros would not do); the device clock runs from the time set; a reboot
+ * keeps the sessions. A record search finds one recording per hour of the asked window. Live
+ * streams and downloads call the data callback on a thread: first the 40-byte stream header (frame
+ * type 0), then synthetic frames (type 1); a download stops after DOWNLOAD_FRAMES frames, spread
+ * over the recording's time up to its end, and reports its end with an empty buffer. The header
+ * tells HWPlay.c the time of each frame.
  */
 #include "../../standin.h"
 
@@ -48,7 +49,6 @@ typedef struct {
 #define SLOTS 4
 #define LOG_SIZE 4096
 #define KX_MEM_MAX_LEN (20 * 1024)
-#define UPLOAD_MAX (768 * 1024)
 
 /* A settings struct as the device keeps it: by name, and by channel where it is per channel. */
 typedef struct {
@@ -57,10 +57,9 @@ typedef struct {
     unsigned char data[SETTING_SIZE];
 } setting;
 
-/* A configuration transfer of HW_NET_KX_Setting, one at a time per device. */
+/* A log transfer of HW_NET_KX_Setting, one at a time per device. */
 typedef struct {
     int active;
-    int upload;
     char *data;
     int len;
     int offset;
@@ -286,90 +285,110 @@ EXPORT int HW_NET_CHANGE_PWD(int handle, kx_tUser *user)
 }
 
 /*
- * The value a set and its get share: the command name without its set/get marker, so that
- * SET_X and X, SetX and GetX, kx_id_set_x, kx_id_get_x and kx_id_x, ..._SET_X and ..._GET_X
- * meet under one key. Tells whether the name marks a set.
+ * What kx_defaults.txt beside this library says of a command name. Each line is one setting: the
+ * names it is written and read under, then "=" and what a new device answers; its value is kept
+ * under the first name. A name marked '!' is written even with an empty value (an action or a
+ * clear); any other name is written when a value comes and read when none does. A line
+ * "NAME>OTHER=VALUE" says that a write of NAME also sets the setting OTHER to VALUE. A name on no
+ * line is a setting of its own, without a default.
  */
-static int command_key(const char *cmd, char *key, size_t size)
-{
-    const char *p;
-    int set = 0;
-    char buf[128];
-    standin_copy(buf, sizeof buf, cmd);
-    if (strncmp(buf, "SET_", 4) == 0) {
-        memmove(buf, buf + 4, strlen(buf + 4) + 1);
-        set = 1;
-    } else if ((strncmp(buf, "Set", 3) == 0 || strncmp(buf, "Get", 3) == 0) && buf[3] >= 'A' && buf[3] <= 'Z') {
-        set = buf[0] == 'S';
-        memmove(buf, buf + 3, strlen(buf + 3) + 1);
-    }
-    while ((p = strcasestr(buf, "_set_")) || (p = strcasestr(buf, "_get_"))) {
-        char *q = buf + (p - buf);
-        if (q[1] == 's' || q[1] == 'S')
-            set = 1;
-        memmove(q + 1, q + 5, strlen(q + 5) + 1);
-    }
-    standin_copy(key, size, buf);
-    return set;
-}
+typedef struct {
+    char key[128];
+    int action;
+    int has_default;
+    char value[1024];
+    char also[128];
+    char also_value[128];
+} kx_name;
 
-/* The value of key in kx_defaults.txt (NAME=VALUE lines, names as the commands send them). */
-static int default_value(const char *key, char *value, size_t size)
+static void kx_lookup(const char *cmd, kx_name *n)
 {
-    char path[1024], line[1280], name[128];
+    char path[1024], line[2048];
     FILE *f;
-    int found = 0;
-    standin_beside(path, sizeof path, "kx_defaults.txt", (void *)default_value);
-    f = fopen(path, "r");
-    if (!f)
-        return 0;
-    while (!found && fgets(line, sizeof line, f)) {
-        char *eq = strchr(line, '=');
-        if (!eq || line[0] == '#')
-            continue;
-        *eq = 0;
+    memset(n, 0, sizeof *n);
+    standin_copy(n->key, sizeof n->key, cmd);
+    standin_beside(path, sizeof path, "kx_defaults.txt", (void *)kx_lookup);
+    if (!(f = fopen(path, "r")))
+        return;
+    while (fgets(line, sizeof line, f)) {
+        char *value, *arrow, *name, *first = NULL, *save = NULL;
         line[strcspn(line, "\r\n")] = 0;
-        command_key(line, name, sizeof name);
-        if (strcmp(name, key) == 0) {
-            eq[1 + strcspn(eq + 1, "\r\n")] = 0;
-            standin_copy(value, size, eq + 1);
-            found = 1;
+        if (line[0] == '#')
+            continue;
+        if ((value = strchr(line, '=')))
+            *value++ = 0;
+        if ((arrow = strchr(line, '>'))) {
+            *arrow = 0;
+            if (value && strcmp(line, cmd) == 0) {
+                standin_copy(n->also, sizeof n->also, arrow + 1);
+                standin_copy(n->also_value, sizeof n->also_value, value);
+            }
+            continue;
+        }
+        for (name = strtok_r(line, " ", &save); name; name = strtok_r(NULL, " ", &save)) {
+            size_t len = strlen(name);
+            int action = name[len - 1] == '!';
+            if (action)
+                name[len - 1] = 0;
+            if (!first)
+                first = name;
+            if (strcmp(name, cmd) == 0) {
+                standin_copy(n->key, sizeof n->key, first);
+                n->action = action;
+                n->has_default = value != NULL;
+                standin_copy(n->value, sizeof n->value, value ? value : "");
+            }
         }
     }
     fclose(f);
-    return found;
+}
+
+/* The index of key in the device's values, or -1 (caller holds the lock). */
+static int find_value(device *d, const char *key)
+{
+    int i;
+    for (i = 0; i < d->value_count; i++)
+        if (strcmp(d->values[i].key, key) == 0)
+            return i;
+    return -1;
+}
+
+static int store_value(device *d, const char *key, const char *value)
+{
+    int i = find_value(d, key);
+    if (i < 0 && d->value_count == MAX_VALUES)
+        return 0;
+    if (i < 0)
+        i = d->value_count++;
+    standin_copy(d->values[i].key, sizeof d->values[i].key, key);
+    standin_copy(d->values[i].value, sizeof d->values[i].value, value);
+    return 1;
 }
 
 static int kx_command(int handle, KXCmdInfo *info)
 {
     device *d;
-    char key[128];
+    kx_name n;
     int i, set, ok = 0;
     if (!info || !info->cmd[0]) {
         last_error = ERR_PARAM;
         return 0;
     }
-    set = command_key(info->cmd, key, sizeof key) || info->str[0];
+    kx_lookup(info->cmd, &n);
+    set = info->str[0] || n.action;
     pthread_mutex_lock(&lock);
     d = session_device(handle);
     if (d) {
-        for (i = 0; i < d->value_count && strcmp(d->values[i].key, key) != 0; i++)
-            ;
         if (set) {
-            if (i < MAX_VALUES) {
-                if (i == d->value_count)
-                    d->value_count++;
-                standin_copy(d->values[i].key, sizeof d->values[i].key, key);
-                standin_copy(d->values[i].value, sizeof d->values[i].value, info->str);
-                ok = 1;
-                if (strcmp(key, "WriteFirmStart") == 0)
-                    d->firm_received = 0;
-            }
-        } else if (i < d->value_count) {
+            ok = store_value(d, n.key, info->str) && (!n.also[0] || store_value(d, n.also, n.also_value));
+            if (strcmp(n.key, "SetWriteFirmStart") == 0)
+                d->firm_received = 0;
+        } else if ((i = find_value(d, n.key)) >= 0) {
             standin_copy(info->str, sizeof info->str, d->values[i].value);
             ok = 1;
-        } else {
-            ok = default_value(key, info->str, sizeof info->str);
+        } else if (n.has_default) {
+            standin_copy(info->str, sizeof info->str, n.value);
+            ok = 1;
         }
         if (!set && ok)
             info->strlen = (int)strlen(info->str);
@@ -487,6 +506,17 @@ static void setting_default(device *d, const char *name, void *out)
         memcpy(n->byMACAddr + 2, b, 4);
     } else if (strcmp(name, "DevConfig") == 0) {
         ((tDevConfig *)out)->slot_count = SLOTS;
+        standin_copy(((tDevConfig *)out)->reserve, sizeof ((tDevConfig *)out)->reserve, "H1.0_SX801");
+    } else if (strcmp(name, "EncodeInfo") == 0) {
+        ((tEncodeInfo *)out)->framerate = STANDIN_FPS;
+    } else if (strcmp(name, "NTPInfo") == 0) {
+        ((ntp_info_t *)out)->port = 123;
+        ((ntp_info_t *)out)->cycletime = 3600;
+    } else if (strcmp(name, "TimeZone") == 0) {
+        standin_copy(((KXTimeZone *)out)->tz, sizeof ((KXTimeZone *)out)->tz, "GMT+00:00");
+    } else if (strcmp(name, "AppPorts") == 0) {
+        ((kx_tAppPorts *)out)->onvif_svr_port = 8080;
+        ((kx_tAppPorts *)out)->rstp_svr_port = 554;
     } else if (strcmp(name, "Td") == 0) {
         ((net_td_t *)out)->ftp_port = 21;
         ((net_td_t *)out)->http_port = 80;
@@ -744,17 +774,12 @@ EXPORT int HW_NET_SET_ForceIFrame(int handle, int slot)
     return 1;
 }
 
-/* A reboot ends every session of the device; its settings stay. */
+/* A reboot keeps the device's settings and sessions: they answer again after it. */
 EXPORT int HW_NET_Reboot(int handle)
 {
     device *d;
-    int i, index;
     if (!(d = lock_device(handle)))
         return 0;
-    index = sessions[handle];
-    for (i = 0; i < MAX_SESSIONS; i++)
-        if (sessions[i] == index)
-            sessions[i] = 0;
     device_log(d, "reboot", NULL);
     pthread_mutex_unlock(&lock);
     return 1;
@@ -822,7 +847,6 @@ EXPORT int HW_NET_SET_StopSendUpgFile(int handle)
 EXPORT int HW_NET_KX_Memdata(int handle, KXMemInfo *info)
 {
     device *d;
-    char key[128];
     int i, total = -1, ok = 0;
     if (!info || info->strlen <= 0 || info->strlen > KX_MEM_MAX_LEN) {
         last_error = ERR_PARAM;
@@ -830,10 +854,8 @@ EXPORT int HW_NET_KX_Memdata(int handle, KXMemInfo *info)
     }
     if (!(d = lock_device(handle)))
         return 0;
-    command_key("SetWriteFirmStart", key, sizeof key);
-    for (i = 0; i < d->value_count; i++)
-        if (strcmp(d->values[i].key, key) == 0)
-            total = atoi(d->values[i].value);
+    if ((i = find_value(d, "SetWriteFirmStart")) >= 0)
+        total = atoi(d->values[i].value);
     if (info->noffset == d->firm_received && info->noffset + info->strlen <= total) {
         d->firm_received += info->strlen;
         ok = 1;
@@ -845,55 +867,18 @@ EXPORT int HW_NET_KX_Memdata(int handle, KXMemInfo *info)
 }
 
 /*
- * Configuration transfers. bdirect 0 reads from the device: "DownloadSetting" gives the private
- * command values as NAME=VALUE lines, "DownloadLog" the device's log; REQUEST prepares the data,
- * PROCESS answers DONE, each GETDATA hands the next chunk. bdirect 1 ("UploadSetting") sends
- * datalen bytes: REQUEST answers READY, GETDATA chunks are placed at noffset, PROCESS answers OK
- * once every byte came (the NAME=VALUE lines then become the command values) or ABORT.
+ * Transfers of HW_NET_KX_Setting: bdirect 0 "DownloadLog" reads the device's log. REQUEST prepares
+ * the data, PROCESS answers DONE, each GETDATA hands the next chunk.
  */
-static void apply_upload(device *d, char *data)
-{
-    char *line, *save = NULL;
-    for (line = strtok_r(data, "\r\n", &save); line; line = strtok_r(NULL, "\r\n", &save)) {
-        char *eq = strchr(line, '=');
-        int i;
-        if (!eq || eq == line)
-            continue;
-        *eq = 0;
-        for (i = 0; i < d->value_count && strcmp(d->values[i].key, line) != 0; i++)
-            ;
-        if (i == MAX_VALUES)
-            continue;
-        if (i == d->value_count)
-            d->value_count++;
-        standin_copy(d->values[i].key, sizeof d->values[i].key, line);
-        standin_copy(d->values[i].value, sizeof d->values[i].value, eq + 1);
-    }
-}
-
 static int setting_request(device *d, KXSettingInfo *info)
 {
     transfer *x = &d->xfer;
-    int i;
     free(x->data);
     memset(x, 0, sizeof *x);
-    if (info->bdirect) {
-        if (info->datalen <= 0 || info->datalen > UPLOAD_MAX)
-            return 0;
-        x->data = calloc(1, info->datalen + 1);
-        x->len = info->datalen;
-        x->upload = 1;
-        info->nstatus = STATUS_READY;
-    } else if (strcmp(info->cmd, "DownloadSetting") == 0) {
-        x->data = calloc(d->value_count + 1, sizeof(kx_value) + 2);
-        for (i = 0; i < d->value_count; i++)
-            x->len += sprintf(x->data + x->len, "%s=%s\n", d->values[i].key, d->values[i].value);
-    } else if (strcmp(info->cmd, "DownloadLog") == 0) {
-        x->data = strdup(d->log);
-        x->len = (int)strlen(d->log);
-    } else {
+    if (info->bdirect || strcmp(info->cmd, "DownloadLog") != 0)
         return 0;
-    }
+    x->data = strdup(d->log);
+    x->len = (int)strlen(d->log);
     x->active = 1;
     return 1;
 }
@@ -906,13 +891,6 @@ static int setting_step(device *d, KXSettingInfo *info)
         return setting_request(d, info);
     if (!x->active)
         return 0;
-    if (info->nstatus == STATUS_GETDATA && x->upload) {
-        if (info->noffset < 0 || info->strlen <= 0 || info->strlen > KX_MEM_MAX_LEN || info->noffset + info->strlen > x->len)
-            return 0;
-        memcpy(x->data + info->noffset, info->databuf, info->strlen);
-        x->offset += info->strlen;
-        return 1;
-    }
     if (info->nstatus == STATUS_GETDATA) {
         n = x->len - x->offset < KX_MEM_MAX_LEN ? x->len - x->offset : KX_MEM_MAX_LEN;
         memcpy(info->databuf, x->data + x->offset, n);
@@ -924,16 +902,7 @@ static int setting_step(device *d, KXSettingInfo *info)
     }
     if (info->nstatus != STATUS_PROCESS)
         return 0;
-    if (!x->upload) {
-        info->nstatus = STATUS_DONE;
-        return 1;
-    }
-    info->nstatus = x->offset == x->len ? STATUS_OK : STATUS_ABORT;
-    if (info->nstatus == STATUS_OK) {
-        apply_upload(d, x->data);
-        device_log(d, "settings uploaded", NULL);
-    }
-    x->active = 0;
+    info->nstatus = STATUS_DONE;
     return 1;
 }
 
@@ -1215,7 +1184,7 @@ EXPORT int HW_NET_CloseSound(int handle)
 
 /*
  * A recording from rec->beg to rec->end: real time when it is short, else DOWNLOAD_FRAMES frames
- * spread over it. It starts with HW_NET_SET_StartDownloadCapture.
+ * spread over it, the last at its end. It starts with HW_NET_SET_StartDownloadCapture.
  */
 EXPORT int HW_NET_SET_DownloadFileEx(int login, tRecFile *rec, stream_callback callback, int token)
 {
@@ -1228,7 +1197,7 @@ EXPORT int HW_NET_SET_DownloadFileEx(int login, tRecFile *rec, stream_callback c
     frames = (long long)(end - beg) * STANDIN_FPS;
     if (frames > DOWNLOAD_FRAMES)
         frames = DOWNLOAD_FRAMES;
-    return open_stream(login, rec->slot, beg, (int)((end - beg) * 1000LL / frames), (int)frames, callback, token, 0);
+    return open_stream(login, rec->slot, beg, (int)(((end - beg) * 1000LL + frames - 2) / (frames - 1)), (int)frames, callback, token, 0);
 }
 
 EXPORT int HW_NET_SET_GetDownloadHead(int handle, void *head, int len, int *head_len)
