@@ -909,8 +909,7 @@ namespace MelsaVia.SystemSetting
             {
                 if (combBox.SelectedIndex != -1)  //-1的情况是没有加载数据源就会触发
                 {
-                    // Index 0 (NTSC) maps to 1, and PAL maps to 0.
-                    int maliu = drop_VideoSystem.SelectedIndex == 0 ? 1 : 0;
+                    int maliu = drop_VideoSystem.SelectedIndex;
                     // While IsReset is set, nothing is written to the device or saved, but the
                     // visible combos and the video settings still refresh.
                     if (!IsReset)
