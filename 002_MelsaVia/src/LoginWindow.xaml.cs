@@ -145,7 +145,7 @@ namespace MelsaVia
             this.txt_Password.Text = "";
             this.Pwd_NewPassword.Password = "";
             this.Pwd_Password.Password = "";
-            Grid_ChangePassword.Visibility = Visibility.Collapsed;
+            Grid_login.Visibility = Visibility.Collapsed;
             Grid_ChangePassword.Visibility = Visibility.Visible;
 
         }
