@@ -689,6 +689,7 @@ namespace MelsaVia.SystemSetting
             // saved.
             this.setTxtValue(temp, "txt_gb_");
             this.setDropValue(temp, "drop_gb_");
+            this.drop_gb_enable.SelectedIndex = temp.enable == 1 ? 0 : 1;
         }
 
         private void Button_Click_4(object sender, RoutedEventArgs e)
@@ -697,6 +698,7 @@ namespace MelsaVia.SystemSetting
             // LoadGB does not update it.
             this.setTxtValue(this.gbModel, "txt_gb_");
             this.setDropValue(this.gbModel, "drop_gb_");
+            this.drop_gb_enable.SelectedIndex = this.gbModel.enable == 1 ? 0 : 1;
         }
 
         public void SetSlider(string sName, int value)
