@@ -607,7 +607,6 @@ namespace MelsaVia.SystemSetting
             vifModel.Name = txt_OnvifUserName.Text.Trim();
             vifModel.Password = txt_OnvifPwd.Text.Trim();           
             vifModel.Enable = cmb_OnvifEeable.SelectedIndex == 0 ? 1 : 0;
-            int onvifPort = 0;
             int rstpSvrPort = 0;
             if (!int.TryParse(txt_RstpSvrPort.Text, out rstpSvrPort))
             {
@@ -639,7 +638,7 @@ namespace MelsaVia.SystemSetting
                 MessageBox.Show(PlayerController.LanguageHelper.GetMsgTip("Error"));
             }
             _kx_tAppPorts _KX_TAPPPORTS = new _kx_tAppPorts();
-            _KX_TAPPPORTS.onvif_svr_port = onvifPort;
+            this.player.HW_NET_SET_GetAppPorts(player.LoginHandle, ref _KX_TAPPPORTS);
             _KX_TAPPPORTS.rstp_svr_port = rstpSvrPort;
             isSuccess = this.player.HW_NET_SET_SetAppPorts(player.LoginHandle, ref _KX_TAPPPORTS);
             if (!isSuccess)
