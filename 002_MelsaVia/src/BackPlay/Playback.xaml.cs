@@ -1150,7 +1150,7 @@ namespace MelsaVia.BackPlay
                 {
                     // The snapshot file is named from the current time down to hundredths of a
                     // second. The folder must already exist.
-                    string patch = systemInfo.CatchPicPatch_BackPlay + "\\" + DateTime.Now.ToString("yyyyMMddhhmmssff") + ".jpg";
+                    string patch = systemInfo.CatchPicPatch_BackPlay + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssff") + ".jpg";
                     if (Directory.Exists(systemInfo.CatchPicPatch_BackPlay))
                     {
                         if (!player.hwplay_save_to_jpg(patch, 100))

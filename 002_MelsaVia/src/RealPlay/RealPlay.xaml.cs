@@ -181,7 +181,7 @@ namespace MelsaVia.RealPlay
                 if (systemInfo.CatchPicPatch_RealPlay != null)
                 {
                     // Named as PlayBack names its snapshots.
-                    string patch = systemInfo.CatchPicPatch_RealPlay + "\\" + DateTime.Now.ToString("yyyyMMddhhmmssff") + ".jpg";
+                    string patch = systemInfo.CatchPicPatch_RealPlay + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssff") + ".jpg";
                     if (Directory.Exists(systemInfo.CatchPicPatch_RealPlay))
                     {
                         if (!player.RealCapturePicture(patch))
