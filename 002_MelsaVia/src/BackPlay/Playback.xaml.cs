@@ -162,7 +162,7 @@ namespace MelsaVia.BackPlay
             }
             if (LanguageHelper.enumLanguage == EnumLanguage.日本語)
             {
-                cData_Select.Language = System.Windows.Markup.XmlLanguage.GetLanguage("jp");
+                cData_Select.Language = System.Windows.Markup.XmlLanguage.GetLanguage("ja");
             }
         }
 
