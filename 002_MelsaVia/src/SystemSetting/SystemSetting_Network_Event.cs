@@ -607,7 +607,6 @@ namespace MelsaVia.SystemSetting
             vifModel.Name = txt_OnvifUserName.Text.Trim();
             vifModel.Password = txt_OnvifPwd.Text.Trim();           
             vifModel.Enable = cmb_OnvifEeable.SelectedIndex == 0 ? 1 : 0;
-            int onvifPort = 0;
             int rstpSvrPort = 0;
             if (!int.TryParse(txt_RstpSvrPort.Text, out rstpSvrPort))
             {
@@ -639,7 +638,7 @@ namespace MelsaVia.SystemSetting
                 MessageBox.Show(PlayerController.LanguageHelper.GetMsgTip("Error"));
             }
             _kx_tAppPorts _KX_TAPPPORTS = new _kx_tAppPorts();
-            _KX_TAPPPORTS.onvif_svr_port = onvifPort;
+            this.player.HW_NET_SET_GetAppPorts(player.LoginHandle, ref _KX_TAPPPORTS);
             _KX_TAPPPORTS.rstp_svr_port = rstpSvrPort;
             isSuccess = this.player.HW_NET_SET_SetAppPorts(player.LoginHandle, ref _KX_TAPPPORTS);
             if (!isSuccess)
@@ -689,6 +688,7 @@ namespace MelsaVia.SystemSetting
             // saved.
             this.setTxtValue(temp, "txt_gb_");
             this.setDropValue(temp, "drop_gb_");
+            this.drop_gb_enable.SelectedIndex = temp.enable == 1 ? 0 : 1;
         }
 
         private void Button_Click_4(object sender, RoutedEventArgs e)
@@ -697,6 +697,7 @@ namespace MelsaVia.SystemSetting
             // LoadGB does not update it.
             this.setTxtValue(this.gbModel, "txt_gb_");
             this.setDropValue(this.gbModel, "drop_gb_");
+            this.drop_gb_enable.SelectedIndex = this.gbModel.enable == 1 ? 0 : 1;
         }
 
         public void SetSlider(string sName, int value)
