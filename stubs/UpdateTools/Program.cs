@@ -42,7 +42,7 @@ namespace UpdateTools
 
             if (!File.Exists(updateFile))
             {
-                Console.Error.WriteLine($"Update file not found: {updateFile}. Nothing changed.");
+                Console.Error.WriteLine($"Update file not found: {updateFile}; nothing changed");
                 return 1;
             }
             // The whole archive is extracted to a temporary folder first, so a broken one changes
@@ -53,24 +53,11 @@ namespace UpdateTools
                 try
                 {
                     Console.WriteLine($"Extracting {updateFile}");
-                    using (ZipArchive archive = ZipFile.OpenRead(updateFile))
-                    {
-                        // Reading does not check the entries' CRC-32, so a damaged entry is
-                        // looked for before anything is extracted.
-                        foreach (ZipArchiveEntry entry in archive.Entries)
-                        {
-                            using Stream data = entry.Open();
-                            if (Crc32(data) != entry.Crc32)
-                            {
-                                throw new InvalidDataException($"{entry.FullName} is damaged.");
-                            }
-                        }
-                        archive.ExtractToDirectory(temp);
-                    }
+                    ZipFile.ExtractToDirectory(updateFile, temp);
                 }
                 catch (Exception ex)
                 {
-                    Console.Error.WriteLine($"Cannot extract {updateFile}: {ex.Message} Nothing changed.");
+                    Console.Error.WriteLine($"Cannot extract {updateFile}: {ex.Message}; nothing changed");
                     return 1;
                 }
                 foreach (string source in Directory.GetFiles(temp, "*", SearchOption.AllDirectories))
@@ -104,28 +91,6 @@ namespace UpdateTools
                 return 1;
             }
             return 0;
-        }
-
-        /// <summary>
-        /// The CRC-32 of the stream's bytes, as zip archives record it.
-        /// </summary>
-        static uint Crc32(Stream data)
-        {
-            uint crc = 0xFFFFFFFF;
-            byte[] buffer = new byte[81920];
-            int read;
-            while ((read = data.Read(buffer, 0, buffer.Length)) > 0)
-            {
-                for (int i = 0; i < read; i++)
-                {
-                    crc ^= buffer[i];
-                    for (int bit = 0; bit < 8; bit++)
-                    {
-                        crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
-                    }
-                }
-            }
-            return ~crc;
         }
     }
 }
