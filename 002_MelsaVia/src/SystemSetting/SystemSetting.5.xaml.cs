@@ -231,7 +231,7 @@ namespace MelsaVia.SystemSetting
                 if (drop.SelectedIndex != -1)
                 {
 
-                    if (!isClick)
+                    if (!isClick && !isComboxLoad)
                     {
                         SetMaLiu(drop_VideoSystem.SelectedIndex);
                     }
