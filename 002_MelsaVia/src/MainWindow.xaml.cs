@@ -328,7 +328,7 @@ namespace MelsaVia
                 // Recording is closed before the process ends.
                 realPlay.CloseRecord();
 
-                System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName)[0].Kill();
+                System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
         }
 
@@ -340,7 +340,7 @@ namespace MelsaVia
         private void Window_Closed(object sender, EventArgs e)
         {
             realPlay.CloseRecord();
-            System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName)[0].Kill();
+            System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
         public void CloseSystem()

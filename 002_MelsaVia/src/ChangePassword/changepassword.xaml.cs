@@ -70,10 +70,9 @@ namespace MelsaVia.ChangePassword
 
         public bool RegexPassword(TextBox box)
         {
-            // Lookaheads require a digit, a lowercase and an uppercase letter, and .{8,15} needs
-            // at least 8 characters. The pattern is unanchored, so longer text still matches, e.g.
-            // a 20-character "Abcdefgh1..." passes.
-            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"(?=.*[0-9])(?=.*[a-z])(?=.*[A-Z]).{8,15}");
+            // Lookaheads require a digit, a lowercase and an uppercase letter, and ^.{8,15}$ needs
+            // 8 to 15 characters, so a 20-character "Abcdefgh1..." fails.
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^(?=.*[0-9])(?=.*[a-z])(?=.*[A-Z]).{8,15}$");
             bool isValid = regex.IsMatch(box.Text);
 
             if (!isValid)
@@ -102,11 +101,7 @@ namespace MelsaVia.ChangePassword
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Kills the first process with this name, which may be another running copy rather
-            // than this one.
-            System.Diagnostics.Process[] pro = System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-
-            pro[0].Kill();
+            System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
