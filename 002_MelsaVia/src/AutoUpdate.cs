@@ -65,9 +65,8 @@ namespace MelsaVia
             //获取当前程序版本
             if (updateVersionInfo.VersionNo > _AppVersion)
             {
-                // The file name is appended straight to the download path and passed as one
-                // space-separated argument, so names with separators or spaces are refused and
-                // nothing is shown.
+                // The file name is appended straight to the download path, so names with
+                // separators are refused, and so are names with spaces; nothing is shown.
                 if (!IsPlainFileName(updateVersionInfo.UpdateFileName))
                 {
                     return;
@@ -86,9 +85,10 @@ namespace MelsaVia
                     var appName = Process.GetCurrentProcess().ProcessName;
                     var appPath = AppDomain.CurrentDomain.BaseDirectory;
                     var fullFileName = downloadPath + updateVersionInfo.UpdateFileName;
-                    // The updater splits arguments on spaces, so spaces in the app folder are
-                    // swapped for a marker; for example "C:\My App\" becomes "C:\My*-kk-*App\".
-                    var parameter = oldVersion + " " + newVersion + " " + appName + " " + appPath.Replace(" ", "*-kk-*") + " " + fullFileName;
+                    // The updater takes the app folder with its spaces swapped for a marker; for
+                    // example "C:\My App\" becomes "C:\My*-kk-*App\". Each value is passed as one
+                    // argument, so spaces in the update file's path do not split it.
+                    var parameter = new[] { oldVersion, newVersion, appName, appPath.Replace(" ", "*-kk-*"), fullFileName };
                     // Foo.exe [argument(s)]
                     var updateToolPath = App._AppPath + "UpdateTools.exe";
                     Process.Start(updateToolPath, parameter);

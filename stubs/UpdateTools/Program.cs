@@ -5,7 +5,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 
 namespace UpdateTools
 {
@@ -27,10 +26,9 @@ namespace UpdateTools
             }
             string appName = args[2];
             string folder = Path.GetFullPath(args[3].Replace(SpaceMarker, " "));
-            // AutoUpdate does not mark spaces in the update file's path, so they split it into
-            // several arguments; a name that is not rooted lies in the program's folder.
-            string updateFile = string.Join(" ", args.Skip(4)).Replace(SpaceMarker, " ");
-            updateFile = Path.Combine(folder, updateFile);
+            // AutoUpdate passes the update file's path as one argument, spaces and all; a name that
+            // is not rooted lies in the program's folder.
+            string updateFile = Path.Combine(folder, args[4]);
             Console.WriteLine($"Updating {appName} in {folder} from {args[0]} to {args[1]}");
 
             foreach (Process process in Process.GetProcessesByName(appName))
