@@ -326,7 +326,7 @@ namespace MelsaVia
             }
             // 8 to 15 characters from the allowed set, with at least one letter and one digit; for
             // example "abc12345" passes and "abcdefgh" fails.
-            string compareString = "(?=.*([a-zA-Z].*))(?=.*[0-9].*)[a-zA-Z0-9-*/+.~!@#$%^&*()]{8,15}$";
+            string compareString = "^(?=.*([a-zA-Z].*))(?=.*[0-9].*)[a-zA-Z0-9-*/+.~!@#$%^&*()]{8,15}$";
             if (!Regex.IsMatch(newPassword, compareString))
             {
                 txt_PassWordTip.Text = "Please set a password of 8 to 15 half width characters!";
@@ -341,9 +341,8 @@ namespace MelsaVia
                 logininfo.logPassword = newPassword;//此处是新密码
 
                 int result = player.HW_NET_LoginEx(txt_IpAddress.Text, 5198, ref logininfo);
-                // Only -1 counts as failure here, while the login handler treats any negative
-                // result as failure.
-                if (result != -1)
+                // Any negative result is a failure, as in the login handler.
+                if (result >= 0)
                 {
                     PlayerHelper.IpAddress = CameraIP;
                     PlayerHelper.port = 5198;
@@ -369,7 +368,7 @@ namespace MelsaVia
                 // The change call needs an open session, so it logs in with the old password
                 // first.
                 int result1 = player.HW_NET_LoginEx(txt_IpAddress.Text, 5198, ref logininfo1);
-                if (result1 == -1)
+                if (result1 < 0)
                 {
                     txt_PassWordTip.Text = "Incorrect password";
                     return;
