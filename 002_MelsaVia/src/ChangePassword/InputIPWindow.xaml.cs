@@ -82,7 +82,7 @@ namespace MelsaVia.ChangePassword
             {
                 IpVerifyTip.Visibility = System.Windows.Visibility.Visible;
                 IpVerifyTip.Text = "Illegal ip should be reported when the number exceeds 255";
-                // The button stays disabled after this, so the user cannot retry from this window.
+                // The button stays disabled until the address is edited.
                 ck_Connect.IsEnabled = false;
                 return;
             }
@@ -130,7 +130,7 @@ namespace MelsaVia.ChangePassword
 
         private void Txt_IPAddress_TextChanged(object sender, TextChangedEventArgs e)
         {
-
+            ck_Connect.IsEnabled = true;
         }
     }
 
