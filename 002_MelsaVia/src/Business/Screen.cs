@@ -150,7 +150,12 @@ namespace MelsaVia.Business
             // wtsapi32::WTSQuerySessionInformation
             // https://learn.microsoft.com/en-us/windows/win32/api/wtsapi32/nf-wtsapi32-wtsquerysessioninformationw
             // Retrieves session information for the specified session on the specified terminal server. It can be used to query session information on local and remote terminal servers.
-            WTSQuerySessionInformationW(IntPtr.Zero, SessionId, WTS_INFO_CLASS.WTSSessionInfoEx, ref SessionInfoPtr, ref BytesReturned);
+            // A failed query (for example no console session during a session switch) gives no
+            // buffer; the last known state is reported, so nothing changes.
+            if (!WTSQuerySessionInformationW(IntPtr.Zero, SessionId, WTS_INFO_CLASS.WTSSessionInfoEx, ref SessionInfoPtr, ref BytesReturned))
+            {
+                return LockStatus;
+            }
             // The structure is copied out before WTSFreeMemory releases the native buffer.
             WTSINFOEXW sd = (WTSINFOEXW)Marshal.PtrToStructure(SessionInfoPtr, typeof(WTSINFOEXW));
             WTSFreeMemory(SessionInfoPtr);
