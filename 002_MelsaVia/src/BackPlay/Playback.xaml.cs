@@ -1042,6 +1042,10 @@ namespace MelsaVia.BackPlay
             if (selectFile.SelectedIndex == 1)
             {
                 int index = FileList.SelectedIndex;
+                if (index == -1)
+                {
+                    return;
+                }
                 int pos = 0;
                 string fileNmae = fileList[index];
                 string[] strs = fileNmae.Split(',');
@@ -1804,12 +1808,14 @@ namespace MelsaVia.BackPlay
             {
                 PlayFlieInfo tempInfo = fileListInfo.Where(ee => ee.StartTime <= dateTime && dateTime <= ee.EndTime).FirstOrDefault();
 
-                double backPlayS = (dateTime.Value - tempInfo.StartTime).TotalSeconds;
+                // Between recordings there is no file at the cursor, so the previous one is taken.
+                double backPlayS = tempInfo == null ? 0 : (dateTime.Value - tempInfo.StartTime).TotalSeconds;
+                DateTime? beforeTime = tempInfo == null ? dateTime : tempInfo.StartTime;
 
                 //跳帧判断 如果选择的时间距开始时间不超过1秒,选择上一条视频
                 if (backPlayS <= 1)
                 {
-                    tempInfo = fileListInfo.Where(ee => ee.EndTime <= tempInfo.StartTime).OrderByDescending(ee => ee.EndTime).FirstOrDefault();
+                    tempInfo = fileListInfo.Where(ee => ee.EndTime <= beforeTime).OrderByDescending(ee => ee.EndTime).FirstOrDefault();
                 }
                 //返回时间点计算
                 if (tempInfo != null)
@@ -1968,6 +1974,7 @@ namespace MelsaVia.BackPlay
                 if (!player.hwplay_is_idx_end(m_p_handle))
                 {
                     MessageBox.Show("回放失败");
+                    backPlayOver = true;
                     return;
                 }
 
@@ -2051,6 +2058,7 @@ namespace MelsaVia.BackPlay
                 catch (System.Exception ex)
                 {
                     SetPointByTime(tempInfo.StartTime);
+                    backPlayOver = true;
                 }
 
 
@@ -2395,6 +2403,7 @@ namespace MelsaVia.BackPlay
             player.StopPlayBack();
             player.HWStopPlayBackLocalFile();
             PlayFlieInfo fileInfo = fileListInfo.FirstOrDefault();
+            if (fileInfo == null) return;
             player.PlayBackByLocalFile(fileInfo.FlieName, btnVideo.Handle);
             if (mIndex == mAddRateList.Count) mIndex = 0;
             player.FastPlayBack(mAddRateList[mIndex]);
