@@ -207,83 +207,97 @@ namespace MelsaVia.SystemSetting
                 ThreadLoadingWindow loading = new ThreadLoadingWindow();
                 Thread thread = new Thread(() =>
                 {
-                    // The worker thread only queues the body to the dispatcher. All the steps
-                    // below run on the UI thread, including the sleeps.
-                    Dispatcher.BeginInvoke(new Action(() =>
+                    // All the steps below, including the sleeps, run on this worker thread, so the
+                    // loading window stays up until they end. Controls are reached through the
+                    // dispatcher.
+                    try
                     {
-                        try
+                        g_info = new threadInfo();
+                        g_info.ncmdtype = 2;
+                        g_info.cmd = "UploadSetting";
+                        g_info.memmaxlen = 20 * 1024;
+                        isDoing = true;
+
+                        var file2Json = File.ReadAllText(howellPacth);
+                        HowellConfig howellConfig = JsonConvert.DeserializeObject<HowellConfig>(file2Json);
+
+                        //NTP 设置
+                        ntp_Info_T.port = howellConfig.DEVICEINTO.port;
+                        ntp_Info_T.svrip = howellConfig.DEVICEINTO.svrip;
+                        ntp_Info_T.cycletime = howellConfig.DEVICEINTO.cycletime;
+                        ntp_Info_T.benable = howellConfig.DEVICEINTO.benable;
+                        player.HW_NET_SET_SetNTPInfo(player.LoginHandle, ref ntp_Info_T);
+
+                        //gb模式
+                        gbModel = howellConfig.GB2881;
+                        player.HW_NET_SET_SetGB(player.LoginHandle, ref gbModel);
+
+                        //系统参数
+                        business.SaveSystemInfo(howellConfig.IMAGESETING);
+
+                        vifModel = howellConfig.ONVIF;
+                        player.HW_NET_SET_SetOnvif(player.LoginHandle, ref vifModel);
+
+                        _kx_tAppPorts _Kx_TAppPorts = howellConfig._Kx_TAppPorts;
+                        player.HW_NET_SET_SetAppPorts(player.LoginHandle, ref _Kx_TAppPorts);
+
+                        encode = howellConfig.VIDEO;
+                        player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
+                        player.ClosePlay();
+                        Dispatcher.Invoke(new Action(() =>
                         {
-                            g_info = new threadInfo();
-                            g_info.ncmdtype = 2;
-                            g_info.cmd = "UploadSetting";
-                            g_info.memmaxlen = 20 * 1024;
-                            isDoing = true;
-
-                            var file2Json = File.ReadAllText(howellPacth);
-                            HowellConfig howellConfig = JsonConvert.DeserializeObject<HowellConfig>(file2Json);
-
-                            //NTP 设置
-                            ntp_Info_T.port = howellConfig.DEVICEINTO.port;
-                            ntp_Info_T.svrip = howellConfig.DEVICEINTO.svrip;
-                            ntp_Info_T.cycletime = howellConfig.DEVICEINTO.cycletime;
-                            ntp_Info_T.benable = howellConfig.DEVICEINTO.benable;
-                            player.HW_NET_SET_SetNTPInfo(player.LoginHandle, ref ntp_Info_T);
-
-                            //gb模式
-                            gbModel = howellConfig.GB2881;
-                            player.HW_NET_SET_SetGB(player.LoginHandle, ref gbModel);
-
-                            //系统参数
-                            business.SaveSystemInfo(howellConfig.IMAGESETING);
-
-                            vifModel = howellConfig.ONVIF;
-                            player.HW_NET_SET_SetOnvif(player.LoginHandle, ref vifModel);
-
-                            _kx_tAppPorts _Kx_TAppPorts = howellConfig._Kx_TAppPorts;
-                            player.HW_NET_SET_SetAppPorts(player.LoginHandle, ref _Kx_TAppPorts);
-
-                            encode = howellConfig.VIDEO;
-                            player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
-                            player.ClosePlay();
                             player.Play(0, btn_SetVideo.Handle, true);
+                        }));
 
-                            var cameraname = txt_CameraName.Text;
-                            var chnname = txt_ChnnelName.Text;
-                            // The OSD items are written 500 ms later on a pool thread. They run
-                            // alongside the steps below, not before them.
-                            Task.Run(() =>
+                        var cameraname = Dispatcher.Invoke(() => txt_CameraName.Text);
+                        var chnname = Dispatcher.Invoke(() => txt_ChnnelName.Text);
+                        // The OSD items are written 500 ms later on a pool thread. The import
+                        // waits for them before the steps below.
+                        Task.Run(() =>
+                        {
+                            Thread.Sleep(500);
+                            List<HowellConfigItem> listOSD = howellConfig.OSD;
+                            foreach (HowellConfigItem item in listOSD)
                             {
-                                Thread.Sleep(500);
-                                List<HowellConfigItem> listOSD = howellConfig.OSD;
-                                foreach (HowellConfigItem item in listOSD)
-                                {
-                                    SetCMDValue(item.Name, item.Value);
-                                }
-                            });
+                                SetCMDValue(item.Name, item.Value);
+                            }
+                        }).Wait();
 
-                            var file = File.ReadAllText(pacth);
-                            SetDorleroConfig(file);
+                        var file = File.ReadAllText(pacth);
+                        SetDorleroConfig(file);
 
-                            // The command settings are saved on the camera before the reboot, then
-                            // the code waits 20 s for it to come back up.
-                            SetCMDValue(kxIDD.kx_id_save_param, "");
-                            player.HW_NET_Reboot(player.LoginHandle);
-                            Thread.Sleep(20000);
+                        // The command settings are saved on the camera before the reboot, then
+                        // the code waits 20 s for it to come back up.
+                        SetCMDValue(kxIDD.kx_id_save_param, "");
+                        player.HW_NET_Reboot(player.LoginHandle);
+                        Thread.Sleep(20000);
 
-                            //以太网配置
-                            tNetworkSetInfo = howellConfig.NETWORK;
-                            player.HW_NET_SET_SetNetworkSetting(player.LoginHandle, ref tNetworkSetInfo);
+                        //以太网配置
+                        tNetworkSetInfo = howellConfig.NETWORK;
+                        bool result = player.HW_NET_SET_SetNetworkSetting(player.LoginHandle, ref tNetworkSetInfo);
+                        Dispatcher.Invoke(new Action(() =>
+                        {
+                            // A rejected network setting is reported, and the program keeps running.
+                            if (!result)
+                            {
+                                MessageBox.Show(LanguageHelper.GetMsgTip("Error"));
+                                return;
+                            }
                             MessageBox.Show(txt_IPv4ADDRESS.Text + LanguageHelper.GetMsgTip("SetNetWorkSucess"));
                             System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-                        }
-                        catch (Exception)
+                            Application.Current.Shutdown();
+                        }));
+                    }
+                    catch (Exception)
+                    {
+                        // isDoing is reset only when an exception is caught. A run that
+                        // completes leaves it true.
+                        isDoing = false;
+                        Dispatcher.Invoke(new Action(() =>
                         {
-                            // isDoing is reset only when an exception is caught. A run that
-                            // completes leaves it true.
-                            isDoing = false;
-                        }
-                    }));
-
+                            MessageBox.Show(LanguageHelper.GetMsgTip("Error"));
+                        }));
+                    }
                 });
                 loading.ThreadHost = thread;
                 loading.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
