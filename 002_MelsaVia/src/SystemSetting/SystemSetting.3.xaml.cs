@@ -79,8 +79,11 @@ namespace MelsaVia.SystemSetting
             tNetworkSetInfo.sDvrMaskIp = txt_IPv4SUBNETMASK.Text;
             tNetworkSetInfo.gateway = txt_IPv4DEFAULTGATEWAY.Text;
             tNetworkSetInfo.sMultiCastIP = txt_sMultiCastIP.Text;
-            // int.Parse throws on an empty or non-numeric port before any validation runs.
-            tNetworkSetInfo.port = int.Parse(txt_Port.Text);
+            if (!int.TryParse(txt_Port.Text, out tNetworkSetInfo.port))
+            {
+                MessageBox.Show(LanguageHelper.GetMsgTip("Error"));
+                return;
+            }
             tNetworkSetInfo.dns = txt_DNS.Text;
             tNetworkSetInfo.need_reboot = 0;
             tNetworkSetInfo.is_dhcp = drop_DHCP.SelectedIndex;
@@ -91,10 +94,15 @@ namespace MelsaVia.SystemSetting
             }
 
             queryFlag = player.HW_NET_SET_SetNetworkSetting(player.LoginHandle, ref tNetworkSetInfo);
-            // Process.Start launches a new instance by process name. This instance is not closed
-            // here.
+            if (!queryFlag)
+            {
+                MessageBox.Show(LanguageHelper.GetMsgTip("Error"));
+                return;
+            }
+            // Process.Start launches a new instance by process name, and this instance shuts down.
             MessageBox.Show(txt_IPv4ADDRESS.Text + LanguageHelper.GetMsgTip("SetNetWorkSucess"));
             System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
+            Application.Current.Shutdown();
         }
         private void But_SaveDispaly_Click(object sender, RoutedEventArgs e)
         {
