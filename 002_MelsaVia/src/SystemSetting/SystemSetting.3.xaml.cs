@@ -356,6 +356,10 @@ namespace MelsaVia.SystemSetting
                     catch (Exception)
                     {
                         isDoing = false;
+                        Dispatcher.Invoke(new Action(() =>
+                        {
+                            MessageBox.Show(LanguageHelper.GetMsgTip("Error"));
+                        }));
                     }
                 });
                 loading.ThreadHost = thread;
@@ -484,18 +488,19 @@ namespace MelsaVia.SystemSetting
             listData.Add(GetDorleroValue(kxIDD.kx_id_get_post_alarm_time, kxIDD.kx_id_set_post_alarm_time));
             listData.Add(GetDorleroValue(kxIDD.kx_id_get_post_alarm_switch, kxIDD.kx_id_set_post_alarm_switch));
             // The current recording config is read before GetRecModeList switches it to 1 and then
-            // 2. Appending it last makes replay end in the mode that was active. int.Parse throws
-            // if the reply is not a number.
+            // 2, and is set again afterwards. Appending it last makes replay end in the mode that
+            // was active. int.Parse throws if the reply is not a number.
             int valueData = int.Parse(GetCMDValue(kxIDD.kx_id_query_recording_config));
             listData.AddRange(GetRecModeList(1));
             listData.AddRange(GetRecModeList(2));
+            SetCMDValue(kxIDD.kx_id_set_recording_config, valueData.ToString());
             listData.Add(new DorleroConfigCmd() { CmdName = kxIDD.kx_id_set_recording_config, Value = valueData.ToString() });
             return listData;
         }
         /// <summary>
         /// Switches the camera to recording config v, then reads the gains under it. The leading
         /// entry re-selects v on import before those gains are written. This changes the live
-        /// camera setting during export.
+        /// camera setting during export; the caller sets the recording config back.
         /// </summary>
         public List<DorleroConfigCmd> GetRecModeList(int v)
         {
@@ -504,7 +509,8 @@ namespace MelsaVia.SystemSetting
             SetCMDValue(kxIDD.kx_id_set_recording_config, v.ToString());
 
             // The active white balance mode is read before the loop below switches through the
-            // modes. It is appended last, so on import the camera ends in this mode.
+            // modes. It is set again and appended last, so on export and on import the camera ends
+            // in this mode.
             var wb = GetCMDValue(kxIDD.kx_id_camera_bet);
             listData2.Add(new DorleroConfigCmd() { CmdName = kxIDD.kx_id_set_recording_config, Value = v.ToString() });
             listData2.Add(GetDorleroValue(kxIDD.kx_id_camera_rgain, kxIDD.kx_id_camera_rgain2));
@@ -529,6 +535,7 @@ namespace MelsaVia.SystemSetting
                 listData2.AddRange(GetDorleroValue_WBColorTemp("5000K"));
                 listData2.AddRange(GetDorleroValue_WBColorTemp("9000K"));
             }
+            SetCMDValue(kxIDD.kx_id_camera_set_bet, wb);
             listData2.Add(new DorleroConfigCmd() { CmdName = kxIDD.kx_id_camera_set_bet, Value = wb });
             return listData2;
         }
