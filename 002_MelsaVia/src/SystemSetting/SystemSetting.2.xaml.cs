@@ -60,14 +60,13 @@ namespace MelsaVia.SystemSetting
             ChangeLanguage();
 
             this.Loaded += SystemSetting_Loaded;
-            // The timer is held only in this local. It starts with the page, and nothing here
-            // stops it.
-            System.Timers.Timer aTimer = new System.Timers.Timer();
+            // The timer runs only while the page plays: play() starts it and StopPlay() stops it.
+            aTimer = new System.Timers.Timer();
             aTimer.Interval = 1 * 1000;
             aTimer.Elapsed += Timer_Elapsed1;
-            aTimer.Start();
         }
 
+        System.Timers.Timer aTimer;
         Screen screen = new Screen();
         /// <summary>
         /// Polled once a second. Only a change of lock state acts, so locking stops live view once
@@ -257,10 +256,12 @@ namespace MelsaVia.SystemSetting
             {
                 MessageBox.Show(@"Playback failed !!! ");
             }
+            aTimer.Start();
         }
 
         public void StopPlay()
         {
+            aTimer.Stop();
             player.Stop();
         }
         /// <summary>
