@@ -724,8 +724,10 @@ namespace MelsaVia.SystemSetting
                 threadWindow.Owner = mWin;
                 t1.Start();
                 threadWindow.ShowDialog();
-                // Once the dialog returns, a new process is started by the current process name.
+                // Once the dialog returns, a new process is started by the current process name,
+                // and this one shuts down.
                 System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
+                Application.Current.Shutdown();
 
 
             }
