@@ -109,6 +109,10 @@ namespace MelsaVia.Tests.Howell
             var player = Login("127.0.11.4");
             string key = player.QueryFile(0, Day.AddHours(10), Day.AddHours(11)).Single();
             Assert.True(player.PlayBackByRecordFile(key, IntPtr.Zero));
+            // Stopping a PC recording leaves the playback's download alone.
+            player.SavingFileFullPath = TempFile("pc.hwp");
+            Assert.True(player.StartPcRecord());
+            Assert.True(player.StopPcRecord());
             WaitFor(() => CurrentFrame(player) >= 3);
             Assert.InRange(player.hwplay_get_osd(), Day.AddHours(10), Day.AddHours(11));
 

@@ -278,7 +278,6 @@ namespace PlayerSDKLib.Player
         /// </summary>
         public bool StopPcRecord()
         {
-            m_download_handle = INVALID_HANDLE;
             if (IsSaveing && fs != null)
             {
                 fs.Flush();
@@ -776,7 +775,7 @@ namespace PlayerSDKLib.Player
         }
 
         /// <summary>
-        /// Reports only whether a download handle is held. StopPcRecord and StopPlayBack both clear
+        /// Reports only whether a download handle is held. StopPlayBack and StopDownload both clear
         /// it.
         /// </summary>
         public bool IsDownloading()
