@@ -75,6 +75,9 @@ namespace MelsaVia.Tests.Howell
         {
             var player = Login("127.0.11.2");
             string path = TempFile(DateTime.Now.ToString("yyyyMMddHHmmss") + "_1.hwp");
+            // A playback by time, once stopped, sends nothing more.
+            Assert.True(player.PlayBackByTime(0, Day.AddHours(10), Day.AddHours(11), IntPtr.Zero));
+            Assert.True(player.StopPlayBack());
             Record(player, path);
 
             byte[] data = File.ReadAllBytes(path);

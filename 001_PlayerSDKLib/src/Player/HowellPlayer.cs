@@ -947,9 +947,8 @@ namespace PlayerSDKLib.Player
         private bool isPlayingBack = false;
 
         /// <summary>
-        /// Plays recordings of a channel by time range. The download handle is local, so this
-        /// playback is not registered in PlayersCollection, and StopPlayBack cannot stop that
-        /// download.
+        /// Plays recordings of a channel by time range. RealBack feeds the player, so this playback
+        /// is not registered in PlayersCollection; StopPlayBack stops its download.
         /// </summary>
         public override bool PlayBackByTime(int channel, DateTime startTime, DateTime endTime, IntPtr hWnd)
         {
@@ -990,6 +989,7 @@ namespace PlayerSDKLib.Player
                     handle = -1;
                     return false;
                 }
+                m_download_handle = handle;
                 // Here capture starts before hwplay_play, unlike the file-based path. Data
                 // arriving early is fed by RealBack once m_p_handle is set.
                 HowellSDK.HW_NET_SET_StartDownloadCapture(handle);
@@ -1054,6 +1054,7 @@ namespace PlayerSDKLib.Player
                     handle = -1;
                     return false;
                 }
+                m_download_handle = handle;
                 HowellSDK.HW_NET_SET_StartDownloadCapture(handle);
 
                 //播放
