@@ -179,7 +179,7 @@ namespace PlayerSDKLib.Player
             // Asks the device for an I-frame right after playback starts, so decoding can begin
             // without waiting for the next key frame.
             HW_NET_SET_ForceIFrame(LoginHandle, channel);
-            if (m_p_handle >= 0)
+            if (ret)
             {
                 IsPreview = true;
                 hwplay_start_color_adjust(m_p_handle);
@@ -694,7 +694,7 @@ namespace PlayerSDKLib.Player
             }
             //播放
             var ret = HowellSDK.hwplay_play(m_p_handle, hWnd);
-            if (m_p_handle >= 0)
+            if (ret)
             {
                 PlayersCollection.TryAdd(m_download_handle, this);
 
