@@ -511,8 +511,8 @@ namespace PlayerSDKLib.Player
                 {
                     // Polls the search handle. 1002 means the search is still running, so the loop
                     // sleeps 10 ms and asks again. 1001 and 1003 mean there are no files. 1000
-                    // delivers one file into recFile. 1004 ends the search. Any other code loops
-                    // again without a pause.
+                    // delivers one file into recFile. 1004 ends the search, and so does any other
+                    // code (an error).
                     int np = HW_NET_PLAY_FindNextFile(result, ref recFile);
                     if (np == 1002) //正在查找请等待
                     {
@@ -531,9 +531,9 @@ namespace PlayerSDKLib.Player
                         fileList.Add(str, recFile);
                         i++;
                     }
-                    else if (np == 1004) //查找结束
+                    else //查找结束
                     {
-                        // The search handle is closed only on the 1004 path.
+                        // The search handle is closed only on this path.
                         HW_NET_PLAY_FindFileClose(result);
                         break;
                     }
