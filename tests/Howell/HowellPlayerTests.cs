@@ -156,6 +156,7 @@ namespace MelsaVia.Tests.Howell
             var player = Login("127.0.11.5");
             string key = player.QueryFile(0, Day.AddHours(10), Day.AddHours(10).AddSeconds(1)).Single();
             string path = TempFile("download.hwp");
+            File.WriteAllBytes(path, new byte[40 + 30 * FrameLen]); // an older, longer download
             Assert.True(player.DownloadByRecordFile(key, path));
             Assert.True(player.IsDownloading());
             // One second of recording is 25 frames; the file is written through a 4 KB buffer.

@@ -799,9 +799,8 @@ namespace PlayerSDKLib.Player
                 uint s = 0;
                 int[] array = new int[40];
                 HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref lenBack);
-                // OpenOrCreate does not truncate, so a longer existing file keeps its trailing
-                // bytes.
-                fs = new FileStream(fileName, FileMode.OpenOrCreate);
+                // Create truncates an existing file, so nothing of an older download stays.
+                fs = new FileStream(fileName, FileMode.Create);
                 List<byte> list = new List<byte>();
                 // Each int of the header becomes one byte, its low 8 bits, so exactly 40 bytes go
                 // into the file.
