@@ -75,6 +75,9 @@ namespace MelsaVia.Tests.Howell
         {
             var player = Login("127.0.11.2");
             string path = TempFile(DateTime.Now.ToString("yyyyMMddHHmmss") + "_1.hwp");
+            // A playback by time, once stopped, sends nothing more.
+            Assert.True(player.PlayBackByTime(0, Day.AddHours(10), Day.AddHours(11), IntPtr.Zero));
+            Assert.True(player.StopPlayBack());
             Record(player, path);
 
             byte[] data = File.ReadAllBytes(path);
@@ -109,6 +112,10 @@ namespace MelsaVia.Tests.Howell
             var player = Login("127.0.11.4");
             string key = player.QueryFile(0, Day.AddHours(10), Day.AddHours(11)).Single();
             Assert.True(player.PlayBackByRecordFile(key, IntPtr.Zero));
+            // Stopping a PC recording leaves the playback's download alone.
+            player.SavingFileFullPath = TempFile("pc.hwp");
+            Assert.True(player.StartPcRecord());
+            Assert.True(player.StopPcRecord());
             WaitFor(() => CurrentFrame(player) >= 3);
             Assert.InRange(player.hwplay_get_osd(), Day.AddHours(10), Day.AddHours(11));
 
@@ -149,6 +156,7 @@ namespace MelsaVia.Tests.Howell
             var player = Login("127.0.11.5");
             string key = player.QueryFile(0, Day.AddHours(10), Day.AddHours(10).AddSeconds(1)).Single();
             string path = TempFile("download.hwp");
+            File.WriteAllBytes(path, new byte[40 + 30 * FrameLen]); // an older, longer download
             Assert.True(player.DownloadByRecordFile(key, path));
             Assert.True(player.IsDownloading());
             // One second of recording is 25 frames; the file is written through a 4 KB buffer.

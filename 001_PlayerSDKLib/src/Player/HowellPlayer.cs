@@ -179,7 +179,7 @@ namespace PlayerSDKLib.Player
             // Asks the device for an I-frame right after playback starts, so decoding can begin
             // without waiting for the next key frame.
             HW_NET_SET_ForceIFrame(LoginHandle, channel);
-            if (m_p_handle >= 0)
+            if (ret)
             {
                 IsPreview = true;
                 hwplay_start_color_adjust(m_p_handle);
@@ -278,7 +278,6 @@ namespace PlayerSDKLib.Player
         /// </summary>
         public bool StopPcRecord()
         {
-            m_download_handle = INVALID_HANDLE;
             if (IsSaveing && fs != null)
             {
                 fs.Flush();
@@ -512,8 +511,8 @@ namespace PlayerSDKLib.Player
                 {
                     // Polls the search handle. 1002 means the search is still running, so the loop
                     // sleeps 10 ms and asks again. 1001 and 1003 mean there are no files. 1000
-                    // delivers one file into recFile. 1004 ends the search. Any other code loops
-                    // again without a pause.
+                    // delivers one file into recFile. 1004 ends the search, and so does any other
+                    // code (an error).
                     int np = HW_NET_PLAY_FindNextFile(result, ref recFile);
                     if (np == 1002) //正在查找请等待
                     {
@@ -532,9 +531,9 @@ namespace PlayerSDKLib.Player
                         fileList.Add(str, recFile);
                         i++;
                     }
-                    else if (np == 1004) //查找结束
+                    else //查找结束
                     {
-                        // The search handle is closed only on the 1004 path.
+                        // The search handle is closed only on this path.
                         HW_NET_PLAY_FindFileClose(result);
                         break;
                     }
@@ -695,7 +694,7 @@ namespace PlayerSDKLib.Player
             }
             //播放
             var ret = HowellSDK.hwplay_play(m_p_handle, hWnd);
-            if (m_p_handle >= 0)
+            if (ret)
             {
                 PlayersCollection.TryAdd(m_download_handle, this);
 
@@ -776,7 +775,7 @@ namespace PlayerSDKLib.Player
         }
 
         /// <summary>
-        /// Reports only whether a download handle is held. StopPcRecord and StopPlayBack both clear
+        /// Reports only whether a download handle is held. StopPlayBack and StopDownload both clear
         /// it.
         /// </summary>
         public bool IsDownloading()
@@ -800,9 +799,8 @@ namespace PlayerSDKLib.Player
                 uint s = 0;
                 int[] array = new int[40];
                 HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref lenBack);
-                // OpenOrCreate does not truncate, so a longer existing file keeps its trailing
-                // bytes.
-                fs = new FileStream(fileName, FileMode.OpenOrCreate);
+                // Create truncates an existing file, so nothing of an older download stays.
+                fs = new FileStream(fileName, FileMode.Create);
                 List<byte> list = new List<byte>();
                 // Each int of the header becomes one byte, its low 8 bits, so exactly 40 bytes go
                 // into the file.
@@ -948,9 +946,8 @@ namespace PlayerSDKLib.Player
         private bool isPlayingBack = false;
 
         /// <summary>
-        /// Plays recordings of a channel by time range. The download handle is local, so this
-        /// playback is not registered in PlayersCollection, and StopPlayBack cannot stop that
-        /// download.
+        /// Plays recordings of a channel by time range. RealBack feeds the player, so this playback
+        /// is not registered in PlayersCollection; StopPlayBack stops its download.
         /// </summary>
         public override bool PlayBackByTime(int channel, DateTime startTime, DateTime endTime, IntPtr hWnd)
         {
@@ -991,6 +988,7 @@ namespace PlayerSDKLib.Player
                     handle = -1;
                     return false;
                 }
+                m_download_handle = handle;
                 // Here capture starts before hwplay_play, unlike the file-based path. Data
                 // arriving early is fed by RealBack once m_p_handle is set.
                 HowellSDK.HW_NET_SET_StartDownloadCapture(handle);
@@ -1055,6 +1053,7 @@ namespace PlayerSDKLib.Player
                     handle = -1;
                     return false;
                 }
+                m_download_handle = handle;
                 HowellSDK.HW_NET_SET_StartDownloadCapture(handle);
 
                 //播放
