@@ -165,12 +165,13 @@ namespace MelsaVia.SystemSetting
         /// 根据传入的路径，生成文件(固件升级)
         /// </summary>
         /// <param name="path"></param>
-        private void Process(string path)
+        /// <returns>true when the transfer ran to its end</returns>
+        private bool Process(string path)
         {
             g_info.fileinfo = path;
 
             // Types 3, 4 and 5 read data from the device into the file at path, and type 2 sends
-            // the file at path to the device. Any other type only stores the path.
+            // the file at path to the device. Any other type only stores the path and returns false.
             if (g_info.ncmdtype == 3 || g_info.ncmdtype == 4 || g_info.ncmdtype == 5)
             {
                 KXSettingInfo GetConfigInfoCmd = new KXSettingInfo();
@@ -182,7 +183,7 @@ namespace MelsaVia.SystemSetting
                 if (!player.HW_NET_KX_Setting(player.LoginHandle, ref GetConfigInfoCmd))
                 {
                     this.isDoing = false;
-                    return;
+                    return false;
                 }
 
                 // Polls once a second. TURN keeps waiting, DONE moves on to reading data, ABORT
@@ -208,14 +209,14 @@ namespace MelsaVia.SystemSetting
                     else if (DT_Status_E.STATUS_ABORT == GetConfigInfoCmd.nstatus)
                     {
                         this.isDoing = false;
-                        return;
+                        return false;
                     }
                 }
                 #region 导出xml
-                // File.OpenWrite does not truncate, so if a longer file already exists here, its
-                // bytes past the new length remain. The file is opened even when the handshake
-                // above cleared isDoing, and then nothing is written to it.
-                FileStream pFile = File.OpenWrite(path);
+                // File.Create empties a file already there. The file is opened even when the
+                // handshake above cleared isDoing, and then nothing is written to it.
+                FileStream pFile = File.Create(path);
+                bool done = false;
 
                 while (isDoing)
                 {
@@ -233,12 +234,14 @@ namespace MelsaVia.SystemSetting
                     if (GetConfigInfoCmd.datalen == (GetConfigInfoCmd.noffset + GetConfigInfoCmd.strlen))
                     {
                         this.isDoing = false;
+                        done = true;
                         break;
                     }
                 }
                 #endregion
 
                 pFile.Close();
+                return done;
             }
 
 
@@ -257,7 +260,7 @@ namespace MelsaVia.SystemSetting
                 if (datalen > 768 * 1024)
                 {
                     this.isDoing = false;
-                    return;
+                    return false;
                 }
 
                 int nOffset = 0;
@@ -277,14 +280,14 @@ namespace MelsaVia.SystemSetting
                 if (!HW_NET_KX_Setting(player.LoginHandle, ref PostInfoCmd))
                 {
                     this.isDoing = false;
-                    return;
+                    return false;
                 }
 
                 // Only READY lets the transfer start; any other status ends it.
                 if (!(DT_Status_E.STATUS_READY == PostInfoCmd.nstatus))
                 {
                     isDoing = false;
-                    return;
+                    return false;
                 }
 
                 //upload mem maxlen 
@@ -311,6 +314,7 @@ namespace MelsaVia.SystemSetting
                         PostInfoCmd.nstatus = DT_Status_E.STATUS_GETDATA;
                         if (!HW_NET_KX_Setting(player.LoginHandle, ref PostInfoCmd))
                         {
+                            isDoing = false;
                             break;
                         }
 
@@ -321,12 +325,15 @@ namespace MelsaVia.SystemSetting
 
                 pFile.Close();
 
-                if (idx > 0)
+                if (isDoing && idx > 0)
                 {
                     PostInfoCmd.noffset = nOffset;
                     PostInfoCmd.strlen = idx;
                     PostInfoCmd.nstatus = DT_Status_E.STATUS_GETDATA;
-                    HW_NET_KX_Setting(player.LoginHandle, ref PostInfoCmd);
+                    if (!HW_NET_KX_Setting(player.LoginHandle, ref PostInfoCmd))
+                    {
+                        isDoing = false;
+                    }
 
                     nOffset += idx;
                 }
@@ -343,13 +350,15 @@ namespace MelsaVia.SystemSetting
                     {
                         isDoing = false;
                     }
-                    if (DT_Status_E.STATUS_ABORT == PostInfoCmd.nstatus)
+                    if (!ret || DT_Status_E.STATUS_ABORT == PostInfoCmd.nstatus)
                     {
                         isDoing = false;
                     }
                     Console.WriteLine(PostInfoCmd.nstatus + ret.ToString() + PostInfoCmd.uuidstr);
                 }
+                return PostInfoCmd.nstatus == DT_Status_E.STATUS_OK;
             }
+            return false;
         }
         #endregion
 
@@ -782,18 +791,25 @@ namespace MelsaVia.SystemSetting
                         this.g_info.cmd = "DownloadLog";
                         this.g_info.memmaxlen = 20480;
                         isDoing = true;
-                        this.Process(patch);
+                        bool saved = this.Process(patch);
                         this.Dispatcher.Invoke(()=> 
                         {
-                            MessageBox.Show(LanguageHelper.GetMsgTip("SaveTo") + patch);
-                            Thread.Sleep(30000);
-                            this.but_COPYLOGDATA.IsEnabled = true;
+                            MessageBox.Show(saved ? LanguageHelper.GetMsgTip("SaveTo") + patch : LanguageHelper.GetMsgTip("SaveError"));
                         });
+                        // The button stays disabled for 30 s after the message, waited out here
+                        // and not on the UI thread.
+                        Thread.Sleep(30000);
+                        this.Dispatcher.Invoke(() => this.but_COPYLOGDATA.IsEnabled = true);
                     }
                     catch (Exception)
                     {
 
                         isDoing = false;
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            MessageBox.Show(LanguageHelper.GetMsgTip("SaveError"));
+                            this.but_COPYLOGDATA.IsEnabled = true;
+                        });
                     }
                 });
             }
