@@ -619,7 +619,15 @@ namespace MelsaVia.SystemSetting
                         {
                             Memdata.noffset = g_offset;
                             Memdata.strlen = idx;
-                            player.HW_NET_KX_Memdata(player.LoginHandle, ref Memdata);
+                            if (!player.HW_NET_KX_Memdata(player.LoginHandle, ref Memdata))
+                            {
+                                // As a failed full chunk: cancel, then restart.
+                                cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
+                                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
+                                player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1);
+                                GoLogin();
+                                return;
+                            }
 
                             g_offset += idx;
                         }
