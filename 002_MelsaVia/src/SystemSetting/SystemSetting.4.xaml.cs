@@ -718,11 +718,11 @@ namespace MelsaVia.SystemSetting
             Thread.Sleep(60000);
 
             // The upgrade paths call this from worker threads, so the 60-second wait does not hold
-            // up the UI. This starts another instance by process name and does not end the current
-            // one.
+            // up the UI. This starts another instance by process name and ends the current one.
             Application.Current.Dispatcher.Invoke(() =>
             {
                 System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
+                Application.Current.Shutdown();
             });
         }
 
