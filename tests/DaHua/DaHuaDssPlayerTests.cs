@@ -86,5 +86,20 @@ namespace MelsaVia.Tests.DaHua
             player.Logout();
             Assert.False(player.SetChannelName(0, "Gate"));
         }
+
+        [Fact]
+        public void SecondPlayerLeavesTheFirstOnesCallbacks()
+        {
+            var player = LoggedIn("127.0.13.6");
+            LoggedIn("127.0.13.7");
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            var dir = StandIn.NewFolder();
+            var file = Path.Combine(dir, "record.bin");
+            Assert.True(player.DownloadByRecordFile(player.QueryFile(Camera, StandIn.From, StandIn.To).First(), file));
+            Assert.True(StandIn.WaitForLength(file, 25 * 512)); // the download reports to the callbacks
+            Assert.True(player.StopDownload());
+            Directory.Delete(dir, true);
+        }
     }
 }

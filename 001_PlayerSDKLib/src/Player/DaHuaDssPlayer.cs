@@ -33,7 +33,14 @@ namespace PlayerSDKLib.Player
 		/// </summary>
 		private Dictionary<String, SDKWrapper.DaHuaDssSDK.Single_Record_Info_t> fileList = new Dictionary<string, SDKWrapper.DaHuaDssSDK.Single_Record_Info_t>();
 		private Dictionary<String, String> cameraIdList = new Dictionary<string, string>();
-		public static SDKWrapper.DaHuaDssSDK.fDPSDKAlarmCallback nFun;
+		public SDKWrapper.DaHuaDssSDK.fDPSDKAlarmCallback nFun;
+		public SDKWrapper.DaHuaDssSDK.fDPSDKDevStatusCallback fDevStatus;
+		public SDKWrapper.DaHuaDssSDK.fDPSDKTrafficAlarmCallback fTrafficAlarmCallback;
+		public SDKWrapper.DaHuaDssSDK.fDPSDKGetBayCarInfoCallbackEx fBayCarInfoEx;
+		public SDKWrapper.DaHuaDssSDK.fDPSDKGeneralJsonTransportCallbackEx fJsonCallback;
+		public SDKWrapper.DaHuaDssSDK.fDownloadProgressCallback fDownLoadProcess;
+		public SDKWrapper.DaHuaDssSDK.fDownloadFinishedCallback fDownLoadFinish;
+		public SDKWrapper.DaHuaDssSDK.fDPSDKPecDoorStarusCallBack fPecDoorStatus;
 		public DaHuaDSSPlayer()
 		{
 			// A failed initialisation does not throw, so callers must check IsInited.
@@ -358,9 +365,8 @@ namespace PlayerSDKLib.Player
 
 				//监听函数设置
 				IntPtr nUser = new IntPtr();
-				// The delegate is kept in a static field so the garbage collector cannot reclaim
-				// it while native code still holds its pointer. A later instance replaces the
-				// stored delegate.
+				// The delegate is kept in a field of this player so the garbage collector cannot
+				// reclaim it while native code still holds its pointer.
 				nFun = new SDKWrapper.DaHuaDssSDK.fDPSDKAlarmCallback(AlarmCallback);
 
 				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKAlarmCallback(nPDLLHandle, nFun, nUser);
@@ -372,10 +378,10 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				// As with nFun, each callback delegate is stored in a wrapper field to stay
-				// reachable for as long as the SDK may call it.
-				SDKWrapper.DaHuaDssSDK.fDevStatus = new SDKWrapper.DaHuaDssSDK.fDPSDKDevStatusCallback(DevStatusCallback);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKDeviceStatusCallback(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fDevStatus, nUser);
+				// As with nFun, each callback delegate is stored in a field to stay reachable for
+				// as long as the SDK may call it.
+				fDevStatus = new SDKWrapper.DaHuaDssSDK.fDPSDKDevStatusCallback(DevStatusCallback);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKDeviceStatusCallback(nPDLLHandle, fDevStatus, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;
@@ -384,8 +390,8 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				SDKWrapper.DaHuaDssSDK.fTrafficAlarmCallback = new SDKWrapper.DaHuaDssSDK.fDPSDKTrafficAlarmCallback(DPSDKTrafficAlarmCallback);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKTrafficAlarmCallback(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fTrafficAlarmCallback, nUser);
+				fTrafficAlarmCallback = new SDKWrapper.DaHuaDssSDK.fDPSDKTrafficAlarmCallback(DPSDKTrafficAlarmCallback);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKTrafficAlarmCallback(nPDLLHandle, fTrafficAlarmCallback, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;
@@ -394,8 +400,8 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				SDKWrapper.DaHuaDssSDK.fBayCarInfoEx = new SDKWrapper.DaHuaDssSDK.fDPSDKGetBayCarInfoCallbackEx(DPSDKGetBayCarInfoCallbackEx);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKGetBayCarInfoCallbackEx(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fBayCarInfoEx, nUser);
+				fBayCarInfoEx = new SDKWrapper.DaHuaDssSDK.fDPSDKGetBayCarInfoCallbackEx(DPSDKGetBayCarInfoCallbackEx);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDPSDKGetBayCarInfoCallbackEx(nPDLLHandle, fBayCarInfoEx, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;
@@ -404,8 +410,8 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				SDKWrapper.DaHuaDssSDK.fJsonCallback = new SDKWrapper.DaHuaDssSDK.fDPSDKGeneralJsonTransportCallbackEx(GeneralJsonTransportCallback);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetGeneralJsonTransportCallbackEx(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fJsonCallback, nUser);
+				fJsonCallback = new SDKWrapper.DaHuaDssSDK.fDPSDKGeneralJsonTransportCallbackEx(GeneralJsonTransportCallback);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetGeneralJsonTransportCallbackEx(nPDLLHandle, fJsonCallback, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;
@@ -414,8 +420,8 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				SDKWrapper.DaHuaDssSDK.fDownLoadProcess = new SDKWrapper.DaHuaDssSDK.fDownloadProgressCallback(DownloadProgressCallback);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDownloadProgressCallback(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fDownLoadProcess, nUser);
+				fDownLoadProcess = new SDKWrapper.DaHuaDssSDK.fDownloadProgressCallback(DownloadProgressCallback);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDownloadProgressCallback(nPDLLHandle, fDownLoadProcess, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;
@@ -424,8 +430,8 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				SDKWrapper.DaHuaDssSDK.fDownLoadFinish = new SDKWrapper.DaHuaDssSDK.fDownloadFinishedCallback(DownloadFinishedCallback);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDownloadFinishedCallback(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fDownLoadFinish, nUser);
+				fDownLoadFinish = new SDKWrapper.DaHuaDssSDK.fDownloadFinishedCallback(DownloadFinishedCallback);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetDownloadFinishedCallback(nPDLLHandle, fDownLoadFinish, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;
@@ -445,8 +451,8 @@ namespace PlayerSDKLib.Player
 				{
 					isSucceed = false;
 				}
-				SDKWrapper.DaHuaDssSDK.fPecDoorStatus = new SDKWrapper.DaHuaDssSDK.fDPSDKPecDoorStarusCallBack(PecDoorStarusCallBack);
-				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetPecDoorStatusCallback(nPDLLHandle, SDKWrapper.DaHuaDssSDK.fPecDoorStatus, nUser);
+				fPecDoorStatus = new SDKWrapper.DaHuaDssSDK.fDPSDKPecDoorStarusCallBack(PecDoorStarusCallBack);
+				logRes = SDKWrapper.DaHuaDssSDK.DPSDK_SetPecDoorStatusCallback(nPDLLHandle, fPecDoorStatus, nUser);
 				if (new IntPtr(0) == logRes)
 				{
 					isSucceed = true && isSucceed;

@@ -288,17 +288,10 @@ namespace PlayerSDKLib.SDKWrapper
 		public delegate IntPtr fDPSDKPecDoorStarusCallBack(IntPtr nPDLLHandle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder szCameraId, dpsdk_door_status_e nStatus, Int64 nTime, IntPtr pUserParam);
 
 		/// <summary>
-		/// The registered callbacks live here so the garbage collector keeps them while the library
-		/// may call them.
+		/// The first-frame callback is one for the whole process, so it lives here and the garbage
+		/// collector keeps it while the library may call it; the others are kept by each player.
 		/// </summary>
-		public static fDPSDKDevStatusCallback fDevStatus;
-		public static fDPSDKTrafficAlarmCallback fTrafficAlarmCallback;
-		public static fDPSDKGetBayCarInfoCallbackEx fBayCarInfoEx;
-		public static fDPSDKGeneralJsonTransportCallbackEx fJsonCallback;
-		public static fDownloadProgressCallback fDownLoadProcess;
-		public static fDownloadFinishedCallback fDownLoadFinish;
 		public static fMediaDataFirstFrameCallback fMediaDataFirstFrame;
-		public static fDPSDKPecDoorStarusCallBack fPecDoorStatus;
 
 		#endregion Delegate
 
