@@ -101,5 +101,20 @@ namespace MelsaVia.Tests.DaHua
             Assert.True(player.StopDownload());
             Directory.Delete(dir, true);
         }
+
+        [Fact]
+        public void CleanedPlayerLeavesALaterOneAlone()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            CleanedPlayer();
+            var player = new DaHuaDSSPlayer(); // may get the handle the cleaned one freed
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.True(player.Login("127.0.13.8", StandIn.Port, StandIn.User, StandIn.Password));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void CleanedPlayer() => new DaHuaDSSPlayer().CleanSDK();
     }
 }

@@ -52,8 +52,11 @@ namespace PlayerSDKLib.Player
         {
 			try
 			{
-				IntPtr dpRes = DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
-				IntPtr unitExt = DaHuaDssSDK.DPSDK_UnitExt();
+				if (IsInited)
+				{
+					IntPtr dpRes = DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
+					IntPtr unitExt = DaHuaDssSDK.DPSDK_UnitExt();
+				}
 			}
 			catch (Exception ex)
 			{
