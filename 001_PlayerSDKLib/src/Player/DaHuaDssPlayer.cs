@@ -851,7 +851,7 @@ namespace PlayerSDKLib.Player
 				new IntPtr(10000));   // 响应超时时间
 			if (new IntPtr(0) != logRes)
 				throw new Exception("按时间回放录像失败，错误码：" + logRes.ToString());
-			return 0 == FileHandle;
+			return new IntPtr(0) == logRes;
 		}
 
 		public override bool PausePlayBack(bool isPause)
