@@ -352,7 +352,7 @@ namespace PlayerSDKLib.SDKWrapper
 		public static extern bool CLIENT_DHPTZControl(Int32 lLoginID, Int32 nChannelID, Int32 dwPTZCommand, Byte param1, Byte param2, Byte param3, bool dwstop, IntPtr param4);
 
 		[DllImport(DaHuaNETSDKDLL)]
-		public static extern bool CLIENT_QueryChannelName(Int32 lLoginID, string pChannelName, Int32 maxLen, out Int32 nChannelCount, Int32 waitTime = 1000);
+		public static extern bool CLIENT_QueryChannelName(Int32 lLoginID, byte[] pChannelName, Int32 maxLen, out Int32 nChannelCount, Int32 waitTime = 1000);
 		[DllImport(DaHuaNETSDKDLL)]
 		public static extern bool CLIENT_SetupChannelName(Int32 lLoginID, byte[] pBuf, int nBuflen);
 
