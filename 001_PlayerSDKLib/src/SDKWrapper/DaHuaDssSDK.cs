@@ -6,10 +6,10 @@ namespace PlayerSDKLib.SDKWrapper
 {
 	/// <summary>
 	/// Managed declarations for the video platform client library (DPSDK_*) that DaHuaDSSPlayer
-	/// drives: enums, callback delegates and the fields that keep them alive, marshalled structs and
-	/// P/Invoke entry points. Every call takes the SDK handle from DPSDK_Create and returns 0 on
-	/// success or an error code; streams are named by the sequence numbers the start calls give.
-	/// Layouts here must match the native library exactly.
+	/// drives: enums, callback delegates and the field that keeps the process-wide one alive,
+	/// marshalled structs and P/Invoke entry points. Every call takes the SDK handle from
+	/// DPSDK_Create and returns 0 on success or an error code; streams are named by the sequence
+	/// numbers the start calls give. Layouts here must match the native library exactly.
 	/// </summary>
 	public class DaHuaDssSDK
 	{
