@@ -86,5 +86,35 @@ namespace MelsaVia.Tests.DaHua
             player.Logout();
             Assert.False(player.SetChannelName(0, "Gate"));
         }
+
+        [Fact]
+        public void SecondPlayerLeavesTheFirstOnesCallbacks()
+        {
+            var player = LoggedIn("127.0.13.6");
+            LoggedIn("127.0.13.7");
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            var dir = StandIn.NewFolder();
+            var file = Path.Combine(dir, "record.bin");
+            Assert.True(player.DownloadByRecordFile(player.QueryFile(Camera, StandIn.From, StandIn.To).First(), file));
+            Assert.True(StandIn.WaitForLength(file, 25 * 512)); // the download reports to the callbacks
+            Assert.True(player.StopDownload());
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void CleanedPlayerLeavesALaterOneAlone()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            CleanedPlayer();
+            var player = new DaHuaDSSPlayer(); // may get the handle the cleaned one freed
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.True(player.Login("127.0.13.8", StandIn.Port, StandIn.User, StandIn.Password));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void CleanedPlayer() => new DaHuaDSSPlayer().CleanSDK();
     }
 }

@@ -6,10 +6,10 @@ namespace PlayerSDKLib.SDKWrapper
 {
 	/// <summary>
 	/// Managed declarations for the video platform client library (DPSDK_*) that DaHuaDSSPlayer
-	/// drives: enums, callback delegates and the fields that keep them alive, marshalled structs and
-	/// P/Invoke entry points. Every call takes the SDK handle from DPSDK_Create and returns 0 on
-	/// success or an error code; streams are named by the sequence numbers the start calls give.
-	/// Layouts here must match the native library exactly.
+	/// drives: enums, callback delegates and the field that keeps the process-wide one alive,
+	/// marshalled structs and P/Invoke entry points. Every call takes the SDK handle from
+	/// DPSDK_Create and returns 0 on success or an error code; streams are named by the sequence
+	/// numbers the start calls give. Layouts here must match the native library exactly.
 	/// </summary>
 	public class DaHuaDssSDK
 	{
@@ -288,17 +288,10 @@ namespace PlayerSDKLib.SDKWrapper
 		public delegate IntPtr fDPSDKPecDoorStarusCallBack(IntPtr nPDLLHandle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder szCameraId, dpsdk_door_status_e nStatus, Int64 nTime, IntPtr pUserParam);
 
 		/// <summary>
-		/// The registered callbacks live here so the garbage collector keeps them while the library
-		/// may call them.
+		/// The first-frame callback is one for the whole process, so it lives here and the garbage
+		/// collector keeps it while the library may call it; the others are kept by each player.
 		/// </summary>
-		public static fDPSDKDevStatusCallback fDevStatus;
-		public static fDPSDKTrafficAlarmCallback fTrafficAlarmCallback;
-		public static fDPSDKGetBayCarInfoCallbackEx fBayCarInfoEx;
-		public static fDPSDKGeneralJsonTransportCallbackEx fJsonCallback;
-		public static fDownloadProgressCallback fDownLoadProcess;
-		public static fDownloadFinishedCallback fDownLoadFinish;
 		public static fMediaDataFirstFrameCallback fMediaDataFirstFrame;
-		public static fDPSDKPecDoorStarusCallBack fPecDoorStatus;
 
 		#endregion Delegate
 
