@@ -24,10 +24,14 @@ namespace MelsaVia.Tests.GT
         public void LoginAndWrongPassword()
         {
             var player = LoggedIn("127.0.16.1");
+            var other = LoggedIn("127.0.16.8");
             Assert.NotEqual(0, player.LoginHandle);
             Assert.False(player.Login("127.0.16.1", Port, "admin", "wrong"));
             Assert.NotEqual(0, player.GetLastError());
             Assert.True(player.Login("127.0.16.1", Port, "admin", "admin123"));
+            // A failed login leaves the other players' sessions as they were.
+            Assert.True(other.Play(0, IntPtr.Zero, true));
+            Assert.True(other.Stop());
         }
 
         [Fact]

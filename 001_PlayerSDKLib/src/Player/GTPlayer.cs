@@ -70,10 +70,6 @@ namespace PlayerSDKLib.Player
 			if (LoginHandle == 0)
 			{
 				LastErrorCode = errCode;
-				// After a failed login the SDK is torn down and reinitialised, which affects every
-				// other handle opened through it.
-				CleanSDK();
-				InitSDK();
 				return false;
 			}
 

@@ -174,9 +174,18 @@ EXPORT int SDK_Init(PFDisConnect cb, int user)
     return 1;
 }
 
+/* Ends the SDK: every login, stream, search and download handle is closed. */
 EXPORT void SDK_Cleanup(void)
 {
+    int i, kind;
     inited = 0;
+    for (i = 0; i < MAX_HANDLES; i++) {
+        pthread_mutex_lock(&lock);
+        kind = handles[i] ? handles[i]->kind : FREE;
+        pthread_mutex_unlock(&lock);
+        if (kind != FREE)
+            close_handle(i + 1, kind);
+    }
 }
 
 EXPORT int SDK_GetLastError(void)
