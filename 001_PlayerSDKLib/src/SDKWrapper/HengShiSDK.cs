@@ -147,9 +147,9 @@ namespace PlayerSDKLib.SDKWrapper
         public static extern int ANTS_NET_DVR_GetLastError();
 
 
-        /// Return Type: char*
+        /// Return Type: char* (the SDK's own text; read it with Marshal.PtrToStringAnsi)
         [DllImport(HSSDKDLL)]
-        public static extern string ANTS_NET_DVR_GetErrorMsg(out int lpErrorNo);
+        public static extern IntPtr ANTS_NET_DVR_GetErrorMsg(out int lpErrorNo);
 
 
         /// Return Type: int

@@ -134,7 +134,7 @@ namespace PlayerSDKLib.SDKWrapper
         public static extern bool OV_Play_SetVolume(int lPort,int dwVolume);
 
         [DllImport(ShenGuangPLAYSDKDLL,CallingConvention = CallingConvention.StdCall)]
-        public static extern bool OV_Play_GetVolume(int lPort );
+        public static extern int OV_Play_GetVolume(int lPort );
         //==========================================================================
 
         //声音控制
