@@ -22,6 +22,15 @@ namespace PlayerSDKLib.Player
         /// </summary>
         MZMSDK.DataPlayCallBack dataBack;
         /// <summary>
+        /// The download's callback, kept for the same reason.
+        /// </summary>
+        MZMSDK.DataPlayCallBack downloadBack;
+        /// <summary>
+        /// The exception callback last registered; the registration is one for the whole SDK, so
+        /// the field is static and the newest delegate stays alive.
+        /// </summary>
+        static MZMSDK.NetExceptionCallBack exceptionBack;
+        /// <summary>
         /// This instance's decode port; every playback, sound, capture and speed call goes through
         /// it.
         /// </summary>
@@ -41,8 +50,10 @@ namespace PlayerSDKLib.Player
             // registration is a native SDK call.
             InitSDK();
             dataBack = new MZMSDK.DataPlayCallBack(RealBack);
+            downloadBack = new MZMSDK.DataPlayCallBack(DataPlayCallBack);
+            exceptionBack = new MZMSDK.NetExceptionCallBack(MZMNetExceptionCallBack);
             // A failed registration is kept only in LastErrorCode; construction still goes on.
-            bool ret = MZMSDK.NS_NET_ExceptionCallBack(0, IntPtr.Zero, MZMNetExceptionCallBack, IntPtr.Zero);
+            bool ret = MZMSDK.NS_NET_ExceptionCallBack(0, IntPtr.Zero, exceptionBack, IntPtr.Zero);
             if (!ret)
             {
                 LastErrorCode = MZMSDK.NS_NET_GetLastErr();
@@ -70,9 +81,11 @@ namespace PlayerSDKLib.Player
         {
             try
             {
-                // Retries every 500 ms for as long as the decoder refuses the data, which blocks
-                // the SDK thread calling in; the same buffer is sent again each time.
-                while (!ShenGuangPlaySDK.OV_Play_InputData(ttPort, pBuffer, BufferSize))
+                // Retries every 500 ms for as long as the decoder's buffer is full, which blocks
+                // the SDK thread calling in; the same buffer is sent again each time. Data refused
+                // for another reason (the port not open or stopped) is dropped.
+                while (!ShenGuangPlaySDK.OV_Play_InputData(ttPort, pBuffer, BufferSize)
+                    && ShenGuangPlaySDK.OV_Play_GetLastError() == ShenGuangPlaySDK.OV_PLAY_ERROR_BUFFER_FULL)
                 {
                     System.Threading.Thread.Sleep(500);
                 }
@@ -142,6 +155,7 @@ namespace PlayerSDKLib.Player
                 item.Ip = ip;
                 item.LoginHandle = LoginHandle;
                 item.PlayedList = new List<PlayedItem>();
+                item.Players = new HashSet<RealPlayerBase> { this };
                 LoginedList.Add(item);
                 return true;
             }
@@ -150,6 +164,7 @@ namespace PlayerSDKLib.Player
                 ttPort = MZMPlayer.port;
                 MZMPlayer.port++;
                 LoginHandle = item.LoginHandle;
+                item.Players.Add(this);
                 return true;
             }
        
@@ -160,9 +175,11 @@ namespace PlayerSDKLib.Player
             LoginedItem item = LoginedList.Find((ee) => { return ee.LoginHandle == LoginHandle; });
             if (item != null)
             {
-                // A session that still has live streams is left open, so Logout does nothing until
-                // each of them has been stopped with Stop.
-                if (item.PlayedList.Count > 0)
+                // A session that still has live streams or another logged-in player is left open, so
+                // Logout does nothing more until each stream has been stopped with Stop and the last
+                // player logs out.
+                item.Players.Remove(this);
+                if (item.PlayedList.Count > 0 || item.Players.Count > 0)
                     return;
                 bool ret = MZMSDK.NS_NET_Logout(LoginHandle);
                 if (!ret)
@@ -186,6 +203,9 @@ namespace PlayerSDKLib.Player
                 streamType = 0;
             else
                 streamType=1;
+            // This instance's earlier stream is stopped first, since RealHandle holds only one.
+            if (item != null && item.PlayedList.Exists((ee) => { return ee.Player == this; }))
+                Stop();
             MZMSDK.TRANSPOND_INFO trans_info = new MZMSDK.TRANSPOND_INFO();
             trans_info.channel = channel;
             trans_info.rate_type = streamType;
@@ -371,7 +391,7 @@ namespace PlayerSDKLib.Player
         {
             MZMSDK.FILE_INFO info = fileList[recordFileInfoKey];
             // Data goes to fileName; the callback given here does nothing.
-            DownloadHandle = MZMSDK.NS_NET_DownloadStart(LoginHandle, ref info, DataPlayCallBack, fileName, IntPtr.Zero);
+            DownloadHandle = MZMSDK.NS_NET_DownloadStart(LoginHandle, ref info, downloadBack, fileName, IntPtr.Zero);
 
             // Only -1 counts as failure.
             if (DownloadHandle == -1)
@@ -507,13 +527,15 @@ namespace PlayerSDKLib.Player
         }
 
         /// <summary>
-        /// One shared device session: its IP, its handle and the streams open on it.
+        /// One shared device session: its IP, its handle, the streams open on it and the players
+        /// logged in on it.
         /// </summary>
         private class LoginedItem
         {
             public string Ip;
             public int LoginHandle;
             public List<PlayedItem> PlayedList;
+            public HashSet<RealPlayerBase> Players;
         }
 
         /// <summary>

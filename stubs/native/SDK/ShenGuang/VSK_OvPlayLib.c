@@ -6,12 +6,16 @@
  * and total time from them: the network stand-in (NSDEVNET) writes at byte 8 a frame's position
  * (ms) and at byte 12 the recording's length (s). A file port reads its file in frames of
  * STANDIN_FRAME_LEN bytes at STANDIN_FPS frames a second. Drawing and sound do nothing; a snapshot
- * writes a small file. A failing call returns FALSE (or -1 for a time).
+ * writes a small file. A failing call returns FALSE (or -1 for a time); OV_Play_GetLastError tells
+ * why input data was refused.
  */
 #include "../../standin.h"
 
 #define MAX_PORTS 512
 #define MODE_LOCALFILE 2
+#define ERR_BAD_PARAMETER 100
+#define ERR_WRONG_ORDER 101
+#define ERR_INVALID_PORT 103
 #define SPEED_SLOW_4 1
 #define SPEED_FAST_4 5
 
@@ -39,6 +43,7 @@ typedef struct {
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static port ports[MAX_PORTS];
+static __thread int last_error;
 
 /* The port, or NULL when the number is out of range (caller holds the lock). */
 static port *get(int n)
@@ -167,8 +172,16 @@ EXPORT int OV_Play_InputData(int n, const unsigned char *buf, int size)
     ok = p && p->open && p->mode != MODE_LOCALFILE && buf && size > 0;
     if (ok)
         render(p, buf, size, size >= 8 ? buf[4] | buf[5] << 8 | buf[6] << 16 | buf[7] << 24 : 0);
+    else
+        last_error = !p ? ERR_INVALID_PORT : !p->open || p->mode == MODE_LOCALFILE ? ERR_WRONG_ORDER : ERR_BAD_PARAMETER;
     pthread_mutex_unlock(&lock);
     return ok;
+}
+
+/* Why the last OV_Play_InputData of this thread refused its data (the pool never fills here). */
+EXPORT int OV_Play_GetLastError(void)
+{
+    return last_error;
 }
 
 /* Starts playing an open port (hWnd is not drawn on); a file port starts reading its file. */
