@@ -25,7 +25,12 @@ namespace MelsaVia.Tests.ShenGuang
             var first = LoggedIn("127.0.20.1");
             Assert.Equal(PlayerBrand.ShenGuang, first.PlayerBrand);
             Assert.True(first.LoginHandle > 0);
-            Assert.Equal(first.LoginHandle, LoggedIn("127.0.20.1").LoginHandle);
+            var second = LoggedIn("127.0.20.1");
+            Assert.Equal(first.LoginHandle, second.LoginHandle);
+            // The session stays open while another player is logged in on it.
+            first.Logout();
+            Assert.True(second.Play(0, IntPtr.Zero, true));
+            Assert.True(second.Stop());
 
             var wrong = new ShenGuangPlayer();
             Assert.False(wrong.Login("127.0.20.2", Port, "admin", "wrong"));
@@ -69,6 +74,24 @@ namespace MelsaVia.Tests.ShenGuang
             Assert.Equal(1800, player.GetPlayFileCurrentTime());
             Assert.True(player.StopPlayBack());
             Assert.False(player.StopPlayBack());
+        }
+
+        [Fact]
+        public void PlayAnotherChannelThenALocalFileThenStopAndLogout()
+        {
+            var player = LoggedIn("127.0.20.6");
+            string file = Path.Combine(Path.GetTempPath(), "shenguang-local-" + Guid.NewGuid() + ".mp4");
+            File.WriteAllBytes(file, new byte[25 * 512]);
+            Assert.True(player.Play(0, IntPtr.Zero, true));
+            Assert.True(player.Play(1, IntPtr.Zero, true));
+            // The decoder port turns to the file while live data still comes in.
+            Assert.True(player.PlayBackByLocalFile(file, IntPtr.Zero));
+            var stop = Task.Run(player.Stop);
+            Assert.True(stop.Wait(5000) && stop.Result);
+            // With no stream left the session is closed, so the next login opens a new one.
+            player.Logout();
+            Assert.NotEqual(player.LoginHandle, LoggedIn("127.0.20.6").LoginHandle);
+            File.Delete(file);
         }
 
         [Fact]

@@ -29,6 +29,10 @@ namespace PlayerSDKLib.Player
             /// 已登陆各通道视频传送列表
             /// </summary>
             public List<PlayedItem> PlayedList;
+            /// <summary>
+            /// 已登陆此设备的播放器实例
+            /// </summary>
+            public HashSet<RealPlayerBase> Players;
         }
         /// <summary>
         /// 视频传送通道项
@@ -55,6 +59,15 @@ namespace PlayerSDKLib.Player
         /// collected while streaming.
         /// </summary>
         private DataPlayCallBack dataBack = null;
+        /// <summary>
+        /// The download's callback, kept for the same reason.
+        /// </summary>
+        private DataPlayCallBack downloadBack = null;
+        /// <summary>
+        /// The exception callback last registered. The registration is one for the whole SDK, so
+        /// the field is static and the newest delegate stays alive.
+        /// </summary>
+        private static NetExceptionCallBack exceptionBack = null;
         //通道
         private int ttPort = 1;
         /// <summary>
@@ -76,10 +89,12 @@ namespace PlayerSDKLib.Player
         {
             InitSDK();
 
-            // One delegate instance is reused for live, playback and download data.
+            // One delegate instance is reused for live and playback data, another for downloads.
             dataBack = new DataPlayCallBack(RealBack);
+            downloadBack = new DataPlayCallBack(DataPlayCallBack);
+            exceptionBack = new NetExceptionCallBack(MZMNetExceptionCallBack);
 
-            bool result = NS_NET_ExceptionCallBack(0, IntPtr.Zero, MZMNetExceptionCallBack,
+            bool result = NS_NET_ExceptionCallBack(0, IntPtr.Zero, exceptionBack,
                   System.IntPtr.Zero);
 
             if (!result)
@@ -115,9 +130,10 @@ namespace PlayerSDKLib.Player
         /// <param name="pUser"></param>
         private void RealBack(int PlayHandle, int DataType, IntPtr pBuffer, int BufferSize, IntPtr pUser)
         {
-            // Retries every 500 ms until the decoder accepts the buffer. This blocks the SDK
-            // callback thread while the decoder stays full.
-            while (!OV_Play_InputData(ttPort, pBuffer, BufferSize))
+            // Retries every 500 ms while the decoder's buffer is full. This blocks the SDK
+            // callback thread while the decoder stays full. Data refused for another reason (the
+            // port not open or stopped) is dropped.
+            while (!OV_Play_InputData(ttPort, pBuffer, BufferSize) && OV_Play_GetLastError() == OV_PLAY_ERROR_BUFFER_FULL)
             {
                 Thread.Sleep(500);
             }
@@ -200,6 +216,7 @@ namespace PlayerSDKLib.Player
                 loginItem.Ip = ip;
                 loginItem.LoginHandle = LoginHandle;
                 loginItem.PlayedList = new List<PlayedItem>();
+                loginItem.Players = new HashSet<RealPlayerBase> { this };
                 LoginedList.Add(loginItem);
             }
             else
@@ -207,6 +224,7 @@ namespace PlayerSDKLib.Player
                 ttPort = ShenGuangPlayer.port;
                 ShenGuangPlayer.port++;
                 LoginHandle = loginItem.LoginHandle;
+                loginItem.Players.Add(this);
             }
             return true;
         }
@@ -220,9 +238,10 @@ namespace PlayerSDKLib.Player
             LoginedItem loginItem = LoginedList.Find(ee => ee.LoginHandle == LoginHandle);
             if (loginItem != null)
             {
-                // Logout is skipped while any channel on this login is still being played, because
-                // the handle is shared.
-                if (loginItem.PlayedList.Count > 0)
+                // Logout is skipped while any channel on this login is still being played or another
+                // player is still logged in on it, because the handle is shared.
+                loginItem.Players.Remove(this);
+                if (loginItem.PlayedList.Count > 0 || loginItem.Players.Count > 0)
                 {
                     return;
                 }
@@ -252,10 +271,9 @@ namespace PlayerSDKLib.Player
             {
                 return false;
             }
-            // A channel that is already playing on this login is stopped through its owning player
-            // before it is restarted.
-            PlayedItem playedItem = loginItem.PlayedList.Find(ee => ee.PlayedChanel == channel);
-            if (playedItem != null)
+            // A channel that is already playing on this login, and this player's own earlier stream,
+            // are stopped through their owning player before the new one starts.
+            foreach (PlayedItem playedItem in loginItem.PlayedList.FindAll(ee => ee.PlayedChanel == channel || ee.Player == this))
             {
                 playedItem.Player.Stop();
             }
@@ -462,7 +480,7 @@ namespace PlayerSDKLib.Player
         {
             FILE_INFO fileInfo = fileList[recordFileInfoKey];
 
-            DownloadHandle = NS_NET_DownloadStart(LoginHandle, ref fileInfo, DataPlayCallBack, fileName,
+            DownloadHandle = NS_NET_DownloadStart(LoginHandle, ref fileInfo, downloadBack, fileName,
                     System.IntPtr.Zero);
 
             if (DownloadHandle == -1)
