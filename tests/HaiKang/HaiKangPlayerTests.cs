@@ -6,8 +6,8 @@ namespace MelsaVia.Tests.HaiKang
 {
     /// <summary>
     /// The jobs of HaiKangPlayer on its stand-in, each test on its own device address. The device
-    /// message callback is one for the whole process (the last HaiKangPlayer made registers it), so
-    /// any other test class that makes a HaiKangPlayer belongs to this collection too.
+    /// message callback is one for the whole process; it hands each alarm to the players armed on
+    /// that device.
     /// </summary>
     [Collection("HaiKang")]
     public class HaiKangPlayerTests
@@ -102,6 +102,26 @@ namespace MelsaVia.Tests.HaiKang
             Assert.Equal(Day.AddHours(8), player.GetPlayBackOsdTime().AddSeconds(-player.GetPlayFileCurrentTime()));
         }
 
+        /// <summary>
+        /// A new playback stops the player's own, not one another player has since opened under the
+        /// handle its stopped playback had.
+        /// </summary>
+        [Fact]
+        public void PlayingAgainStopsOnlyThePlayersOwnPlayback()
+        {
+            var player = LoggedIn("127.0.14.9");
+            var other = LoggedIn("127.0.14.9");
+            Assert.True(player.Play(0, IntPtr.Zero, true));
+            string key = player.QueryFile(0, Day.AddHours(8), Day.AddHours(9)).Single();
+            string otherKey = other.QueryFile(0, Day.AddHours(9), Day.AddHours(10)).Single();
+            Assert.True(player.PlayBackByRecordFile(key, IntPtr.Zero));
+            Assert.True(player.StopPlayBack());
+            Assert.True(other.PlayBackByRecordFile(otherKey, IntPtr.Zero));
+            Assert.True(player.PlayBackByRecordFile(key, IntPtr.Zero));
+            Assert.True(other.PausePlayBack(true));
+            Assert.Equal(9, other.GetPlayBackOsdTime().Hour);
+        }
+
         [Fact]
         public void DownloadThenPlayTheLocalFile()
         {
@@ -153,9 +173,14 @@ namespace MelsaVia.Tests.HaiKang
             var player = LoggedIn("127.0.14.7");
             var messages = new ConcurrentQueue<DeviceMessageInfo>();
             player.OnMessageCallBack += (s, m) => messages.Enqueue(m);
+            // A player on another device, made later, gets none of them.
+            var other = LoggedIn("127.0.14.8");
+            var otherMessages = new ConcurrentQueue<DeviceMessageInfo>();
+            other.OnMessageCallBack += (s, m) => otherMessages.Enqueue(m);
             Assert.True(player.SetupAlarmChan());
             Assert.True(SpinWait.SpinUntil(() => messages.Count == 2, 5000));
             Assert.True(player.CloseAlarmChan());
+            Assert.Empty(otherMessages);
             Assert.All(messages, m =>
             {
                 Assert.Equal(DeviceMessageType.可视对讲按钮按下报警, m.MessageType);

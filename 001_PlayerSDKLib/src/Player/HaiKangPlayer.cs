@@ -22,6 +22,8 @@ namespace PlayerSDKLib.Player
         {
             InitSDK();
             PlayerBrand = PlayerBrand.HaiKang;
+            // -1 marks no playback: the SDK's handles start at 0.
+            FileHandle = -1;
         }
 
         /// <summary>
@@ -53,9 +55,9 @@ namespace PlayerSDKLib.Player
         private static bool isInited = false;
 
         /// <summary>
-        /// Registers the device message callback only on the transition to initialised. A second
-        /// registration would replace the first, so every instance routes alarms through whichever
-        /// delegate was stored first.
+        /// Registers the device message callback on the transition to initialised. The SDK keeps
+        /// one callback for the process, so every instance registers the same static delegate,
+        /// which hands each message to the players armed on that device.
         /// </summary>
         [System.Security.SecurityCritical]
         public override bool InitSDK()
@@ -63,10 +65,10 @@ namespace PlayerSDKLib.Player
             if (!IsInited)
             {
                 IsInited = HaiKangSDK.NET_DVR_Init();
-                // The delegate is kept in a field so the garbage collector does not reclaim it
-                // while native code still holds the function pointer. Dropping this reference
-                // would crash the process on the next device message.
-                m_falarmData = new HaiKangSDK.MSGCallBack(MsgCallback);
+                // The delegate is kept in a static field so the garbage collector does not reclaim
+                // it while native code still holds the function pointer, whichever player is
+                // collected. Dropping this reference would crash the process on the next device
+                // message.
                 HaiKangSDK.NET_DVR_SetDVRMessageCallBack_V30(m_falarmData, IntPtr.Zero);
             }
             return IsInited;
@@ -86,7 +88,27 @@ namespace PlayerSDKLib.Player
                 }
             }
         }
-        private  HaiKangSDK.MSGCallBack m_falarmData;
+        private static readonly HaiKangSDK.MSGCallBack m_falarmData = AlarmCallback;
+        private static readonly HashSet<HaiKangPlayer> alarmPlayers = new HashSet<HaiKangPlayer>();
+
+        /// <summary>
+        /// Hands a device message to each player armed (SetupAlarmChan) on the device that sent it.
+        /// </summary>
+        static void AlarmCallback(int lCommand, ref HaiKangSDK.NET_DVR_ALARMER pAlarmer, IntPtr pAlarmInfo, uint dwBufLen, IntPtr pUser)
+        {
+            HaiKangPlayer[] players;
+            lock (alarmPlayers)
+            {
+                players = alarmPlayers.ToArray();
+            }
+            foreach (HaiKangPlayer player in players)
+            {
+                if (player.LoginInfo?.Ip == pAlarmer.sDeviceIP && player.LoginInfo.Port == pAlarmer.wLinkPort)
+                {
+                    player.MsgCallback(lCommand, ref pAlarmer, pAlarmInfo, dwBufLen, pUser);
+                }
+            }
+        }
 
         /// <summary>
         /// Runs on an SDK thread, not the UI thread, so handlers of OnMessageCallBack must marshal
@@ -529,8 +551,8 @@ namespace PlayerSDKLib.Player
                 return null;
             }
             int idx = 0;
-            // Codes 1000, 1001 and 1003 end or feed the loop. Any other status, such as still
-            // searching, just polls again without delay, so this spins until the search finishes.
+            // Code 1000 feeds the loop and 1002 (still searching) just polls again without delay, so
+            // this spins until the search finishes. Any other status, an end or a failure, ends it.
             while (true)
             {
                 HaiKangSDK.NET_DVR_FINDDATA_V30 FindData = new HaiKangSDK.NET_DVR_FINDDATA_V30();
@@ -545,7 +567,7 @@ namespace PlayerSDKLib.Player
                     fileList.Add(key, FindData);
                     idx++;
                 }
-                else if (ret2 == 1001 || ret2 == 1003)
+                else if (ret2 != 1002)
                 {
                     break;
                 }
@@ -559,14 +581,19 @@ namespace PlayerSDKLib.Player
 
         public override bool StopPlayBack()
         {
-            return HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
+            bool ret = HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
+            if (ret)
+            {
+                // The SDK may hand the stopped handle to another playback, so it is not kept.
+                FileHandle = -1;
+            }
+            return ret;
         }
 
         public override bool PlayBackByRecordFile(string recordFileInfoKey, IntPtr hWnd)
         {
-            // Handle 0 is valid for the SDK but is not stopped here, since only positive handles
-            // are treated as active.
-            if (FileHandle > 0)
+            // Handle 0 is valid for the SDK; -1 marks no playback.
+            if (FileHandle >= 0)
             {
                 //如果以前正在回放的话，需要先停止，再开启新的回放
                 HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
@@ -649,7 +676,7 @@ namespace PlayerSDKLib.Player
 
         public override bool PlayBackByTime(int channel, DateTime beg, DateTime end, IntPtr hWnd)
         {
-            if (FileHandle > 0)
+            if (FileHandle >= 0)
             {
                 HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
             }
@@ -667,7 +694,7 @@ namespace PlayerSDKLib.Player
 
         public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
         {
-            if (FileHandle > 0)
+            if (FileHandle >= 0)
             {
                 HaiKangSDK.NET_DVR_StopPlayBack(FileHandle);
             }
@@ -812,9 +839,9 @@ namespace PlayerSDKLib.Player
 
         public override bool ClientAudioStart()
         {
-            // The empty lambda is not kept in a field, so the garbage collector may reclaim it
-            // while the SDK still calls it.
-            bool ret = HaiKangSDK.NET_DVR_ClientAudioStart_V30((p, len, pUser) => { }, System.IntPtr.Zero);
+            // The empty callback is kept in a static field, so the garbage collector does not
+            // reclaim it while the SDK still calls it.
+            bool ret = HaiKangSDK.NET_DVR_ClientAudioStart_V30(m_fclientAudio, System.IntPtr.Zero);
             if (!ret)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -822,17 +849,20 @@ namespace PlayerSDKLib.Player
             return ret;
         }
 
+        private static readonly HaiKangSDK.CLIENTAUDIOCALLBACK m_fclientAudio = (p, len, pUser) => { };
+
         public override bool ClientAudioStop()
         {
             return HaiKangSDK.NET_DVR_ClientAudioStop();
         }
 
         private int listen;
+        private HaiKangSDK.MSGCallBack m_flistenData;
         public override bool StartListen(string localIp, int port)
         {
-            // This creates a new delegate per call that is not stored, unlike m_falarmData, so it
-            // can be collected while the listener is still running.
-            listen = HaiKangSDK.NET_DVR_StartListen_V30(localIp, (ushort)port, new HaiKangSDK.MSGCallBack(MsgCallback), IntPtr.Zero);
+            // The delegate is kept in a field, so it is not collected while the listener is still
+            // running.
+            listen = HaiKangSDK.NET_DVR_StartListen_V30(localIp, (ushort)port, m_flistenData ??= new HaiKangSDK.MSGCallBack(MsgCallback), IntPtr.Zero);
             if (listen == -1)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -872,11 +902,19 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
                 return false;
             }
+            lock (alarmPlayers)
+            {
+                alarmPlayers.Add(this);
+            }
             return true;
         }
 
         public override bool CloseAlarmChan()
         {
+            lock (alarmPlayers)
+            {
+                alarmPlayers.Remove(this);
+            }
             bool ret = HaiKangSDK.NET_DVR_CloseAlarmChan_V30(alarmHandle);
             if (!ret)
             {
