@@ -44,6 +44,9 @@ namespace PlayerSDKLib.Player
             if (!IsInited)
             {
                 int ret;
+                // Set before the four calls, so a failure below leaves it false and the next call
+                // starts again.
+                IsInited = true;
                 // A negative return code means failure for every SDK call in this class.
                 ret = NVSSDK.NetClient_SetPort(3000, 6000);
                 if (ret < 0)
@@ -69,11 +72,7 @@ namespace PlayerSDKLib.Player
                 {
                     IsInited = false;
                 }
-                // This sets IsInited to true whatever the four return codes were, so the false
-                // values set above never reach the caller.
-                IsInited = true;
             }
-            // Always true when the method gets this far.
             return IsInited;
         }
 
