@@ -40,6 +40,22 @@ namespace MelsaVia.Tests.KedaCom
             Assert.Equal(2, player.GetLastError());
         }
 
+        /// <summary>
+        /// A play goes through a login of the player's own: not through another player's, and not
+        /// through one kept from before CleanSDK.
+        /// </summary>
+        [Fact]
+        public void PlayNeedsALoginOfItsOwn()
+        {
+            var player = LoggedIn("127.0.21.7");
+            var stranger = new KedaComPlayer();
+            Assert.False(stranger.Login("127.0.21.8", Port, User, "wrong"));
+            Assert.False(stranger.Play("dev7|1", IntPtr.Zero, true));
+            player.CleanSDK();
+            player = LoggedIn("127.0.21.7");
+            Assert.True(player.Play("dev7|1", IntPtr.Zero, true));
+        }
+
         [Fact]
         public void LivePreviewWithSnapshot()
         {

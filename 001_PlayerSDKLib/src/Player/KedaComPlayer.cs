@@ -49,6 +49,8 @@ namespace PlayerSDKLib.Player
             if (_IsInit)
             {
                 PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_DestroyMcuSdk(mcuHandle);
+                // The logins were made on the destroyed handle, so none is kept for the next one.
+                LoginedList.Clear();
                 _IsInit = false;
             }
         }
@@ -187,15 +189,15 @@ namespace PlayerSDKLib.Player
             CB_SDKMEDIA fSDKMediaDataCBProc = new CB_SDKMEDIA();
             fSDKMediaDataCBProc.m_dwSDKUserData = 0;
             int dc = 0;
-            uint errorCode;
+            uint errorCode = 0;
             uint playId;
-            // Each attempt first sets TCP. On error code 61600 or 60005 the pattern is switched to
-            // UDP, but the next loop pass sets TCP again before retrying. After five such errors
-            // the method gives up; any other error stops it at once.
+            // The first attempt uses TCP. On error code 61600 or 60005 the pattern is switched to
+            // UDP for the next attempts. After five such errors the method gives up; any other
+            // error stops it at once.
+            PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetStreamPattern(mcuHandle, PlayerSDKLib.SDKWrapper.EStreamFlowPattern.emStreamPatenTCP, ref errorCode);
             while (true)
             {
                 errorCode = 0;
-                PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetStreamPattern(mcuHandle, PlayerSDKLib.SDKWrapper.EStreamFlowPattern.emStreamPatenTCP, ref errorCode);
                 playId = PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_StartRealPlay(mcuHandle, channel, sparam, fSDKMediaDataCBProc, ref errorCode);
                 // RealHandle is set before the error check, so after a failed attempt it still
                 // holds whatever id the SDK returned.
@@ -212,6 +214,13 @@ namespace PlayerSDKLib.Player
                 {
                     return false;
                 }
+            }
+            if (li == null)
+            {
+                // This player has no login of its own: the play ran on another login, so it is
+                // stopped again.
+                PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_StopRealPlay(mcuHandle, playId, ref errorCode);
+                return false;
             }
             _playChannel = channel;
             PlayedItem pi = new PlayedItem();
@@ -230,8 +239,9 @@ namespace PlayerSDKLib.Player
             {
                 LoginedItem li = LoginedList.Find(ee => ee.Ip == _loginIp);
                 // The entry is found by matching the handle of its player object, so a registered
-                // play whose player now holds a different RealHandle is not removed.
-                PlayedItem pi = li.PlayedList.Find(ee => ee.Player.RealHandle == RealHandle);
+                // play whose player now holds a different RealHandle is not removed. A player whose
+                // login entry is gone has none to remove.
+                PlayedItem pi = li?.PlayedList.Find(ee => ee.Player.RealHandle == RealHandle);
                 if (pi != null)
                 {
                     li.PlayedList.Remove(pi);
@@ -357,11 +367,14 @@ namespace PlayerSDKLib.Player
         {
             uint errorCode = 0;
             uint ret = KedaComSDK.Kdm_StopRecordPlay(mcuHandle, recordPlayId, ref errorCode);
-            // recordPlayId is cleared only when the stop fails. After a successful stop it still
-            // holds the old id.
+            // recordPlayId is cleared only when the stop succeeds. After a failed stop it still
+            // holds the id, so the stop can be tried again.
             if (ret != 1)
             {
                 LastErrorCode = Convert.ToInt32(errorCode);
+            }
+            else
+            {
                 recordPlayId = 0;
             }
             return ret == 1;
