@@ -379,8 +379,7 @@ namespace PlayerSDKLib.SDKWrapper
     }//生成的大小是32
 
     /// <summary>
-    /// With explicit offsets, width at 8 and height at 9 overlap by one byte, so writing one field
-    /// changes the other.
+    /// Explicit offsets: width at 8 and height right after it at 10.
     /// </summary>
     [StructLayout(LayoutKind.Explicit, Pack = 1, CharSet = CharSet.Unicode)]
     public struct PFRAMEHDR2
@@ -403,7 +402,7 @@ namespace PlayerSDKLib.SDKWrapper
         /// <summary>
         /// 视频高度
         /// </summary>
-        [FieldOffset(9)]
+        [FieldOffset(10)]
         public UInt16 m_wVideoHeight;
     }
 
