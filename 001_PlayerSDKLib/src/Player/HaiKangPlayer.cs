@@ -27,9 +27,9 @@ namespace PlayerSDKLib.Player
         }
 
         /// <summary>
-        /// The finalizer runs on the finalizer thread for every instance. CleanSDK acts on the
-        /// shared IsInited state, so one collected player can shut down the SDK while other
-        /// instances still use it.
+        /// The finalizer runs on the finalizer thread for every instance. IsInited is this
+        /// player's own, and the SDK pairs each NET_DVR_Init with one NET_DVR_Cleanup, so a
+        /// collected player releases only its own initialisation.
         /// </summary>
         ~HaiKangPlayer()
         {
