@@ -147,11 +147,11 @@ namespace PlayerSDKLib.SDKWrapper
         {
             public int dwDeviceStatus;						//DVR的状态,0---正常，其它值---错误
             [MarshalAs( UnmanagedType.ByValArray, SizeConst = MAX_CHANNUM )]
-            public XNS_DEV_CHANNELSTATE struChanStatus; 		//各位DVR通道状态
+            public XNS_DEV_CHANNELSTATE[] struChanStatus; 		//各位DVR通道状态
             public byte byAlarmOutStatus;						//各位DVR的报警输出口是否有输出
             public byte byAlarmInStatus;						//各位DVR的报警输入口是否有信号输入
             [MarshalAs( UnmanagedType.ByValArray, SizeConst = 10 )]
-            public byte byRes; 						//保留		
+            public byte[] byRes; 						//保留		
         }
 
         #region DllImport
@@ -175,7 +175,7 @@ namespace PlayerSDKLib.SDKWrapper
         /// </summary>
         public delegate void CallBackMessage(int dwType, uint nDeviceHandle, int nChannel, int nError, IntPtr nParam1, int nParam2);
         public delegate void CallBackDetect(string szVendorName, string szModelName, string szDeviceName, string szIP, string szSubnetMask, string szGateway, string szMac, int nPort, int nHttpPort, bool bSupportIpInstall);
-        public delegate void CallBackStream(IntPtr pContext, int uDeviceHandle, int lChannel, int lHeaderSize, byte[] pData, int lMediaType, int lFrameType, int lFrameTime, int lDataSize, int uTimeStamp);
+        public delegate void CallBackStream(IntPtr pContext, int uDeviceHandle, int lChannel, int lHeaderSize, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 8)] byte[] pData, int lMediaType, int lFrameType, int lFrameTime, int lDataSize, int uTimeStamp);
 
         [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
         public static extern bool XNS_DEV_SetMessCallBack(CallBackMessage cbMessage, CallBackDetect cbDetect);
