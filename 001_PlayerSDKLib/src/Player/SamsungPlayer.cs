@@ -87,7 +87,7 @@ namespace PlayerSDKLib.Player
                 if (!IsInited)
                 {
                     LastErrorCode = XNS_DEV_GetLastError();
-                    string error = XNS_DEV_ErrorString(LastErrorCode);
+                    string error = Marshal.PtrToStringAnsi(XNS_DEV_ErrorString(LastErrorCode));
                 }
             }
 
@@ -121,7 +121,7 @@ namespace PlayerSDKLib.Player
                 if (LoginHandle == 0)
                 {
                     LastErrorCode = XNS_DEV_GetLastError();
-                    string error = XNS_DEV_ErrorString(LastErrorCode);
+                    string error = Marshal.PtrToStringAnsi(XNS_DEV_ErrorString(LastErrorCode));
                     return false;
                 }
                 LoginDictionary.Add(ip, LoginHandle);

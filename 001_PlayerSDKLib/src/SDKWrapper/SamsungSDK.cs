@@ -164,8 +164,11 @@ namespace PlayerSDKLib.SDKWrapper
         [DllImport( NETSDKDLL, CallingConvention = CallingConvention.StdCall )]
         public static extern int XNS_DEV_GetLastError();
 
+        /// <summary>
+        /// The text belongs to the SDK, so it is read with Marshal.PtrToStringAnsi and not freed.
+        /// </summary>
         [DllImport(NETSDKDLL, CallingConvention = CallingConvention.StdCall)]
-        public extern static string XNS_DEV_ErrorString(int nErrorNum);
+        public extern static IntPtr XNS_DEV_ErrorString(int nErrorNum);
 
 
         /// <summary>

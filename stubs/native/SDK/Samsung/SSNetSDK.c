@@ -190,10 +190,10 @@ EXPORT int XNS_DEV_GetLastError(void)
     return last_error;
 }
 
-/* The caller's marshaller frees the returned text, so it is a fresh copy. */
-EXPORT char *XNS_DEV_ErrorString(int error)
+/* The text is the library's own; the caller reads it and does not free it. */
+EXPORT const char *XNS_DEV_ErrorString(int error)
 {
-    return strdup(error >= 0 && error <= ERR_FILE ? error_text[error] : "unknown error");
+    return error >= 0 && error <= ERR_FILE ? error_text[error] : "unknown error";
 }
 
 EXPORT int XNS_DEV_SetMessCallBack(CallBackMessage cbMessage, CallBackDetect cbDetect)
