@@ -33,6 +33,7 @@ namespace MelsaVia.Tests.Samsung
         {
             var player = LoggedIn("127.0.17.3");
             var dir = Directory.CreateTempSubdirectory("ss").FullName;
+            Assert.False(player.Play(7, IntPtr.Zero, true));
             Assert.True(player.Play(0, IntPtr.Zero, true));
             Assert.True(player.OpenSound());
             Assert.True(player.CaptureImage(Path.Combine(dir, "shot.bmp")));

@@ -156,9 +156,12 @@ namespace PlayerSDKLib.Player
         public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
         {
             int channel = Convert.ToInt32(playProperty);
-            // The handle is not checked, so this always reports success even when the stream did
-            // not start.
             RealHandle = XNS_DEV_StartRealPlay(LoginHandle, channel, hWnd);
+            if (RealHandle == 0)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return false;
+            }
             return true;
         }
 
