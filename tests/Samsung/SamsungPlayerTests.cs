@@ -70,6 +70,12 @@ namespace MelsaVia.Tests.Samsung
             Assert.Equal(50, player.GetPlayFilePos());
             Assert.True(player.SeekPlayBack(600, 0));
             Assert.Equal(Day.AddHours(11).AddMinutes(10), player.GetPlayBackOsdTime());
+            Assert.True(player.PausePlayBack(false));
+            for (int i = 0; i < 50 && player.GetPlayBackOsdTime() == Day.AddHours(11).AddMinutes(10); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(player.GetPlayBackOsdTime() > Day.AddHours(11).AddMinutes(10));
             Assert.True(player.StopPlayBack());
             Assert.False(player.FastPlayBack());
             Assert.Equal(DateTime.MinValue, player.GetPlayBackOsdTime());

@@ -268,8 +268,12 @@ namespace PlayerSDKLib.Player
 
         public override bool PausePlayBack(bool isPause)
         {
-            // Always sends pause with 0. The isPause argument is ignored.
-            return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_PAUSE, 0);
+            // Pause is sent with 0; playing on is the start control, as in NormalPlayBack.
+            if (isPause)
+            {
+                return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_PAUSE, 0);
+            }
+            return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_START, 1);
         }
 
 

@@ -381,7 +381,7 @@ EXPORT int XNS_DEV_SetPlaybackDataCallBack(int handle, CallBackStream cb, void *
     return h != NULL;
 }
 
-/* param: a position in percent for SETPOS; the other codes take none. PLAYPAUSE toggles. */
+/* param: a position in percent for SETPOS; the other codes take none. PLAY goes on after PLAYPAUSE. */
 EXPORT int XNS_DEV_PlayBackControl(int handle, int code, double param)
 {
     handle_t *h;
@@ -395,7 +395,7 @@ EXPORT int XNS_DEV_PlayBackControl(int handle, int code, double param)
         switch (code) {
         case PLAY: h->paused = 0; h->speed = SPEED_NORMAL; break;
         case PLAYSTOP: h->paused = 1; h->pos_ms = 0; break;
-        case PLAYPAUSE: h->paused = !h->paused; break;
+        case PLAYPAUSE: h->paused = 1; break;
         case PLAYRESTART: h->paused = 0; h->pos_ms = 0; break;
         case PLAYFAST: if (h->speed < SPEED_NORMAL * 16) h->speed *= 2; break;
         case PLAYSLOW: if (h->speed > 1) h->speed /= 2; break;
