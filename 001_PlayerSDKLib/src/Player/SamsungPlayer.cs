@@ -281,8 +281,12 @@ namespace PlayerSDKLib.Player
         {
             LPXNS_DEV_TIME struStartTime = DateTimeToStruct(startTime);
             LPXNS_DEV_TIME struEndTime = DateTimeToStruct(endTime);
-            // Unlike PlayBackByRecordFile, this does not stop an earlier playback or send a start
-            // control.
+            // As in PlayBackByRecordFile, an earlier playback is stopped first. No start control is
+            // sent.
+            if (FileHandle > 0)
+            {
+                XNS_DEV_PlayBackRemoteStop(FileHandle);
+            }
             FileHandle = XNS_DEV_PlayBackRemoteFile(LoginHandle, channel, struStartTime, struEndTime, hWnd);
             if (FileHandle == 0)
             {
@@ -473,6 +477,10 @@ namespace PlayerSDKLib.Player
         /// </summary>
         public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
         {
+            if (FileHandle > 0)
+            {
+                XNS_DEV_PlayBackRemoteStop(FileHandle);
+            }
             FileHandle = XNS_DEV_PlayBackLocalFile(filePath, hWnd);
             if (FileHandle == 0 || XNS_DEV_PlayBackLocalFileGetTime(FileHandle, ref playStartTime, ref playStopTime) == 0)
             {
