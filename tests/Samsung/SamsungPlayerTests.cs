@@ -87,6 +87,21 @@ namespace MelsaVia.Tests.Samsung
             Assert.False(player.PlayBackByTime(0, Day.AddHours(11), Day.AddHours(10), IntPtr.Zero));
         }
 
+        /// <summary>
+        /// Two players of one address share its login; it is logged out with the last of them.
+        /// </summary>
+        [Fact]
+        public void LogoutOfASharedLogin()
+        {
+            var first = LoggedIn("127.0.17.10");
+            var second = LoggedIn("127.0.17.10");
+            first.Logout();
+            Assert.True(second.SetChannelName(0, "Gate"));
+            second.Logout();
+            Assert.False(second.SetChannelName(0, "Gate"));
+            Assert.True(LoggedIn("127.0.17.10").SetChannelName(0, "Gate"));
+        }
+
         [Fact]
         public void DownloadOfARecording()
         {

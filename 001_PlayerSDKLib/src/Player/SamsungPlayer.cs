@@ -18,6 +18,10 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private static Dictionary<string, Int32> LoginDictionary = new Dictionary<string, Int32>();
         /// <summary>
+        /// How many players use each cached login handle; Logout logs the handle out with the last.
+        /// </summary>
+        private static Dictionary<Int32, int> LoginUsers = new Dictionary<Int32, int>();
+        /// <summary>
         /// Sequence number that keeps search result keys unique when two files have the same start
         /// and stop times. It is reset by each QueryFile.
         /// </summary>
@@ -104,6 +108,7 @@ namespace PlayerSDKLib.Player
                 if (result)
                 {
                     LoginDictionary.Clear();
+                    LoginUsers.Clear();
                     IsInited = false;
                 }
             }
@@ -134,21 +139,31 @@ namespace PlayerSDKLib.Player
         }
 
         /// <summary>
-        /// On success this clears every cached login, not only this instance's IP. Other players
-        /// then log in again on their next Login call.
+        /// While other players still use the shared login handle, only this player's use of it ends.
+        /// With the last one the handle is logged out and its IP's cached login dropped.
         /// </summary>
         public override void Logout()
         {
+            int users;
+            if (LoginUsers.TryGetValue(LoginHandle, out users) && users > 1)
+            {
+                LoginUsers[LoginHandle] = users - 1;
+                return;
+            }
             bool result = XNS_DEV_Logout(LoginHandle);
             if (result)
             {
+                LoginUsers.Remove(LoginHandle);
                 // The entries are copied first, because removing from a Dictionary while
                 // enumerating it throws.
                 ArrayList tmpList = new ArrayList(LoginDictionary);
                 for (int i = tmpList.Count - 1; i > -1; i--)
                 {
                     KeyValuePair<string, Int32> keyVal = (KeyValuePair<string, Int32>)tmpList[i];
-                    LoginDictionary.Remove(keyVal.Key);
+                    if (keyVal.Value == LoginHandle)
+                    {
+                        LoginDictionary.Remove(keyVal.Key);
+                    }
                 }
             }
         }
@@ -162,6 +177,8 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = XNS_DEV_GetLastError();
                 return false;
             }
+            int users;
+            LoginUsers[LoginHandle] = LoginUsers.TryGetValue(LoginHandle, out users) ? users + 1 : 1;
             return true;
         }
 
