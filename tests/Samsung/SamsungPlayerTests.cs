@@ -88,6 +88,22 @@ namespace MelsaVia.Tests.Samsung
         }
 
         /// <summary>
+        /// The device sends one result per 100 ms, so twelve take longer than a second; each player
+        /// gets its own results, and the keys it returned stay as they were.
+        /// </summary>
+        [Fact]
+        public void SearchOfSeveralPlayers()
+        {
+            var player = LoggedIn("127.0.17.8");
+            var later = LoggedIn("127.0.17.9");
+            var keys = player.QueryFile(0, Day.AddHours(8), Day.AddHours(20));
+            Assert.Equal(12, keys.Count);
+            Assert.Single(later.QueryFile(1, Day, Day.AddHours(1)));
+            Assert.Single(player.QueryFile(0, Day, Day.AddHours(1)));
+            Assert.Equal(12, keys.Count);
+        }
+
+        /// <summary>
         /// Two players of one address share its login; it is logged out with the last of them.
         /// </summary>
         [Fact]

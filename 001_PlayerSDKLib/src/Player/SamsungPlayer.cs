@@ -31,10 +31,28 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private Dictionary<string, LPXNS_DEV_FILECOND> fileList = new Dictionary<string, LPXNS_DEV_FILECOND>();
         /// <summary>
-        /// Kept in fields so the delegates stay referenced while the SDK holds them.
+        /// Kept in fields so the delegates stay referenced while the SDK holds them. The SDK keeps one
+        /// message callback for the process, so that one is static and hands each message to the
+        /// player whose QueryFile waits on that login handle (searchPlayers, also its lock).
         /// </summary>
-        private CallBackMessage messageCallBack;
+        private static Dictionary<Int32, SamsungPlayer> searchPlayers = new Dictionary<Int32, SamsungPlayer>();
+        private static CallBackMessage messageCallBack = (dwType, nDeviceHandle, nChannel, nError, nParam1, nParam2) =>
+        {
+            lock (searchPlayers)
+            {
+                SamsungPlayer player;
+                if (searchPlayers.TryGetValue((Int32)nDeviceHandle, out player))
+                {
+                    player.CBMessage(dwType, nDeviceHandle, nChannel, nError, nParam1, nParam2);
+                    Monitor.PulseAll(searchPlayers);
+                }
+            }
+        };
         private CallBackStream playBackCallBack;
+        /// <summary>
+        /// Set by the message that ends the search QueryFile waits for.
+        /// </summary>
+        private bool searchEnded;
         /// <summary>
         /// Start and stop time of what FileHandle plays, for the position and time members.
         /// </summary>
@@ -46,7 +64,6 @@ namespace PlayerSDKLib.Player
             this.PlayerBrand = PlayerBrand.SAMSUNG;
             // The SDK reports search results through this callback, so it must be registered
             // before QueryFile is called.
-            messageCallBack = new CallBackMessage(CBMessage);
             playBackCallBack = new CallBackStream(PlayBackCallBack);
             XNS_DEV_SetMessCallBack(messageCallBack, null);
         }
@@ -59,8 +76,8 @@ namespace PlayerSDKLib.Player
         {
             if (dwType == (int)LPXNSconst.XNS_DEV_CALLBACK_SEARCHRET)
             {
-                // The value -1 in nParam1 carries no file. Any other value is read as the address
-                // of a file structure.
+                // The value -1 in nParam1 carries no file and ends the search. Any other value is
+                // read as the address of a file structure.
                 if (nParam1 != -1)
                 {
                     IntPtr pData = new IntPtr(nParam1);
@@ -77,6 +94,10 @@ namespace PlayerSDKLib.Player
                     fileList.Add(strKey, struFile);
 
                     nCount++;
+                }
+                else
+                {
+                    searchEnded = true;
                 }
             }
         }
@@ -135,6 +156,8 @@ namespace PlayerSDKLib.Player
             {
                 LoginHandle = LoginDictionary[ip];
             }
+            int users;
+            LoginUsers[LoginHandle] = LoginUsers.TryGetValue(LoginHandle, out users) ? users + 1 : 1;
             return true;
         }
 
@@ -177,8 +200,6 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = XNS_DEV_GetLastError();
                 return false;
             }
-            int users;
-            LoginUsers[LoginHandle] = LoginUsers.TryGetValue(LoginHandle, out users) ? users + 1 : 1;
             return true;
         }
 
@@ -213,8 +234,13 @@ namespace PlayerSDKLib.Player
         {
             // Earlier results are discarded. Any key returned by a previous query stops resolving
             // in PlayBackByRecordFile.
-            fileList.Clear();
-            nCount = 0;
+            lock (searchPlayers)
+            {
+                fileList.Clear();
+                nCount = 0;
+                searchEnded = false;
+                searchPlayers[LoginHandle] = this;
+            }
 
             //开始查询
             LPXNS_DEV_FILECOND mFindFileCond = new LPXNS_DEV_FILECOND();
@@ -227,14 +253,19 @@ namespace PlayerSDKLib.Player
             // Results arrive asynchronously through CBMessage, not from this call.
             bool result = XNS_DEV_SearchFileByDay(LoginHandle, ref mFindFileCond);
 
-            if (result)
+            lock (searchPlayers)
             {
-                // Waits a fixed second for callbacks to fill fileList. Files that arrive later are
-                // missing from the returned keys.
-                System.Threading.Thread.Sleep(1000);
-                // This is the live key collection, not a copy, so its contents change if more
-                // callbacks arrive later.
-                return fileList.Keys;
+                // Waits for the message that ends the search, or until the SDK has sent nothing
+                // for ten seconds.
+                while (result && !searchEnded && Monitor.Wait(searchPlayers, 10000))
+                {
+                }
+                searchPlayers.Remove(LoginHandle);
+                if (result)
+                {
+                    // A copy, so later messages and queries do not change what the caller holds.
+                    return new List<string>(fileList.Keys);
+                }
             }
             // Returns null, not an empty collection, when the search request fails.
             return null;

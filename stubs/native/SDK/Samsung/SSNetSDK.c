@@ -10,6 +10,7 @@
  * clock, channel names and video effects (0 to 255) are kept per device, and a snapshot shows the
  * channel name and the device time. Failures return 0 (FALSE or a 0 handle);
  * XNS_DEV_GetLastError tells why.
+ * A search's results come from a thread of its own, one every SEARCH_DELAY_US.
  */
 #include "../../standin.h"
 #include <stdint.h>
@@ -25,6 +26,7 @@
 #define BYTES_PER_SECOND (STANDIN_FRAME_LEN * STANDIN_FPS)
 #define PRESETS 256
 #define NAME_LEN 64
+#define SEARCH_DELAY_US 100000 /* the device sends one search result per 100 ms */
 
 /* Control codes of XNS_DEV_PlayBackControl. */
 enum { PLAY = 1, PLAYSTOP, PLAYPAUSE, PLAYRESTART, PLAYFAST, PLAYSLOW, PLAYNORMAL, PLAYFRAME, SETPOS };
@@ -294,12 +296,35 @@ EXPORT int XNS_DEV_CloseSound(int handle)
     return set_sound(handle, 0);
 }
 
-/* The recordings of the window, each reported to the message callback before this returns. */
+typedef struct {
+    CallBackMessage cb;
+    int login;
+    LPXNS_DEV_FILECOND cond;
+} search_t;
+
+/* Reports the recordings of a search's window to the message callback, then the end. */
+static void *search_run(void *arg)
+{
+    search_t *s = (search_t *)arg;
+    time_t starts[MAX_FOUND], ends[MAX_FOUND];
+    int i, n = standin_recordings(to_time(s->cond.struStartTime), to_time(s->cond.struStopTime), starts, ends, MAX_FOUND);
+    for (i = 0; i < n; i++) {
+        LPXNS_DEV_FILECOND file = { s->cond.lChannel, REC_TYPE_CONTINUOS, from_time(starts[i]), from_time(ends[i]) };
+        usleep(SEARCH_DELAY_US);
+        s->cb(CALLBACK_SEARCHRET, (unsigned int)s->login, s->cond.lChannel, 0, (intptr_t)&file, 0);
+    }
+    s->cb(CALLBACK_SEARCHRET, (unsigned int)s->login, s->cond.lChannel, 0, -1, 0);
+    free(s);
+    return NULL;
+}
+
+/* Starts a search; its results come through the message callback after this returns. */
 EXPORT int XNS_DEV_SearchFileByDay(int login, LPXNS_DEV_FILECOND *cond)
 {
-    time_t starts[MAX_FOUND], ends[MAX_FOUND];
     CallBackMessage cb;
-    int i, n, ok;
+    search_t *s;
+    pthread_t thread;
+    int ok;
     if (!cond) {
         last_error = ERR_PARAM;
         return 0;
@@ -310,13 +335,15 @@ EXPORT int XNS_DEV_SearchFileByDay(int login, LPXNS_DEV_FILECOND *cond)
     pthread_mutex_unlock(&lock);
     if (!ok)
         return 0;
-    n = standin_recordings(to_time(cond->struStartTime), to_time(cond->struStopTime), starts, ends, MAX_FOUND);
-    for (i = 0; cb && i < n; i++) {
-        LPXNS_DEV_FILECOND file = { cond->lChannel, REC_TYPE_CONTINUOS, from_time(starts[i]), from_time(ends[i]) };
-        cb(CALLBACK_SEARCHRET, (unsigned int)login, cond->lChannel, 0, (intptr_t)&file, 0);
+    if (cb && (s = malloc(sizeof *s))) {
+        s->cb = cb;
+        s->login = login;
+        s->cond = *cond;
+        if (pthread_create(&thread, NULL, search_run, s) == 0)
+            pthread_detach(thread);
+        else
+            free(s);
     }
-    if (cb)
-        cb(CALLBACK_SEARCHRET, (unsigned int)login, cond->lChannel, 0, -1, 0);
     return 1;
 }
 
