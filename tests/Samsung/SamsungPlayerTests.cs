@@ -33,6 +33,7 @@ namespace MelsaVia.Tests.Samsung
         {
             var player = LoggedIn("127.0.17.3");
             var dir = Directory.CreateTempSubdirectory("ss").FullName;
+            Assert.False(player.Play(7, IntPtr.Zero, true));
             Assert.True(player.Play(0, IntPtr.Zero, true));
             Assert.True(player.OpenSound());
             Assert.True(player.CaptureImage(Path.Combine(dir, "shot.bmp")));
@@ -69,6 +70,12 @@ namespace MelsaVia.Tests.Samsung
             Assert.Equal(50, player.GetPlayFilePos());
             Assert.True(player.SeekPlayBack(600, 0));
             Assert.Equal(Day.AddHours(11).AddMinutes(10), player.GetPlayBackOsdTime());
+            Assert.True(player.PausePlayBack(false));
+            for (int i = 0; i < 50 && player.GetPlayBackOsdTime() == Day.AddHours(11).AddMinutes(10); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(player.GetPlayBackOsdTime() > Day.AddHours(11).AddMinutes(10));
             Assert.True(player.StopPlayBack());
             Assert.False(player.FastPlayBack());
             Assert.Equal(DateTime.MinValue, player.GetPlayBackOsdTime());
@@ -78,6 +85,37 @@ namespace MelsaVia.Tests.Samsung
             Assert.Equal(1800, player.GetPlayFileTotalTime());
             Assert.True(player.StopPlayBack());
             Assert.False(player.PlayBackByTime(0, Day.AddHours(11), Day.AddHours(10), IntPtr.Zero));
+        }
+
+        /// <summary>
+        /// The device sends one result per 100 ms, so twelve take longer than a second; each player
+        /// gets its own results, and the keys it returned stay as they were.
+        /// </summary>
+        [Fact]
+        public void SearchOfSeveralPlayers()
+        {
+            var player = LoggedIn("127.0.17.8");
+            var later = LoggedIn("127.0.17.9");
+            var keys = player.QueryFile(0, Day.AddHours(8), Day.AddHours(20));
+            Assert.Equal(12, keys.Count);
+            Assert.Single(later.QueryFile(1, Day, Day.AddHours(1)));
+            Assert.Single(player.QueryFile(0, Day, Day.AddHours(1)));
+            Assert.Equal(12, keys.Count);
+        }
+
+        /// <summary>
+        /// Two players of one address share its login; it is logged out with the last of them.
+        /// </summary>
+        [Fact]
+        public void LogoutOfASharedLogin()
+        {
+            var first = LoggedIn("127.0.17.10");
+            var second = LoggedIn("127.0.17.10");
+            first.Logout();
+            Assert.True(second.SetChannelName(0, "Gate"));
+            second.Logout();
+            Assert.False(second.SetChannelName(0, "Gate"));
+            Assert.True(LoggedIn("127.0.17.10").SetChannelName(0, "Gate"));
         }
 
         [Fact]

@@ -18,6 +18,10 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private static Dictionary<string, Int32> LoginDictionary = new Dictionary<string, Int32>();
         /// <summary>
+        /// How many players use each cached login handle; Logout logs the handle out with the last.
+        /// </summary>
+        private static Dictionary<Int32, int> LoginUsers = new Dictionary<Int32, int>();
+        /// <summary>
         /// Sequence number that keeps search result keys unique when two files have the same start
         /// and stop times. It is reset by each QueryFile.
         /// </summary>
@@ -27,10 +31,28 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private Dictionary<string, LPXNS_DEV_FILECOND> fileList = new Dictionary<string, LPXNS_DEV_FILECOND>();
         /// <summary>
-        /// Kept in fields so the delegates stay referenced while the SDK holds them.
+        /// Kept in fields so the delegates stay referenced while the SDK holds them. The SDK keeps one
+        /// message callback for the process, so that one is static and hands each message to the
+        /// player whose QueryFile waits on that login handle (searchPlayers, also its lock).
         /// </summary>
-        private CallBackMessage messageCallBack;
+        private static Dictionary<Int32, SamsungPlayer> searchPlayers = new Dictionary<Int32, SamsungPlayer>();
+        private static CallBackMessage messageCallBack = (dwType, nDeviceHandle, nChannel, nError, nParam1, nParam2) =>
+        {
+            lock (searchPlayers)
+            {
+                SamsungPlayer player;
+                if (searchPlayers.TryGetValue((Int32)nDeviceHandle, out player))
+                {
+                    player.CBMessage(dwType, nDeviceHandle, nChannel, nError, nParam1, nParam2);
+                    Monitor.PulseAll(searchPlayers);
+                }
+            }
+        };
         private CallBackStream playBackCallBack;
+        /// <summary>
+        /// Set by the message that ends the search QueryFile waits for.
+        /// </summary>
+        private bool searchEnded;
         /// <summary>
         /// Start and stop time of what FileHandle plays, for the position and time members.
         /// </summary>
@@ -42,7 +64,6 @@ namespace PlayerSDKLib.Player
             this.PlayerBrand = PlayerBrand.SAMSUNG;
             // The SDK reports search results through this callback, so it must be registered
             // before QueryFile is called.
-            messageCallBack = new CallBackMessage(CBMessage);
             playBackCallBack = new CallBackStream(PlayBackCallBack);
             XNS_DEV_SetMessCallBack(messageCallBack, null);
         }
@@ -55,8 +76,8 @@ namespace PlayerSDKLib.Player
         {
             if (dwType == (int)LPXNSconst.XNS_DEV_CALLBACK_SEARCHRET)
             {
-                // The value -1 in nParam1 carries no file. Any other value is read as the address
-                // of a file structure.
+                // The value -1 in nParam1 carries no file and ends the search. Any other value is
+                // read as the address of a file structure.
                 if (nParam1 != -1)
                 {
                     IntPtr pData = new IntPtr(nParam1);
@@ -74,6 +95,10 @@ namespace PlayerSDKLib.Player
 
                     nCount++;
                 }
+                else
+                {
+                    searchEnded = true;
+                }
             }
         }
 
@@ -87,7 +112,7 @@ namespace PlayerSDKLib.Player
                 if (!IsInited)
                 {
                     LastErrorCode = XNS_DEV_GetLastError();
-                    string error = XNS_DEV_ErrorString(LastErrorCode);
+                    string error = Marshal.PtrToStringAnsi(XNS_DEV_ErrorString(LastErrorCode));
                 }
             }
 
@@ -104,6 +129,7 @@ namespace PlayerSDKLib.Player
                 if (result)
                 {
                     LoginDictionary.Clear();
+                    LoginUsers.Clear();
                     IsInited = false;
                 }
             }
@@ -121,7 +147,7 @@ namespace PlayerSDKLib.Player
                 if (LoginHandle == 0)
                 {
                     LastErrorCode = XNS_DEV_GetLastError();
-                    string error = XNS_DEV_ErrorString(LastErrorCode);
+                    string error = Marshal.PtrToStringAnsi(XNS_DEV_ErrorString(LastErrorCode));
                     return false;
                 }
                 LoginDictionary.Add(ip, LoginHandle);
@@ -130,25 +156,37 @@ namespace PlayerSDKLib.Player
             {
                 LoginHandle = LoginDictionary[ip];
             }
+            int users;
+            LoginUsers[LoginHandle] = LoginUsers.TryGetValue(LoginHandle, out users) ? users + 1 : 1;
             return true;
         }
 
         /// <summary>
-        /// On success this clears every cached login, not only this instance's IP. Other players
-        /// then log in again on their next Login call.
+        /// While other players still use the shared login handle, only this player's use of it ends.
+        /// With the last one the handle is logged out and its IP's cached login dropped.
         /// </summary>
         public override void Logout()
         {
+            int users;
+            if (LoginUsers.TryGetValue(LoginHandle, out users) && users > 1)
+            {
+                LoginUsers[LoginHandle] = users - 1;
+                return;
+            }
             bool result = XNS_DEV_Logout(LoginHandle);
             if (result)
             {
+                LoginUsers.Remove(LoginHandle);
                 // The entries are copied first, because removing from a Dictionary while
                 // enumerating it throws.
                 ArrayList tmpList = new ArrayList(LoginDictionary);
                 for (int i = tmpList.Count - 1; i > -1; i--)
                 {
                     KeyValuePair<string, Int32> keyVal = (KeyValuePair<string, Int32>)tmpList[i];
-                    LoginDictionary.Remove(keyVal.Key);
+                    if (keyVal.Value == LoginHandle)
+                    {
+                        LoginDictionary.Remove(keyVal.Key);
+                    }
                 }
             }
         }
@@ -156,9 +194,12 @@ namespace PlayerSDKLib.Player
         public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
         {
             int channel = Convert.ToInt32(playProperty);
-            // The handle is not checked, so this always reports success even when the stream did
-            // not start.
             RealHandle = XNS_DEV_StartRealPlay(LoginHandle, channel, hWnd);
+            if (RealHandle == 0)
+            {
+                LastErrorCode = XNS_DEV_GetLastError();
+                return false;
+            }
             return true;
         }
 
@@ -193,8 +234,13 @@ namespace PlayerSDKLib.Player
         {
             // Earlier results are discarded. Any key returned by a previous query stops resolving
             // in PlayBackByRecordFile.
-            fileList.Clear();
-            nCount = 0;
+            lock (searchPlayers)
+            {
+                fileList.Clear();
+                nCount = 0;
+                searchEnded = false;
+                searchPlayers[LoginHandle] = this;
+            }
 
             //开始查询
             LPXNS_DEV_FILECOND mFindFileCond = new LPXNS_DEV_FILECOND();
@@ -207,14 +253,19 @@ namespace PlayerSDKLib.Player
             // Results arrive asynchronously through CBMessage, not from this call.
             bool result = XNS_DEV_SearchFileByDay(LoginHandle, ref mFindFileCond);
 
-            if (result)
+            lock (searchPlayers)
             {
-                // Waits a fixed second for callbacks to fill fileList. Files that arrive later are
-                // missing from the returned keys.
-                System.Threading.Thread.Sleep(1000);
-                // This is the live key collection, not a copy, so its contents change if more
-                // callbacks arrive later.
-                return fileList.Keys;
+                // Waits for the message that ends the search, or until the SDK has sent nothing
+                // for ten seconds.
+                while (result && !searchEnded && Monitor.Wait(searchPlayers, 10000))
+                {
+                }
+                searchPlayers.Remove(LoginHandle);
+                if (result)
+                {
+                    // A copy, so later messages and queries do not change what the caller holds.
+                    return new List<string>(fileList.Keys);
+                }
             }
             // Returns null, not an empty collection, when the search request fails.
             return null;
@@ -265,8 +316,12 @@ namespace PlayerSDKLib.Player
 
         public override bool PausePlayBack(bool isPause)
         {
-            // Always sends pause with 0. The isPause argument is ignored.
-            return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_PAUSE, 0);
+            // Pause is sent with 0; playing on is the start control, as in NormalPlayBack.
+            if (isPause)
+            {
+                return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_PAUSE, 0);
+            }
+            return XNS_DEV_PlayBackControl(FileHandle, (int)LPXNSconst.XNS_DEV_PLAYBACK_START, 1);
         }
 
 
@@ -274,8 +329,12 @@ namespace PlayerSDKLib.Player
         {
             LPXNS_DEV_TIME struStartTime = DateTimeToStruct(startTime);
             LPXNS_DEV_TIME struEndTime = DateTimeToStruct(endTime);
-            // Unlike PlayBackByRecordFile, this does not stop an earlier playback or send a start
-            // control.
+            // As in PlayBackByRecordFile, an earlier playback is stopped first. No start control is
+            // sent.
+            if (FileHandle > 0)
+            {
+                XNS_DEV_PlayBackRemoteStop(FileHandle);
+            }
             FileHandle = XNS_DEV_PlayBackRemoteFile(LoginHandle, channel, struStartTime, struEndTime, hWnd);
             if (FileHandle == 0)
             {
@@ -466,6 +525,10 @@ namespace PlayerSDKLib.Player
         /// </summary>
         public override bool PlayBackByLocalFile(string filePath, IntPtr hWnd)
         {
+            if (FileHandle > 0)
+            {
+                XNS_DEV_PlayBackRemoteStop(FileHandle);
+            }
             FileHandle = XNS_DEV_PlayBackLocalFile(filePath, hWnd);
             if (FileHandle == 0 || XNS_DEV_PlayBackLocalFileGetTime(FileHandle, ref playStartTime, ref playStopTime) == 0)
             {
