@@ -79,8 +79,16 @@ namespace MelsaVia.Tests.MZM
         [Fact]
         public void PlayAnotherChannelThenALocalFileThenStopAndLogout()
         {
-            var player = LoggedIn("127.0.19.6");
-            string file = Path.Combine(Path.GetTempPath(), "mzm-local-" + Guid.NewGuid() + ".mp4");
+            PlayAnotherChannelThenALocalFileThenStopAndLogoutOn(LoggedIn, "127.0.19.6");
+        }
+
+        /// <summary>
+        /// Also run by ShenGuangPlayerTests: both players share the network SDK and the decoder.
+        /// </summary>
+        internal static void PlayAnotherChannelThenALocalFileThenStopAndLogoutOn(Func<string, RealPlayerBase> loggedIn, string ip)
+        {
+            var player = loggedIn(ip);
+            string file = Path.Combine(Path.GetTempPath(), "local-" + Guid.NewGuid() + ".mp4");
             File.WriteAllBytes(file, new byte[25 * 512]);
             Assert.True(player.Play(0, IntPtr.Zero, true));
             Assert.True(player.Play(1, IntPtr.Zero, true));
@@ -90,7 +98,7 @@ namespace MelsaVia.Tests.MZM
             Assert.True(stop.Wait(5000) && stop.Result);
             // With no stream left the session is closed, so the next login opens a new one.
             player.Logout();
-            Assert.NotEqual(player.LoginHandle, LoggedIn("127.0.19.6").LoginHandle);
+            Assert.NotEqual(player.LoginHandle, loggedIn(ip).LoginHandle);
             File.Delete(file);
         }
 

@@ -79,19 +79,7 @@ namespace MelsaVia.Tests.ShenGuang
         [Fact]
         public void PlayAnotherChannelThenALocalFileThenStopAndLogout()
         {
-            var player = LoggedIn("127.0.20.6");
-            string file = Path.Combine(Path.GetTempPath(), "shenguang-local-" + Guid.NewGuid() + ".mp4");
-            File.WriteAllBytes(file, new byte[25 * 512]);
-            Assert.True(player.Play(0, IntPtr.Zero, true));
-            Assert.True(player.Play(1, IntPtr.Zero, true));
-            // The decoder port turns to the file while live data still comes in.
-            Assert.True(player.PlayBackByLocalFile(file, IntPtr.Zero));
-            var stop = Task.Run(player.Stop);
-            Assert.True(stop.Wait(5000) && stop.Result);
-            // With no stream left the session is closed, so the next login opens a new one.
-            player.Logout();
-            Assert.NotEqual(player.LoginHandle, LoggedIn("127.0.20.6").LoginHandle);
-            File.Delete(file);
+            MZM.MZMPlayerTests.PlayAnotherChannelThenALocalFileThenStopAndLogoutOn(LoggedIn, "127.0.20.6");
         }
 
         [Fact]
