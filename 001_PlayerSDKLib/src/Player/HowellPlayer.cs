@@ -132,8 +132,7 @@ namespace PlayerSDKLib.Player
             HowellSDK.hwplay_stop(m_p_handle);
             HW_NET_CloseVideo(m_s_handle);
 
-            var iRet = HW_NET_Logout(LoginHandle);
-            if (!iRet)
+            if (!HW_NET_Logout(LoginHandle))
             {
                 LastErrorCode = HW_NET_GetLastError();
             }
@@ -157,13 +156,12 @@ namespace PlayerSDKLib.Player
 
             if (m_s_handle == INVALID_HANDLE)
             {
-                string s = GetLastErrorInfo();
                 return false;
             }
 
             int[] array = new int[40];
             int len = 40;
-            bool s6 = HW_NET_GetVideoHead(m_s_handle, array, array.Length, ref len);
+            HW_NET_GetVideoHead(m_s_handle, array, array.Length, ref len);
             int v = 1024 * 1024; //缓冲区大小
             //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
             m_p_handle = hwplay_open_stream(array, array.Length, v, 0);
@@ -185,7 +183,7 @@ namespace PlayerSDKLib.Player
                 hwplay_start_color_adjust(m_p_handle);
                 // Brightness, contrast and saturation are 50 and hue is 0. The same values are set
                 // in the local-file, pause and speed paths.
-                var bRet = hwplay_set_color_value(m_p_handle, 50, 50, 50, 0);	//增加 设置颜色
+                hwplay_set_color_value(m_p_handle, 50, 50, 50, 0);	//增加 设置颜色
                 hwplay_start_color_adjust(m_p_handle);
                 return true;
             }
@@ -320,8 +318,7 @@ namespace PlayerSDKLib.Player
             // The native buffer is copied into managed memory before it is written. The buffer is
             // only lent for the duration of the callback.
             byte[] data = new byte[bufferLength];
-            IntPtr source = buffer;
-            Marshal.Copy(source, data, 0, data.Length);
+            Marshal.Copy(buffer, data, 0, data.Length);
             if (fs != null && IsSaveing)
             {
                 try
@@ -337,8 +334,8 @@ namespace PlayerSDKLib.Player
         [SecurityCritical]
         public override bool Stop()
         {
-            var b2 = HowellSDK.hwplay_stop(m_p_handle);
-            var b = HW_NET_CloseVideo(m_s_handle);
+            HowellSDK.hwplay_stop(m_p_handle);
+            HW_NET_CloseVideo(m_s_handle);
             m_s_handle = -1;
             m_p_handle = -1;
             IsPreview = false;
@@ -351,8 +348,8 @@ namespace PlayerSDKLib.Player
         {
             if (m_s_handle != INVALID_HANDLE && m_p_handle != INVALID_HANDLE)
             {
-                bool b = HowellSDK.hwplay_stop(m_p_handle);
-                b = HW_NET_CloseVideo(m_s_handle);
+                HowellSDK.hwplay_stop(m_p_handle);
+                HW_NET_CloseVideo(m_s_handle);
             }
             IsPreview = false;
             return true;
@@ -360,7 +357,7 @@ namespace PlayerSDKLib.Player
         [SecurityCritical]
         public bool CloseBackFileVideo()
         {
-            bool b = HowellSDK.hwplay_stop(m_p_handle);
+            HowellSDK.hwplay_stop(m_p_handle);
             return true;
         }
 
@@ -496,7 +493,6 @@ namespace PlayerSDKLib.Player
             recFile.beg = begTime;	// 开始时间 ( 要满足： 开始时间 < 结束时间)
             recFile.end = endTime1;	// 结束时间
             recFile.type = 0;	// 录像类型：0 - 全部，1 - 定时录像，2 - 移动触发告警录像，3 - 报警录像
-            int Len = Marshal.SizeOf(recFile);
             int result = HW_NET_PLAY_FindFile(LoginHandle, ref recFile);
             if (result == -1)
             {
@@ -570,8 +566,7 @@ namespace PlayerSDKLib.Player
                 // this wait, the callback thread blocks while the player buffer is full.
                 while (player.is_playing())
                 {
-                    var b2 = hwplay_input_data(player.m_p_handle, buffer, bufferLength);
-                    if (b2) break;
+                    if (hwplay_input_data(player.m_p_handle, buffer, bufferLength)) break;
 
                     Thread.Sleep(1);
                 }
@@ -619,7 +614,7 @@ namespace PlayerSDKLib.Player
                 }
                 int[] array = new int[40];
                 int len = 40;
-                bool s6 = HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref len);
+                HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref len);
                 int v = 1024 * 1024; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
                 m_p_handle = hwplay_open_stream(array, array.Length, v, 1);
@@ -671,18 +666,16 @@ namespace PlayerSDKLib.Player
 
             GC.KeepAlive(record_data);
 
-            var i = m_download_handle;
-            HowellPlayer p = null;
             // Removes the registration of the previous download handle before a new one replaces
             // m_download_handle. Otherwise the old stream's callbacks would still reach this
             // player.
-            PlayersCollection.TryRemove(i, out p);
+            PlayersCollection.TryRemove(m_download_handle, out _);
 
             m_download_handle = HW_NET_SET_DownloadFileEx( LoginHandle, ref recFile, record_data, 0);
 
             int[] array = new int[40];
             int len = 40;
-            bool s6 = HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref len);
+            HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref len);
             int v = 1024 * 1024; //缓冲区大小
             //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
             m_p_handle = hwplay_open_stream(array, array.Length, v, 1);
@@ -739,10 +732,9 @@ namespace PlayerSDKLib.Player
                         {
                             Monitor.Enter(this);
                         }
-                        HowellPlayer f = null;
                         // Unregisters the stream, so any late callback for this handle finds no
                         // player and returns.
-                        PlayersCollection.TryRemove(m_download_handle, out f);
+                        PlayersCollection.TryRemove(m_download_handle, out _);
                     }
                     return HowellSDK.hwplay_stop(m_p_handle);
                 }
@@ -763,15 +755,13 @@ namespace PlayerSDKLib.Player
         public override bool PausePlayBack(bool isPause)
         {
             hwplay_set_color_value(m_p_handle, 50, 50, 50, 0);	//增加 设置颜色
-            var b = hwplay_pause(m_p_handle, isPause);
-            return b;
+            return hwplay_pause(m_p_handle, isPause);
         }
 
         public bool PausePlayBack(int _hand, bool isPause)
         {
             hwplay_set_color_value(_hand, 50, 50, 50, 0);	//增加 设置颜色
-            var b = hwplay_pause(_hand, isPause);
-            return b;
+            return hwplay_pause(_hand, isPause);
         }
 
         /// <summary>
@@ -793,10 +783,7 @@ namespace PlayerSDKLib.Player
             m_download_handle = HW_NET_SET_DownloadFileEx(LoginHandle, ref recFile, record_data = DownloadProcess, 0);
             if (m_download_handle != INVALID_HANDLE)
             {
-                IntPtr ptr;
-                ptr = new IntPtr();
                 int lenBack = 0;
-                uint s = 0;
                 int[] array = new int[40];
                 HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref lenBack);
                 // Create truncates an existing file, so nothing of an older download stays.
@@ -823,9 +810,8 @@ namespace PlayerSDKLib.Player
         {
             if (len != 40)
             {
-                IntPtr a = buf;
                 Byte[] array = new Byte[len];
-                Marshal.Copy(a, array, 0, len);
+                Marshal.Copy(buf, array, 0, len);
                 fs.Write(array, 0, array.Length);
             }
         }
@@ -857,8 +843,7 @@ namespace PlayerSDKLib.Player
         public bool FastPlayBack(float _speed)
         {
             hwplay_set_color_value(m_p_handle, 50, 50, 50, 0);	//增加 设置颜色
-            var b = HowellSDK.hwplay_set_speed(m_p_handle, _speed);
-            return b;
+            return HowellSDK.hwplay_set_speed(m_p_handle, _speed);
         }
 
         public override bool SlowPlayBack()
@@ -978,7 +963,7 @@ namespace PlayerSDKLib.Player
                 //获得视频头部
                 int[] array = new int[40];
                 int lenBack = 0;
-                bool s6 = HowellSDK.HW_NET_SET_GetDownloadHead(handle, array, 40, ref lenBack);
+                HowellSDK.HW_NET_SET_GetDownloadHead(handle, array, 40, ref lenBack);
                 int v = 1048576; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
                 m_p_handle = HowellSDK.hwplay_open_stream(array, 40, v, 1);
@@ -994,8 +979,7 @@ namespace PlayerSDKLib.Player
                 HowellSDK.HW_NET_SET_StartDownloadCapture(handle);
 
                 //播放
-                var s7 = HowellSDK.hwplay_play(m_p_handle, hWnd);
-                if (s7)
+                if (HowellSDK.hwplay_play(m_p_handle, hWnd))
                 {
                     return true;
                 }
@@ -1043,7 +1027,7 @@ namespace PlayerSDKLib.Player
                 //获得视频头部
                 int[] array = new int[40];
                 int lenBack = 0;
-                bool s6 = HowellSDK.HW_NET_SET_GetDownloadHead(handle, array, 40, ref lenBack);
+                HowellSDK.HW_NET_SET_GetDownloadHead(handle, array, 40, ref lenBack);
                 int v = 1048576; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
                 m_p_handle = HowellSDK.hwplay_open_stream(array, 40, v, 1);
@@ -1057,8 +1041,7 @@ namespace PlayerSDKLib.Player
                 HowellSDK.HW_NET_SET_StartDownloadCapture(handle);
 
                 //播放
-                var s7 = HowellSDK.hwplay_play(m_p_handle, hWnd);
-                if (s7)
+                if (HowellSDK.hwplay_play(m_p_handle, hWnd))
                 {
                     return true;
                 }
