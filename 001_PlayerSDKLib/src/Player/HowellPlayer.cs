@@ -71,9 +71,9 @@ namespace PlayerSDKLib.Player
         #region For Login
 
         private string _ipAddress;
-        public int m_s_handle = -1;
-        public int m_p_handle = -1;
-        private int m_download_handle = -1;
+        public int m_s_handle = INVALID_HANDLE;
+        public int m_p_handle = INVALID_HANDLE;
+        private int m_download_handle = INVALID_HANDLE;
         private string _username;
         private string _password = "";
         private int _port = -1;
@@ -336,8 +336,8 @@ namespace PlayerSDKLib.Player
         {
             HowellSDK.hwplay_stop(m_p_handle);
             HW_NET_CloseVideo(m_s_handle);
-            m_s_handle = -1;
-            m_p_handle = -1;
+            m_s_handle = INVALID_HANDLE;
+            m_p_handle = INVALID_HANDLE;
             IsPreview = false;
 
             return true;
@@ -494,7 +494,7 @@ namespace PlayerSDKLib.Player
             recFile.end = endTime1;	// 结束时间
             recFile.type = 0;	// 录像类型：0 - 全部，1 - 定时录像，2 - 移动触发告警录像，3 - 报警录像
             int result = HW_NET_PLAY_FindFile(LoginHandle, ref recFile);
-            if (result == -1)
+            if (result == INVALID_HANDLE)
             {
                 return fileList.Keys;
             }
@@ -717,7 +717,7 @@ namespace PlayerSDKLib.Player
                 {
                     isPlayingBack = false;
                     m_stopping = true;
-                    if (m_download_handle != -1)
+                    if (m_download_handle != INVALID_HANDLE)
                     {
                         // The lock is released while the download is stopped. down_process calls
                         // is_playing, which takes this same lock, so holding it here could
@@ -742,8 +742,8 @@ namespace PlayerSDKLib.Player
                 {
                     // Handles and the stopping flag are reset even if the stop calls throw, so the
                     // next playback starts from a clean state.
-                    m_download_handle = -1;
-                    m_p_handle = -1;
+                    m_download_handle = INVALID_HANDLE;
+                    m_p_handle = INVALID_HANDLE;
                     m_stopping = false;
                 }
             }
@@ -967,10 +967,10 @@ namespace PlayerSDKLib.Player
                 int v = 1048576; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
                 m_p_handle = HowellSDK.hwplay_open_stream(array, 40, v, 1);
-                if (m_p_handle == -1)
+                if (m_p_handle == INVALID_HANDLE)
                 {
                     HowellSDK.HW_NET_SET_StopDownload(handle);
-                    handle = -1;
+                    handle = INVALID_HANDLE;
                     return false;
                 }
                 m_download_handle = handle;
@@ -1031,10 +1031,10 @@ namespace PlayerSDKLib.Player
                 int v = 1048576; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
                 m_p_handle = HowellSDK.hwplay_open_stream(array, 40, v, 1);
-                if (m_p_handle == -1)
+                if (m_p_handle == INVALID_HANDLE)
                 {
                     HowellSDK.HW_NET_SET_StopDownload(handle);
-                    handle = -1;
+                    handle = INVALID_HANDLE;
                     return false;
                 }
                 m_download_handle = handle;
