@@ -557,7 +557,7 @@ namespace PlayerSDKLib.Player
         /// </summary>
         public static void down_process(int streamID, IntPtr buffer, int bufferLength, HowellSDK.FrameType frameType, int userToken)
         {
-            var player = default(HowellPlayer);
+            HowellPlayer player = null;
             if (!PlayersCollection.TryGetValue(streamID, out player)) return;
             if (frameType != HowellSDK.FrameType.VideoHead)
             {
@@ -952,7 +952,7 @@ namespace PlayerSDKLib.Player
             endTime1.wMinute = (UInt16)endTime.Minute;
             endTime1.wSecond = (UInt16)endTime.Second;
             HowellSDK.tRecFile recFile = new HowellSDK.tRecFile();
-            recFile.slot = Convert.ToInt32(channel);	// 查询指定通道的录像(0通道为第1路)
+            recFile.slot = channel;	// 查询指定通道的录像(0通道为第1路)
             recFile.beg = begTime;	// 开始时间 ( 要满足： 开始时间 < 结束时间)
             recFile.end = endTime1;	// 结束时间
             recFile.type = 0;	// 录像类型：0 - 全部，1 - 定时录像，2 - 移动触发告警录像，3 - 报警录像
@@ -1011,7 +1011,7 @@ namespace PlayerSDKLib.Player
             endTime1.wMinute = (UInt16)endTime.Minute;
             endTime1.wSecond = (UInt16)endTime.Second;
             HowellSDK.tRecFile recFile = new HowellSDK.tRecFile();
-            recFile.slot = Convert.ToInt32(channel);	// 查询指定通道的录像(0通道为第1路)
+            recFile.slot = channel;	// 查询指定通道的录像(0通道为第1路)
             recFile.beg = begTime;	// 开始时间 ( 要满足： 开始时间 < 结束时间)
             recFile.end = endTime1;	// 结束时间
             recFile.type = 0;	// 录像类型：0 - 全部，1 - 定时录像，2 - 移动触发告警录像，3 - 报警录像
@@ -1101,7 +1101,7 @@ namespace PlayerSDKLib.Player
         {
             HowellSDK.SYSTEMTIME sys = new HowellSDK.SYSTEMTIME();
             HowellSDK.hwplay_get_osd(m_p_handle, ref sys);
-            return new DateTime(int.Parse(sys.wYear.ToString()), int.Parse(sys.wMonth.ToString()), int.Parse(sys.wDay.ToString()), int.Parse(sys.wHour.ToString()), int.Parse(sys.wMinute.ToString()), int.Parse(sys.wSecond.ToString()));
+            return new DateTime(sys.wYear, sys.wMonth, sys.wDay, sys.wHour, sys.wMinute, sys.wSecond);
 
         }
         /// <summary>
@@ -1112,7 +1112,7 @@ namespace PlayerSDKLib.Player
         {
             HowellSDK.SYSTEMTIME sys = new HowellSDK.SYSTEMTIME();
             HowellSDK.hwplay_get_osd(m_p_handle, ref sys);
-            return new DateTime(int.Parse(sys.wYear.ToString()), int.Parse(sys.wMonth.ToString()), int.Parse(sys.wDay.ToString()), int.Parse(sys.wHour.ToString()), int.Parse(sys.wMinute.ToString()), int.Parse(sys.wSecond.ToString()));
+            return new DateTime(sys.wYear, sys.wMonth, sys.wDay, sys.wHour, sys.wMinute, sys.wSecond);
 
         }
         public bool hwplay_save_to_jpg(string jpg_path, int quality)//当前回放画面整个抓拍到硬盘收的jpg图片上
@@ -1217,7 +1217,7 @@ namespace PlayerSDKLib.Player
             HowellSDK.SYSTEMTIME time = new HowellSDK.SYSTEMTIME();
             HowellSDK.HW_NET_SET_GetSystime(IUserID, ref time);
 
-            return new DateTime(int.Parse(time.wYear.ToString()), int.Parse(time.wMonth.ToString()), int.Parse(time.wDay.ToString()), int.Parse(time.wHour.ToString()), int.Parse(time.wMinute.ToString()), int.Parse(time.wSecond.ToString()));
+            return new DateTime(time.wYear, time.wMonth, time.wDay, time.wHour, time.wMinute, time.wSecond);
         }
         public bool HW_NET_SET_SetSystime(int lUserID, ref HowellSDK.SYSTEMTIME sysTime)//设置设备系统时间
         {
