@@ -83,7 +83,7 @@ namespace PlayerSDKLib.Player
         /// is static so that every instance shares it.
         /// </summary>
         static ConcurrentDictionary<int, HowellPlayer> PlayersCollection = new ConcurrentDictionary<int, HowellPlayer>();
-        private int c;
+        private int playCount;
         private bool m_stopping;
         /// <summary>
         /// Every SDK handle in this class uses -1 as "none".
@@ -152,7 +152,7 @@ namespace PlayerSDKLib.Player
             int channel = Convert.ToInt32(playProperty);
             m_s_handle = HW_NET_OpenVideoEx2(LoginHandle, Convert.ToInt32(playProperty), NetworkStreamType.Main, SocketFamily.TCP, dataBack, 1);
 
-            c++;
+            playCount++;
 
             if (m_s_handle == INVALID_HANDLE)
             {
@@ -162,9 +162,9 @@ namespace PlayerSDKLib.Player
             int[] array = new int[40];
             int len = 40;
             HW_NET_GetVideoHead(m_s_handle, array, array.Length, ref len);
-            int v = 1024 * 1024; //缓冲区大小
+            int bufferSize = 1024 * 1024; //缓冲区大小
             //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
-            m_p_handle = hwplay_open_stream(array, array.Length, v, 0);
+            m_p_handle = hwplay_open_stream(array, array.Length, bufferSize, 0);
             if (m_p_handle == INVALID_HANDLE)
             {
                 HowellSDK.hwplay_stop(m_p_handle);
@@ -200,10 +200,10 @@ namespace PlayerSDKLib.Player
                 HowellSDK.hwplay_stop(m_p_handle);
             }
 
-            var b = HW_NET_CloseVideo(m_s_handle);
+            var closed = HW_NET_CloseVideo(m_s_handle);
             m_s_handle = INVALID_HANDLE;
 
-            return b;
+            return closed;
         }
 
         /// <summary>
@@ -615,9 +615,9 @@ namespace PlayerSDKLib.Player
                 int[] array = new int[40];
                 int len = 40;
                 HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref len);
-                int v = 1024 * 1024; //缓冲区大小
+                int bufferSize = 1024 * 1024; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
-                m_p_handle = hwplay_open_stream(array, array.Length, v, 1);
+                m_p_handle = hwplay_open_stream(array, array.Length, bufferSize, 1);
                 if (m_p_handle == INVALID_HANDLE)
                 {
                     HW_NET_SET_StopDownload(m_download_handle);
@@ -676,9 +676,9 @@ namespace PlayerSDKLib.Player
             int[] array = new int[40];
             int len = 40;
             HW_NET_SET_GetDownloadHead(m_download_handle, array, 40, ref len);
-            int v = 1024 * 1024; //缓冲区大小
+            int bufferSize = 1024 * 1024; //缓冲区大小
             //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
-            m_p_handle = hwplay_open_stream(array, array.Length, v, 1);
+            m_p_handle = hwplay_open_stream(array, array.Length, bufferSize, 1);
             if (m_p_handle == INVALID_HANDLE)
             {
                 HW_NET_SET_StopDownload(m_download_handle); 
@@ -964,9 +964,9 @@ namespace PlayerSDKLib.Player
                 int[] array = new int[40];
                 int lenBack = 0;
                 HowellSDK.HW_NET_SET_GetDownloadHead(handle, array, 40, ref lenBack);
-                int v = 1048576; //缓冲区大小
+                int bufferSize = 1048576; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
-                m_p_handle = HowellSDK.hwplay_open_stream(array, 40, v, 1);
+                m_p_handle = HowellSDK.hwplay_open_stream(array, 40, bufferSize, 1);
                 if (m_p_handle == INVALID_HANDLE)
                 {
                     HowellSDK.HW_NET_SET_StopDownload(handle);
@@ -1028,9 +1028,9 @@ namespace PlayerSDKLib.Player
                 int[] array = new int[40];
                 int lenBack = 0;
                 HowellSDK.HW_NET_SET_GetDownloadHead(handle, array, 40, ref lenBack);
-                int v = 1048576; //缓冲区大小
+                int bufferSize = 1048576; //缓冲区大小
                 //HW_NET_GetVideoHead后 函数hwplay_open_stream才调用成功
-                m_p_handle = HowellSDK.hwplay_open_stream(array, 40, v, 1);
+                m_p_handle = HowellSDK.hwplay_open_stream(array, 40, bufferSize, 1);
                 if (m_p_handle == INVALID_HANDLE)
                 {
                     HowellSDK.HW_NET_SET_StopDownload(handle);
