@@ -305,72 +305,72 @@ namespace PlayerSDKLib.Player
 			{
 				case PTZCommand.Left:
 					{
-						dhCommand = 2;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_LEFT_CONTROL;
 						break;
 					}
 				case PTZCommand.LeftUp:
 					{
-						dhCommand = 32;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_lefttop;
 						break;
 					}
 				case PTZCommand.Up:
 					{
-						dhCommand = 0;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_UP_CONTROL;
 						break;
 					}
 				case PTZCommand.RightUp:
 					{
-						dhCommand = 33;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_righttop;
 						break;
 					}
 				case PTZCommand.Right:
 					{
-						dhCommand = 3;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_RIGHT_CONTROL;
 						break;
 					}
 				case PTZCommand.RightDown:
 					{
-						dhCommand = 35;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_rightdown;
 						break;
 					}
 				case PTZCommand.Down:
 					{
-						dhCommand = 1;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_DOWN_CONTROL;
 						break;
 					}
 				case PTZCommand.LeftDown:
 					{
-						dhCommand = 34;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_leftdown;
 						break;
 					}
 				case PTZCommand.ZoomIn:
 					{
-						dhCommand = 4;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_ZOOM_ADD_CONTROL;
 						break;
 					}
 				case PTZCommand.ZoomOut:
 					{
-						dhCommand = 5;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_ZOOM_DEC_CONTROL;
 						break;
 					}
 				case PTZCommand.IrisOpen:
 					{
-						dhCommand = 8;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_APERTURE_ADD_CONTROL;
 						break;
 					}
 				case PTZCommand.IrisClose:
 					{
-						dhCommand = 9;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_APERTURE_DEC_CONTROL;
 						break;
 					}
 				case PTZCommand.FocusFar:
 					{
-						dhCommand = 7;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_FOCUS_DEC_CONTROL;
 						break;
 					}
 				case PTZCommand.FocusNear:
 					{
-						dhCommand = 6;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_FOCUS_ADD_CONTROL;
 						break;
 					}
 			}
@@ -386,10 +386,10 @@ namespace PlayerSDKLib.Player
 			switch (command)
 			{
 				case PresetCommand.SetPreset:
-					dhCommand = 11;
+					dhCommand = (int)PTZ_ControlType.DH_PTZ_POINT_SET_CONTROL;
 					break;
 				case PresetCommand.GotoPreset:
-					dhCommand = 10;
+					dhCommand = (int)PTZ_ControlType.DH_PTZ_POINT_MOVE_CONTROL;
 					break;
 				default:
 					break;
