@@ -276,20 +276,20 @@ namespace PlayerSDKLib.Player
 			contrast = 0;
 			saturation = 0;
 			hue = 0;
-			byte b, c, h, s;
-			// The out order is bright, contrast, s, h; the assignments below then put h into
-			// saturation and s into hue.
-			var ret = CLIENT_ClientGetVideoEffect(RealHandle, out b, out c, out s, out h);
+			byte nBrightness, nContrast, nHue, nSaturation;
+			// The out order is bright, contrast, hue, saturation, which differs from this
+			// method's own parameter order.
+			var ret = CLIENT_ClientGetVideoEffect(RealHandle, out nBrightness, out nContrast, out nHue, out nSaturation);
 			if (!ret)
 			{
 				LastErrorCode = CLIENT_GetLastError();
 			}
 			else
 			{
-				bright = b;
-				contrast = c;
-				saturation = h;
-				hue = s;
+				bright = nBrightness;
+				contrast = nContrast;
+				saturation = nSaturation;
+				hue = nHue;
 			}
 			return ret;
 		}
