@@ -423,7 +423,7 @@ namespace PlayerSDKLib.Player
 				var beginTime = ToNetTime(startTime);
 				var finishTime = ToNetTime(endTime);
 				buff = Marshal.AllocHGlobal(buffLen);
-				int freeCount = 0;
+				int readCount = 0;
 				if (buff != IntPtr.Zero)
 				{
 					// playProperty is the channel, as in Play; the last numeric argument is a
@@ -431,17 +431,17 @@ namespace PlayerSDKLib.Player
 					bRet = CLIENT_QueryRecordFile(LoginHandle, Convert.ToInt32(playProperty), (int)recordType, ref beginTime, ref finishTime, null, buff, buffLen, out nFindCount, 5000, false);
 
 					IntPtr[] pBuff = new IntPtr[nFindCount];
-					freeCount = nFindCount <= recordFileList.Length ? nFindCount : recordFileList.Length;
-					for (int i = 0; i < freeCount; i++)
+					readCount = nFindCount <= recordFileList.Length ? nFindCount : recordFileList.Length;
+					for (int i = 0; i < readCount; i++)
 					{
 						// Reads record i at offset i times the struct size; for example, with a
 						// 100-byte struct, record 2 starts at buff+200.
 						var fileInfo = (NET_RECORDFILE_INFO)Marshal.PtrToStructure((IntPtr)((long)buff + Marshal.SizeOf(typeof(NET_RECORDFILE_INFO)) * i), typeof(NET_RECORDFILE_INFO));
-						DateTime time1 = StructToDateTime(fileInfo.starttime);
-						DateTime time2 = StructToDateTime(fileInfo.endtime);
+						DateTime fileStart = StructToDateTime(fileInfo.starttime);
+						DateTime fileEnd = StructToDateTime(fileInfo.endtime);
 						// The index prefix keeps keys unique when two records share the same start
 						// and end times.
-						var key = i + "," + time1.ToString("yyyy-MM-dd HH:mm:ss") + "," + time2.ToString("yyyy-MM-dd HH:mm:ss");
+						var key = i + "," + fileStart.ToString("yyyy-MM-dd HH:mm:ss") + "," + fileEnd.ToString("yyyy-MM-dd HH:mm:ss");
 						fileList.Add(key, fileInfo);
 					}
 				}
