@@ -467,7 +467,7 @@ namespace PlayerSDKLib.Player
 		/// </summary>
 		static NET_TIME ToNetTime(DateTime dateTime)
 		{
-			NET_TIME rt = new NET_TIME()
+			return new NET_TIME()
 			{
 				dwYear = dateTime.Year,
 				dwMonth = dateTime.Month,
@@ -476,7 +476,6 @@ namespace PlayerSDKLib.Player
 				dwMinute = dateTime.Minute,
 				dwSecond = dateTime.Second
 			};
-			return rt;
 		}
 
 		/// <summary>
