@@ -435,8 +435,7 @@ namespace PlayerSDKLib.SDKWrapper
 		/// </summary>
 		public static DateTime StructToDateTime(NET_TIME struTime)
 		{
-			DateTime dt = new DateTime(struTime.dwYear, struTime.dwMonth, struTime.dwDay, struTime.dwHour, struTime.dwMinute, struTime.dwSecond);
-			return dt;
+			return new DateTime(struTime.dwYear, struTime.dwMonth, struTime.dwDay, struTime.dwHour, struTime.dwMinute, struTime.dwSecond);
 		}
 		/// <summary>
 		/// Drops milliseconds and DateTimeKind; a Local and a Utc DateTime with the same clock
