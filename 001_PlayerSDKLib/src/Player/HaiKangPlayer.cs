@@ -45,8 +45,7 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private DateTime StructToDateTime(HaiKangSDK.NET_DVR_TIME struTime)
         {
-            DateTime dTime = new DateTime((int)struTime.dwYear, (int)struTime.dwMonth, (int)struTime.dwDay, (int)struTime.dwHour, (int)struTime.dwMinute, (int)struTime.dwSecond);
-            return dTime;
+            return new DateTime((int)struTime.dwYear, (int)struTime.dwMonth, (int)struTime.dwDay, (int)struTime.dwHour, (int)struTime.dwMinute, (int)struTime.dwSecond);
         }
 
         #endregion
