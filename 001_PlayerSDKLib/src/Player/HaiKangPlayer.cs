@@ -544,8 +544,8 @@ namespace PlayerSDKLib.Player
             struFileCond.dwFileType = 0xff;
             struFileCond.dwUseCardNo = 0;
             struFileCond.sCardNumber = new byte[32];
-            int ret = HaiKangSDK.NET_DVR_FindFile_V30(LoginHandle, ref struFileCond);
-            if (ret == -1)
+            int findHandle = HaiKangSDK.NET_DVR_FindFile_V30(LoginHandle, ref struFileCond);
+            if (findHandle == -1)
             {
                 return null;
             }
@@ -555,24 +555,24 @@ namespace PlayerSDKLib.Player
             while (true)
             {
                 HaiKangSDK.NET_DVR_FINDDATA_V30 FindData = new HaiKangSDK.NET_DVR_FINDDATA_V30();
-                int ret2 = HaiKangSDK.NET_DVR_FindNextFile_V30(ret, ref FindData);
-                if (ret2 == 1000)
+                int findResult = HaiKangSDK.NET_DVR_FindNextFile_V30(findHandle, ref FindData);
+                if (findResult == 1000)
                 {
-                    DateTime startTime2 = StructToDateTime(FindData.struStartTime);
-                    DateTime endTime2 = StructToDateTime(FindData.struStopTime);
+                    DateTime fileStart = StructToDateTime(FindData.struStartTime);
+                    DateTime fileEnd = StructToDateTime(FindData.struStopTime);
                     // The running index keeps keys unique when two files share the same times, for
                     // example "0,2024-01-01 08:00:00,2024-01-01 09:00:00".
-                    string key = string.Concat(idx, ",", startTime2.ToString("yyyy-MM-dd HH:mm:ss"), ",", endTime2.ToString("yyyy-MM-dd HH:mm:ss"));
+                    string key = string.Concat(idx, ",", fileStart.ToString("yyyy-MM-dd HH:mm:ss"), ",", fileEnd.ToString("yyyy-MM-dd HH:mm:ss"));
                     fileList.Add(key, FindData);
                     idx++;
                 }
-                else if (ret2 != 1002)
+                else if (findResult != 1002)
                 {
                     break;
                 }
 
             }
-            HaiKangSDK.NET_DVR_FindClose_V30(ret);
+            HaiKangSDK.NET_DVR_FindClose_V30(findHandle);
             // The key collection is returned, not a copy, so it changes on the next QueryFile
             // call.
             return fileList.Keys;
