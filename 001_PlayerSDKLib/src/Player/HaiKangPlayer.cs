@@ -605,9 +605,9 @@ namespace PlayerSDKLib.Player
             FileHandle = HaiKangSDK.NET_DVR_PlayBackByName(LoginHandle, fileName, hWnd);
             if (FileHandle >= 0)
             {
-                uint ss = 0;
+                uint dwOutValue = 0;
                 // Playback by name opens paused; control code 1 starts it.
-                return HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(1), 0, ref ss);//开始录像回放
+                return HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 1, 0, ref dwOutValue);//开始录像回放
             }
             return false;
         }
@@ -624,7 +624,7 @@ namespace PlayerSDKLib.Player
             uint dwOutValue = 0;
             // Codes 17, 14 and 13 read the total time, current time and position, returning 0 when
             // the call fails.
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(17), 0, ref dwOutValue);
+            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 17, 0, ref dwOutValue);
             if (!ret)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -635,7 +635,7 @@ namespace PlayerSDKLib.Player
         public override int GetPlayFileCurrentTime()
         {
             uint dwOutValue = 0;
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(14), 0, ref dwOutValue);
+            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 14, 0, ref dwOutValue);
             if (!ret)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -655,7 +655,7 @@ namespace PlayerSDKLib.Player
         public override int GetPlayFilePos()
         {
             uint dwOutValue = 0;
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(13), 0, ref dwOutValue);
+            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 13, 0, ref dwOutValue);
             return (int)dwOutValue;
         }
 
