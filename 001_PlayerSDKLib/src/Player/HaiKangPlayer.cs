@@ -648,14 +648,13 @@ namespace PlayerSDKLib.Player
             uint dwOutValue = 0;
             // The fractional part of pos is truncated by the cast, and a negative value wraps when
             // cast to uint.
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 12, (uint)pos, ref dwOutValue);
-            return ret;
+            return HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 12, (uint)pos, ref dwOutValue);
         }
 
         public override int GetPlayFilePos()
         {
             uint dwOutValue = 0;
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 13, 0, ref dwOutValue);
+            HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 13, 0, ref dwOutValue);
             return (int)dwOutValue;
         }
 
