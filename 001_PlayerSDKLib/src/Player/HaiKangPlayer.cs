@@ -232,9 +232,8 @@ namespace PlayerSDKLib.Player
             // leaves decoding and drawing to the SDK inside hWnd.
             clientinfo.bBlocked = true;
             clientinfo.dwDisplayBufNum = 15;
-            IntPtr IntKey = IntPtr.Zero;
 
-            RealHandle = HaiKangSDK.NET_DVR_RealPlay_V40(LoginHandle, ref clientinfo, null, IntKey);
+            RealHandle = HaiKangSDK.NET_DVR_RealPlay_V40(LoginHandle, ref clientinfo, null, IntPtr.Zero);
             if (RealHandle < 0)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
