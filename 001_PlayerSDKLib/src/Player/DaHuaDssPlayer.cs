@@ -759,7 +759,7 @@ namespace PlayerSDKLib.Player
 						recordInfo.nCount = (UInt32)count;
 						// The buffer holds count entries and is released with FreeHGlobal after
 						// they are read.
-						recordInfo.pSingleRecord = (IntPtr)Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDKWrapper.DaHuaDssSDK.Single_Record_Info_t)) * count);	//分配内存
+						recordInfo.pSingleRecord = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDKWrapper.DaHuaDssSDK.Single_Record_Info_t)) * count);	//分配内存
 						logRes = SDKWrapper.DaHuaDssSDK.DPSDK_GetRecordInfo(nPDLLHandle, ref recordInfo);
 						if (0 == logRes)
 						{
