@@ -159,9 +159,9 @@ namespace PlayerSDKLib.Player
 							+ "\r\nPictureURL5: " + pUrl[5].szPicUrl
 							+ "\r\nDeviceName: " + deviceName
 							+ "\r\nDeviceChnName: " + deviceChnName;
-			Byte[] a = Encoding.Default.GetBytes(strEvent);
-			Encoding GBK = Encoding.GetEncoding("utf-8");
-			string strResult2 = GBK.GetString(a);		// utf-8编码， 则其他编码方式打印出来的是乱码
+			Byte[] eventBytes = Encoding.Default.GetBytes(strEvent);
+			Encoding utf8 = Encoding.GetEncoding("utf-8");
+			string strResult = utf8.GetString(eventBytes);		// utf-8编码， 则其他编码方式打印出来的是乱码
 
 		
 			return IntPtr.Zero;
