@@ -293,9 +293,9 @@ namespace PlayerSDKLib.Player
 			// FileMode.Create truncates the file, so it only ever holds the most recent JSON
 			// payload.
 			FileStream fst = new FileStream("D:\\Csharpjson.txt", FileMode.Create);
-			Byte[] ss = new Byte[JsonLen];
-			Marshal.Copy(ptrJson, ss, 0, JsonLen);
-			fst.Write(ss, 0, JsonLen);//写入到文件  
+			Byte[] jsonBytes = new Byte[JsonLen];
+			Marshal.Copy(ptrJson, jsonBytes, 0, JsonLen);
+			fst.Write(jsonBytes, 0, JsonLen);//写入到文件  
 			fst.Flush();
 			fst.Close();
 			return IntPtr.Zero;
