@@ -64,13 +64,13 @@ namespace PlayerSDKLib.Player
 			}
         }
 		#region Convert time
-		public static DateTime ConvertIntDateTime(double d)
+		public static DateTime ConvertIntDateTime(double seconds)
 		{
 			DateTime time = DateTime.MinValue;
 			// The bare epoch date is treated as UTC and shifted into the machine's zone. On a
-			// UTC+8 machine, d = 0 gives 1970-01-01 08:00 and d = 3600 gives 09:00.
+			// UTC+8 machine, seconds = 0 gives 1970-01-01 08:00 and seconds = 3600 gives 09:00.
 			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-			time = startTime.AddSeconds(d);
+			time = startTime.AddSeconds(seconds);
 			return time;
 		}
 		//convert date to int.  
