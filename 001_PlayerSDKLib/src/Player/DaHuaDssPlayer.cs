@@ -66,22 +66,18 @@ namespace PlayerSDKLib.Player
 		#region Convert time
 		public static DateTime ConvertIntDateTime(double seconds)
 		{
-			DateTime time = DateTime.MinValue;
 			// The bare epoch date is treated as UTC and shifted into the machine's zone. On a
 			// UTC+8 machine, seconds = 0 gives 1970-01-01 08:00 and seconds = 3600 gives 09:00.
 			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-			time = startTime.AddSeconds(seconds);
-			return time;
+			return startTime.AddSeconds(seconds);
 		}
 		//convert date to int.  
 		public static double ConvertDateTimeInt(System.DateTime time)
 		{
-			double intResult = 0;
 			// This uses the same local epoch as ConvertIntDateTime, so the two convert back and
 			// forth for the same zone.
 			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-			intResult = (time - startTime).TotalSeconds;
-			return intResult;
+			return (time - startTime).TotalSeconds;
 		}
 		#endregion
 		// 事件记录, 报警回调
