@@ -881,9 +881,7 @@ namespace PlayerSDKLib.Player
 			// prefix therefore needs a trailing separator, for example "C:\\pics\\" becomes
 			// "C:\\pics\\DaHua_yyyyMMddHHmmss.bmp". Two captures within the same second get the
 			// same name.
-			bool results = new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_CapturePictureBySeq(nPDLLHandle, realseq, sPicFileName + "DaHua_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
-
-			return results;
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_CapturePictureBySeq(nPDLLHandle, realseq, sPicFileName + "DaHua_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
 		}
 
 		/// <summary>
