@@ -511,7 +511,6 @@ namespace PlayerSDKLib.Player
         [SecurityCritical]
         public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
         {
-			IntPtr hwnd = hWnd;  // 窗口句柄Handle
 			SDKWrapper.DaHuaDssSDK.Get_RealStream_Info_t realStreaminfo = new SDKWrapper.DaHuaDssSDK.Get_RealStream_Info_t();
 			// playProperty must be the camera id string. Any other type makes this cast throw
 			// InvalidCastException.
@@ -525,7 +524,7 @@ namespace PlayerSDKLib.Player
 			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_StartRealplay(nPDLLHandle,
 																out realseq,
 																ref realStreaminfo,     // 实况回放参数
-																hwnd,               // 窗口句柄
+																hWnd,               // 窗口句柄
 																new IntPtr(10000));   // 响应超时时间
 			if (new IntPtr(0) != logRes)
 				return false;
