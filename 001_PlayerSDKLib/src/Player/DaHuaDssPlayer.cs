@@ -491,7 +491,7 @@ namespace PlayerSDKLib.Player
 		    logininfo.szUsername = userName;
 			logininfo.szPassword = userPwd;
 			logininfo.nProtocol = SDKWrapper.DaHuaDssSDK.dpsdk_protocol_version_e.DPSDK_PROTOCOL_VERSION_II;
-			logininfo.iType = Convert.ToUInt32(1);
+			logininfo.iType = 1;
 			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_Login(nPDLLHandle,
 															ref logininfo, // 登录参数
 															new IntPtr(10000)); // 登录最大等待时间
