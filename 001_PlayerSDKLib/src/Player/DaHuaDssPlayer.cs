@@ -54,8 +54,8 @@ namespace PlayerSDKLib.Player
 			{
 				if (IsInited)
 				{
-					IntPtr dpRes = DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
-					IntPtr unitExt = DaHuaDssSDK.DPSDK_UnitExt();
+					DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
+					DaHuaDssSDK.DPSDK_UnitExt();
 				}
 			}
 			catch (Exception ex)
@@ -476,8 +476,8 @@ namespace PlayerSDKLib.Player
             {
 				// Teardown is the same pair of calls the finalizer makes, and it runs only once
 				// per successful InitSDK.
-				IntPtr dpRes = DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
-				IntPtr unitRes = DaHuaDssSDK.DPSDK_UnitExt();
+				DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
+				DaHuaDssSDK.DPSDK_UnitExt();
 				IsInited = false;
 			}
         }
@@ -505,7 +505,7 @@ namespace PlayerSDKLib.Player
         [SecurityCritical]
         public override void Logout()
         {
-			IntPtr nRes = SDKWrapper.DaHuaDssSDK.DPSDK_Logout(nPDLLHandle, new IntPtr(10000));
+			SDKWrapper.DaHuaDssSDK.DPSDK_Logout(nPDLLHandle, new IntPtr(10000));
 		}
 
         [SecurityCritical]
