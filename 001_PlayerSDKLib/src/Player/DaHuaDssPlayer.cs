@@ -324,7 +324,7 @@ namespace PlayerSDKLib.Player
         {
 			Byte[] szIdBytes = new Byte[nCameraIDLen];
 			Marshal.Copy(szCamearId, szIdBytes, 0, nCameraIDLen);
-			String _szDeviceId = Encoding.GetEncoding("utf-8").GetString(szIdBytes);
+			String _szCameraId = Encoding.GetEncoding("utf-8").GetString(szIdBytes);
 			return IntPtr.Zero;
 		}
 		private IntPtr DownloadFinishedCallback(IntPtr nPDLLHandle,
