@@ -54,8 +54,8 @@ namespace PlayerSDKLib.Player
 			{
 				if (IsInited)
 				{
-					IntPtr dpRes = DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
-					IntPtr unitExt = DaHuaDssSDK.DPSDK_UnitExt();
+					DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
+					DaHuaDssSDK.DPSDK_UnitExt();
 				}
 			}
 			catch (Exception ex)
@@ -64,24 +64,20 @@ namespace PlayerSDKLib.Player
 			}
         }
 		#region Convert time
-		public static DateTime ConvertIntDateTime(double d)
+		public static DateTime ConvertIntDateTime(double seconds)
 		{
-			DateTime time = DateTime.MinValue;
 			// The bare epoch date is treated as UTC and shifted into the machine's zone. On a
-			// UTC+8 machine, d = 0 gives 1970-01-01 08:00 and d = 3600 gives 09:00.
+			// UTC+8 machine, seconds = 0 gives 1970-01-01 08:00 and seconds = 3600 gives 09:00.
 			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-			time = startTime.AddSeconds(d);
-			return time;
+			return startTime.AddSeconds(seconds);
 		}
 		//convert date to int.  
 		public static double ConvertDateTimeInt(System.DateTime time)
 		{
-			double intResult = 0;
 			// This uses the same local epoch as ConvertIntDateTime, so the two convert back and
 			// forth for the same zone.
 			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-			intResult = (time - startTime).TotalSeconds;
-			return intResult;
+			return (time - startTime).TotalSeconds;
 		}
 		#endregion
 		// 事件记录, 报警回调
@@ -159,9 +155,9 @@ namespace PlayerSDKLib.Player
 							+ "\r\nPictureURL5: " + pUrl[5].szPicUrl
 							+ "\r\nDeviceName: " + deviceName
 							+ "\r\nDeviceChnName: " + deviceChnName;
-			Byte[] a = Encoding.Default.GetBytes(strEvent);
-			Encoding GBK = Encoding.GetEncoding("utf-8");
-			string strResult2 = GBK.GetString(a);		// utf-8编码， 则其他编码方式打印出来的是乱码
+			Byte[] eventBytes = Encoding.Default.GetBytes(strEvent);
+			Encoding utf8 = Encoding.GetEncoding("utf-8");
+			string strResult = utf8.GetString(eventBytes);		// utf-8编码， 则其他编码方式打印出来的是乱码
 
 		
 			return IntPtr.Zero;
@@ -293,9 +289,9 @@ namespace PlayerSDKLib.Player
 			// FileMode.Create truncates the file, so it only ever holds the most recent JSON
 			// payload.
 			FileStream fst = new FileStream("D:\\Csharpjson.txt", FileMode.Create);
-			Byte[] ss = new Byte[JsonLen];
-			Marshal.Copy(ptrJson, ss, 0, JsonLen);
-			fst.Write(ss, 0, JsonLen);//写入到文件  
+			Byte[] jsonBytes = new Byte[JsonLen];
+			Marshal.Copy(ptrJson, jsonBytes, 0, JsonLen);
+			fst.Write(jsonBytes, 0, JsonLen);//写入到文件  
 			fst.Flush();
 			fst.Close();
 			return IntPtr.Zero;
@@ -328,7 +324,7 @@ namespace PlayerSDKLib.Player
         {
 			Byte[] szIdBytes = new Byte[nCameraIDLen];
 			Marshal.Copy(szCamearId, szIdBytes, 0, nCameraIDLen);
-			String _szDeviceId = Encoding.GetEncoding("utf-8").GetString(szIdBytes);
+			String _szCameraId = Encoding.GetEncoding("utf-8").GetString(szIdBytes);
 			return IntPtr.Zero;
 		}
 		private IntPtr DownloadFinishedCallback(IntPtr nPDLLHandle,
@@ -480,8 +476,8 @@ namespace PlayerSDKLib.Player
             {
 				// Teardown is the same pair of calls the finalizer makes, and it runs only once
 				// per successful InitSDK.
-				IntPtr dpRes = DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
-				IntPtr unitRes = DaHuaDssSDK.DPSDK_UnitExt();
+				DaHuaDssSDK.DPSDK_Destroy(nPDLLHandle);
+				DaHuaDssSDK.DPSDK_UnitExt();
 				IsInited = false;
 			}
         }
@@ -495,7 +491,7 @@ namespace PlayerSDKLib.Player
 		    logininfo.szUsername = userName;
 			logininfo.szPassword = userPwd;
 			logininfo.nProtocol = SDKWrapper.DaHuaDssSDK.dpsdk_protocol_version_e.DPSDK_PROTOCOL_VERSION_II;
-			logininfo.iType = Convert.ToUInt32(1);
+			logininfo.iType = 1;
 			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_Login(nPDLLHandle,
 															ref logininfo, // 登录参数
 															new IntPtr(10000)); // 登录最大等待时间
@@ -509,13 +505,12 @@ namespace PlayerSDKLib.Player
         [SecurityCritical]
         public override void Logout()
         {
-			IntPtr nRes = SDKWrapper.DaHuaDssSDK.DPSDK_Logout(nPDLLHandle, new IntPtr(10000));
+			SDKWrapper.DaHuaDssSDK.DPSDK_Logout(nPDLLHandle, new IntPtr(10000));
 		}
 
         [SecurityCritical]
         public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
         {
-			IntPtr hwnd = hWnd;  // 窗口句柄Handle
 			SDKWrapper.DaHuaDssSDK.Get_RealStream_Info_t realStreaminfo = new SDKWrapper.DaHuaDssSDK.Get_RealStream_Info_t();
 			// playProperty must be the camera id string. Any other type makes this cast throw
 			// InvalidCastException.
@@ -529,7 +524,7 @@ namespace PlayerSDKLib.Player
 			IntPtr logRes = SDKWrapper.DaHuaDssSDK.DPSDK_StartRealplay(nPDLLHandle,
 																out realseq,
 																ref realStreaminfo,     // 实况回放参数
-																hwnd,               // 窗口句柄
+																hWnd,               // 窗口句柄
 																new IntPtr(10000));   // 响应超时时间
 			if (new IntPtr(0) != logRes)
 				return false;
@@ -759,7 +754,7 @@ namespace PlayerSDKLib.Player
 						recordInfo.nCount = (UInt32)count;
 						// The buffer holds count entries and is released with FreeHGlobal after
 						// they are read.
-						recordInfo.pSingleRecord = (IntPtr)Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDKWrapper.DaHuaDssSDK.Single_Record_Info_t)) * count);	//分配内存
+						recordInfo.pSingleRecord = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDKWrapper.DaHuaDssSDK.Single_Record_Info_t)) * count);	//分配内存
 						logRes = SDKWrapper.DaHuaDssSDK.DPSDK_GetRecordInfo(nPDLLHandle, ref recordInfo);
 						if (0 == logRes)
 						{
@@ -885,9 +880,7 @@ namespace PlayerSDKLib.Player
 			// prefix therefore needs a trailing separator, for example "C:\\pics\\" becomes
 			// "C:\\pics\\DaHua_yyyyMMddHHmmss.bmp". Two captures within the same second get the
 			// same name.
-			bool results = new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_CapturePictureBySeq(nPDLLHandle, realseq, sPicFileName + "DaHua_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
-
-			return results;
+			return new IntPtr(0) == SDKWrapper.DaHuaDssSDK.DPSDK_CapturePictureBySeq(nPDLLHandle, realseq, sPicFileName + "DaHua_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
 		}
 
 		/// <summary>

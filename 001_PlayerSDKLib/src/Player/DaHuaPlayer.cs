@@ -276,20 +276,20 @@ namespace PlayerSDKLib.Player
 			contrast = 0;
 			saturation = 0;
 			hue = 0;
-			byte b, c, h, s;
-			// The out order is bright, contrast, s, h; the assignments below then put h into
-			// saturation and s into hue.
-			var ret = CLIENT_ClientGetVideoEffect(RealHandle, out b, out c, out s, out h);
+			byte nBrightness, nContrast, nHue, nSaturation;
+			// The out order is bright, contrast, hue, saturation, which differs from this
+			// method's own parameter order.
+			var ret = CLIENT_ClientGetVideoEffect(RealHandle, out nBrightness, out nContrast, out nHue, out nSaturation);
 			if (!ret)
 			{
 				LastErrorCode = CLIENT_GetLastError();
 			}
 			else
 			{
-				bright = b;
-				contrast = c;
-				saturation = h;
-				hue = s;
+				bright = nBrightness;
+				contrast = nContrast;
+				saturation = nSaturation;
+				hue = nHue;
 			}
 			return ret;
 		}
@@ -305,72 +305,72 @@ namespace PlayerSDKLib.Player
 			{
 				case PTZCommand.Left:
 					{
-						dhCommand = 2;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_LEFT_CONTROL;
 						break;
 					}
 				case PTZCommand.LeftUp:
 					{
-						dhCommand = 32;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_lefttop;
 						break;
 					}
 				case PTZCommand.Up:
 					{
-						dhCommand = 0;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_UP_CONTROL;
 						break;
 					}
 				case PTZCommand.RightUp:
 					{
-						dhCommand = 33;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_righttop;
 						break;
 					}
 				case PTZCommand.Right:
 					{
-						dhCommand = 3;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_RIGHT_CONTROL;
 						break;
 					}
 				case PTZCommand.RightDown:
 					{
-						dhCommand = 35;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_rightdown;
 						break;
 					}
 				case PTZCommand.Down:
 					{
-						dhCommand = 1;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_DOWN_CONTROL;
 						break;
 					}
 				case PTZCommand.LeftDown:
 					{
-						dhCommand = 34;
+						dhCommand = (int)ExtPTZ_ControlType.dh_extptz_leftdown;
 						break;
 					}
 				case PTZCommand.ZoomIn:
 					{
-						dhCommand = 4;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_ZOOM_ADD_CONTROL;
 						break;
 					}
 				case PTZCommand.ZoomOut:
 					{
-						dhCommand = 5;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_ZOOM_DEC_CONTROL;
 						break;
 					}
 				case PTZCommand.IrisOpen:
 					{
-						dhCommand = 8;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_APERTURE_ADD_CONTROL;
 						break;
 					}
 				case PTZCommand.IrisClose:
 					{
-						dhCommand = 9;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_APERTURE_DEC_CONTROL;
 						break;
 					}
 				case PTZCommand.FocusFar:
 					{
-						dhCommand = 7;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_FOCUS_DEC_CONTROL;
 						break;
 					}
 				case PTZCommand.FocusNear:
 					{
-						dhCommand = 6;
+						dhCommand = (int)PTZ_ControlType.DH_PTZ_FOCUS_ADD_CONTROL;
 						break;
 					}
 			}
@@ -386,10 +386,10 @@ namespace PlayerSDKLib.Player
 			switch (command)
 			{
 				case PresetCommand.SetPreset:
-					dhCommand = 11;
+					dhCommand = (int)PTZ_ControlType.DH_PTZ_POINT_SET_CONTROL;
 					break;
 				case PresetCommand.GotoPreset:
-					dhCommand = 10;
+					dhCommand = (int)PTZ_ControlType.DH_PTZ_POINT_MOVE_CONTROL;
 					break;
 				default:
 					break;
@@ -423,7 +423,7 @@ namespace PlayerSDKLib.Player
 				var beginTime = ToNetTime(startTime);
 				var finishTime = ToNetTime(endTime);
 				buff = Marshal.AllocHGlobal(buffLen);
-				int freeCount = 0;
+				int readCount = 0;
 				if (buff != IntPtr.Zero)
 				{
 					// playProperty is the channel, as in Play; the last numeric argument is a
@@ -431,17 +431,17 @@ namespace PlayerSDKLib.Player
 					bRet = CLIENT_QueryRecordFile(LoginHandle, Convert.ToInt32(playProperty), (int)recordType, ref beginTime, ref finishTime, null, buff, buffLen, out nFindCount, 5000, false);
 
 					IntPtr[] pBuff = new IntPtr[nFindCount];
-					freeCount = nFindCount <= recordFileList.Length ? nFindCount : recordFileList.Length;
-					for (int i = 0; i < freeCount; i++)
+					readCount = nFindCount <= recordFileList.Length ? nFindCount : recordFileList.Length;
+					for (int i = 0; i < readCount; i++)
 					{
 						// Reads record i at offset i times the struct size; for example, with a
 						// 100-byte struct, record 2 starts at buff+200.
 						var fileInfo = (NET_RECORDFILE_INFO)Marshal.PtrToStructure((IntPtr)((long)buff + Marshal.SizeOf(typeof(NET_RECORDFILE_INFO)) * i), typeof(NET_RECORDFILE_INFO));
-						DateTime time1 = StructToDateTime(fileInfo.starttime);
-						DateTime time2 = StructToDateTime(fileInfo.endtime);
+						DateTime fileStart = StructToDateTime(fileInfo.starttime);
+						DateTime fileEnd = StructToDateTime(fileInfo.endtime);
 						// The index prefix keeps keys unique when two records share the same start
 						// and end times.
-						var key = i + "," + time1.ToString("yyyy-MM-dd HH:mm:ss") + "," + time2.ToString("yyyy-MM-dd HH:mm:ss");
+						var key = i + "," + fileStart.ToString("yyyy-MM-dd HH:mm:ss") + "," + fileEnd.ToString("yyyy-MM-dd HH:mm:ss");
 						fileList.Add(key, fileInfo);
 					}
 				}
@@ -467,7 +467,7 @@ namespace PlayerSDKLib.Player
 		/// </summary>
 		static NET_TIME ToNetTime(DateTime dateTime)
 		{
-			NET_TIME rt = new NET_TIME()
+			return new NET_TIME()
 			{
 				dwYear = dateTime.Year,
 				dwMonth = dateTime.Month,
@@ -476,7 +476,6 @@ namespace PlayerSDKLib.Player
 				dwMinute = dateTime.Minute,
 				dwSecond = dateTime.Second
 			};
-			return rt;
 		}
 
 		/// <summary>

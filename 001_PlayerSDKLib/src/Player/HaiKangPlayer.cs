@@ -45,8 +45,7 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private DateTime StructToDateTime(HaiKangSDK.NET_DVR_TIME struTime)
         {
-            DateTime dTime = new DateTime((int)struTime.dwYear, (int)struTime.dwMonth, (int)struTime.dwDay, (int)struTime.dwHour, (int)struTime.dwMinute, (int)struTime.dwSecond);
-            return dTime;
+            return new DateTime((int)struTime.dwYear, (int)struTime.dwMonth, (int)struTime.dwDay, (int)struTime.dwHour, (int)struTime.dwMinute, (int)struTime.dwSecond);
         }
 
         #endregion
@@ -233,9 +232,8 @@ namespace PlayerSDKLib.Player
             // leaves decoding and drawing to the SDK inside hWnd.
             clientinfo.bBlocked = true;
             clientinfo.dwDisplayBufNum = 15;
-            IntPtr IntKey = IntPtr.Zero;
 
-            RealHandle = HaiKangSDK.NET_DVR_RealPlay_V40(LoginHandle, ref clientinfo, null, IntKey);
+            RealHandle = HaiKangSDK.NET_DVR_RealPlay_V40(LoginHandle, ref clientinfo, null, IntPtr.Zero);
             if (RealHandle < 0)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -545,8 +543,8 @@ namespace PlayerSDKLib.Player
             struFileCond.dwFileType = 0xff;
             struFileCond.dwUseCardNo = 0;
             struFileCond.sCardNumber = new byte[32];
-            int ret = HaiKangSDK.NET_DVR_FindFile_V30(LoginHandle, ref struFileCond);
-            if (ret == -1)
+            int findHandle = HaiKangSDK.NET_DVR_FindFile_V30(LoginHandle, ref struFileCond);
+            if (findHandle == -1)
             {
                 return null;
             }
@@ -556,24 +554,24 @@ namespace PlayerSDKLib.Player
             while (true)
             {
                 HaiKangSDK.NET_DVR_FINDDATA_V30 FindData = new HaiKangSDK.NET_DVR_FINDDATA_V30();
-                int ret2 = HaiKangSDK.NET_DVR_FindNextFile_V30(ret, ref FindData);
-                if (ret2 == 1000)
+                int findResult = HaiKangSDK.NET_DVR_FindNextFile_V30(findHandle, ref FindData);
+                if (findResult == 1000)
                 {
-                    DateTime startTime2 = StructToDateTime(FindData.struStartTime);
-                    DateTime endTime2 = StructToDateTime(FindData.struStopTime);
+                    DateTime fileStart = StructToDateTime(FindData.struStartTime);
+                    DateTime fileEnd = StructToDateTime(FindData.struStopTime);
                     // The running index keeps keys unique when two files share the same times, for
                     // example "0,2024-01-01 08:00:00,2024-01-01 09:00:00".
-                    string key = string.Concat(idx, ",", startTime2.ToString("yyyy-MM-dd HH:mm:ss"), ",", endTime2.ToString("yyyy-MM-dd HH:mm:ss"));
+                    string key = string.Concat(idx, ",", fileStart.ToString("yyyy-MM-dd HH:mm:ss"), ",", fileEnd.ToString("yyyy-MM-dd HH:mm:ss"));
                     fileList.Add(key, FindData);
                     idx++;
                 }
-                else if (ret2 != 1002)
+                else if (findResult != 1002)
                 {
                     break;
                 }
 
             }
-            HaiKangSDK.NET_DVR_FindClose_V30(ret);
+            HaiKangSDK.NET_DVR_FindClose_V30(findHandle);
             // The key collection is returned, not a copy, so it changes on the next QueryFile
             // call.
             return fileList.Keys;
@@ -606,9 +604,9 @@ namespace PlayerSDKLib.Player
             FileHandle = HaiKangSDK.NET_DVR_PlayBackByName(LoginHandle, fileName, hWnd);
             if (FileHandle >= 0)
             {
-                uint ss = 0;
+                uint dwOutValue = 0;
                 // Playback by name opens paused; control code 1 starts it.
-                return HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(1), 0, ref ss);//开始录像回放
+                return HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 1, 0, ref dwOutValue);//开始录像回放
             }
             return false;
         }
@@ -625,7 +623,7 @@ namespace PlayerSDKLib.Player
             uint dwOutValue = 0;
             // Codes 17, 14 and 13 read the total time, current time and position, returning 0 when
             // the call fails.
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(17), 0, ref dwOutValue);
+            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 17, 0, ref dwOutValue);
             if (!ret)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -636,7 +634,7 @@ namespace PlayerSDKLib.Player
         public override int GetPlayFileCurrentTime()
         {
             uint dwOutValue = 0;
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(14), 0, ref dwOutValue);
+            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 14, 0, ref dwOutValue);
             if (!ret)
             {
                 LastErrorCode = HaiKangSDK.NET_DVR_GetLastError();
@@ -649,14 +647,13 @@ namespace PlayerSDKLib.Player
             uint dwOutValue = 0;
             // The fractional part of pos is truncated by the cast, and a negative value wraps when
             // cast to uint.
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 12, (uint)pos, ref dwOutValue);
-            return ret;
+            return HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 12, (uint)pos, ref dwOutValue);
         }
 
         public override int GetPlayFilePos()
         {
             uint dwOutValue = 0;
-            bool ret = HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, Convert.ToUInt32(13), 0, ref dwOutValue);
+            HaiKangSDK.NET_DVR_PlayBackControl(FileHandle, 13, 0, ref dwOutValue);
             return (int)dwOutValue;
         }
 
