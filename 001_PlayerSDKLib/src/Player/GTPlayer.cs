@@ -297,10 +297,9 @@ namespace PlayerSDKLib.Player
 			if (ret)
 			{
 				var curTime = ConvertToDateTime(cur);
-				// Despite its name, endTime holds the begin time, so the result is seconds elapsed
-				// since the file start.
-				var endTime = ConvertToDateTime(beg);
-				var timeSpan = curTime - endTime;
+				// The result is seconds elapsed since the file start.
+				var beginTime = ConvertToDateTime(beg);
+				var timeSpan = curTime - beginTime;
 				var second = (int)(timeSpan.TotalSeconds);
 				return second;
 			}
