@@ -159,21 +159,19 @@ namespace PlayerSDKLib.Player
 
 		public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
 		{
-			RVNET_TIME beginTime = ConvertToStruct(startTime), endTime1 = ConvertToStruct(endTime);
+			RVNET_TIME beginTime = ConvertToStruct(startTime), stopTime = ConvertToStruct(endTime);
 			RVNET_RECORDFILE_INFO fileInfo = new RVNET_RECORDFILE_INFO();
 			fileList.Clear();
 			// SDK_FindNextFile returns 1 while records remain; the handle must be closed with
 			// SDK_FindClose once the loop ends.
-			QueryHandle = SDK_FindFile(LoginHandle, Convert.ToInt32(playProperty), 0, null, ref beginTime, ref endTime1, false, 1000);
+			QueryHandle = SDK_FindFile(LoginHandle, Convert.ToInt32(playProperty), 0, null, ref beginTime, ref stopTime, false, 1000);
 			int index = 0;
 			while (SDK_FindNextFile(QueryHandle, ref fileInfo) == 1)
 			{
-				RVNET_TIME t1 = fileInfo.starttime;
-				RVNET_TIME t2 = fileInfo.endtime;
-				var time1 = ConvertToDateTime(t1);
-				var time2 = ConvertToDateTime(t2);
+				var fileStart = ConvertToDateTime(fileInfo.starttime);
+				var fileEnd = ConvertToDateTime(fileInfo.endtime);
 
-				var key = index + "," + time1.ToString("yyyy-MM-dd HH:mm:ss") + "," + time2.ToString("yyyy-MM-dd HH:mm:ss");
+				var key = index + "," + fileStart.ToString("yyyy-MM-dd HH:mm:ss") + "," + fileEnd.ToString("yyyy-MM-dd HH:mm:ss");
 				fileList.Add(key, fileInfo);
 				index++;
 			}
