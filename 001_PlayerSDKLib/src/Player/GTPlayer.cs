@@ -137,8 +137,7 @@ namespace PlayerSDKLib.Player
 		/// <param name="fileName">截图的文件路径</param>
 		public override bool CaptureImage(string fileName)
 		{
-			var ret = SDK_CapturePicture(RealHandle, fileName);
-			return ret;
+			return SDK_CapturePicture(RealHandle, fileName);
 		}
 
 		/// <summary>
@@ -279,8 +278,7 @@ namespace PlayerSDKLib.Player
 				var endTime = ConvertToDateTime(end);
 				var begTime = ConvertToDateTime(beg);
 				var timeSpan = endTime - begTime;
-				var second = (int)(timeSpan.TotalSeconds);
-				return second;
+				return (int)(timeSpan.TotalSeconds);
 			}
 			return 0;
 		}
@@ -298,8 +296,7 @@ namespace PlayerSDKLib.Player
 				// The result is seconds elapsed since the file start.
 				var beginTime = ConvertToDateTime(beg);
 				var timeSpan = curTime - beginTime;
-				var second = (int)(timeSpan.TotalSeconds);
-				return second;
+				return (int)(timeSpan.TotalSeconds);
 			}
 			return 0;
 		}
@@ -316,10 +313,8 @@ namespace PlayerSDKLib.Player
 			// pos is a percentage of the file size; for example, 25 on a 4,000,000-byte file seeks
 			// to byte 1,000,000. 0xFFFFFFFF in the time slot makes the byte offset the one that
 			// applies.
-			float curPos = (float)pos / 100.0f * fileSize;
-			var ret = SDK_SeekPlayBack(FileHandle, 0xFFFFFFFF, Convert.ToUInt32(curPos));
-
-			return ret;
+			float curPos = pos / 100.0f * fileSize;
+			return SDK_SeekPlayBack(FileHandle, 0xFFFFFFFF, Convert.ToUInt32(curPos));
 		}
 
 		public override int GetPlayFilePos()
@@ -353,8 +348,7 @@ namespace PlayerSDKLib.Player
 			var bRet = SDK_GetPlayBackOsdTime(FileHandle, ref cur, ref beg, ref end);
 			if (bRet)
 			{
-				DateTime nowTime = ConvertToDateTime(cur);
-				return nowTime;
+				return ConvertToDateTime(cur);
 			}
 			return DateTime.MinValue;
 		}
