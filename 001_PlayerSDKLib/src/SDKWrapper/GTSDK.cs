@@ -310,7 +310,7 @@ namespace PlayerSDKLib.SDKWrapper
         // Keeps whole seconds only, and milliseconds are dropped, so converting back and forth
         // rounds down to the second. DateTime.Kind is ignored, so local and UTC values map to the
         // same fields.
-        RVNET_TIME time = new RVNET_TIME()
+        return new RVNET_TIME()
         {
             dwYear = dateTime.Year,
             dwMonth = dateTime.Month,
@@ -319,8 +319,6 @@ namespace PlayerSDKLib.SDKWrapper
             dwMinute = dateTime.Minute,
             dwSecond = dateTime.Second
         };
-
-        return time;
     }
 
     // convert the SDK native date time to the custom date time
@@ -329,10 +327,8 @@ namespace PlayerSDKLib.SDKWrapper
         // Throws ArgumentOutOfRangeException when the struct holds an impossible date, such as a
         // zero-filled struct the library never wrote to, or a month outside 1 to 12. Guard or
         // catch when converting times returned by the library.
-        DateTime dateTime = new DateTime(timeStruct.dwYear, timeStruct.dwMonth, timeStruct.dwDay,
+        return new DateTime(timeStruct.dwYear, timeStruct.dwMonth, timeStruct.dwDay,
                                                      timeStruct.dwHour, timeStruct.dwMinute, timeStruct.dwSecond);
-
-        return dateTime;
     }
     }
 }
