@@ -329,8 +329,7 @@ namespace PlayerSDKLib.SDKWrapper
         //==============================DEFINE===============================
         public static DateTime StructToDateTime(LPXNS_DEV_TIME struTime)
         {
-            DateTime dt = new DateTime( struTime.dwYear, struTime.dwMonth, struTime.dwDay, struTime.dwHour, struTime.dwMinute, struTime.dwSecond );
-            return dt;
+            return new DateTime( struTime.dwYear, struTime.dwMonth, struTime.dwDay, struTime.dwHour, struTime.dwMinute, struTime.dwSecond );
         }
 
         /// <summary>
@@ -338,7 +337,7 @@ namespace PlayerSDKLib.SDKWrapper
         /// </summary>
         public static LPXNS_DEV_TIME DateTimeToStruct(DateTime dateTime)
         {
-            LPXNS_DEV_TIME struTime = new LPXNS_DEV_TIME
+            return new LPXNS_DEV_TIME
             {
                 dwYear   = dateTime.Year,
                 dwMonth  = dateTime.Month,
@@ -347,7 +346,6 @@ namespace PlayerSDKLib.SDKWrapper
                 dwMinute = dateTime.Minute,
                 dwSecond = dateTime.Second
             };
-            return struTime;
         }
         #endregion DllImport
 
