@@ -244,8 +244,7 @@ namespace PlayerSDKLib.Player
 
             //开始查询
             LPXNS_DEV_FILECOND mFindFileCond = new LPXNS_DEV_FILECOND();
-            // 0xff asks for every recording type.
-            mFindFileCond.dwFileType = 0xff;//全部录像
+            mFindFileCond.dwFileType = REC_TYPE_ALL;//全部录像
             mFindFileCond.lChannel = Convert.ToInt32(playProperty);//通过参数传入通道号
             mFindFileCond.struStartTime = DateTimeToStruct(startTime);
             mFindFileCond.struStopTime = DateTimeToStruct(endTime);
