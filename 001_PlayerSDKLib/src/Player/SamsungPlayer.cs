@@ -80,8 +80,7 @@ namespace PlayerSDKLib.Player
                 // read as the address of a file structure.
                 if (nParam1 != -1)
                 {
-                    IntPtr pData = new IntPtr(nParam1);
-                    LPXNS_DEV_FILECOND struFile = (LPXNS_DEV_FILECOND)Marshal.PtrToStructure(pData, typeof(LPXNS_DEV_FILECOND));
+                    LPXNS_DEV_FILECOND struFile = (LPXNS_DEV_FILECOND)Marshal.PtrToStructure(nParam1, typeof(LPXNS_DEV_FILECOND));
 
                     // The channel reported by the callback overwrites the one in the structure, so
                     // playback uses the channel the result arrived on.
