@@ -134,7 +134,7 @@ namespace PlayerSDKLib.Player
                     LastErrorCode = MZMSDK.NS_NET_GetLastErr();
                     // Only error codes 2116 and 2117 are retried, with no delay between tries, and
                     // the method gives up after the fifth; any other error returns false at once.
-                    if (LastErrorCode==2116||LastErrorCode==2117)
+                    if (LastErrorCode==(int)MZMSDK.SDK_ErrorCode.NET_DVR_USER_LOGON||LastErrorCode==2117)
                     {
                         tryCount++;
                         if(tryCount>=5)
@@ -217,7 +217,7 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = MZMSDK.NS_NET_GetLastErr();
                 // Error 2113 means the session is no longer logged in, so it is dropped from the
                 // shared list and the next Login to that IP opens a new one.
-                if (LastErrorCode == 2113)//未登录错误 直接退出本次登录
+                if (LastErrorCode == (int)MZMSDK.SDK_ErrorCode.NET_DVR_INVALID_HANDLE)//未登录错误 直接退出本次登录
                 {
                     MZMSDK.NS_NET_Logout(LoginHandle);
                     LoginedList.Remove(item);

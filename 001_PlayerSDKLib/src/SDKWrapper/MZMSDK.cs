@@ -153,9 +153,8 @@ namespace PlayerSDKLib.SDKWrapper
         #endregion
 
         /// <summary>
-        /// Codes of NS_NET_GetLastErr that ShenGuangPlayer acts on. MZMPlayer tests the same cases
-        /// by number: 2113 (not logged in) drops the session, 2116 is one of the codes a login is
-        /// retried on.
+        /// Codes of NS_NET_GetLastErr that MZMPlayer and ShenGuangPlayer act on: 2113 (not logged
+        /// in) drops the session, 2116 is one of the codes a login is retried on.
         /// </summary>
         public enum SDK_ErrorCode
         {
