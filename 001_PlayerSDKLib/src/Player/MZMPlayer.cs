@@ -335,13 +335,13 @@ namespace PlayerSDKLib.Player
                     TimeSpan timeSpanEnd = TimeSpan.FromSeconds(info.end_time);
                     DateTime endTm = subTime + timeSpanEnd;
 
-                    TimeSpan timeSpanTuple = TimeSpan.FromSeconds(info.start_time);
-                    DateTime timeTuple = subTime + timeSpanTuple;
+                    TimeSpan timeSpanStart = TimeSpan.FromSeconds(info.start_time);
+                    DateTime startTm = subTime + timeSpanStart;
                     // Key format is "index,start,end", for example
                     // "0,2020-01-01 07:00:00,2020-01-01 08:00:00"; the index makes each key unique,
                     // so Add never throws on a duplicate.
-                    string ss = index + "," + timeTuple.ToString("yyyy-MM-dd HH:mm:ss") + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss");
-                    fileList.Add(ss, info);
+                    string key = index + "," + startTm.ToString("yyyy-MM-dd HH:mm:ss") + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss");
+                    fileList.Add(key, info);
                     index++;
                 }
                 else if (result != 2)
