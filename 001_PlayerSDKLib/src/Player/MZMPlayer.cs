@@ -383,8 +383,7 @@ namespace PlayerSDKLib.Player
 
         public override bool StopPlayBack()
         {
-            bool ret = MZMSDK.NS_NET_PlayBackStop(FileHandle);
-            return ret;
+            return MZMSDK.NS_NET_PlayBackStop(FileHandle);
         }
 
         public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
@@ -512,8 +511,7 @@ namespace PlayerSDKLib.Player
             bool bNeedPlay = ShenGuangPlaySDK.OV_Play_OpenFile(ttPort, filePath);
             if (bNeedPlay)
             {
-                bool ret = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
-                return ret;
+                return ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
             }
             else
                 return false;
