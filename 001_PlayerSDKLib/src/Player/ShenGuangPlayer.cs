@@ -466,8 +466,7 @@ namespace PlayerSDKLib.Player
 
         public override bool StopPlayBack()
         {
-            bool result = NS_NET_PlayBackStop(FileHandle);
-            return result;
+            return NS_NET_PlayBackStop(FileHandle);
         }
 
         /// <summary>
