@@ -307,7 +307,7 @@ namespace PlayerSDKLib.Player
                 return false;
             }
             // 设置流模式
-            bool result = OV_Play_SetStreamOpenMode(ttPort, 0);
+            bool result = OV_Play_SetStreamOpenMode(ttPort, OV_PLAY_MODE_LIVESTREAM);
 
             // 开启码流
             result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
@@ -457,7 +457,7 @@ namespace PlayerSDKLib.Player
                 return false;
             }
 
-            bool result = OV_Play_SetStreamOpenMode(ttPort, 1);
+            bool result = OV_Play_SetStreamOpenMode(ttPort, OV_PLAY_MODE_FILESTREAM);
             result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
             result = OV_Play_Play(ttPort, hWnd);
 
