@@ -398,8 +398,8 @@ namespace PlayerSDKLib.Player
             SearchCond.channel = Convert.ToInt32(playProperty);//通道号
             // Seconds since the epoch. For example, 1970-01-02 00:00:00 gives 86400. The cast to
             // int limits the range.
-            SearchCond.start_time = (int)((TimeSpan)(startTime - subTime)).TotalSeconds;
-            SearchCond.end_time = (int)((TimeSpan)(endTime - subTime)).TotalSeconds;           
+            SearchCond.start_time = (int)(startTime - subTime).TotalSeconds;
+            SearchCond.end_time = (int)(endTime - subTime).TotalSeconds;           
             SearchCond.type = 0;// 0所有
 
             QueryHandle = NS_NET_SearchFile(LoginHandle, ref SearchCond);
