@@ -415,12 +415,12 @@ namespace PlayerSDKLib.Player
                 if (result == 0)
                 {
                     // Key times are start_time and end_time as seconds since the epoch.
-                    TimeSpan ts = TimeSpan.FromSeconds(fileInfo.start_time);
-                    DateTime strDateTime = subTime + ts;
-                    TimeSpan ts1 = TimeSpan.FromSeconds(fileInfo.end_time);
-                    DateTime endDateTime = subTime + ts1;
+                    TimeSpan startSpan = TimeSpan.FromSeconds(fileInfo.start_time);
+                    DateTime startDateTime = subTime + startSpan;
+                    TimeSpan endSpan = TimeSpan.FromSeconds(fileInfo.end_time);
+                    DateTime endDateTime = subTime + endSpan;
 
-                    string strKey = count + "," + strDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + endDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+                    string strKey = count + "," + startDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + endDateTime.ToString("yyyy-MM-dd HH:mm:ss");
                     fileList.Add(strKey, fileInfo);
                     count++;
                 }
