@@ -552,8 +552,8 @@ namespace PlayerSDKLib.Player
             // Played time as a percentage of total file time. For example, 30 of 120 gives 25. If
             // the file time is 0 the float result is not finite, and the int cast gives an
             // undefined value.
-            float ss = playedtime / filetime * 100;
-            return (int)ss;
+            float pos = playedtime / filetime * 100;
+            return (int)pos;
         }
 
         public override DateTime GetPlayBackOsdTime()
