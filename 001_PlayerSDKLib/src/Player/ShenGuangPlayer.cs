@@ -172,7 +172,7 @@ namespace PlayerSDKLib.Player
             LoginedItem loginItem = LoginedList.Find(ee => ee.Ip == ip);
             if (loginItem == null)
             {
-                int Num = 0;
+                int tryCount = 0;
                 int loginHandle = 0;
                 // When the device reports "already logged on", retries up to 3 more times. Any
                 // other error returns at once.
@@ -187,9 +187,9 @@ namespace PlayerSDKLib.Player
                         if (LastErrorCode == (int)SDK_ErrorCode.NET_DVR_USER_LOGON)
                         {
                             //需要重试登录
-                            if (Num < 3)
+                            if (tryCount < 3)
                             {
-                                Num++;
+                                tryCount++;
                                 continue;
                             }
                         }
@@ -199,7 +199,7 @@ namespace PlayerSDKLib.Player
                     {
                         break;
                     }
-                } while (Num < 3);
+                } while (tryCount < 3);
 
                 if (loginHandle == 0)
                 {
