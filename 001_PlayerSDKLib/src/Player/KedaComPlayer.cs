@@ -385,7 +385,7 @@ namespace PlayerSDKLib.Player
             TREPCTLINFO playInfo = new TREPCTLINFO();
             // Control type 1 pauses and 0 resumes. Seeks use type 2 and speed changes use type 3,
             // all through Kdm_RecordPlayCtrl.
-            playInfo.m_byCtrlType = isPause ? (byte)1 : (byte)0;
+            playInfo.m_byCtrlType = isPause ? (byte)RecordPlayCtrlType.CTRL_PAUSE : (byte)RecordPlayCtrlType.CTRL_PLAY;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = 0;
 
@@ -403,7 +403,7 @@ namespace PlayerSDKLib.Player
         {
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 2;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SEEK;
             playInfo.m_dwPlayId = recordPlayId;
             // The cast to int turns offsets above int.MaxValue into negative values.
             playInfo.m_dwRange = (int)offsettime;
@@ -424,7 +424,7 @@ namespace PlayerSDKLib.Player
             _backPlayScale++;
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 3;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SCALE;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = _backPlayScale;
 
@@ -442,7 +442,7 @@ namespace PlayerSDKLib.Player
             _backPlayScale--;
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 3;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SCALE;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = _backPlayScale;
 
@@ -460,7 +460,7 @@ namespace PlayerSDKLib.Player
             _backPlayScale = 0;
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 3;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SCALE;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = _backPlayScale;
 
@@ -501,7 +501,7 @@ namespace PlayerSDKLib.Player
 
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 2;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SEEK;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = time;
             int c = 0;
