@@ -158,8 +158,7 @@ namespace PlayerSDKLib.Player
         }
         private static string bytesToString(byte[] data)
         {
-            string u = System.Text.Encoding.UTF8.GetString(data);
-            return u;
+            return System.Text.Encoding.UTF8.GetString(data);
         }
         public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
         {
@@ -284,7 +283,7 @@ namespace PlayerSDKLib.Player
             ushort chn = ushort.Parse(ar[1]);
             DEVCHN channel = new DEVCHN();
             channel.deviceID = new IDs();
-            byte[] by = stringToBytes(ar[0], Convert.ToUInt32(129));
+            byte[] by = stringToBytes(ar[0], 129);
             channel.deviceID.szID = by;
             channel.domainID = new IDs();
             channel.domainID.szID = by;
