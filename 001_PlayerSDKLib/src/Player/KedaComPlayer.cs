@@ -306,20 +306,20 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = 0;
                 int count = 0;
                 int trycount = 0;
-                uint rr = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
+                uint nextResult = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
                 // Waits for the first record entry: retries every 500 ms and gives up after 10
                 // retries, about 5 seconds, returning whatever keys are already collected, which
                 // is none at this point.
-                while ((rr - 1) != 0)
+                while (nextResult != 1)
                 {
                     trycount++;
                     if (trycount > 10) return fileList.Keys;
                     System.Threading.Thread.Sleep(500);
-                    rr = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
+                    nextResult = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
                 }
                 // Each hit starts the next query at the end time of the entry just read, so the
                 // search walks forward through the period until the SDK stops returning 1.
-                while ((rr - 1) == 0)
+                while (nextResult == 1)
                 {
                     DateTime tmpStartTime = KedaComSDK.MktimeConvetToDateTime(onceRecordInfo.m_tRecPeriod.m_dwStartTime);
                     DateTime tmpEndTime = KedaComSDK.MktimeConvetToDateTime(onceRecordInfo.m_tRecPeriod.m_dwEndTime);
@@ -332,7 +332,7 @@ namespace PlayerSDKLib.Player
 
                     nextStartTime = onceRecordInfo.m_tRecPeriod.m_dwEndTime;
                     LastErrorCode = 0;
-                    rr = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
+                    nextResult = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
                 }
             }
             return fileList.Keys;
