@@ -73,7 +73,7 @@ namespace PlayerSDKLib.Player
             var li = LoginedList.Find(ee => ee.Ip == ip);
             if (li == null)
             {
-                int c = 0;
+                int retryCount = 0;
                 uint ret;
                 // When the error code is 10026, the login is retried up to two more times, three
                 // attempts in all. Any other failure returns false at once and keeps the code in
@@ -86,8 +86,8 @@ namespace PlayerSDKLib.Player
                     if (ret != 0) break;
                     if (errorCode == 10026)
                     {
-                        c++;
-                        if (c <= 2) continue;
+                        retryCount++;
+                        if (retryCount <= 2) continue;
                     }
                     LastErrorCode = Convert.ToInt32(errorCode);
                     return false;
@@ -187,7 +187,7 @@ namespace PlayerSDKLib.Player
             sparam.m_wHighDefinition = Convert.ToUInt32(isMainStream ? 1 : 0);
             CB_SDKMEDIA fSDKMediaDataCBProc = new CB_SDKMEDIA();
             fSDKMediaDataCBProc.m_dwSDKUserData = 0;
-            int dc = 0;
+            int retryCount = 0;
             uint errorCode = 0;
             uint playId;
             // The first attempt uses TCP. On error code 61600 or 60005 the pattern is switched to
@@ -205,9 +205,9 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = Convert.ToInt32(errorCode);
                 if (errorCode == 61600 || errorCode == 60005)
                 {
-                    if (++dc >= 5) return false;
-                    uint e1 = 0;
-                    PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetStreamPattern(mcuHandle, PlayerSDKLib.SDKWrapper.EStreamFlowPattern.emStreamPatenUDP, ref e1);
+                    if (++retryCount >= 5) return false;
+                    uint udpErrorCode = 0;
+                    PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetStreamPattern(mcuHandle, PlayerSDKLib.SDKWrapper.EStreamFlowPattern.emStreamPatenUDP, ref udpErrorCode);
                 }
                 else
                 {
@@ -503,16 +503,16 @@ namespace PlayerSDKLib.Player
             playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SEEK;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = time;
-            int c = 0;
+            int tryCount = 0;
             // The seek is tried at most three times. Only the last failure's code remains in
             // LastErrorCode.
             do
             {
-                c++;
+                tryCount++;
                 uint ret = KedaComSDK.Kdm_RecordPlayCtrl(mcuHandle, playInfo, ref errorCode);
                 if (ret != 0) break;
                 LastErrorCode = Convert.ToInt32(errorCode);
-                if (c >= 3) { 
+                if (tryCount >= 3) { 
                     return false;
                 }
             } while (true);
