@@ -176,10 +176,10 @@ namespace PlayerSDKLib.Player
             channel.deviceID = new IDs();
             // The same byte buffer is used for both the device ID and the domain ID, and the
             // channel number also serves as the source number.
-            var ch = stringToBytes(ar[0], 129);
-            channel.deviceID.szID = ch;
+            var idBytes = stringToBytes(ar[0], 129);
+            channel.deviceID.szID = idBytes;
             channel.domainID = new IDs();
-            channel.domainID.szID = ch;
+            channel.domainID.szID = idBytes;
             channel.nChn = chn;
             channel.nSrc = chn;
             SPARAM sparam = new SPARAM();
