@@ -15,7 +15,7 @@ namespace PlayerSDKLib.Player
         /// Next free decode port, handed out one per Login call and never returned, so each
         /// instance gets its own port even when instances share one device login.
         /// </summary>
-        static int port = 1;
+        static int nextPort = 1;
         /// <summary>
         /// Kept in a field so the delegate given to the native SDK stays alive while streaming; a
         /// temporary delegate could be collected while native code still calls it.
@@ -147,8 +147,8 @@ namespace PlayerSDKLib.Player
                 }
                 // The shared counter moves forward on every successful Login, so ports keep going
                 // up for the life of the process: 1, 2, 3 and so on.
-                ttPort = MZMPlayer.port;
-                MZMPlayer.port++;
+                ttPort = MZMPlayer.nextPort;
+                MZMPlayer.nextPort++;
                 LoginHandle = loginHandle;
 
                 item = new LoginedItem();
@@ -161,8 +161,8 @@ namespace PlayerSDKLib.Player
             }
             else
             {
-                ttPort = MZMPlayer.port;
-                MZMPlayer.port++;
+                ttPort = MZMPlayer.nextPort;
+                MZMPlayer.nextPort++;
                 LoginHandle = item.LoginHandle;
                 item.Players.Add(this);
                 return true;
