@@ -74,7 +74,7 @@ namespace PlayerSDKLib.Player
         /// Static counter handing each Login a new decoder port. It only increases, so ports are
         /// never reused.
         /// </summary>
-        private static int port = 1;
+        private static int nextPort = 1;
 
         private Dictionary<string, FILE_INFO> fileList = new Dictionary<string, FILE_INFO>();
 
@@ -208,8 +208,8 @@ namespace PlayerSDKLib.Player
 
 
                 // Each Login, whether new or reused, moves this instance to a fresh decoder port.
-                ttPort = ShenGuangPlayer.port;
-                ShenGuangPlayer.port++;
+                ttPort = ShenGuangPlayer.nextPort;
+                ShenGuangPlayer.nextPort++;
                 LoginHandle = loginHandle;
 
                 loginItem = new LoginedItem();
@@ -221,8 +221,8 @@ namespace PlayerSDKLib.Player
             }
             else
             {
-                ttPort = ShenGuangPlayer.port;
-                ShenGuangPlayer.port++;
+                ttPort = ShenGuangPlayer.nextPort;
+                ShenGuangPlayer.nextPort++;
                 LoginHandle = loginItem.LoginHandle;
                 loginItem.Players.Add(this);
             }
