@@ -137,8 +137,7 @@ namespace PlayerSDKLib.Player
 		/// <param name="fileName">截图的文件路径</param>
 		public override bool CaptureImage(string fileName)
 		{
-			var ret = SDK_CapturePicture(RealHandle, fileName);
-			return ret;
+			return SDK_CapturePicture(RealHandle, fileName);
 		}
 
 		/// <summary>
@@ -159,21 +158,19 @@ namespace PlayerSDKLib.Player
 
 		public override ICollection<string> QueryFile(object playProperty, DateTime startTime, DateTime endTime)
 		{
-			RVNET_TIME beginTime = ConvertToStruct(startTime), endTime1 = ConvertToStruct(endTime);
+			RVNET_TIME beginTime = ConvertToStruct(startTime), stopTime = ConvertToStruct(endTime);
 			RVNET_RECORDFILE_INFO fileInfo = new RVNET_RECORDFILE_INFO();
 			fileList.Clear();
 			// SDK_FindNextFile returns 1 while records remain; the handle must be closed with
 			// SDK_FindClose once the loop ends.
-			QueryHandle = SDK_FindFile(LoginHandle, Convert.ToInt32(playProperty), 0, null, ref beginTime, ref endTime1, false, 1000);
+			QueryHandle = SDK_FindFile(LoginHandle, Convert.ToInt32(playProperty), 0, null, ref beginTime, ref stopTime, false, 1000);
 			int index = 0;
 			while (SDK_FindNextFile(QueryHandle, ref fileInfo) == 1)
 			{
-				RVNET_TIME t1 = fileInfo.starttime;
-				RVNET_TIME t2 = fileInfo.endtime;
-				var time1 = ConvertToDateTime(t1);
-				var time2 = ConvertToDateTime(t2);
+				var fileStart = ConvertToDateTime(fileInfo.starttime);
+				var fileEnd = ConvertToDateTime(fileInfo.endtime);
 
-				var key = index + "," + time1.ToString("yyyy-MM-dd HH:mm:ss") + "," + time2.ToString("yyyy-MM-dd HH:mm:ss");
+				var key = index + "," + fileStart.ToString("yyyy-MM-dd HH:mm:ss") + "," + fileEnd.ToString("yyyy-MM-dd HH:mm:ss");
 				fileList.Add(key, fileInfo);
 				index++;
 			}
@@ -281,8 +278,7 @@ namespace PlayerSDKLib.Player
 				var endTime = ConvertToDateTime(end);
 				var begTime = ConvertToDateTime(beg);
 				var timeSpan = endTime - begTime;
-				var second = (int)(timeSpan.TotalSeconds);
-				return second;
+				return (int)(timeSpan.TotalSeconds);
 			}
 			return 0;
 		}
@@ -297,12 +293,10 @@ namespace PlayerSDKLib.Player
 			if (ret)
 			{
 				var curTime = ConvertToDateTime(cur);
-				// Despite its name, endTime holds the begin time, so the result is seconds elapsed
-				// since the file start.
-				var endTime = ConvertToDateTime(beg);
-				var timeSpan = curTime - endTime;
-				var second = (int)(timeSpan.TotalSeconds);
-				return second;
+				// The result is seconds elapsed since the file start.
+				var beginTime = ConvertToDateTime(beg);
+				var timeSpan = curTime - beginTime;
+				return (int)(timeSpan.TotalSeconds);
 			}
 			return 0;
 		}
@@ -319,10 +313,8 @@ namespace PlayerSDKLib.Player
 			// pos is a percentage of the file size; for example, 25 on a 4,000,000-byte file seeks
 			// to byte 1,000,000. 0xFFFFFFFF in the time slot makes the byte offset the one that
 			// applies.
-			float curPos = (float)pos / 100.0f * fileSize;
-			var ret = SDK_SeekPlayBack(FileHandle, 0xFFFFFFFF, Convert.ToUInt32(curPos));
-
-			return ret;
+			float curPos = pos / 100.0f * fileSize;
+			return SDK_SeekPlayBack(FileHandle, 0xFFFFFFFF, Convert.ToUInt32(curPos));
 		}
 
 		public override int GetPlayFilePos()
@@ -356,8 +348,7 @@ namespace PlayerSDKLib.Player
 			var bRet = SDK_GetPlayBackOsdTime(FileHandle, ref cur, ref beg, ref end);
 			if (bRet)
 			{
-				DateTime nowTime = ConvertToDateTime(cur);
-				return nowTime;
+				return ConvertToDateTime(cur);
 			}
 			return DateTime.MinValue;
 		}

@@ -73,7 +73,7 @@ namespace PlayerSDKLib.Player
             var li = LoginedList.Find(ee => ee.Ip == ip);
             if (li == null)
             {
-                int c = 0;
+                int retryCount = 0;
                 uint ret;
                 // When the error code is 10026, the login is retried up to two more times, three
                 // attempts in all. Any other failure returns false at once and keeps the code in
@@ -86,8 +86,8 @@ namespace PlayerSDKLib.Player
                     if (ret != 0) break;
                     if (errorCode == 10026)
                     {
-                        c++;
-                        if (c <= 2) continue;
+                        retryCount++;
+                        if (retryCount <= 2) continue;
                     }
                     LastErrorCode = Convert.ToInt32(errorCode);
                     return false;
@@ -158,8 +158,7 @@ namespace PlayerSDKLib.Player
         }
         private static string bytesToString(byte[] data)
         {
-            string u = System.Text.Encoding.UTF8.GetString(data);
-            return u;
+            return System.Text.Encoding.UTF8.GetString(data);
         }
         public override bool Play(object playProperty, IntPtr hWnd, bool isMainStream)
         {
@@ -177,10 +176,10 @@ namespace PlayerSDKLib.Player
             channel.deviceID = new IDs();
             // The same byte buffer is used for both the device ID and the domain ID, and the
             // channel number also serves as the source number.
-            var ch = stringToBytes(ar[0], 129);
-            channel.deviceID.szID = ch;
+            var idBytes = stringToBytes(ar[0], 129);
+            channel.deviceID.szID = idBytes;
             channel.domainID = new IDs();
-            channel.domainID.szID = ch;
+            channel.domainID.szID = idBytes;
             channel.nChn = chn;
             channel.nSrc = chn;
             SPARAM sparam = new SPARAM();
@@ -188,7 +187,7 @@ namespace PlayerSDKLib.Player
             sparam.m_wHighDefinition = Convert.ToUInt32(isMainStream ? 1 : 0);
             CB_SDKMEDIA fSDKMediaDataCBProc = new CB_SDKMEDIA();
             fSDKMediaDataCBProc.m_dwSDKUserData = 0;
-            int dc = 0;
+            int retryCount = 0;
             uint errorCode = 0;
             uint playId;
             // The first attempt uses TCP. On error code 61600 or 60005 the pattern is switched to
@@ -206,9 +205,9 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = Convert.ToInt32(errorCode);
                 if (errorCode == 61600 || errorCode == 60005)
                 {
-                    if (++dc >= 5) return false;
-                    uint e1 = 0;
-                    PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetStreamPattern(mcuHandle, PlayerSDKLib.SDKWrapper.EStreamFlowPattern.emStreamPatenUDP, ref e1);
+                    if (++retryCount >= 5) return false;
+                    uint udpErrorCode = 0;
+                    PlayerSDKLib.SDKWrapper.KedaComSDK.Kdm_SetStreamPattern(mcuHandle, PlayerSDKLib.SDKWrapper.EStreamFlowPattern.emStreamPatenUDP, ref udpErrorCode);
                 }
                 else
                 {
@@ -284,7 +283,7 @@ namespace PlayerSDKLib.Player
             ushort chn = ushort.Parse(ar[1]);
             DEVCHN channel = new DEVCHN();
             channel.deviceID = new IDs();
-            byte[] by = stringToBytes(ar[0], Convert.ToUInt32(129));
+            byte[] by = stringToBytes(ar[0], 129);
             channel.deviceID.szID = by;
             channel.domainID = new IDs();
             channel.domainID.szID = by;
@@ -307,20 +306,20 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = 0;
                 int count = 0;
                 int trycount = 0;
-                uint rr = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
+                uint nextResult = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
                 // Waits for the first record entry: retries every 500 ms and gives up after 10
                 // retries, about 5 seconds, returning whatever keys are already collected, which
                 // is none at this point.
-                while ((rr - 1) != 0)
+                while (nextResult != 1)
                 {
                     trycount++;
                     if (trycount > 10) return fileList.Keys;
                     System.Threading.Thread.Sleep(500);
-                    rr = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
+                    nextResult = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
                 }
                 // Each hit starts the next query at the end time of the entry just read, so the
                 // search walks forward through the period until the SDK stops returning 1.
-                while ((rr - 1) == 0)
+                while (nextResult == 1)
                 {
                     DateTime tmpStartTime = KedaComSDK.MktimeConvetToDateTime(onceRecordInfo.m_tRecPeriod.m_dwStartTime);
                     DateTime tmpEndTime = KedaComSDK.MktimeConvetToDateTime(onceRecordInfo.m_tRecPeriod.m_dwEndTime);
@@ -333,7 +332,7 @@ namespace PlayerSDKLib.Player
 
                     nextStartTime = onceRecordInfo.m_tRecPeriod.m_dwEndTime;
                     LastErrorCode = 0;
-                    rr = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
+                    nextResult = KedaComSDK.Kdm_GetRecordNext(mcuHandle, g_dwRecTaskID, nextStartTime, ref onceRecordInfo, ref errorCode);
                 }
             }
             return fileList.Keys;
@@ -385,7 +384,7 @@ namespace PlayerSDKLib.Player
             TREPCTLINFO playInfo = new TREPCTLINFO();
             // Control type 1 pauses and 0 resumes. Seeks use type 2 and speed changes use type 3,
             // all through Kdm_RecordPlayCtrl.
-            playInfo.m_byCtrlType = isPause ? (byte)1 : (byte)0;
+            playInfo.m_byCtrlType = isPause ? (byte)RecordPlayCtrlType.CTRL_PAUSE : (byte)RecordPlayCtrlType.CTRL_PLAY;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = 0;
 
@@ -403,7 +402,7 @@ namespace PlayerSDKLib.Player
         {
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 2;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SEEK;
             playInfo.m_dwPlayId = recordPlayId;
             // The cast to int turns offsets above int.MaxValue into negative values.
             playInfo.m_dwRange = (int)offsettime;
@@ -424,7 +423,7 @@ namespace PlayerSDKLib.Player
             _backPlayScale++;
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 3;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SCALE;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = _backPlayScale;
 
@@ -442,7 +441,7 @@ namespace PlayerSDKLib.Player
             _backPlayScale--;
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 3;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SCALE;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = _backPlayScale;
 
@@ -460,7 +459,7 @@ namespace PlayerSDKLib.Player
             _backPlayScale = 0;
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 3;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SCALE;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = _backPlayScale;
 
@@ -501,19 +500,19 @@ namespace PlayerSDKLib.Player
 
             uint errorCode = 0;
             TREPCTLINFO playInfo = new TREPCTLINFO();
-            playInfo.m_byCtrlType = 2;
+            playInfo.m_byCtrlType = (byte)RecordPlayCtrlType.CTRL_SEEK;
             playInfo.m_dwPlayId = recordPlayId;
             playInfo.m_dwRange = time;
-            int c = 0;
+            int tryCount = 0;
             // The seek is tried at most three times. Only the last failure's code remains in
             // LastErrorCode.
             do
             {
-                c++;
+                tryCount++;
                 uint ret = KedaComSDK.Kdm_RecordPlayCtrl(mcuHandle, playInfo, ref errorCode);
                 if (ret != 0) break;
                 LastErrorCode = Convert.ToInt32(errorCode);
-                if (c >= 3) { 
+                if (tryCount >= 3) { 
                     return false;
                 }
             } while (true);

@@ -15,7 +15,7 @@ namespace PlayerSDKLib.Player
         /// Next free decode port, handed out one per Login call and never returned, so each
         /// instance gets its own port even when instances share one device login.
         /// </summary>
-        static int port = 1;
+        static int nextPort = 1;
         /// <summary>
         /// Kept in a field so the delegate given to the native SDK stays alive while streaming; a
         /// temporary delegate could be collected while native code still calls it.
@@ -134,7 +134,7 @@ namespace PlayerSDKLib.Player
                     LastErrorCode = MZMSDK.NS_NET_GetLastErr();
                     // Only error codes 2116 and 2117 are retried, with no delay between tries, and
                     // the method gives up after the fifth; any other error returns false at once.
-                    if (LastErrorCode==2116||LastErrorCode==2117)
+                    if (LastErrorCode==(int)MZMSDK.SDK_ErrorCode.NET_DVR_USER_LOGON||LastErrorCode==2117)
                     {
                         tryCount++;
                         if(tryCount>=5)
@@ -147,8 +147,8 @@ namespace PlayerSDKLib.Player
                 }
                 // The shared counter moves forward on every successful Login, so ports keep going
                 // up for the life of the process: 1, 2, 3 and so on.
-                ttPort = MZMPlayer.port;
-                MZMPlayer.port++;
+                ttPort = MZMPlayer.nextPort;
+                MZMPlayer.nextPort++;
                 LoginHandle = loginHandle;
 
                 item = new LoginedItem();
@@ -161,8 +161,8 @@ namespace PlayerSDKLib.Player
             }
             else
             {
-                ttPort = MZMPlayer.port;
-                MZMPlayer.port++;
+                ttPort = MZMPlayer.nextPort;
+                MZMPlayer.nextPort++;
                 LoginHandle = item.LoginHandle;
                 item.Players.Add(this);
                 return true;
@@ -217,7 +217,7 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = MZMSDK.NS_NET_GetLastErr();
                 // Error 2113 means the session is no longer logged in, so it is dropped from the
                 // shared list and the next Login to that IP opens a new one.
-                if (LastErrorCode == 2113)//未登录错误 直接退出本次登录
+                if (LastErrorCode == (int)MZMSDK.SDK_ErrorCode.NET_DVR_INVALID_HANDLE)//未登录错误 直接退出本次登录
                 {
                     MZMSDK.NS_NET_Logout(LoginHandle);
                     LoginedList.Remove(item);
@@ -335,13 +335,13 @@ namespace PlayerSDKLib.Player
                     TimeSpan timeSpanEnd = TimeSpan.FromSeconds(info.end_time);
                     DateTime endTm = subTime + timeSpanEnd;
 
-                    TimeSpan timeSpanTuple = TimeSpan.FromSeconds(info.start_time);
-                    DateTime timeTuple = subTime + timeSpanTuple;
+                    TimeSpan timeSpanStart = TimeSpan.FromSeconds(info.start_time);
+                    DateTime startTm = subTime + timeSpanStart;
                     // Key format is "index,start,end", for example
                     // "0,2020-01-01 07:00:00,2020-01-01 08:00:00"; the index makes each key unique,
                     // so Add never throws on a duplicate.
-                    string ss = index + "," + timeTuple.ToString("yyyy-MM-dd HH:mm:ss") + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss");
-                    fileList.Add(ss, info);
+                    string key = index + "," + startTm.ToString("yyyy-MM-dd HH:mm:ss") + "," + endTm.ToString("yyyy-MM-dd HH:mm:ss");
+                    fileList.Add(key, info);
                     index++;
                 }
                 else if (result != 2)
@@ -383,8 +383,7 @@ namespace PlayerSDKLib.Player
 
         public override bool StopPlayBack()
         {
-            bool ret = MZMSDK.NS_NET_PlayBackStop(FileHandle);
-            return ret;
+            return MZMSDK.NS_NET_PlayBackStop(FileHandle);
         }
 
         public override bool DownloadByRecordFile(string recordFileInfoKey, string fileName)
@@ -512,8 +511,7 @@ namespace PlayerSDKLib.Player
             bool bNeedPlay = ShenGuangPlaySDK.OV_Play_OpenFile(ttPort, filePath);
             if (bNeedPlay)
             {
-                bool ret = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
-                return ret;
+                return ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
             }
             else
                 return false;

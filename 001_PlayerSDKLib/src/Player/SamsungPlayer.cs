@@ -80,8 +80,7 @@ namespace PlayerSDKLib.Player
                 // read as the address of a file structure.
                 if (nParam1 != -1)
                 {
-                    IntPtr pData = new IntPtr(nParam1);
-                    LPXNS_DEV_FILECOND struFile = (LPXNS_DEV_FILECOND)Marshal.PtrToStructure(pData, typeof(LPXNS_DEV_FILECOND));
+                    LPXNS_DEV_FILECOND struFile = (LPXNS_DEV_FILECOND)Marshal.PtrToStructure(nParam1, typeof(LPXNS_DEV_FILECOND));
 
                     // The channel reported by the callback overwrites the one in the structure, so
                     // playback uses the channel the result arrived on.
@@ -244,8 +243,7 @@ namespace PlayerSDKLib.Player
 
             //开始查询
             LPXNS_DEV_FILECOND mFindFileCond = new LPXNS_DEV_FILECOND();
-            // 0xff asks for every recording type.
-            mFindFileCond.dwFileType = 0xff;//全部录像
+            mFindFileCond.dwFileType = REC_TYPE_ALL;//全部录像
             mFindFileCond.lChannel = Convert.ToInt32(playProperty);//通过参数传入通道号
             mFindFileCond.struStartTime = DateTimeToStruct(startTime);
             mFindFileCond.struStopTime = DateTimeToStruct(endTime);

@@ -74,7 +74,7 @@ namespace PlayerSDKLib.Player
         /// Static counter handing each Login a new decoder port. It only increases, so ports are
         /// never reused.
         /// </summary>
-        private static int port = 1;
+        private static int nextPort = 1;
 
         private Dictionary<string, FILE_INFO> fileList = new Dictionary<string, FILE_INFO>();
 
@@ -172,7 +172,7 @@ namespace PlayerSDKLib.Player
             LoginedItem loginItem = LoginedList.Find(ee => ee.Ip == ip);
             if (loginItem == null)
             {
-                int Num = 0;
+                int tryCount = 0;
                 int loginHandle = 0;
                 // When the device reports "already logged on", retries up to 3 more times. Any
                 // other error returns at once.
@@ -187,9 +187,9 @@ namespace PlayerSDKLib.Player
                         if (LastErrorCode == (int)SDK_ErrorCode.NET_DVR_USER_LOGON)
                         {
                             //需要重试登录
-                            if (Num < 3)
+                            if (tryCount < 3)
                             {
-                                Num++;
+                                tryCount++;
                                 continue;
                             }
                         }
@@ -199,7 +199,7 @@ namespace PlayerSDKLib.Player
                     {
                         break;
                     }
-                } while (Num < 3);
+                } while (tryCount < 3);
 
                 if (loginHandle == 0)
                 {
@@ -208,8 +208,8 @@ namespace PlayerSDKLib.Player
 
 
                 // Each Login, whether new or reused, moves this instance to a fresh decoder port.
-                ttPort = ShenGuangPlayer.port;
-                ShenGuangPlayer.port++;
+                ttPort = ShenGuangPlayer.nextPort;
+                ShenGuangPlayer.nextPort++;
                 LoginHandle = loginHandle;
 
                 loginItem = new LoginedItem();
@@ -221,8 +221,8 @@ namespace PlayerSDKLib.Player
             }
             else
             {
-                ttPort = ShenGuangPlayer.port;
-                ShenGuangPlayer.port++;
+                ttPort = ShenGuangPlayer.nextPort;
+                ShenGuangPlayer.nextPort++;
                 LoginHandle = loginItem.LoginHandle;
                 loginItem.Players.Add(this);
             }
@@ -307,7 +307,7 @@ namespace PlayerSDKLib.Player
                 return false;
             }
             // 设置流模式
-            bool result = OV_Play_SetStreamOpenMode(ttPort, 0);
+            bool result = OV_Play_SetStreamOpenMode(ttPort, OV_PLAY_MODE_LIVESTREAM);
 
             // 开启码流
             result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
@@ -398,8 +398,8 @@ namespace PlayerSDKLib.Player
             SearchCond.channel = Convert.ToInt32(playProperty);//通道号
             // Seconds since the epoch. For example, 1970-01-02 00:00:00 gives 86400. The cast to
             // int limits the range.
-            SearchCond.start_time = (int)((TimeSpan)(startTime - subTime)).TotalSeconds;
-            SearchCond.end_time = (int)((TimeSpan)(endTime - subTime)).TotalSeconds;           
+            SearchCond.start_time = (int)(startTime - subTime).TotalSeconds;
+            SearchCond.end_time = (int)(endTime - subTime).TotalSeconds;           
             SearchCond.type = 0;// 0所有
 
             QueryHandle = NS_NET_SearchFile(LoginHandle, ref SearchCond);
@@ -415,12 +415,12 @@ namespace PlayerSDKLib.Player
                 if (result == 0)
                 {
                     // Key times are start_time and end_time as seconds since the epoch.
-                    TimeSpan ts = TimeSpan.FromSeconds(fileInfo.start_time);
-                    DateTime strDateTime = subTime + ts;
-                    TimeSpan ts1 = TimeSpan.FromSeconds(fileInfo.end_time);
-                    DateTime endDateTime = subTime + ts1;
+                    TimeSpan startSpan = TimeSpan.FromSeconds(fileInfo.start_time);
+                    DateTime startDateTime = subTime + startSpan;
+                    TimeSpan endSpan = TimeSpan.FromSeconds(fileInfo.end_time);
+                    DateTime endDateTime = subTime + endSpan;
 
-                    string strKey = count + "," + strDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + endDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+                    string strKey = count + "," + startDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "," + endDateTime.ToString("yyyy-MM-dd HH:mm:ss");
                     fileList.Add(strKey, fileInfo);
                     count++;
                 }
@@ -457,7 +457,7 @@ namespace PlayerSDKLib.Player
                 return false;
             }
 
-            bool result = OV_Play_SetStreamOpenMode(ttPort, 1);
+            bool result = OV_Play_SetStreamOpenMode(ttPort, OV_PLAY_MODE_FILESTREAM);
             result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
             result = OV_Play_Play(ttPort, hWnd);
 
@@ -466,8 +466,7 @@ namespace PlayerSDKLib.Player
 
         public override bool StopPlayBack()
         {
-            bool result = NS_NET_PlayBackStop(FileHandle);
-            return result;
+            return NS_NET_PlayBackStop(FileHandle);
         }
 
         /// <summary>
@@ -553,8 +552,8 @@ namespace PlayerSDKLib.Player
             // Played time as a percentage of total file time. For example, 30 of 120 gives 25. If
             // the file time is 0 the float result is not finite, and the int cast gives an
             // undefined value.
-            float ss = playedtime / filetime * 100;
-            return (int)ss;
+            float pos = playedtime / filetime * 100;
+            return (int)pos;
         }
 
         public override DateTime GetPlayBackOsdTime()
