@@ -1119,7 +1119,7 @@ namespace MelsaVia.BackPlay
         /// <summary>
         /// Folder scan is queued on the dispatcher while the loading window is shown modally.
         /// </summary>
-        private void But_Ok_Click(object sender, RoutedEventArgs e)
+        private void But_AppendFile_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
             dialog.ShowNewFolderButton = false;
@@ -1145,7 +1145,7 @@ namespace MelsaVia.BackPlay
 
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void But_GetImage_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -1178,17 +1178,17 @@ namespace MelsaVia.BackPlay
             }
         }
 
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void NextFlie_Click(object sender, RoutedEventArgs e)
         {
             ChangeButStatus(PlaySate.下一个);
         }
 
-        private void Button_Click_4(object sender, RoutedEventArgs e)
+        private void But_Up_Click(object sender, RoutedEventArgs e)
         {
             ChangeButStatus(PlaySate.上一个);
         }
 
-        private void Button_Click_5(object sender, RoutedEventArgs e)
+        private void FastPlayBack_Click(object sender, RoutedEventArgs e)
         {
             player.FastPlayBack();
         }
@@ -1242,7 +1242,7 @@ namespace MelsaVia.BackPlay
             isStop = true;
         }
 
-        private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
+        private void Drag_Panel_DragDelta(object sender, DragDeltaEventArgs e)
         {
 
             if (RepeatPlayFile != null)
@@ -1314,7 +1314,7 @@ namespace MelsaVia.BackPlay
             }
         }
 
-        private void Thumb_DragDelta_1(object sender, DragDeltaEventArgs e)
+        private void TimeAxis_DragDelta(object sender, DragDeltaEventArgs e)
         {
 
             if (RepeatPlayFile != null)
@@ -1350,7 +1350,7 @@ namespace MelsaVia.BackPlay
         }
 
 
-        private void Thumb_DragCompleted(object sender, DragCompletedEventArgs e)
+        private void Drag_Panel_DragCompleted(object sender, DragCompletedEventArgs e)
         {
             DateTime currDate = DateTime.Now;
         }
@@ -1368,14 +1368,14 @@ namespace MelsaVia.BackPlay
         {
         }
 
-        private void Button_Click_6(object sender, RoutedEventArgs e)
+        private void TimeSpanPlus_Click(object sender, RoutedEventArgs e)
         {
             int v = (int)SliderTimeSpan.Value + 1;
             SliderTimeSpan.Value = v;
             ChangeTimeSpan();
         }
 
-        private void Button_Click_7(object sender, RoutedEventArgs e)
+        private void TimeSpanMinus_Click(object sender, RoutedEventArgs e)
         {
             int v = (int)SliderTimeSpan.Value - 1;
             SliderTimeSpan.Value = v;
@@ -1447,7 +1447,7 @@ namespace MelsaVia.BackPlay
         /// Builds a time in the selected day from the seek boxes. Unparseable fields count as 0,
         /// and out-of-range numbers roll over through the Add calls.
         /// </summary>
-        private void Button_Click_8(object sender, RoutedEventArgs e)
+        private void But_SerachPaly_Click(object sender, RoutedEventArgs e)
         {
             DateTime time = SelectData.Date;
             if (int.TryParse(txt_PlayTimeHH.Text, out int temp))
@@ -2120,12 +2120,12 @@ namespace MelsaVia.BackPlay
             isDrag = true;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ZoomPlus_Click(object sender, RoutedEventArgs e)
         {
             Slider.Value = Slider.Value + 1;
         }
 
-        private void Button_Click_9(object sender, RoutedEventArgs e)
+        private void ZoomMinus_Click(object sender, RoutedEventArgs e)
         {
             Slider.Value = Slider.Value - 1;
         }
@@ -2392,7 +2392,7 @@ namespace MelsaVia.BackPlay
         /// Replays the first file of the day at the next speed in 1, 2, 4, 8. mIndex starts at 1,
         /// so the first click uses 2x.
         /// </summary>
-        private void Button_Click_10(object sender, RoutedEventArgs e)
+        private void PlayRate_Click(object sender, RoutedEventArgs e)
         {
             //倍速的数据
             List<int> mAddRateList = new List<int>();
