@@ -88,9 +88,9 @@ namespace MelsaVia.BackPlay
         /// The zoom table runs from level 1 (1200 s per 160 px cell) to level 8 (20 s per 320 px).
         /// Cellindex matches SliderTimeSpan's 1 to 8 value.
         /// </summary>
-        public PlayBack(HowellPlayer player1)
+        public PlayBack(HowellPlayer player)
         {
-            player = player1;
+            this.player = player;
 
             InitializeComponent();
 

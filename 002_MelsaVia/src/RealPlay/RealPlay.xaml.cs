@@ -47,9 +47,9 @@ namespace MelsaVia.RealPlay
         DateTime recordStartTime;
         string recordPatch;
 
-        public RealPlay(HowellPlayer player1)
+        public RealPlay(HowellPlayer player)
         {
-            player = player1;
+            this.player = player;
 
             InitializeComponent();
         }
