@@ -1264,7 +1264,7 @@ namespace MelsaVia.BackPlay
                 SliderLeft = s1;
             }
 
-            Canvas.SetLeft(g, SliderLeft);
+            Canvas.SetLeft(sliderGrid, SliderLeft);
             DragPlay();
 
             // While rewinding, the drag position is stored as the next rewind start.
@@ -1310,7 +1310,7 @@ namespace MelsaVia.BackPlay
                         ChangeButStatus(PlaySate.暂停中);
                     }
                 }
-                pTextc.Text = startTime.ToString("yyyy-MM-dd HH:mm:ss");
+                tbl_TimeAxis.Text = startTime.ToString("yyyy-MM-dd HH:mm:ss");
             }
         }
 
@@ -1342,7 +1342,7 @@ namespace MelsaVia.BackPlay
                 maxXLeft = endLeft;
             }
             Canvas.SetLeft(TimeAxis, endLeft);
-            Canvas.SetLeft(pTextc, maxXLeft);
+            Canvas.SetLeft(tbl_TimeAxis, maxXLeft);
 
             TimeLeft = endLeft;
 
@@ -1427,17 +1427,17 @@ namespace MelsaVia.BackPlay
                     }
                 }
 
-                Canvas.SetLeft(g, SliderLeft);
-                pTextc.Text = time.ToString("yyyy-MM-dd HH:mm:ss");
+                Canvas.SetLeft(sliderGrid, SliderLeft);
+                tbl_TimeAxis.Text = time.ToString("yyyy-MM-dd HH:mm:ss");
                 Canvas.SetLeft(TimeAxis, TimeLeft);
                 // Keeps the time label 100 px left of the marker, but never past the left edge.
                 if (TimeLeft < 100)
                 {
-                    Canvas.SetLeft(pTextc, 0);
+                    Canvas.SetLeft(tbl_TimeAxis, 0);
                 }
                 else
                 {
-                    Canvas.SetLeft(pTextc, TimeLeft - 100);
+                    Canvas.SetLeft(tbl_TimeAxis, TimeLeft - 100);
                 }
             });
          
@@ -2085,7 +2085,7 @@ namespace MelsaVia.BackPlay
                 return;
             }
 
-            Point p = Mouse.GetPosition(sc);
+            Point p = Mouse.GetPosition(dragCanvas);
             double pX = p.X;
             double maxLeft = GetLinePanelWidth();
             double maxXLeft = pX - 100;
@@ -2103,7 +2103,7 @@ namespace MelsaVia.BackPlay
                 maxXLeft = pX;
             }
             Canvas.SetLeft(TimeAxis, pX);
-            Canvas.SetLeft(pTextc, maxXLeft);
+            Canvas.SetLeft(tbl_TimeAxis, maxXLeft);
 
             TimeLeft = pX;
 
@@ -2115,7 +2115,7 @@ namespace MelsaVia.BackPlay
         /// Any press on the timeline sets isDrag, so the next file switch keeps the zoom and rewind
         /// stops stepping.
         /// </summary>
-        private void Sc_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void DragCanvas_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             isDrag = true;
         }
@@ -2209,8 +2209,8 @@ namespace MelsaVia.BackPlay
                 newWidth = (e.NewSize.Height / 9) * 16;
             }
 
-            windowsFormsHost1.Width = newWidth;
-            windowsFormsHost1.Height = newHeight;
+            videoHost.Width = newWidth;
+            videoHost.Height = newHeight;
         }
 
         ///鼠标移动缩放
