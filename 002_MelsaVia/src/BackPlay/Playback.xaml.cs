@@ -83,7 +83,7 @@ namespace MelsaVia.BackPlay
         public int FastForward = 1;
         bool backPlayOver = true;
         bool isDrag = false;
-        bool isMoserEnter = false;
+        bool isMouseDown = false;
         /// <summary>
         /// The zoom table runs from level 1 (1200 s per 160 px cell) to level 8 (20 s per 320 px).
         /// Cellindex matches SliderTimeSpan's 1 to 8 value.
@@ -189,8 +189,8 @@ namespace MelsaVia.BackPlay
             DateTime startTime = SelectData;
             DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
 
-            int sv = (int)SliderTimeSpan.Value;
-            CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == sv).FirstOrDefault();
+            int cellIndex = (int)SliderTimeSpan.Value;
+            CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == cellIndex).FirstOrDefault();
             QueryFile(startTime, endTime);
             CanvasLine(startTime, endTime);
             InnerButAll();
@@ -952,22 +952,22 @@ namespace MelsaVia.BackPlay
                 // passes.
                 if ((endTime - tempTime).TotalSeconds > -2)
                 {
-                    double pE = pathIndex * CurrentTimeSpanSize.Width;
-                    DrawingLine(new Point(pE, 0), new Point(pE, 20), tempTime.ToString(CurrentTimeSpanSize.TimeFormat), lastX);
+                    double tickX = pathIndex * CurrentTimeSpanSize.Width;
+                    DrawingLine(new Point(tickX, 0), new Point(tickX, 20), tempTime.ToString(CurrentTimeSpanSize.TimeFormat), lastX);
                     pathIndex++;
-                    lastX = pE;
+                    lastX = tickX;
                 }
             }
             // The extra 50 px leaves room for the last tick label.
             LinePanle.Width = lastX + 50;
             sliderLine.Width = lastX + 50;
             /**滑块**/
-            double w1 = LinePanle.Width / 5;
+            double segmentWidth = LinePanle.Width / 5;
             double drawLeft = 0;
             for (int i = 0; i < 5; i++)
             {
-                AddSlidrLine(new Point(drawLeft, 10), new Point(drawLeft + w1, 10), "#888888");
-                drawLeft += w1;
+                AddSlidrLine(new Point(drawLeft, 10), new Point(drawLeft + segmentWidth, 10), "#888888");
+                drawLeft += segmentWidth;
             }
 
             // Moves the marker to 08:00 as the default. If any file exists, the code at the end
@@ -995,11 +995,11 @@ namespace MelsaVia.BackPlay
 
                     DateTime fTime = DateTime.Parse($"{year}-{month}-{day} {hour}:{minute}:{seconds}");
                     DateTime eTime = fTime.AddSeconds(int.Parse(fileName.Split('_')[1].Replace(".hwp", "")));
-                    double st1 = ((fTime - startTime).TotalSeconds) * px;
-                    double ct2 = ((eTime - startTime).TotalSeconds) * px;
-                    AddSlidrLine(new Point(st1, 11), new Point(ct2, 11), "#2da7df");
+                    double startX = ((fTime - startTime).TotalSeconds) * px;
+                    double endX = ((eTime - startTime).TotalSeconds) * px;
+                    AddSlidrLine(new Point(startX, 11), new Point(endX, 11), "#2da7df");
                     
-                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = st1, EndPonint = ct2, FlieName = item });
+                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = startX, EndPonint = endX, FlieName = item });
 
                 }
             }
@@ -1010,10 +1010,10 @@ namespace MelsaVia.BackPlay
                     DateTime fTime = DateTime.Parse(item.Split(',')[1]);
                     DateTime eTime = DateTime.Parse(item.Split(',')[2]);
 
-                    double st1 = ((fTime - startTime).TotalSeconds) * px;
-                    double ct2 = ((eTime - startTime).TotalSeconds) * px;
-                    AddSlidrLine(new Point(st1, 11), new Point(ct2, 11), "#2da7df");
-                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = st1, EndPonint = ct2, FlieName = item });
+                    double startX = ((fTime - startTime).TotalSeconds) * px;
+                    double endX = ((eTime - startTime).TotalSeconds) * px;
+                    AddSlidrLine(new Point(startX, 11), new Point(endX, 11), "#2da7df");
+                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = startX, EndPonint = endX, FlieName = item });
 
                 }
             }
@@ -1127,7 +1127,7 @@ namespace MelsaVia.BackPlay
             DateTime EndDateTime = SelectData.AddDays(1).AddSeconds(-1);
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                Thread myThread2 = new Thread(() =>
+                Thread loadThread = new Thread(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -1136,10 +1136,10 @@ namespace MelsaVia.BackPlay
                     }), null);
                 });
                 ThreadLoadingWindow loadWin = new ThreadLoadingWindow();
-                loadWin.ThreadHost = myThread2;
+                loadWin.ThreadHost = loadThread;
                 loadWin.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
                 loadWin.Owner = mWin;
-                myThread2.Start();
+                loadThread.Start();
                 loadWin.ShowDialog();
             }
 
@@ -1213,8 +1213,8 @@ namespace MelsaVia.BackPlay
                 DateTime startData = SelectData;
                 DateTime startTime = SelectData.Date;
                 DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
-                int pos = ((int)SliderTimeSpan.Value);
-                CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == pos).FirstOrDefault();
+                int cellIndex = ((int)SliderTimeSpan.Value);
+                CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == cellIndex).FirstOrDefault();
                 CanvasLine(startTime, endTime);
                 SetPointByTime(CurrentTime);
             }
@@ -1253,15 +1253,15 @@ namespace MelsaVia.BackPlay
             // clamp keeps the scroll between the day's end and 0.
             SliderLeft = SliderLeft - (e.HorizontalChange / 5);
 
-            double s1 = 0 - LinePanle.Width + GetLinePanelWidth();
+            double minSliderLeft = 0 - LinePanle.Width + GetLinePanelWidth();
 
             if (SliderLeft > 0)
             {
                 SliderLeft = 0;
             }
-            else if (SliderLeft < s1)
+            else if (SliderLeft < minSliderLeft)
             {
-                SliderLeft = s1;
+                SliderLeft = minSliderLeft;
             }
 
             Canvas.SetLeft(sliderGrid, SliderLeft);
@@ -2216,7 +2216,7 @@ namespace MelsaVia.BackPlay
         ///鼠标移动缩放
         private void BtnVideo_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            isMoserEnter = false;
+            isMouseDown = false;
         }
 
         private void BtnVideo_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -2231,7 +2231,7 @@ namespace MelsaVia.BackPlay
         /// </summary>
         private void MoveZooM(System.Windows.Forms.MouseEventArgs e)
         {
-            if (isMoserEnter)
+            if (isMouseDown)
             {
                 if (TempX == -1)
                 {
@@ -2291,7 +2291,7 @@ namespace MelsaVia.BackPlay
 
         private void BtnVideo_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            isMoserEnter = true;
+            isMouseDown = true;
             TempX = -1;
         }
 
@@ -2303,7 +2303,7 @@ namespace MelsaVia.BackPlay
         {
             try
             {
-                Thread myThread2 = new Thread(() =>
+                Thread loadThread = new Thread(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -2339,10 +2339,10 @@ namespace MelsaVia.BackPlay
                     }), null);
                 });
                 ThreadLoadingWindow loadWin = new ThreadLoadingWindow();
-                loadWin.ThreadHost = myThread2;
+                loadWin.ThreadHost = loadThread;
                 loadWin.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
                 loadWin.Owner = mWin;
-                myThread2.Start();
+                loadThread.Start();
                 loadWin.ShowDialog();
             }
             catch (System.Exception ex)
@@ -2364,7 +2364,7 @@ namespace MelsaVia.BackPlay
             SelectData = cData_Select.SelectedDate.Value;
             DateTime startTime = SelectData;
             DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
-            Thread myThread2 = new Thread(() =>
+            Thread loadThread = new Thread(() =>
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -2378,10 +2378,10 @@ namespace MelsaVia.BackPlay
                 }), null);
             });
             ThreadLoadingWindow loadWin = new ThreadLoadingWindow();
-            loadWin.ThreadHost = myThread2;
+            loadWin.ThreadHost = loadThread;
             loadWin.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
             loadWin.Owner = mWin;
-            myThread2.Start();
+            loadThread.Start();
             loadWin.ShowDialog();
         }
 
