@@ -425,8 +425,7 @@ namespace MelsaVia.BackPlay
                                 // stops showing play if there is none.
                                 if (playSate != PlaySate.暂停中 && player.m_p_handle != -1)
                                 {
-                                    DateTime? nullablePlayValue;
-                                    nullablePlayValue = player.hwplay_get_osd();
+                                    DateTime? nullablePlayValue = player.hwplay_get_osd();
                                     if (nullablePlayValue == null) continue;
                                     timeValue = nullablePlayValue.Value;
                                     // In loop mode, reaching the file's end moves the cursor back
@@ -498,8 +497,7 @@ namespace MelsaVia.BackPlay
                                 {
                                     // While paused, the marker follows the player's shown frame
                                     // time.
-                                    DateTime? tempTime = new DateTime?();
-                                    tempTime = player.hwplay_get_osd();
+                                    DateTime? tempTime = player.hwplay_get_osd();
                                     SetPointByTime(tempTime.Value);
                                 }
                             }
@@ -563,10 +561,6 @@ namespace MelsaVia.BackPlay
                 if (pos == 100)
                 {
                     patchChangeTime = patchChangeTime.AddSeconds(-1);
-                }
-                else
-                {
-                    patchChangeTime = patchChangeTime;
                 }
                 player.StopPlayBack();
                 player.HWStopPlayBackLocalFile();
@@ -892,8 +886,7 @@ namespace MelsaVia.BackPlay
 
         public LineGeometry AddSlidrLine(Point startPt, Point endPt, string rgbStr, int StrokeThickness = 6)
         {
-            Brush brush;
-            brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(rgbStr)); ;
+            Brush brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(rgbStr));
             LineGeometry myLineGeometry = new LineGeometry();
             myLineGeometry.StartPoint = startPt;
             myLineGeometry.EndPoint = endPt;
@@ -936,10 +929,8 @@ namespace MelsaVia.BackPlay
 
             // Draws one tick every TimeSecond seconds across the day. At level 1 a day of 86399 s
             // gives 72 ticks, 72 * 160 = 11520 px.
-            TimeSpan ts = endTime - startTime;
             sliderLine.Children.Clear();
             LinePanle.Children.Clear();
-            int v =(int)SliderTimeSpan.Value;
             DateTime tempTime = startTime;
             int pathIndex = 1;
             DrawingLine(new Point(0, 0), new Point(0, 20), tempTime.ToString(CurrentTimeSpanSize.TimeFormat));
@@ -1210,7 +1201,6 @@ namespace MelsaVia.BackPlay
             {
                 double Addoff = offSet * (CurrentTimeSpanSize.TimeSecond / CurrentTimeSpanSize.Width);
                 var CurrentTime = SelectData.AddSeconds(Addoff);
-                DateTime startData = SelectData;
                 DateTime startTime = SelectData.Date;
                 DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
                 int cellIndex = ((int)SliderTimeSpan.Value);
@@ -1285,7 +1275,6 @@ namespace MelsaVia.BackPlay
             var offSet = (TimeLeft + Math.Abs(SliderLeft));
             if (!double.IsNaN(offSet))
             {
-                int pos = ((int)SliderTimeSpan.Value);
                 double Addoff = offSet * (CurrentTimeSpanSize.TimeSecond / CurrentTimeSpanSize.Width);
                 DateTime startTime = SelectData.AddSeconds(Addoff);
                 if (RepeatPlayFile != null)
@@ -1352,7 +1341,6 @@ namespace MelsaVia.BackPlay
 
         private void Drag_Panel_DragCompleted(object sender, DragCompletedEventArgs e)
         {
-            DateTime currDate = DateTime.Now;
         }
 
         /// <summary>
@@ -1370,15 +1358,13 @@ namespace MelsaVia.BackPlay
 
         private void TimeSpanPlus_Click(object sender, RoutedEventArgs e)
         {
-            int v = (int)SliderTimeSpan.Value + 1;
-            SliderTimeSpan.Value = v;
+            SliderTimeSpan.Value = (int)SliderTimeSpan.Value + 1;
             ChangeTimeSpan();
         }
 
         private void TimeSpanMinus_Click(object sender, RoutedEventArgs e)
         {
-            int v = (int)SliderTimeSpan.Value - 1;
-            SliderTimeSpan.Value = v;
+            SliderTimeSpan.Value = (int)SliderTimeSpan.Value - 1;
             ChangeTimeSpan();
         }
 
@@ -1498,8 +1484,7 @@ namespace MelsaVia.BackPlay
             }
             if (fileListInfo.Count() > 0)
             {
-                var tempfileInfo = fileListInfo.FirstOrDefault();
-                SetSerahDeafult(tempfileInfo.StartTime);
+                SetSerahDeafult(fileListInfo.FirstOrDefault().StartTime);
             }
         }
 
@@ -2085,8 +2070,7 @@ namespace MelsaVia.BackPlay
                 return;
             }
 
-            Point p = Mouse.GetPosition(dragCanvas);
-            double pX = p.X;
+            double pX = Mouse.GetPosition(dragCanvas).X;
             double maxLeft = GetLinePanelWidth();
             double maxXLeft = pX - 100;
 
