@@ -2063,7 +2063,7 @@ namespace MelsaVia.BackPlay
             ChangeButStatus(PlaySate.循环播放);
         }
 
-        private void Drag_Panel_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void DragCanvas_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (RepeatPlayFile != null)
             {
