@@ -83,14 +83,14 @@ namespace MelsaVia.BackPlay
         public int FastForward = 1;
         bool backPlayOver = true;
         bool isDrag = false;
-        bool isMoserEnter = false;
+        bool isMouseDown = false;
         /// <summary>
         /// The zoom table runs from level 1 (1200 s per 160 px cell) to level 8 (20 s per 320 px).
         /// Cellindex matches SliderTimeSpan's 1 to 8 value.
         /// </summary>
-        public PlayBack(HowellPlayer player1)
+        public PlayBack(HowellPlayer player)
         {
-            player = player1;
+            this.player = player;
 
             InitializeComponent();
 
@@ -189,8 +189,8 @@ namespace MelsaVia.BackPlay
             DateTime startTime = SelectData;
             DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
 
-            int sv = (int)SliderTimeSpan.Value;
-            CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == sv).FirstOrDefault();
+            int cellIndex = (int)SliderTimeSpan.Value;
+            CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == cellIndex).FirstOrDefault();
             QueryFile(startTime, endTime);
             CanvasLine(startTime, endTime);
             InnerButAll();
@@ -425,8 +425,7 @@ namespace MelsaVia.BackPlay
                                 // stops showing play if there is none.
                                 if (playSate != PlaySate.暂停中 && player.m_p_handle != -1)
                                 {
-                                    DateTime? nullablePlayValue;
-                                    nullablePlayValue = player.hwplay_get_osd();
+                                    DateTime? nullablePlayValue = player.hwplay_get_osd();
                                     if (nullablePlayValue == null) continue;
                                     timeValue = nullablePlayValue.Value;
                                     // In loop mode, reaching the file's end moves the cursor back
@@ -498,8 +497,7 @@ namespace MelsaVia.BackPlay
                                 {
                                     // While paused, the marker follows the player's shown frame
                                     // time.
-                                    DateTime? tempTime = new DateTime?();
-                                    tempTime = player.hwplay_get_osd();
+                                    DateTime? tempTime = player.hwplay_get_osd();
                                     SetPointByTime(tempTime.Value);
                                 }
                             }
@@ -563,10 +561,6 @@ namespace MelsaVia.BackPlay
                 if (pos == 100)
                 {
                     patchChangeTime = patchChangeTime.AddSeconds(-1);
-                }
-                else
-                {
-                    patchChangeTime = patchChangeTime;
                 }
                 player.StopPlayBack();
                 player.HWStopPlayBackLocalFile();
@@ -892,8 +886,7 @@ namespace MelsaVia.BackPlay
 
         public LineGeometry AddSlidrLine(Point startPt, Point endPt, string rgbStr, int StrokeThickness = 6)
         {
-            Brush brush;
-            brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(rgbStr)); ;
+            Brush brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(rgbStr));
             LineGeometry myLineGeometry = new LineGeometry();
             myLineGeometry.StartPoint = startPt;
             myLineGeometry.EndPoint = endPt;
@@ -936,10 +929,8 @@ namespace MelsaVia.BackPlay
 
             // Draws one tick every TimeSecond seconds across the day. At level 1 a day of 86399 s
             // gives 72 ticks, 72 * 160 = 11520 px.
-            TimeSpan ts = endTime - startTime;
             sliderLine.Children.Clear();
             LinePanle.Children.Clear();
-            int v =(int)SliderTimeSpan.Value;
             DateTime tempTime = startTime;
             int pathIndex = 1;
             DrawingLine(new Point(0, 0), new Point(0, 20), tempTime.ToString(CurrentTimeSpanSize.TimeFormat));
@@ -952,22 +943,22 @@ namespace MelsaVia.BackPlay
                 // passes.
                 if ((endTime - tempTime).TotalSeconds > -2)
                 {
-                    double pE = pathIndex * CurrentTimeSpanSize.Width;
-                    DrawingLine(new Point(pE, 0), new Point(pE, 20), tempTime.ToString(CurrentTimeSpanSize.TimeFormat), lastX);
+                    double tickX = pathIndex * CurrentTimeSpanSize.Width;
+                    DrawingLine(new Point(tickX, 0), new Point(tickX, 20), tempTime.ToString(CurrentTimeSpanSize.TimeFormat), lastX);
                     pathIndex++;
-                    lastX = pE;
+                    lastX = tickX;
                 }
             }
             // The extra 50 px leaves room for the last tick label.
             LinePanle.Width = lastX + 50;
             sliderLine.Width = lastX + 50;
             /**滑块**/
-            double w1 = LinePanle.Width / 5;
+            double segmentWidth = LinePanle.Width / 5;
             double drawLeft = 0;
             for (int i = 0; i < 5; i++)
             {
-                AddSlidrLine(new Point(drawLeft, 10), new Point(drawLeft + w1, 10), "#888888");
-                drawLeft += w1;
+                AddSlidrLine(new Point(drawLeft, 10), new Point(drawLeft + segmentWidth, 10), "#888888");
+                drawLeft += segmentWidth;
             }
 
             // Moves the marker to 08:00 as the default. If any file exists, the code at the end
@@ -995,11 +986,11 @@ namespace MelsaVia.BackPlay
 
                     DateTime fTime = DateTime.Parse($"{year}-{month}-{day} {hour}:{minute}:{seconds}");
                     DateTime eTime = fTime.AddSeconds(int.Parse(fileName.Split('_')[1].Replace(".hwp", "")));
-                    double st1 = ((fTime - startTime).TotalSeconds) * px;
-                    double ct2 = ((eTime - startTime).TotalSeconds) * px;
-                    AddSlidrLine(new Point(st1, 11), new Point(ct2, 11), "#2da7df");
+                    double startX = ((fTime - startTime).TotalSeconds) * px;
+                    double endX = ((eTime - startTime).TotalSeconds) * px;
+                    AddSlidrLine(new Point(startX, 11), new Point(endX, 11), "#2da7df");
                     
-                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = st1, EndPonint = ct2, FlieName = item });
+                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = startX, EndPonint = endX, FlieName = item });
 
                 }
             }
@@ -1010,10 +1001,10 @@ namespace MelsaVia.BackPlay
                     DateTime fTime = DateTime.Parse(item.Split(',')[1]);
                     DateTime eTime = DateTime.Parse(item.Split(',')[2]);
 
-                    double st1 = ((fTime - startTime).TotalSeconds) * px;
-                    double ct2 = ((eTime - startTime).TotalSeconds) * px;
-                    AddSlidrLine(new Point(st1, 11), new Point(ct2, 11), "#2da7df");
-                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = st1, EndPonint = ct2, FlieName = item });
+                    double startX = ((fTime - startTime).TotalSeconds) * px;
+                    double endX = ((eTime - startTime).TotalSeconds) * px;
+                    AddSlidrLine(new Point(startX, 11), new Point(endX, 11), "#2da7df");
+                    fileListInfo.Add(new PlayFlieInfo() { StartTime = fTime, EndTime = eTime, StartPoint = startX, EndPonint = endX, FlieName = item });
 
                 }
             }
@@ -1119,7 +1110,7 @@ namespace MelsaVia.BackPlay
         /// <summary>
         /// Folder scan is queued on the dispatcher while the loading window is shown modally.
         /// </summary>
-        private void But_Ok_Click(object sender, RoutedEventArgs e)
+        private void But_AppendFile_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
             dialog.ShowNewFolderButton = false;
@@ -1127,7 +1118,7 @@ namespace MelsaVia.BackPlay
             DateTime EndDateTime = SelectData.AddDays(1).AddSeconds(-1);
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                Thread myThread2 = new Thread(() =>
+                Thread loadThread = new Thread(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -1136,16 +1127,16 @@ namespace MelsaVia.BackPlay
                     }), null);
                 });
                 ThreadLoadingWindow loadWin = new ThreadLoadingWindow();
-                loadWin.ThreadHost = myThread2;
+                loadWin.ThreadHost = loadThread;
                 loadWin.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
                 loadWin.Owner = mWin;
-                myThread2.Start();
+                loadThread.Start();
                 loadWin.ShowDialog();
             }
 
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void But_GetImage_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -1178,17 +1169,17 @@ namespace MelsaVia.BackPlay
             }
         }
 
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void NextFlie_Click(object sender, RoutedEventArgs e)
         {
             ChangeButStatus(PlaySate.下一个);
         }
 
-        private void Button_Click_4(object sender, RoutedEventArgs e)
+        private void But_Up_Click(object sender, RoutedEventArgs e)
         {
             ChangeButStatus(PlaySate.上一个);
         }
 
-        private void Button_Click_5(object sender, RoutedEventArgs e)
+        private void FastPlayBack_Click(object sender, RoutedEventArgs e)
         {
             player.FastPlayBack();
         }
@@ -1210,11 +1201,10 @@ namespace MelsaVia.BackPlay
             {
                 double Addoff = offSet * (CurrentTimeSpanSize.TimeSecond / CurrentTimeSpanSize.Width);
                 var CurrentTime = SelectData.AddSeconds(Addoff);
-                DateTime startData = SelectData;
                 DateTime startTime = SelectData.Date;
                 DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
-                int pos = ((int)SliderTimeSpan.Value);
-                CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == pos).FirstOrDefault();
+                int cellIndex = ((int)SliderTimeSpan.Value);
+                CurrentTimeSpanSize = timeSpanSizes.Where(ee => ee.Cellindex == cellIndex).FirstOrDefault();
                 CanvasLine(startTime, endTime);
                 SetPointByTime(CurrentTime);
             }
@@ -1242,7 +1232,7 @@ namespace MelsaVia.BackPlay
             isStop = true;
         }
 
-        private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
+        private void Drag_Panel_DragDelta(object sender, DragDeltaEventArgs e)
         {
 
             if (RepeatPlayFile != null)
@@ -1253,18 +1243,18 @@ namespace MelsaVia.BackPlay
             // clamp keeps the scroll between the day's end and 0.
             SliderLeft = SliderLeft - (e.HorizontalChange / 5);
 
-            double s1 = 0 - LinePanle.Width + GetLinePanelWidth();
+            double minSliderLeft = 0 - LinePanle.Width + GetLinePanelWidth();
 
             if (SliderLeft > 0)
             {
                 SliderLeft = 0;
             }
-            else if (SliderLeft < s1)
+            else if (SliderLeft < minSliderLeft)
             {
-                SliderLeft = s1;
+                SliderLeft = minSliderLeft;
             }
 
-            Canvas.SetLeft(g, SliderLeft);
+            Canvas.SetLeft(sliderGrid, SliderLeft);
             DragPlay();
 
             // While rewinding, the drag position is stored as the next rewind start.
@@ -1285,7 +1275,6 @@ namespace MelsaVia.BackPlay
             var offSet = (TimeLeft + Math.Abs(SliderLeft));
             if (!double.IsNaN(offSet))
             {
-                int pos = ((int)SliderTimeSpan.Value);
                 double Addoff = offSet * (CurrentTimeSpanSize.TimeSecond / CurrentTimeSpanSize.Width);
                 DateTime startTime = SelectData.AddSeconds(Addoff);
                 if (RepeatPlayFile != null)
@@ -1310,11 +1299,11 @@ namespace MelsaVia.BackPlay
                         ChangeButStatus(PlaySate.暂停中);
                     }
                 }
-                pTextc.Text = startTime.ToString("yyyy-MM-dd HH:mm:ss");
+                tbl_TimeAxis.Text = startTime.ToString("yyyy-MM-dd HH:mm:ss");
             }
         }
 
-        private void Thumb_DragDelta_1(object sender, DragDeltaEventArgs e)
+        private void TimeAxis_DragDelta(object sender, DragDeltaEventArgs e)
         {
 
             if (RepeatPlayFile != null)
@@ -1342,7 +1331,7 @@ namespace MelsaVia.BackPlay
                 maxXLeft = endLeft;
             }
             Canvas.SetLeft(TimeAxis, endLeft);
-            Canvas.SetLeft(pTextc, maxXLeft);
+            Canvas.SetLeft(tbl_TimeAxis, maxXLeft);
 
             TimeLeft = endLeft;
 
@@ -1350,9 +1339,8 @@ namespace MelsaVia.BackPlay
         }
 
 
-        private void Thumb_DragCompleted(object sender, DragCompletedEventArgs e)
+        private void Drag_Panel_DragCompleted(object sender, DragCompletedEventArgs e)
         {
-            DateTime currDate = DateTime.Now;
         }
 
         /// <summary>
@@ -1368,17 +1356,15 @@ namespace MelsaVia.BackPlay
         {
         }
 
-        private void Button_Click_6(object sender, RoutedEventArgs e)
+        private void TimeSpanPlus_Click(object sender, RoutedEventArgs e)
         {
-            int v = (int)SliderTimeSpan.Value + 1;
-            SliderTimeSpan.Value = v;
+            SliderTimeSpan.Value = (int)SliderTimeSpan.Value + 1;
             ChangeTimeSpan();
         }
 
-        private void Button_Click_7(object sender, RoutedEventArgs e)
+        private void TimeSpanMinus_Click(object sender, RoutedEventArgs e)
         {
-            int v = (int)SliderTimeSpan.Value - 1;
-            SliderTimeSpan.Value = v;
+            SliderTimeSpan.Value = (int)SliderTimeSpan.Value - 1;
             ChangeTimeSpan();
         }
 
@@ -1427,17 +1413,17 @@ namespace MelsaVia.BackPlay
                     }
                 }
 
-                Canvas.SetLeft(g, SliderLeft);
-                pTextc.Text = time.ToString("yyyy-MM-dd HH:mm:ss");
+                Canvas.SetLeft(sliderGrid, SliderLeft);
+                tbl_TimeAxis.Text = time.ToString("yyyy-MM-dd HH:mm:ss");
                 Canvas.SetLeft(TimeAxis, TimeLeft);
                 // Keeps the time label 100 px left of the marker, but never past the left edge.
                 if (TimeLeft < 100)
                 {
-                    Canvas.SetLeft(pTextc, 0);
+                    Canvas.SetLeft(tbl_TimeAxis, 0);
                 }
                 else
                 {
-                    Canvas.SetLeft(pTextc, TimeLeft - 100);
+                    Canvas.SetLeft(tbl_TimeAxis, TimeLeft - 100);
                 }
             });
          
@@ -1447,7 +1433,7 @@ namespace MelsaVia.BackPlay
         /// Builds a time in the selected day from the seek boxes. Unparseable fields count as 0,
         /// and out-of-range numbers roll over through the Add calls.
         /// </summary>
-        private void Button_Click_8(object sender, RoutedEventArgs e)
+        private void But_SerachPaly_Click(object sender, RoutedEventArgs e)
         {
             DateTime time = SelectData.Date;
             if (int.TryParse(txt_PlayTimeHH.Text, out int temp))
@@ -1498,8 +1484,7 @@ namespace MelsaVia.BackPlay
             }
             if (fileListInfo.Count() > 0)
             {
-                var tempfileInfo = fileListInfo.FirstOrDefault();
-                SetSerahDeafult(tempfileInfo.StartTime);
+                SetSerahDeafult(fileListInfo.FirstOrDefault().StartTime);
             }
         }
 
@@ -2078,15 +2063,14 @@ namespace MelsaVia.BackPlay
             ChangeButStatus(PlaySate.循环播放);
         }
 
-        private void Drag_Panel_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void DragCanvas_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (RepeatPlayFile != null)
             {
                 return;
             }
 
-            Point p = Mouse.GetPosition(sc);
-            double pX = p.X;
+            double pX = Mouse.GetPosition(dragCanvas).X;
             double maxLeft = GetLinePanelWidth();
             double maxXLeft = pX - 100;
 
@@ -2103,7 +2087,7 @@ namespace MelsaVia.BackPlay
                 maxXLeft = pX;
             }
             Canvas.SetLeft(TimeAxis, pX);
-            Canvas.SetLeft(pTextc, maxXLeft);
+            Canvas.SetLeft(tbl_TimeAxis, maxXLeft);
 
             TimeLeft = pX;
 
@@ -2115,17 +2099,17 @@ namespace MelsaVia.BackPlay
         /// Any press on the timeline sets isDrag, so the next file switch keeps the zoom and rewind
         /// stops stepping.
         /// </summary>
-        private void Sc_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void DragCanvas_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             isDrag = true;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ZoomPlus_Click(object sender, RoutedEventArgs e)
         {
             Slider.Value = Slider.Value + 1;
         }
 
-        private void Button_Click_9(object sender, RoutedEventArgs e)
+        private void ZoomMinus_Click(object sender, RoutedEventArgs e)
         {
             Slider.Value = Slider.Value - 1;
         }
@@ -2209,14 +2193,14 @@ namespace MelsaVia.BackPlay
                 newWidth = (e.NewSize.Height / 9) * 16;
             }
 
-            windowsFormsHost1.Width = newWidth;
-            windowsFormsHost1.Height = newHeight;
+            videoHost.Width = newWidth;
+            videoHost.Height = newHeight;
         }
 
         ///鼠标移动缩放
         private void BtnVideo_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            isMoserEnter = false;
+            isMouseDown = false;
         }
 
         private void BtnVideo_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -2231,7 +2215,7 @@ namespace MelsaVia.BackPlay
         /// </summary>
         private void MoveZooM(System.Windows.Forms.MouseEventArgs e)
         {
-            if (isMoserEnter)
+            if (isMouseDown)
             {
                 if (TempX == -1)
                 {
@@ -2291,7 +2275,7 @@ namespace MelsaVia.BackPlay
 
         private void BtnVideo_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            isMoserEnter = true;
+            isMouseDown = true;
             TempX = -1;
         }
 
@@ -2303,7 +2287,7 @@ namespace MelsaVia.BackPlay
         {
             try
             {
-                Thread myThread2 = new Thread(() =>
+                Thread loadThread = new Thread(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -2339,10 +2323,10 @@ namespace MelsaVia.BackPlay
                     }), null);
                 });
                 ThreadLoadingWindow loadWin = new ThreadLoadingWindow();
-                loadWin.ThreadHost = myThread2;
+                loadWin.ThreadHost = loadThread;
                 loadWin.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
                 loadWin.Owner = mWin;
-                myThread2.Start();
+                loadThread.Start();
                 loadWin.ShowDialog();
             }
             catch (System.Exception ex)
@@ -2364,7 +2348,7 @@ namespace MelsaVia.BackPlay
             SelectData = cData_Select.SelectedDate.Value;
             DateTime startTime = SelectData;
             DateTime endTime = SelectData.AddDays(1).AddSeconds(-1);
-            Thread myThread2 = new Thread(() =>
+            Thread loadThread = new Thread(() =>
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -2378,10 +2362,10 @@ namespace MelsaVia.BackPlay
                 }), null);
             });
             ThreadLoadingWindow loadWin = new ThreadLoadingWindow();
-            loadWin.ThreadHost = myThread2;
+            loadWin.ThreadHost = loadThread;
             loadWin.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
             loadWin.Owner = mWin;
-            myThread2.Start();
+            loadThread.Start();
             loadWin.ShowDialog();
         }
 
@@ -2392,7 +2376,7 @@ namespace MelsaVia.BackPlay
         /// Replays the first file of the day at the next speed in 1, 2, 4, 8. mIndex starts at 1,
         /// so the first click uses 2x.
         /// </summary>
-        private void Button_Click_10(object sender, RoutedEventArgs e)
+        private void PlayRate_Click(object sender, RoutedEventArgs e)
         {
             //倍速的数据
             List<int> mAddRateList = new List<int>();
