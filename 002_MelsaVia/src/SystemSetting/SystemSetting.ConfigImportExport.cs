@@ -138,7 +138,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click_6(object sender, RoutedEventArgs e)
+        private void But_SETCAMERATIME_Click(object sender, RoutedEventArgs e)
         {
             var endTime = endDateTime.DateTime;
             var systemTime = new SYSTEMTIME()
@@ -159,7 +159,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click_7(object sender, RoutedEventArgs e)
+        private void But_CAMERADEFAULTS_Click(object sender, RoutedEventArgs e)
         {
             // Only default entries whose key has a mapping in commandToApi are sent. Per-command
             // results are ignored, and the application restarts whatever happens.

@@ -240,7 +240,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Aa_Click(object sender, RoutedEventArgs e)
+        private void ReloadVideo_Click(object sender, RoutedEventArgs e)
         {
             // isClick blocks Drop_Stream1_SelectionChanged while LoadVideo fills the combos, so
             // values loaded from the camera are not written straight back to it.
@@ -327,7 +327,7 @@ namespace MelsaVia.SystemSetting
             GetCommboxValue(kxIDD.kxIDD_IRIS, drop_CameraSetting_IRIS.Name);
         }
 
-        private void Button_Click_8(object sender, RoutedEventArgs e)
+        private void But_RESTARTPREVIEW_Click(object sender, RoutedEventArgs e)
         {
             player.Play(0, btn_SetVideo.Handle, true);
         }

@@ -410,7 +410,7 @@ namespace MelsaVia.SystemSetting
         public  void LoadOnvif()
         {
             bool isSuccess = this.player.HW_NET_SET_GetOnvif(player.LoginHandle, ref vifModel);
-            // Enable 1 maps to index 0 and anything else to index 1. Button_Click_1 maps back the
+            // Enable 1 maps to index 0 and anything else to index 1. But_ONVIFSAVE_Click maps back the
             // same way.
             this.cmb_OnvifEeable.SelectedIndex = vifModel.Enable == 1 ? 0 : 1;
             this.txt_OnvifPwd.Text = vifModel.Password;
@@ -600,7 +600,7 @@ namespace MelsaVia.SystemSetting
 
         #endregion
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void But_ONVIFSAVE_Click(object sender, RoutedEventArgs e)
         {
             // Name and password are trimmed before sending, so surrounding spaces are never
             // stored.
@@ -649,7 +649,7 @@ namespace MelsaVia.SystemSetting
         }
 
      
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void But_GBSAVE_Click(object sender, RoutedEventArgs e)
         {            
             PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo _g = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
             _g = this.getTxtValue(_g, "txt_gb_", "drop_gb_");
@@ -681,7 +681,7 @@ namespace MelsaVia.SystemSetting
             this.player.HW_NET_SET_SetGB(player.LoginHandle, ref this.gbModel);
 
         }
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void But_GBDEFAULT_Click(object sender, RoutedEventArgs e)
         {
             TGBInfo temp = new TGBInfo();
             // Fills the boxes from a default TGBInfo; nothing is sent until the settings are
@@ -691,7 +691,7 @@ namespace MelsaVia.SystemSetting
             this.drop_gb_enable.SelectedIndex = temp.enable == 1 ? 0 : 1;
         }
 
-        private void Button_Click_4(object sender, RoutedEventArgs e)
+        private void But_GBREVERT_Click(object sender, RoutedEventArgs e)
         {
             // Restores the boxes from gbModel, the last set saved or read by SetDeDefaultGB28181.
             // LoadGB does not update it.
@@ -734,7 +734,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void But_BRIGHTNESS1_Click(object sender, RoutedEventArgs e)
         {
             Slider sd = Slider_BRIGHTNESS;
             if (sd.Value <= sd.Minimum)
@@ -750,7 +750,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click_5(object sender, RoutedEventArgs e)
+        private void But_BRIGHTNESS2_Click(object sender, RoutedEventArgs e)
         {
             Slider sd = Slider_BRIGHTNESS;
             if (sd.Value >= sd.Maximum)
