@@ -659,13 +659,13 @@ namespace MelsaVia.SystemSetting
             GetCommboxValue(kxIDD.kxIDD_WBSHIFTR1, drop_WBShiftR.Name);
         }
 
-        private void Drop_WHITEBALANCE_chlider2_DropDownClosed(object sender, EventArgs e)
+        private void Drop_WBShift_DropDownClosed(object sender, EventArgs e)
         {
             var cmb = (ComboBox)sender;
             SetCommboxValue(cmb.Name, cmb.SelectedIndex);
         }
 
-        private void Drop_WHITEBALANCE_chlider2_DropDownClosed_1(object sender, EventArgs e)
+        private void Drop_WHITEBALANCE_chlider2_DropDownClosed(object sender, EventArgs e)
         {
             var cmb = (ComboBox)sender;
             SetCommboxValue(cmb.Name, cmb.SelectedIndex);

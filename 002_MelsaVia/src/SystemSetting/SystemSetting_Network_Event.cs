@@ -340,7 +340,7 @@ namespace MelsaVia.SystemSetting
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Cmb_CameraSet_AFSETTING_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void Drop_SendToCamera_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // isComboxLoad is set while boxes are filled from the device, so programmatic
             // selections are not sent back. Boxes in changeComboxList are skipped here. An empty
@@ -387,7 +387,7 @@ namespace MelsaVia.SystemSetting
         {
 
         }
-        private void Cmb_CameraSet_AFSETTING_SelectionChanged2(object sender, SelectionChangedEventArgs e)
+        private void Drop_CameraSetting_GAIN_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // This runs before the RemovedItems check, so the manual box is shown or hidden even
             // on the first selection.
