@@ -63,7 +63,7 @@ namespace MelsaVia.SystemSetting
             // The timer runs only while the page plays: play() starts it and StopPlay() stops it.
             aTimer = new System.Timers.Timer();
             aTimer.Interval = 1 * 1000;
-            aTimer.Elapsed += Timer_Elapsed1;
+            aTimer.Elapsed += ScreenLockTimer_Elapsed;
         }
 
         System.Timers.Timer aTimer;
@@ -72,7 +72,7 @@ namespace MelsaVia.SystemSetting
         /// Polled once a second. Only a change of lock state acts, so locking stops live view once
         /// and unlocking resumes it once, not on every tick.
         /// </summary>
-        private void Timer_Elapsed1(object sender, ElapsedEventArgs e)
+        private void ScreenLockTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             bool isLock = screen.IsLock();
             if (isLock != screen.LockStatus)
