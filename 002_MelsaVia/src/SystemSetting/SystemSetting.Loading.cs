@@ -49,9 +49,9 @@ namespace MelsaVia.SystemSetting
         List<string> changeComboxList = new List<string>();
         LocalDataBusiness business = new LocalDataBusiness();
         PlayerController.SystemInfo SystemInfo = new PlayerController.SystemInfo();
-        public SystemSetting(HowellPlayer player1)
+        public SystemSetting(HowellPlayer player)
         {
-            player = player1;
+            this.player = player;
             InitializeComponent();
             // SystemInfo and the command map are filled before Loaded is hooked, so they are ready
             // before any load or selection change uses them.
