@@ -545,13 +545,13 @@ namespace MelsaVia.SystemSetting
             // The worker thread only posts InnerDrop back to this page's dispatcher, so all camera
             // reads and control updates run on the UI thread while the modal loading window keeps
             // pumping messages.
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 this.Dispatcher.BeginInvoke((Action)(() =>
                 {
                     InnerDrop();
                 }));
-            }));
+            });
             ThreadLoadingWindow threadLoadingWindow = new ThreadLoadingWindow();
             threadLoadingWindow.ThreadHost = thread;
             threadLoadingWindow.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
@@ -587,10 +587,9 @@ namespace MelsaVia.SystemSetting
         {
             // A name with no element leaves the box untouched. An element of another type makes
             // the cast throw.
-            object combox = (ComboBox)this.FindName(commboxName);
+            ComboBox combox = (ComboBox)this.FindName(commboxName);
             if (combox != null)
             {
-                ComboBox combox1 = (ComboBox)combox;
                 KXCmdInfo cmdInfo = new KXCmdInfo();
                 cmdInfo.cmd = kxIDD.ToString();
                 // The command text is the enum member's name, and its length is passed alongside
@@ -605,10 +604,10 @@ namespace MelsaVia.SystemSetting
                     {
                         // Invoke runs on the combo box's thread and waits, so this method works
                         // both on and off the UI thread.
-                        combox1.Dispatcher.Invoke(
+                        combox.Dispatcher.Invoke(
                             new Action(() =>
                             {
-                                combox1.SelectedIndex = LanguageHelper.GetValueIndexByStr(commboxName, cmdInfo.str);
+                                combox.SelectedIndex = LanguageHelper.GetValueIndexByStr(commboxName, cmdInfo.str);
                             })
                             );
 

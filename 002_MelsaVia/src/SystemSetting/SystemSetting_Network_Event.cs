@@ -398,7 +398,7 @@ namespace MelsaVia.SystemSetting
                 {
                     // Index 0 is not sent from here, because DisPlayGainManual has already written
                     // the manual gain value for it.
-                    SetCommboxValue(drop_CameraSetting_GAIN.Name, (int)drop_CameraSetting_GAIN.SelectedIndex);
+                    SetCommboxValue(drop_CameraSetting_GAIN.Name, drop_CameraSetting_GAIN.SelectedIndex);
                 }
             }
         }
