@@ -27,7 +27,7 @@ namespace MelsaVia.SystemSetting
                 }
                 else
                 {
-                    parent = FindParent<T>(parent) as DependencyObject;
+                    parent = FindParent<T>(parent);
                     if (parent != null && parent is T)
                     {
                         return (T)parent;
