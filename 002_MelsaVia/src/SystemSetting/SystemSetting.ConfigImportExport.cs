@@ -223,7 +223,7 @@ namespace MelsaVia.SystemSetting
                         g_info = new threadInfo();
                         g_info.ncmdtype = 2;
                         g_info.cmd = "UploadSetting";
-                        g_info.memmaxlen = 20 * 1024;
+                        g_info.memmaxlen = KX_MEM_MAX_LEN;
                         isDoing = true;
 
                         var file2Json = File.ReadAllText(howellPacth);
@@ -341,7 +341,7 @@ namespace MelsaVia.SystemSetting
                     {
                         g_info.ncmdtype = 3;
                         g_info.cmd = "DownloadSetting";
-                        g_info.memmaxlen = 20 * 1024;
+                        g_info.memmaxlen = KX_MEM_MAX_LEN;
                         isDoing = true;
                         var file = GetDorleroConfig();
                         File.WriteAllText(pacth, file);

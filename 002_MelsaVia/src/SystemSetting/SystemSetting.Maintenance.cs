@@ -797,7 +797,7 @@ namespace MelsaVia.SystemSetting
                         // does not use memmaxlen.
                         this.g_info.ncmdtype = 4;
                         this.g_info.cmd = "DownloadLog";
-                        this.g_info.memmaxlen = 20480;
+                        this.g_info.memmaxlen = KX_MEM_MAX_LEN;
                         isDoing = true;
                         bool saved = this.Process(patch);
                         this.Dispatcher.Invoke(()=> 
