@@ -395,7 +395,7 @@ namespace MelsaVia.SystemSetting
                     // dialog closes. oldVerson keeps the part of reserve before the first
                     // underscore.
                     tDevConfig config = new tDevConfig();
-                    var b = player.HW_NET_SET_GetDevConfig(player.LoginHandle, ref config);
+                    player.HW_NET_SET_GetDevConfig(player.LoginHandle, ref config);
 
                     oldVerson = config.reserve.Split('_')[0];
 
@@ -634,8 +634,7 @@ namespace MelsaVia.SystemSetting
 
                         cmdGetDownloadLogPath1.cmd = "SetUpdateFirm";
                         cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                        var b = player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1);
-                        if (!b)
+                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
                         {
                             GoLogin();
                         }

@@ -37,8 +37,7 @@ namespace MelsaVia.SystemSetting
         {
 
 
-            var br = player.HW_NET_SET_GetEncodeInfoNew(player.LoginHandle, ref encode);
-            if (br)
+            if (player.HW_NET_SET_GetEncodeInfoNew(player.LoginHandle, ref encode))
             {
                 drop_Stream1.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_Stream1.Name, encode.resolution0.ToString());
                 drop_Stream1_PAL.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_Stream1_PAL.Name, encode.resolution0.ToString());
@@ -187,7 +186,7 @@ namespace MelsaVia.SystemSetting
                 encode.bitratectrl = int.Parse(LanguageHelper.GetValueStrByIndex(drop_Bit.Name, drop_Bit.SelectedIndex));
                 encode.qualitylev = int.Parse(LanguageHelper.GetValueStrByIndex(drop_VideoQuality.Name, drop_VideoQuality.SelectedIndex));
                 // The preview is closed and reopened so it picks up the new encoding.
-                var b = player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
+                player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
                 player.ClosePlay();
                 player.Play(0, btn_SetVideo.Handle, true);
                 // Iris and AF settings are written again after every encode change.
@@ -423,7 +422,7 @@ namespace MelsaVia.SystemSetting
                                     cmd_info.cmdlen = commandToApi[item.Key].ToString().Length;
                                     cmd_info.str = item.Value;
                                     cmd_info.strlen = cmd_info.str.Length;
-                                    var brr = player.HW_NET_KX_Command(player.LoginHandle, ref cmd_info);
+                                    player.HW_NET_KX_Command(player.LoginHandle, ref cmd_info);
                                 }
                             }
                         }
@@ -449,7 +448,7 @@ namespace MelsaVia.SystemSetting
                         encode.bitratectrl = 0;
                         encode.intervaliframe = 0;
                         encode.qualitylev = 0;
-                        var br = player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
+                        player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
 
                         Thread.Sleep(100);
                         if (LanguageHelper.enumLanguage == EnumLanguage.中文简体)
@@ -704,9 +703,8 @@ namespace MelsaVia.SystemSetting
 
         private void Drop_REBOOT_DropDownClosed(object sender, EventArgs e)
         {
-            var tt = drop_REBOOT.SelectedIndex;
             // Only index 1 reboots.
-            if (tt == 1)
+            if (drop_REBOOT.SelectedIndex == 1)
             {
                 var t1 = new Thread(() =>
                    {
