@@ -278,36 +278,36 @@ namespace MelsaVia.SystemSetting
             {
                 // A name not matched below keeps the English defaults.
                 var languageName = drop_language.SelectedItem.ToString();
-                var pp = "EN";
-                var ss = EnumLanguage.ENGLISH;
+                var langTag = "EN";
+                var language = EnumLanguage.ENGLISH;
                 switch (languageName)
                 {
                     case "ENGLISH":
-                        ss = EnumLanguage.ENGLISH;
-                        pp = "EN";
+                        language = EnumLanguage.ENGLISH;
+                        langTag = "EN";
                         break;
                     case "FRANCAIS":
-                        ss = EnumLanguage.FRANCAIS;
-                        pp = "FR";
+                        language = EnumLanguage.FRANCAIS;
+                        langTag = "FR";
                         break;
                     case "日本語":
-                        ss = EnumLanguage.日本語;
-                        pp = "JP";
+                        language = EnumLanguage.日本語;
+                        langTag = "JP";
                         break;
                     case "中文简体":
-                        ss = EnumLanguage.中文简体;
-                        pp = "CN";
+                        language = EnumLanguage.中文简体;
+                        langTag = "CN";
                         break;
                 }
                 // Nothing is sent when the chosen language is already active.
-                if (ss != LanguageHelper.enumLanguage)
+                if (language != LanguageHelper.enumLanguage)
                 {
-                    LanguaEvent.Invoke(ss);
-                    endDateTime.LangTag = pp;
+                    LanguaEvent.Invoke(language);
+                    endDateTime.LangTag = langTag;
                     // The app language and date tag change before the camera command is sent. If
                     // the command fails, only an error message is shown and the app keeps the new
                     // language.
-                    if (!SetCMDValue(kxIDD.kxIDD_SETLANGUAGE, pp))
+                    if (!SetCMDValue(kxIDD.kxIDD_SETLANGUAGE, langTag))
                     {
                         MessageBox.Show(LanguageHelper.GetMsgTip("Error")
                             );
