@@ -440,10 +440,10 @@ namespace MelsaVia.SystemSetting
             GetCommboxValue(kxIDD.VIDEOCONFIGPAL, "drop_VideoSystem");//视频制式
             GetCommboxValue(kxIDD.VIDEOCONFIGMIRRORFLIP, "drop_VideoSize");//图像显示翻转
             LoadVideo();
-            var ss = GetCMDValue(kxIDD.VIDEOCONFIGPAL);
+            var videoSystem = GetCMDValue(kxIDD.VIDEOCONFIGPAL);
             // Only the exact reply "NTSC" selects 0. Any other reply, including null, selects 1.
-            var num = ss == "NTSC" ? 0 : 1;
-            DisplayVideoDrop(num);
+            var videoSystemIndex = videoSystem == "NTSC" ? 0 : 1;
+            DisplayVideoDrop(videoSystemIndex);
             LoadNtp();
             LoadAFWDR();
             LoadHEATHAZEREDUCTION();

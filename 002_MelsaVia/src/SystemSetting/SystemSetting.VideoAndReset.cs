@@ -77,17 +77,17 @@ namespace MelsaVia.SystemSetting
                     drop_Stream2_PAL.IsEnabled = false;
 
                 }
-                var num = LanguageHelper.GetValueIndexByStr(drop_Rate.Name, encode.framerate.ToString());
-                drop_Rate.SelectedIndex = num;
+                var rateIndex = LanguageHelper.GetValueIndexByStr(drop_Rate.Name, encode.framerate.ToString());
+                drop_Rate.SelectedIndex = rateIndex;
                 // The PAL selection is capped at index 24. For example, NTSC index 29 selects PAL
                 // index 24, while index 10 selects 10 in both.
-                if (num >= 25)
+                if (rateIndex >= 25)
                 {
                     drop_Rate_PAL.SelectedIndex = 24;
                 }
                 else
                 {
-                    drop_Rate_PAL.SelectedIndex = num;
+                    drop_Rate_PAL.SelectedIndex = rateIndex;
                 }
                 drop_RateInterval.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_RateInterval.Name, encode.intervaliframe.ToString());
                 drop_RateInterval_PAL.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_RateInterval_PAL.Name, encode.intervaliframe.ToString());
@@ -115,11 +115,11 @@ namespace MelsaVia.SystemSetting
 
                     // GetDrop_Rate refills the list and loses the selection, so the index is saved
                     // first and restored afterwards.
-                    var index2 = drop_Rate.SelectedIndex;
+                    var rateIndex = drop_Rate.SelectedIndex;
                     if (drop_Code.SelectedIndex == 0)
                     {
                         LanguageHelper.GetDrop_Rate(drop_Rate);
-                        drop_Rate.SelectedIndex = index2;
+                        drop_Rate.SelectedIndex = rateIndex;
                         drop_Stream3.IsEnabled = true;
                         drop_Stream3_PAL.IsEnabled = true;
                         drop_Stream2.IsEnabled = true;
@@ -130,7 +130,7 @@ namespace MelsaVia.SystemSetting
                         LanguageHelper.GetDrop_Rate(drop_Rate, 15);
                         // With the 15-capped list the index is clamped to 14. For example, a
                         // previous index of 29 becomes 14, and 10 stays 10.
-                        drop_Rate.SelectedIndex = index2 > 14 ? 14 : index2;
+                        drop_Rate.SelectedIndex = rateIndex > 14 ? 14 : rateIndex;
                         drop_Stream3.SelectedIndex = 1;
                         drop_Stream3_PAL.SelectedIndex = 1;
                         drop_Stream2.SelectedIndex = 2;
@@ -154,11 +154,11 @@ namespace MelsaVia.SystemSetting
                     encode.resolution2 = int.Parse(LanguageHelper.GetValueStrByIndex(drop_Stream3_PAL.Name, drop_Stream3_PAL.SelectedIndex));
                     encode.intervaliframe = int.Parse(LanguageHelper.GetValueStrByIndex(drop_RateInterval_PAL.Name, drop_RateInterval_PAL.SelectedIndex));
 
-                    var index2 = drop_Rate_PAL.SelectedIndex;
+                    var rateIndex = drop_Rate_PAL.SelectedIndex;
                     if (drop_Code.SelectedIndex == 0)
                     {
                         LanguageHelper.GetDrop_Rate(drop_Rate_PAL);
-                        drop_Rate_PAL.SelectedIndex = index2;
+                        drop_Rate_PAL.SelectedIndex = rateIndex;
                         drop_Stream3.IsEnabled = true;
                         drop_Stream3_PAL.IsEnabled = true;
                         drop_Stream2.IsEnabled = true;
@@ -167,7 +167,7 @@ namespace MelsaVia.SystemSetting
                     else
                     {
                         LanguageHelper.GetDrop_Rate(drop_Rate_PAL, 15);
-                        drop_Rate_PAL.SelectedIndex = index2 > 14 ? 14 : index2;
+                        drop_Rate_PAL.SelectedIndex = rateIndex > 14 ? 14 : rateIndex;
                         drop_Stream3.SelectedIndex = 1;
                         drop_Stream3_PAL.SelectedIndex = 1;
                         drop_Stream2.SelectedIndex = 2;
@@ -192,22 +192,22 @@ namespace MelsaVia.SystemSetting
                 // Iris and AF settings are written again after every encode change.
                 SetCommboxValue(drop_CameraSetting_IRIS.Name, drop_CameraSetting_IRIS.SelectedIndex);
                 SetCommboxValue(cmb_CameraSet_AFSETTING.Name, cmb_CameraSet_AFSETTING.SelectedIndex);
-                var name = txt_CameraName.Text;
-                var qq = txt_ChnnelName.Text;
+                var cameraName = txt_CameraName.Text;
+                var channelName = txt_ChnnelName.Text;
                 // The names are copied into locals first because WPF controls may only be read on
                 // the UI thread. The task then sends both names twice, 500 ms apart, and ignores
                 // the results.
                 Task.Run(() =>
                      {
                          Thread.Sleep(500);
-                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, qq) ||
-                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, name))
+                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, channelName) ||
+                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, cameraName))
                          {
                          }
                          Thread.Sleep(500);
 
-                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, qq) ||
-                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, name))
+                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, channelName) ||
+                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, cameraName))
                          {
                          }
 
