@@ -382,12 +382,12 @@ namespace MelsaVia.SystemSetting
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 var sFileName = openFileDialog.FileName;
-                var s = sFileName.Split('.');
-                int l = s.Length;
+                var nameParts = sFileName.Split('.');
+                int partCount = nameParts.Length;
                 // Passes when the last part is GZ or the part before it is TAR, ignoring case. For
                 // example, "fw.tar.gz" splits into fw, tar and gz and passes. Only FileName, the
                 // first selected file, is used even though multiple selection is on.
-                if (l > 1 && (s[l - 2].ToUpper() == "TAR" || s[l - 1].ToUpper() == "GZ"))
+                if (partCount > 1 && (nameParts[partCount - 2].ToUpper() == "TAR" || nameParts[partCount - 1].ToUpper() == "GZ"))
                 {
                     HowellUpgrade(sFileName);
 
@@ -400,7 +400,7 @@ namespace MelsaVia.SystemSetting
                     oldVerson = config.reserve.Split('_')[0];
 
                 }
-                else if (s[l - 1].ToUpper() == "DAT")
+                else if (nameParts[partCount - 1].ToUpper() == "DAT")
                 {
 
                     BrilaNixUpgrade(sFileName);
@@ -552,13 +552,13 @@ namespace MelsaVia.SystemSetting
             {
                 byte[] data = File.ReadAllBytes(filePath);//获取升级文件数据
 
-                KXCmdInfo cmdGetDownloadLogPath1 = new KXCmdInfo();
-                cmdGetDownloadLogPath1.cmd = "SetWriteFirmStart";
-                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
+                KXCmdInfo firmCmd = new KXCmdInfo();
+                firmCmd.cmd = "SetWriteFirmStart";
+                firmCmd.cmdlen = firmCmd.cmd.Length;
                 // The length goes as decimal text, so a 5000-byte file sends "5000".
-                cmdGetDownloadLogPath1.str = data.Length.ToString();
-                cmdGetDownloadLogPath1.strlen = cmdGetDownloadLogPath1.str.Length;
-                if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                firmCmd.str = data.Length.ToString();
+                firmCmd.strlen = firmCmd.str.Length;
+                if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                 {
                     GoLogin();
                 }
@@ -594,10 +594,10 @@ namespace MelsaVia.SystemSetting
                             {
                                 // Reuses the start command struct, so str still carries the total
                                 // length.
-                                cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
-                                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
+                                firmCmd.cmd = "SetCancelFirm";
+                                firmCmd.cmdlen = firmCmd.cmd.Length;
 
-                                if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                                if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                                 {
                                     GoLogin();
                                     return;
@@ -622,9 +622,9 @@ namespace MelsaVia.SystemSetting
                             if (!player.HW_NET_KX_Memdata(player.LoginHandle, ref Memdata))
                             {
                                 // As a failed full chunk: cancel, then restart.
-                                cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
-                                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                                player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1);
+                                firmCmd.cmd = "SetCancelFirm";
+                                firmCmd.cmdlen = firmCmd.cmd.Length;
+                                player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd);
                                 GoLogin();
                                 return;
                             }
@@ -632,9 +632,9 @@ namespace MelsaVia.SystemSetting
                             g_offset += idx;
                         }
 
-                        cmdGetDownloadLogPath1.cmd = "SetUpdateFirm";
-                        cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                        firmCmd.cmd = "SetUpdateFirm";
+                        firmCmd.cmdlen = firmCmd.cmd.Length;
+                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                         {
                             GoLogin();
                         }
@@ -647,9 +647,9 @@ namespace MelsaVia.SystemSetting
                     else
                     {
                         MessageBox.Show("取消升级指令");
-                        cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
-                        cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                        firmCmd.cmd = "SetCancelFirm";
+                        firmCmd.cmdlen = firmCmd.cmd.Length;
+                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                         {
                             GoLogin();
                         }
