@@ -140,20 +140,20 @@ namespace MelsaVia.SystemSetting
             howellConfig.NETWORK = tNetworkSetInfo;
 
             howellConfig.GB2881 = GBInfo;
-            SystemInfo v = business.GetSystemInfo();
+            SystemInfo systemInfo = business.GetSystemInfo();
             // The exported image settings carry no IP address.
-            v.IPaddress = null;
-            howellConfig.IMAGESETING = v;
+            systemInfo.IPaddress = null;
+            howellConfig.IMAGESETING = systemInfo;
             howellConfig.ONVIF = vifModel;
             howellConfig.OSD = GetOSDConfig();
             howellConfig.DEVICEINTO = ntp_Info_T;
             howellConfig.VIDEO = encode;
 
-            _kx_tAppPorts ksc = new _kx_tAppPorts();
+            _kx_tAppPorts appPorts = new _kx_tAppPorts();
 
-            player.HW_NET_SET_GetAppPorts(player.LoginHandle, ref ksc);
+            player.HW_NET_SET_GetAppPorts(player.LoginHandle, ref appPorts);
 
-            howellConfig._Kx_TAppPorts = ksc;
+            howellConfig._Kx_TAppPorts = appPorts;
 
             return howellConfig;
         }

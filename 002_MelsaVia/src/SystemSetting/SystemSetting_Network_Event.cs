@@ -189,11 +189,11 @@ namespace MelsaVia.SystemSetting
                     this.SetNetWorkIsEnable(false);
                 }
                 List<String> macAddr = new List<string>();
-                foreach (int d in tNetworkSetInfo.byMACAddr)
+                foreach (int macByte in tNetworkSetInfo.byMACAddr)
                 {
                     // Each byte goes to lower-case hex without padding, so bytes 0, 26 and 5 read
                     // "0-1a-5" rather than "00-1A-05".
-                    macAddr.Add(Convert.ToString(d, 16));
+                    macAddr.Add(Convert.ToString(macByte, 16));
                 }
                 tbl_MACADDRESSV.Text = String.Join("-",macAddr);
             }
@@ -499,25 +499,25 @@ namespace MelsaVia.SystemSetting
             // their defaults.
             Newtonsoft.Json.Linq.JObject jo =  new JObject();
             System.Reflection.FieldInfo[] lstInfo = from.GetType().GetFields();
-            foreach (var c in lstInfo)
+            foreach (var fieldInfo in lstInfo)
             {
-                string uiName = txtPrefix + c.Name;
+                string uiName = txtPrefix + fieldInfo.Name;
                 object uiObj = this.FindName(uiName);
                 if(uiObj==null){
-                    uiName = dropPrefix + c.Name;
+                    uiName = dropPrefix + fieldInfo.Name;
                     uiObj = this.FindName(uiName);
                 }
                 if (uiObj is TextBox)
                 {
                     TextBox objValue = (TextBox)uiObj;
-                    if (c.GetType().Name == "UInt32")
+                    if (fieldInfo.GetType().Name == "UInt32")
                     {
                         uint value = uint.Parse(objValue.Text);
-                        jo[c.Name] = value;
+                        jo[fieldInfo.Name] = value;
                     }
                     else
                     {
-                        jo[c.Name] = objValue.Text;
+                        jo[fieldInfo.Name] = objValue.Text;
                     }
                 }
                 else if (uiObj is ComboBox)
@@ -526,7 +526,7 @@ namespace MelsaVia.SystemSetting
                     // A combo box with no selection has index -1, which uint.Parse rejects with an
                     // exception, so each mapped box needs a selection.
                     uint value = uint.Parse(objValue.SelectedIndex.ToString());
-                    jo[c.Name] = value;
+                    jo[fieldInfo.Name] = value;
                 }
             }
             string json =  JsonConvert.SerializeObject(jo);
@@ -552,15 +552,15 @@ namespace MelsaVia.SystemSetting
         }
         public void LoadGB()
         {
-            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo _g = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
-            bool isSuccess = this.player.HW_NET_SET_GetGB(player.LoginHandle, ref _g);
+            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo gbInfo = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
+            bool isSuccess = this.player.HW_NET_SET_GetGB(player.LoginHandle, ref gbInfo);
             if (isSuccess)
             {
-                this.setTxtValue(_g,"txt_gb_");
-                this.setDropValue(_g, "drop_gb_");
+                this.setTxtValue(gbInfo,"txt_gb_");
+                this.setDropValue(gbInfo, "drop_gb_");
                 // setDropValue has just used enable itself as the index. This inverts it, so
                 // enable 1 shows index 0 and enable 0 shows index 1.
-                this.drop_gb_enable.SelectedIndex = _g.enable == 1 ? 0 : 1;
+                this.drop_gb_enable.SelectedIndex = gbInfo.enable == 1 ? 0 : 1;
             }
         }
 
@@ -651,11 +651,11 @@ namespace MelsaVia.SystemSetting
      
         private void But_GBSAVE_Click(object sender, RoutedEventArgs e)
         {            
-            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo _g = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
-            _g = this.getTxtValue(_g, "txt_gb_", "drop_gb_");
+            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo gbInfo = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
+            gbInfo = this.getTxtValue(gbInfo, "txt_gb_", "drop_gb_");
             //补全一个之前的字段
-            _g.reserved = this.gbModel.reserved;
-            this.gbModel = _g;
+            gbInfo.reserved = this.gbModel.reserved;
+            this.gbModel = gbInfo;
 
             // getTxtValue copied the raw index of drop_gb_enable into enable. This line replaces
             // it: index 0 means enabled (1) and any other index means disabled (0).
