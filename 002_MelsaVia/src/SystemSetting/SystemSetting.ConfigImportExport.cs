@@ -164,14 +164,14 @@ namespace MelsaVia.SystemSetting
             // Only default entries whose key has a mapping in commandToApi are sent. Per-command
             // results are ignored, and the application restarts whatever happens.
             Dictionary<string, string> dicCAMDefault = LanguageHelper.dicCAMDefault;
-            foreach (var kid in dicCAMDefault)
+            foreach (var item in dicCAMDefault)
             {
-                if (commandToApi.Keys.Contains(kid.Key))
+                if (commandToApi.Keys.Contains(item.Key))
                 {
                     KXCmdInfo kXCmdInfo = default(KXCmdInfo);
-                    kXCmdInfo.cmd = commandToApi[kid.Key].ToString();
-                    kXCmdInfo.cmdlen = commandToApi[kid.Key].ToString().Length;
-                    kXCmdInfo.str = kid.Value;
+                    kXCmdInfo.cmd = commandToApi[item.Key].ToString();
+                    kXCmdInfo.cmdlen = commandToApi[item.Key].ToString().Length;
+                    kXCmdInfo.str = item.Value;
                     kXCmdInfo.strlen = kXCmdInfo.str.Length;
                     bool result = player.HW_NET_KX_Command(player.LoginHandle, ref kXCmdInfo);
                 }

@@ -34,14 +34,14 @@ namespace MelsaVia.SystemSetting
         /// <returns></returns>
         public List<DorleroConfigCmd> GetDorleroValue_WBColorTemp(string model)
         {
-            List<DorleroConfigCmd> inibean = new List<DorleroConfigCmd>();
+            List<DorleroConfigCmd> list = new List<DorleroConfigCmd>();
             // The requested colour temperature leads the list and is also set through SetCMDValue
             // before the gains are read.
-            inibean.Add(new DorleroConfigCmd() { CmdName = kxIDD.IDD_Dorlero_3A_WBColorTemp, Value = model });
+            list.Add(new DorleroConfigCmd() { CmdName = kxIDD.IDD_Dorlero_3A_WBColorTemp, Value = model });
             SetCMDValue(kxIDD.IDD_Dorlero_3A_WBColorTemp, model);
-            inibean.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_RGain, kxIDD.IDD_Dorlero_ColorAdj_Set));
-            inibean.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_BGain, kxIDD.IDD_Dorlero_ColorAdj_GGain));
-            return inibean;
+            list.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_RGain, kxIDD.IDD_Dorlero_ColorAdj_Set));
+            list.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_BGain, kxIDD.IDD_Dorlero_ColorAdj_GGain));
+            return list;
         }
         #endregion
         #region 获取OSD叠加字符串
@@ -686,11 +686,11 @@ namespace MelsaVia.SystemSetting
                 DateTime dt = DateTime.Now;
                 if ((dt - UpLoadStartTime).TotalSeconds < HowellUplodeTimeOut)
                 {
-                    _kx_tLogin info1 = new _kx_tLogin();
-                    info1.logName = PlayerHelper.UserName;
-                    info1.ntype = 0;
-                    info1.logPassword = PlayerHelper.password;
-                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref info1);
+                    _kx_tLogin loginInfo = new _kx_tLogin();
+                    loginInfo.logName = PlayerHelper.UserName;
+                    loginInfo.ntype = 0;
+                    loginInfo.logPassword = PlayerHelper.password;
+                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref loginInfo);
                     if (ret != -1)
                     {
 
@@ -728,9 +728,9 @@ namespace MelsaVia.SystemSetting
         private void run(object obj)
         {
             // obj must be non-null, since its text is used as the file to start.
-            System.Diagnostics.Process Hth = new System.Diagnostics.Process();
-            Hth.StartInfo.FileName = obj.ToString();
-            Hth.Start();
+            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            process.StartInfo.FileName = obj.ToString();
+            process.Start();
         }
         /// <summary>
         /// dat 升级后检验
@@ -747,11 +747,11 @@ namespace MelsaVia.SystemSetting
                 DateTime dt = DateTime.Now;
                 if ((dt - UpLoadStartTime).TotalSeconds < UplodeTimeOut)
                 {
-                    _kx_tLogin info1 = new _kx_tLogin();
-                    info1.logName = PlayerHelper.UserName;
-                    info1.ntype = 0;
-                    info1.logPassword = PlayerHelper.password;
-                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref info1);
+                    _kx_tLogin loginInfo = new _kx_tLogin();
+                    loginInfo.logName = PlayerHelper.UserName;
+                    loginInfo.ntype = 0;
+                    loginInfo.logPassword = PlayerHelper.password;
+                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref loginInfo);
                     if (ret != -1)
                     {
 

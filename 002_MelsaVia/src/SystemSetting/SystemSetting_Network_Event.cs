@@ -571,14 +571,14 @@ namespace MelsaVia.SystemSetting
             if (isSuccess)
             {
                 // DateTime throws if the device reports an out-of-range part, such as month 0.
-                DateTime time1 = new DateTime((int)_TIME.wYear,
+                DateTime cameraTime = new DateTime((int)_TIME.wYear,
                      (int)_TIME.wMonth,
                      (int)_TIME.wDay,
                      (int)_TIME.wHour,
                      (int)_TIME.wMinute,
                      (int)_TIME.wSecond
                     );
-                endDateTime.SetDateTime(time1);
+                endDateTime.SetDateTime(cameraTime);
             }
         }
         public void loadTimeZone()
@@ -793,9 +793,9 @@ namespace MelsaVia.SystemSetting
                 return;
             }
           
-            Slider op = (Slider)sender;           
-            int value = int.Parse(op.Value.ToString());
-            this.SetSlider(op.Name, value);            
+            Slider slider = (Slider)sender;           
+            int value = int.Parse(slider.Value.ToString());
+            this.SetSlider(slider.Name, value);            
         }
 
         private void But_CONTRAST1_Click(object sender, RoutedEventArgs e)
