@@ -189,11 +189,11 @@ namespace MelsaVia.SystemSetting
                     this.SetNetWorkIsEnable(false);
                 }
                 List<String> macAddr = new List<string>();
-                foreach (int d in tNetworkSetInfo.byMACAddr)
+                foreach (int macByte in tNetworkSetInfo.byMACAddr)
                 {
                     // Each byte goes to lower-case hex without padding, so bytes 0, 26 and 5 read
                     // "0-1a-5" rather than "00-1A-05".
-                    macAddr.Add(Convert.ToString(d, 16));
+                    macAddr.Add(Convert.ToString(macByte, 16));
                 }
                 tbl_MACADDRESSV.Text = String.Join("-",macAddr);
             }
@@ -340,7 +340,7 @@ namespace MelsaVia.SystemSetting
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Cmb_CameraSet_AFSETTING_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void Drop_SendToCamera_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // isComboxLoad is set while boxes are filled from the device, so programmatic
             // selections are not sent back. Boxes in changeComboxList are skipped here. An empty
@@ -387,7 +387,7 @@ namespace MelsaVia.SystemSetting
         {
 
         }
-        private void Cmb_CameraSet_AFSETTING_SelectionChanged2(object sender, SelectionChangedEventArgs e)
+        private void Drop_CameraSetting_GAIN_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // This runs before the RemovedItems check, so the manual box is shown or hidden even
             // on the first selection.
@@ -398,7 +398,7 @@ namespace MelsaVia.SystemSetting
                 {
                     // Index 0 is not sent from here, because DisPlayGainManual has already written
                     // the manual gain value for it.
-                    SetCommboxValue(drop_CameraSetting_GAIN.Name, (int)drop_CameraSetting_GAIN.SelectedIndex);
+                    SetCommboxValue(drop_CameraSetting_GAIN.Name, drop_CameraSetting_GAIN.SelectedIndex);
                 }
             }
         }
@@ -410,7 +410,7 @@ namespace MelsaVia.SystemSetting
         public  void LoadOnvif()
         {
             bool isSuccess = this.player.HW_NET_SET_GetOnvif(player.LoginHandle, ref vifModel);
-            // Enable 1 maps to index 0 and anything else to index 1. Button_Click_1 maps back the
+            // Enable 1 maps to index 0 and anything else to index 1. But_ONVIFSAVE_Click maps back the
             // same way.
             this.cmb_OnvifEeable.SelectedIndex = vifModel.Enable == 1 ? 0 : 1;
             this.txt_OnvifPwd.Text = vifModel.Password;
@@ -499,25 +499,25 @@ namespace MelsaVia.SystemSetting
             // their defaults.
             Newtonsoft.Json.Linq.JObject jo =  new JObject();
             System.Reflection.FieldInfo[] lstInfo = from.GetType().GetFields();
-            foreach (var c in lstInfo)
+            foreach (var fieldInfo in lstInfo)
             {
-                string uiName = txtPrefix + c.Name;
+                string uiName = txtPrefix + fieldInfo.Name;
                 object uiObj = this.FindName(uiName);
                 if(uiObj==null){
-                    uiName = dropPrefix + c.Name;
+                    uiName = dropPrefix + fieldInfo.Name;
                     uiObj = this.FindName(uiName);
                 }
                 if (uiObj is TextBox)
                 {
                     TextBox objValue = (TextBox)uiObj;
-                    if (c.GetType().Name == "UInt32")
+                    if (fieldInfo.GetType().Name == "UInt32")
                     {
                         uint value = uint.Parse(objValue.Text);
-                        jo[c.Name] = value;
+                        jo[fieldInfo.Name] = value;
                     }
                     else
                     {
-                        jo[c.Name] = objValue.Text;
+                        jo[fieldInfo.Name] = objValue.Text;
                     }
                 }
                 else if (uiObj is ComboBox)
@@ -526,7 +526,7 @@ namespace MelsaVia.SystemSetting
                     // A combo box with no selection has index -1, which uint.Parse rejects with an
                     // exception, so each mapped box needs a selection.
                     uint value = uint.Parse(objValue.SelectedIndex.ToString());
-                    jo[c.Name] = value;
+                    jo[fieldInfo.Name] = value;
                 }
             }
             string json =  JsonConvert.SerializeObject(jo);
@@ -552,15 +552,15 @@ namespace MelsaVia.SystemSetting
         }
         public void LoadGB()
         {
-            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo _g = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
-            bool isSuccess = this.player.HW_NET_SET_GetGB(player.LoginHandle, ref _g);
+            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo gbInfo = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
+            bool isSuccess = this.player.HW_NET_SET_GetGB(player.LoginHandle, ref gbInfo);
             if (isSuccess)
             {
-                this.setTxtValue(_g,"txt_gb_");
-                this.setDropValue(_g, "drop_gb_");
+                this.setTxtValue(gbInfo,"txt_gb_");
+                this.setDropValue(gbInfo, "drop_gb_");
                 // setDropValue has just used enable itself as the index. This inverts it, so
                 // enable 1 shows index 0 and enable 0 shows index 1.
-                this.drop_gb_enable.SelectedIndex = _g.enable == 1 ? 0 : 1;
+                this.drop_gb_enable.SelectedIndex = gbInfo.enable == 1 ? 0 : 1;
             }
         }
 
@@ -571,14 +571,14 @@ namespace MelsaVia.SystemSetting
             if (isSuccess)
             {
                 // DateTime throws if the device reports an out-of-range part, such as month 0.
-                DateTime time1 = new DateTime((int)_TIME.wYear,
+                DateTime cameraTime = new DateTime((int)_TIME.wYear,
                      (int)_TIME.wMonth,
                      (int)_TIME.wDay,
                      (int)_TIME.wHour,
                      (int)_TIME.wMinute,
                      (int)_TIME.wSecond
                     );
-                endDateTime.SetDateTime(time1);
+                endDateTime.SetDateTime(cameraTime);
             }
         }
         public void loadTimeZone()
@@ -600,7 +600,7 @@ namespace MelsaVia.SystemSetting
 
         #endregion
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void But_ONVIFSAVE_Click(object sender, RoutedEventArgs e)
         {
             // Name and password are trimmed before sending, so surrounding spaces are never
             // stored.
@@ -649,13 +649,13 @@ namespace MelsaVia.SystemSetting
         }
 
      
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void But_GBSAVE_Click(object sender, RoutedEventArgs e)
         {            
-            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo _g = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
-            _g = this.getTxtValue(_g, "txt_gb_", "drop_gb_");
+            PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo gbInfo = new PlayerSDKLib.SDKWrapper.HowellSDK.TGBInfo();
+            gbInfo = this.getTxtValue(gbInfo, "txt_gb_", "drop_gb_");
             //补全一个之前的字段
-            _g.reserved = this.gbModel.reserved;
-            this.gbModel = _g;
+            gbInfo.reserved = this.gbModel.reserved;
+            this.gbModel = gbInfo;
 
             // getTxtValue copied the raw index of drop_gb_enable into enable. This line replaces
             // it: index 0 means enabled (1) and any other index means disabled (0).
@@ -681,7 +681,7 @@ namespace MelsaVia.SystemSetting
             this.player.HW_NET_SET_SetGB(player.LoginHandle, ref this.gbModel);
 
         }
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void But_GBDEFAULT_Click(object sender, RoutedEventArgs e)
         {
             TGBInfo temp = new TGBInfo();
             // Fills the boxes from a default TGBInfo; nothing is sent until the settings are
@@ -691,7 +691,7 @@ namespace MelsaVia.SystemSetting
             this.drop_gb_enable.SelectedIndex = temp.enable == 1 ? 0 : 1;
         }
 
-        private void Button_Click_4(object sender, RoutedEventArgs e)
+        private void But_GBREVERT_Click(object sender, RoutedEventArgs e)
         {
             // Restores the boxes from gbModel, the last set saved or read by SetDeDefaultGB28181.
             // LoadGB does not update it.
@@ -734,7 +734,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void But_BRIGHTNESS1_Click(object sender, RoutedEventArgs e)
         {
             Slider sd = Slider_BRIGHTNESS;
             if (sd.Value <= sd.Minimum)
@@ -750,7 +750,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click_5(object sender, RoutedEventArgs e)
+        private void But_BRIGHTNESS2_Click(object sender, RoutedEventArgs e)
         {
             Slider sd = Slider_BRIGHTNESS;
             if (sd.Value >= sd.Maximum)
@@ -793,9 +793,9 @@ namespace MelsaVia.SystemSetting
                 return;
             }
           
-            Slider op = (Slider)sender;           
-            int value = int.Parse(op.Value.ToString());
-            this.SetSlider(op.Name, value);            
+            Slider slider = (Slider)sender;           
+            int value = int.Parse(slider.Value.ToString());
+            this.SetSlider(slider.Name, value);            
         }
 
         private void But_CONTRAST1_Click(object sender, RoutedEventArgs e)

@@ -138,7 +138,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click_6(object sender, RoutedEventArgs e)
+        private void But_SETCAMERATIME_Click(object sender, RoutedEventArgs e)
         {
             var endTime = endDateTime.DateTime;
             var systemTime = new SYSTEMTIME()
@@ -159,19 +159,19 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Button_Click_7(object sender, RoutedEventArgs e)
+        private void But_CAMERADEFAULTS_Click(object sender, RoutedEventArgs e)
         {
             // Only default entries whose key has a mapping in commandToApi are sent. Per-command
             // results are ignored, and the application restarts whatever happens.
             Dictionary<string, string> dicCAMDefault = LanguageHelper.dicCAMDefault;
-            foreach (var kid in dicCAMDefault)
+            foreach (var item in dicCAMDefault)
             {
-                if (commandToApi.Keys.Contains(kid.Key))
+                if (commandToApi.Keys.Contains(item.Key))
                 {
                     KXCmdInfo kXCmdInfo = default(KXCmdInfo);
-                    kXCmdInfo.cmd = commandToApi[kid.Key].ToString();
-                    kXCmdInfo.cmdlen = commandToApi[kid.Key].ToString().Length;
-                    kXCmdInfo.str = kid.Value;
+                    kXCmdInfo.cmd = commandToApi[item.Key].ToString();
+                    kXCmdInfo.cmdlen = commandToApi[item.Key].ToString().Length;
+                    kXCmdInfo.str = item.Value;
                     kXCmdInfo.strlen = kXCmdInfo.str.Length;
                     bool result = player.HW_NET_KX_Command(player.LoginHandle, ref kXCmdInfo);
                 }
@@ -223,7 +223,7 @@ namespace MelsaVia.SystemSetting
                         g_info = new threadInfo();
                         g_info.ncmdtype = 2;
                         g_info.cmd = "UploadSetting";
-                        g_info.memmaxlen = 20 * 1024;
+                        g_info.memmaxlen = KX_MEM_MAX_LEN;
                         isDoing = true;
 
                         var file2Json = File.ReadAllText(howellPacth);
@@ -341,7 +341,7 @@ namespace MelsaVia.SystemSetting
                     {
                         g_info.ncmdtype = 3;
                         g_info.cmd = "DownloadSetting";
-                        g_info.memmaxlen = 20 * 1024;
+                        g_info.memmaxlen = KX_MEM_MAX_LEN;
                         isDoing = true;
                         var file = GetDorleroConfig();
                         File.WriteAllText(pacth, file);

@@ -49,9 +49,9 @@ namespace MelsaVia.SystemSetting
         List<string> changeComboxList = new List<string>();
         LocalDataBusiness business = new LocalDataBusiness();
         PlayerController.SystemInfo SystemInfo = new PlayerController.SystemInfo();
-        public SystemSetting(HowellPlayer player1)
+        public SystemSetting(HowellPlayer player)
         {
-            player = player1;
+            this.player = player;
             InitializeComponent();
             // SystemInfo and the command map are filled before Loaded is hooked, so they are ready
             // before any load or selection change uses them.
@@ -63,7 +63,7 @@ namespace MelsaVia.SystemSetting
             // The timer runs only while the page plays: play() starts it and StopPlay() stops it.
             aTimer = new System.Timers.Timer();
             aTimer.Interval = 1 * 1000;
-            aTimer.Elapsed += Timer_Elapsed1;
+            aTimer.Elapsed += ScreenLockTimer_Elapsed;
         }
 
         System.Timers.Timer aTimer;
@@ -72,7 +72,7 @@ namespace MelsaVia.SystemSetting
         /// Polled once a second. Only a change of lock state acts, so locking stops live view once
         /// and unlocking resumes it once, not on every tick.
         /// </summary>
-        private void Timer_Elapsed1(object sender, ElapsedEventArgs e)
+        private void ScreenLockTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             bool isLock = screen.IsLock();
             if (isLock != screen.LockStatus)
@@ -440,10 +440,10 @@ namespace MelsaVia.SystemSetting
             GetCommboxValue(kxIDD.VIDEOCONFIGPAL, "drop_VideoSystem");//视频制式
             GetCommboxValue(kxIDD.VIDEOCONFIGMIRRORFLIP, "drop_VideoSize");//图像显示翻转
             LoadVideo();
-            var ss = GetCMDValue(kxIDD.VIDEOCONFIGPAL);
+            var videoSystem = GetCMDValue(kxIDD.VIDEOCONFIGPAL);
             // Only the exact reply "NTSC" selects 0. Any other reply, including null, selects 1.
-            var num = ss == "NTSC" ? 0 : 1;
-            DisplayVideoDrop(num);
+            var videoSystemIndex = videoSystem == "NTSC" ? 0 : 1;
+            DisplayVideoDrop(videoSystemIndex);
             LoadNtp();
             LoadAFWDR();
             LoadHEATHAZEREDUCTION();
@@ -545,13 +545,13 @@ namespace MelsaVia.SystemSetting
             // The worker thread only posts InnerDrop back to this page's dispatcher, so all camera
             // reads and control updates run on the UI thread while the modal loading window keeps
             // pumping messages.
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 this.Dispatcher.BeginInvoke((Action)(() =>
                 {
                     InnerDrop();
                 }));
-            }));
+            });
             ThreadLoadingWindow threadLoadingWindow = new ThreadLoadingWindow();
             threadLoadingWindow.ThreadHost = thread;
             threadLoadingWindow.ShowTips = LanguageHelper.GetMsgTip("Windowloading");
@@ -587,10 +587,9 @@ namespace MelsaVia.SystemSetting
         {
             // A name with no element leaves the box untouched. An element of another type makes
             // the cast throw.
-            object combox = (ComboBox)this.FindName(commboxName);
+            ComboBox combox = (ComboBox)this.FindName(commboxName);
             if (combox != null)
             {
-                ComboBox combox1 = (ComboBox)combox;
                 KXCmdInfo cmdInfo = new KXCmdInfo();
                 cmdInfo.cmd = kxIDD.ToString();
                 // The command text is the enum member's name, and its length is passed alongside
@@ -605,10 +604,10 @@ namespace MelsaVia.SystemSetting
                     {
                         // Invoke runs on the combo box's thread and waits, so this method works
                         // both on and off the UI thread.
-                        combox1.Dispatcher.Invoke(
+                        combox.Dispatcher.Invoke(
                             new Action(() =>
                             {
-                                combox1.SelectedIndex = LanguageHelper.GetValueIndexByStr(commboxName, cmdInfo.str);
+                                combox.SelectedIndex = LanguageHelper.GetValueIndexByStr(commboxName, cmdInfo.str);
                             })
                             );
 

@@ -34,14 +34,14 @@ namespace MelsaVia.SystemSetting
         /// <returns></returns>
         public List<DorleroConfigCmd> GetDorleroValue_WBColorTemp(string model)
         {
-            List<DorleroConfigCmd> inibean = new List<DorleroConfigCmd>();
+            List<DorleroConfigCmd> list = new List<DorleroConfigCmd>();
             // The requested colour temperature leads the list and is also set through SetCMDValue
             // before the gains are read.
-            inibean.Add(new DorleroConfigCmd() { CmdName = kxIDD.IDD_Dorlero_3A_WBColorTemp, Value = model });
+            list.Add(new DorleroConfigCmd() { CmdName = kxIDD.IDD_Dorlero_3A_WBColorTemp, Value = model });
             SetCMDValue(kxIDD.IDD_Dorlero_3A_WBColorTemp, model);
-            inibean.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_RGain, kxIDD.IDD_Dorlero_ColorAdj_Set));
-            inibean.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_BGain, kxIDD.IDD_Dorlero_ColorAdj_GGain));
-            return inibean;
+            list.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_RGain, kxIDD.IDD_Dorlero_ColorAdj_Set));
+            list.Add(GetDorleroValue(kxIDD.IDD_Dorlero_ColorAdj_BGain, kxIDD.IDD_Dorlero_ColorAdj_GGain));
+            return list;
         }
         #endregion
         #region 获取OSD叠加字符串
@@ -140,20 +140,20 @@ namespace MelsaVia.SystemSetting
             howellConfig.NETWORK = tNetworkSetInfo;
 
             howellConfig.GB2881 = GBInfo;
-            SystemInfo v = business.GetSystemInfo();
+            SystemInfo systemInfo = business.GetSystemInfo();
             // The exported image settings carry no IP address.
-            v.IPaddress = null;
-            howellConfig.IMAGESETING = v;
+            systemInfo.IPaddress = null;
+            howellConfig.IMAGESETING = systemInfo;
             howellConfig.ONVIF = vifModel;
             howellConfig.OSD = GetOSDConfig();
             howellConfig.DEVICEINTO = ntp_Info_T;
             howellConfig.VIDEO = encode;
 
-            _kx_tAppPorts ksc = new _kx_tAppPorts();
+            _kx_tAppPorts appPorts = new _kx_tAppPorts();
 
-            player.HW_NET_SET_GetAppPorts(player.LoginHandle, ref ksc);
+            player.HW_NET_SET_GetAppPorts(player.LoginHandle, ref appPorts);
 
-            howellConfig._Kx_TAppPorts = ksc;
+            howellConfig._Kx_TAppPorts = appPorts;
 
             return howellConfig;
         }
@@ -382,12 +382,12 @@ namespace MelsaVia.SystemSetting
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 var sFileName = openFileDialog.FileName;
-                var s = sFileName.Split('.');
-                int l = s.Length;
+                var nameParts = sFileName.Split('.');
+                int partCount = nameParts.Length;
                 // Passes when the last part is GZ or the part before it is TAR, ignoring case. For
                 // example, "fw.tar.gz" splits into fw, tar and gz and passes. Only FileName, the
                 // first selected file, is used even though multiple selection is on.
-                if (l > 1 && (s[l - 2].ToUpper() == "TAR" || s[l - 1].ToUpper() == "GZ"))
+                if (partCount > 1 && (nameParts[partCount - 2].ToUpper() == "TAR" || nameParts[partCount - 1].ToUpper() == "GZ"))
                 {
                     HowellUpgrade(sFileName);
 
@@ -395,12 +395,12 @@ namespace MelsaVia.SystemSetting
                     // dialog closes. oldVerson keeps the part of reserve before the first
                     // underscore.
                     tDevConfig config = new tDevConfig();
-                    var b = player.HW_NET_SET_GetDevConfig(player.LoginHandle, ref config);
+                    player.HW_NET_SET_GetDevConfig(player.LoginHandle, ref config);
 
                     oldVerson = config.reserve.Split('_')[0];
 
                 }
-                else if (s[l - 1].ToUpper() == "DAT")
+                else if (nameParts[partCount - 1].ToUpper() == "DAT")
                 {
 
                     BrilaNixUpgrade(sFileName);
@@ -552,13 +552,13 @@ namespace MelsaVia.SystemSetting
             {
                 byte[] data = File.ReadAllBytes(filePath);//获取升级文件数据
 
-                KXCmdInfo cmdGetDownloadLogPath1 = new KXCmdInfo();
-                cmdGetDownloadLogPath1.cmd = "SetWriteFirmStart";
-                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
+                KXCmdInfo firmCmd = new KXCmdInfo();
+                firmCmd.cmd = "SetWriteFirmStart";
+                firmCmd.cmdlen = firmCmd.cmd.Length;
                 // The length goes as decimal text, so a 5000-byte file sends "5000".
-                cmdGetDownloadLogPath1.str = data.Length.ToString();
-                cmdGetDownloadLogPath1.strlen = cmdGetDownloadLogPath1.str.Length;
-                if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                firmCmd.str = data.Length.ToString();
+                firmCmd.strlen = firmCmd.str.Length;
+                if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                 {
                     GoLogin();
                 }
@@ -594,10 +594,10 @@ namespace MelsaVia.SystemSetting
                             {
                                 // Reuses the start command struct, so str still carries the total
                                 // length.
-                                cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
-                                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
+                                firmCmd.cmd = "SetCancelFirm";
+                                firmCmd.cmdlen = firmCmd.cmd.Length;
 
-                                if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                                if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                                 {
                                     GoLogin();
                                     return;
@@ -622,9 +622,9 @@ namespace MelsaVia.SystemSetting
                             if (!player.HW_NET_KX_Memdata(player.LoginHandle, ref Memdata))
                             {
                                 // As a failed full chunk: cancel, then restart.
-                                cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
-                                cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                                player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1);
+                                firmCmd.cmd = "SetCancelFirm";
+                                firmCmd.cmdlen = firmCmd.cmd.Length;
+                                player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd);
                                 GoLogin();
                                 return;
                             }
@@ -632,10 +632,9 @@ namespace MelsaVia.SystemSetting
                             g_offset += idx;
                         }
 
-                        cmdGetDownloadLogPath1.cmd = "SetUpdateFirm";
-                        cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                        var b = player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1);
-                        if (!b)
+                        firmCmd.cmd = "SetUpdateFirm";
+                        firmCmd.cmdlen = firmCmd.cmd.Length;
+                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                         {
                             GoLogin();
                         }
@@ -648,9 +647,9 @@ namespace MelsaVia.SystemSetting
                     else
                     {
                         MessageBox.Show("取消升级指令");
-                        cmdGetDownloadLogPath1.cmd = "SetCancelFirm";
-                        cmdGetDownloadLogPath1.cmdlen = cmdGetDownloadLogPath1.cmd.Length;
-                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref cmdGetDownloadLogPath1))
+                        firmCmd.cmd = "SetCancelFirm";
+                        firmCmd.cmdlen = firmCmd.cmd.Length;
+                        if (!player.HW_NET_KX_Command(player.LoginHandle, ref firmCmd))
                         {
                             GoLogin();
                         }
@@ -687,11 +686,11 @@ namespace MelsaVia.SystemSetting
                 DateTime dt = DateTime.Now;
                 if ((dt - UpLoadStartTime).TotalSeconds < HowellUplodeTimeOut)
                 {
-                    _kx_tLogin info1 = new _kx_tLogin();
-                    info1.logName = PlayerHelper.UserName;
-                    info1.ntype = 0;
-                    info1.logPassword = PlayerHelper.password;
-                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref info1);
+                    _kx_tLogin loginInfo = new _kx_tLogin();
+                    loginInfo.logName = PlayerHelper.UserName;
+                    loginInfo.ntype = 0;
+                    loginInfo.logPassword = PlayerHelper.password;
+                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref loginInfo);
                     if (ret != -1)
                     {
 
@@ -729,9 +728,9 @@ namespace MelsaVia.SystemSetting
         private void run(object obj)
         {
             // obj must be non-null, since its text is used as the file to start.
-            System.Diagnostics.Process Hth = new System.Diagnostics.Process();
-            Hth.StartInfo.FileName = obj.ToString();
-            Hth.Start();
+            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            process.StartInfo.FileName = obj.ToString();
+            process.Start();
         }
         /// <summary>
         /// dat 升级后检验
@@ -748,11 +747,11 @@ namespace MelsaVia.SystemSetting
                 DateTime dt = DateTime.Now;
                 if ((dt - UpLoadStartTime).TotalSeconds < UplodeTimeOut)
                 {
-                    _kx_tLogin info1 = new _kx_tLogin();
-                    info1.logName = PlayerHelper.UserName;
-                    info1.ntype = 0;
-                    info1.logPassword = PlayerHelper.password;
-                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref info1);
+                    _kx_tLogin loginInfo = new _kx_tLogin();
+                    loginInfo.logName = PlayerHelper.UserName;
+                    loginInfo.ntype = 0;
+                    loginInfo.logPassword = PlayerHelper.password;
+                    int ret = player.HW_NET_LoginEx(PlayerHelper.IpAddress, PlayerHelper.port, ref loginInfo);
                     if (ret != -1)
                     {
 
@@ -797,7 +796,7 @@ namespace MelsaVia.SystemSetting
                         // does not use memmaxlen.
                         this.g_info.ncmdtype = 4;
                         this.g_info.cmd = "DownloadLog";
-                        this.g_info.memmaxlen = 20480;
+                        this.g_info.memmaxlen = KX_MEM_MAX_LEN;
                         isDoing = true;
                         bool saved = this.Process(patch);
                         this.Dispatcher.Invoke(()=> 

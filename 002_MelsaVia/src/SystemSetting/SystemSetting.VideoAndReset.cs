@@ -37,8 +37,7 @@ namespace MelsaVia.SystemSetting
         {
 
 
-            var br = player.HW_NET_SET_GetEncodeInfoNew(player.LoginHandle, ref encode);
-            if (br)
+            if (player.HW_NET_SET_GetEncodeInfoNew(player.LoginHandle, ref encode))
             {
                 drop_Stream1.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_Stream1.Name, encode.resolution0.ToString());
                 drop_Stream1_PAL.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_Stream1_PAL.Name, encode.resolution0.ToString());
@@ -78,17 +77,17 @@ namespace MelsaVia.SystemSetting
                     drop_Stream2_PAL.IsEnabled = false;
 
                 }
-                var num = LanguageHelper.GetValueIndexByStr(drop_Rate.Name, encode.framerate.ToString());
-                drop_Rate.SelectedIndex = num;
+                var rateIndex = LanguageHelper.GetValueIndexByStr(drop_Rate.Name, encode.framerate.ToString());
+                drop_Rate.SelectedIndex = rateIndex;
                 // The PAL selection is capped at index 24. For example, NTSC index 29 selects PAL
                 // index 24, while index 10 selects 10 in both.
-                if (num >= 25)
+                if (rateIndex >= 25)
                 {
                     drop_Rate_PAL.SelectedIndex = 24;
                 }
                 else
                 {
-                    drop_Rate_PAL.SelectedIndex = num;
+                    drop_Rate_PAL.SelectedIndex = rateIndex;
                 }
                 drop_RateInterval.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_RateInterval.Name, encode.intervaliframe.ToString());
                 drop_RateInterval_PAL.SelectedIndex = LanguageHelper.GetValueIndexByStr(drop_RateInterval_PAL.Name, encode.intervaliframe.ToString());
@@ -116,11 +115,11 @@ namespace MelsaVia.SystemSetting
 
                     // GetDrop_Rate refills the list and loses the selection, so the index is saved
                     // first and restored afterwards.
-                    var index2 = drop_Rate.SelectedIndex;
+                    var rateIndex = drop_Rate.SelectedIndex;
                     if (drop_Code.SelectedIndex == 0)
                     {
                         LanguageHelper.GetDrop_Rate(drop_Rate);
-                        drop_Rate.SelectedIndex = index2;
+                        drop_Rate.SelectedIndex = rateIndex;
                         drop_Stream3.IsEnabled = true;
                         drop_Stream3_PAL.IsEnabled = true;
                         drop_Stream2.IsEnabled = true;
@@ -131,7 +130,7 @@ namespace MelsaVia.SystemSetting
                         LanguageHelper.GetDrop_Rate(drop_Rate, 15);
                         // With the 15-capped list the index is clamped to 14. For example, a
                         // previous index of 29 becomes 14, and 10 stays 10.
-                        drop_Rate.SelectedIndex = index2 > 14 ? 14 : index2;
+                        drop_Rate.SelectedIndex = rateIndex > 14 ? 14 : rateIndex;
                         drop_Stream3.SelectedIndex = 1;
                         drop_Stream3_PAL.SelectedIndex = 1;
                         drop_Stream2.SelectedIndex = 2;
@@ -155,11 +154,11 @@ namespace MelsaVia.SystemSetting
                     encode.resolution2 = int.Parse(LanguageHelper.GetValueStrByIndex(drop_Stream3_PAL.Name, drop_Stream3_PAL.SelectedIndex));
                     encode.intervaliframe = int.Parse(LanguageHelper.GetValueStrByIndex(drop_RateInterval_PAL.Name, drop_RateInterval_PAL.SelectedIndex));
 
-                    var index2 = drop_Rate_PAL.SelectedIndex;
+                    var rateIndex = drop_Rate_PAL.SelectedIndex;
                     if (drop_Code.SelectedIndex == 0)
                     {
                         LanguageHelper.GetDrop_Rate(drop_Rate_PAL);
-                        drop_Rate_PAL.SelectedIndex = index2;
+                        drop_Rate_PAL.SelectedIndex = rateIndex;
                         drop_Stream3.IsEnabled = true;
                         drop_Stream3_PAL.IsEnabled = true;
                         drop_Stream2.IsEnabled = true;
@@ -168,7 +167,7 @@ namespace MelsaVia.SystemSetting
                     else
                     {
                         LanguageHelper.GetDrop_Rate(drop_Rate_PAL, 15);
-                        drop_Rate_PAL.SelectedIndex = index2 > 14 ? 14 : index2;
+                        drop_Rate_PAL.SelectedIndex = rateIndex > 14 ? 14 : rateIndex;
                         drop_Stream3.SelectedIndex = 1;
                         drop_Stream3_PAL.SelectedIndex = 1;
                         drop_Stream2.SelectedIndex = 2;
@@ -187,28 +186,28 @@ namespace MelsaVia.SystemSetting
                 encode.bitratectrl = int.Parse(LanguageHelper.GetValueStrByIndex(drop_Bit.Name, drop_Bit.SelectedIndex));
                 encode.qualitylev = int.Parse(LanguageHelper.GetValueStrByIndex(drop_VideoQuality.Name, drop_VideoQuality.SelectedIndex));
                 // The preview is closed and reopened so it picks up the new encoding.
-                var b = player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
+                player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
                 player.ClosePlay();
                 player.Play(0, btn_SetVideo.Handle, true);
                 // Iris and AF settings are written again after every encode change.
                 SetCommboxValue(drop_CameraSetting_IRIS.Name, drop_CameraSetting_IRIS.SelectedIndex);
                 SetCommboxValue(cmb_CameraSet_AFSETTING.Name, cmb_CameraSet_AFSETTING.SelectedIndex);
-                var name = txt_CameraName.Text;
-                var qq = txt_ChnnelName.Text;
+                var cameraName = txt_CameraName.Text;
+                var channelName = txt_ChnnelName.Text;
                 // The names are copied into locals first because WPF controls may only be read on
                 // the UI thread. The task then sends both names twice, 500 ms apart, and ignores
                 // the results.
                 Task.Run(() =>
                      {
                          Thread.Sleep(500);
-                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, qq) ||
-                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, name))
+                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, channelName) ||
+                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, cameraName))
                          {
                          }
                          Thread.Sleep(500);
 
-                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, qq) ||
-                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, name))
+                         if (!SetCMDValue(kxIDD.kxIDD_CHANNELNAMEPPT, channelName) ||
+                             !SetCMDValue(kxIDD.kxIDD_CAMERANAMEPPT, cameraName))
                          {
                          }
 
@@ -240,7 +239,7 @@ namespace MelsaVia.SystemSetting
             }
         }
 
-        private void Aa_Click(object sender, RoutedEventArgs e)
+        private void ReloadVideo_Click(object sender, RoutedEventArgs e)
         {
             // isClick blocks Drop_Stream1_SelectionChanged while LoadVideo fills the combos, so
             // values loaded from the camera are not written straight back to it.
@@ -279,36 +278,36 @@ namespace MelsaVia.SystemSetting
             {
                 // A name not matched below keeps the English defaults.
                 var languageName = drop_language.SelectedItem.ToString();
-                var pp = "EN";
-                var ss = EnumLanguage.ENGLISH;
+                var langTag = "EN";
+                var language = EnumLanguage.ENGLISH;
                 switch (languageName)
                 {
                     case "ENGLISH":
-                        ss = EnumLanguage.ENGLISH;
-                        pp = "EN";
+                        language = EnumLanguage.ENGLISH;
+                        langTag = "EN";
                         break;
                     case "FRANCAIS":
-                        ss = EnumLanguage.FRANCAIS;
-                        pp = "FR";
+                        language = EnumLanguage.FRANCAIS;
+                        langTag = "FR";
                         break;
                     case "日本語":
-                        ss = EnumLanguage.日本語;
-                        pp = "JP";
+                        language = EnumLanguage.日本語;
+                        langTag = "JP";
                         break;
                     case "中文简体":
-                        ss = EnumLanguage.中文简体;
-                        pp = "CN";
+                        language = EnumLanguage.中文简体;
+                        langTag = "CN";
                         break;
                 }
                 // Nothing is sent when the chosen language is already active.
-                if (ss != LanguageHelper.enumLanguage)
+                if (language != LanguageHelper.enumLanguage)
                 {
-                    LanguaEvent.Invoke(ss);
-                    endDateTime.LangTag = pp;
+                    LanguaEvent.Invoke(language);
+                    endDateTime.LangTag = langTag;
                     // The app language and date tag change before the camera command is sent. If
                     // the command fails, only an error message is shown and the app keeps the new
                     // language.
-                    if (!SetCMDValue(kxIDD.kxIDD_SETLANGUAGE, pp))
+                    if (!SetCMDValue(kxIDD.kxIDD_SETLANGUAGE, langTag))
                     {
                         MessageBox.Show(LanguageHelper.GetMsgTip("Error")
                             );
@@ -327,7 +326,7 @@ namespace MelsaVia.SystemSetting
             GetCommboxValue(kxIDD.kxIDD_IRIS, drop_CameraSetting_IRIS.Name);
         }
 
-        private void Button_Click_8(object sender, RoutedEventArgs e)
+        private void But_RESTARTPREVIEW_Click(object sender, RoutedEventArgs e)
         {
             player.Play(0, btn_SetVideo.Handle, true);
         }
@@ -423,7 +422,7 @@ namespace MelsaVia.SystemSetting
                                     cmd_info.cmdlen = commandToApi[item.Key].ToString().Length;
                                     cmd_info.str = item.Value;
                                     cmd_info.strlen = cmd_info.str.Length;
-                                    var brr = player.HW_NET_KX_Command(player.LoginHandle, ref cmd_info);
+                                    player.HW_NET_KX_Command(player.LoginHandle, ref cmd_info);
                                 }
                             }
                         }
@@ -449,7 +448,7 @@ namespace MelsaVia.SystemSetting
                         encode.bitratectrl = 0;
                         encode.intervaliframe = 0;
                         encode.qualitylev = 0;
-                        var br = player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
+                        player.HW_NET_SET_SetEncodeInfoNew(player.LoginHandle, ref encode);
 
                         Thread.Sleep(100);
                         if (LanguageHelper.enumLanguage == EnumLanguage.中文简体)
@@ -659,13 +658,13 @@ namespace MelsaVia.SystemSetting
             GetCommboxValue(kxIDD.kxIDD_WBSHIFTR1, drop_WBShiftR.Name);
         }
 
-        private void Drop_WHITEBALANCE_chlider2_DropDownClosed(object sender, EventArgs e)
+        private void Drop_WBShift_DropDownClosed(object sender, EventArgs e)
         {
             var cmb = (ComboBox)sender;
             SetCommboxValue(cmb.Name, cmb.SelectedIndex);
         }
 
-        private void Drop_WHITEBALANCE_chlider2_DropDownClosed_1(object sender, EventArgs e)
+        private void Drop_WHITEBALANCE_chlider2_DropDownClosed(object sender, EventArgs e)
         {
             var cmb = (ComboBox)sender;
             SetCommboxValue(cmb.Name, cmb.SelectedIndex);
@@ -704,9 +703,8 @@ namespace MelsaVia.SystemSetting
 
         private void Drop_REBOOT_DropDownClosed(object sender, EventArgs e)
         {
-            var tt = drop_REBOOT.SelectedIndex;
             // Only index 1 reboots.
-            if (tt == 1)
+            if (drop_REBOOT.SelectedIndex == 1)
             {
                 var t1 = new Thread(() =>
                    {
