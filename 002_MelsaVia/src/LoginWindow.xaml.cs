@@ -139,7 +139,7 @@ namespace MelsaVia
         /// <summary>
         /// Clears both password pairs before showing the change-password panel.
         /// </summary>
-        private void TextBlock_MouseDown(object sender, MouseButtonEventArgs e)
+        private void Tbl_ChangePassword_MouseDown(object sender, MouseButtonEventArgs e)
         {
             this.txt_NewPassword.Text = "";
             this.txt_Password.Text = "";
@@ -180,7 +180,7 @@ namespace MelsaVia
             }
 
         }
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void But_Exit_Click(object sender, RoutedEventArgs e)
         {
             Environment.Exit(0);
         }
@@ -229,7 +229,7 @@ namespace MelsaVia
         /// Going back on an unactivated device asks for the address again, because there is no
         /// login to return to.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void But_PasswordBack_Click(object sender, RoutedEventArgs e)
         {
             if (CameraStatus == 0)
             {
@@ -291,7 +291,7 @@ namespace MelsaVia
 
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void But_PasswordOK_Click(object sender, RoutedEventArgs e)
         {
             txt_PassWordTip.Text = "";
 
