@@ -19,12 +19,12 @@ namespace MelsaVia
         private HowellPlayer player = new HowellPlayer();
         private LocalDataBusiness business = new LocalDataBusiness();
         private PlayerController.SystemInfo SystemInfo = new PlayerController.SystemInfo();
-        private List<string> loginErrorMsg = new List<string>();
-        int loginErrorCount = 0;
         /// <summary>
         /// Index i of this list is shown for SDK error -(i+1) after the mapping in the login
         /// handler; order matters.
         /// </summary>
+        private List<string> loginErrorMsg = new List<string>();
+        int loginErrorCount = 0;
         public LoginWindow()
         {
             this.InitializeComponent();
