@@ -361,26 +361,25 @@ namespace MelsaVia
             }
             else if (CameraStatus == 1)
             {
-                HowellSDK._kx_tLogin logininfo1 = new HowellSDK._kx_tLogin();
-                logininfo1.logName = userName;
-                logininfo1.ntype = 0;
-                logininfo1.logPassword = password;
+                HowellSDK._kx_tLogin logininfo = new HowellSDK._kx_tLogin();
+                logininfo.logName = userName;
+                logininfo.ntype = 0;
+                logininfo.logPassword = password;
                 // The change call needs an open session, so it logs in with the old password
                 // first.
-                int result1 = player.HW_NET_LoginEx(txt_IpAddress.Text, 5198, ref logininfo1);
-                if (result1 < 0)
+                int result = player.HW_NET_LoginEx(txt_IpAddress.Text, 5198, ref logininfo);
+                if (result < 0)
                 {
                     txt_PassWordTip.Text = "Incorrect password";
                     return;
                 }
                 //将修改的参数放到结构体中用于传入函数
                 HowellSDK._kx_tUser user = new HowellSDK._kx_tUser();
-                user.logName = logininfo1.logName;
+                user.logName = logininfo.logName;
                 user.logPassword = password;
                 user.logNewPwd = newPassword;
                 // Uses the handle stored by the preceding login.
-                bool flag = player.HW_NET_CHANGE_PWD(player.LoginHandle, ref user);
-                if (flag)
+                if (player.HW_NET_CHANGE_PWD(player.LoginHandle, ref user))
                 {
                     PlayerHelper.IpAddress = CameraIP;
                     PlayerHelper.port = 5198;
