@@ -263,7 +263,7 @@ namespace MelsaVia
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void MenuButton_Click(object sender, RoutedEventArgs e)
         {
             var name = ((Button)sender).Name;
 
