@@ -215,8 +215,7 @@ namespace MelsaVia
             info.cmd = kxIDD.ToString();
             info.cmdlen = info.cmd.Length;
 
-            bool isSet = player.HW_NET_KX_Command(player.LoginHandle, ref info);
-            if (isSet)
+            if (player.HW_NET_KX_Command(player.LoginHandle, ref info))
             {
                 return info.str;
             }
