@@ -287,8 +287,8 @@ namespace MelsaVia
             }
             else
             {
-                List<Button> list1 = new List<Button>() { but_BackPlay, but_Real, but_SysSet };
-                foreach (Button item in list1)
+                List<Button> buttons = new List<Button>() { but_BackPlay, but_Real, but_SysSet };
+                foreach (Button item in buttons)
                 {
                     if (item.Name == name)
                     {
