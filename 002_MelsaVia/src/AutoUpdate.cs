@@ -50,12 +50,7 @@ namespace MelsaVia
                 }
             }
             /*获取下一步更新版本*/
-            var lastUpdateObj = dataList.OrderBy(ee => ee.VersionNo).FirstOrDefault();
-            if (lastUpdateObj == null)
-            {
-                return null;
-            }
-            return lastUpdateObj;
+            return dataList.OrderBy(ee => ee.VersionNo).FirstOrDefault();
         }
         /// <summary>
         /// 开始对比版本号，检测版本更新
