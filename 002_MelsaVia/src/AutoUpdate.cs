@@ -28,10 +28,10 @@ namespace MelsaVia
         public static UpdateVersionInfo CheckUpdateVesionInfoByXml(string xmlPath)
         {
             //加载XML
-            XmlDocument doc1 = new XmlDocument();
-            doc1.Load(xmlPath);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(xmlPath);
             List<UpdateVersionInfo> dataList = new List<UpdateVersionInfo>();
-            XmlNode versions = doc1.SelectSingleNode("versions");
+            XmlNode versions = doc.SelectSingleNode("versions");
             //遍历所有子节点 
             foreach (XmlNode xnl in versions.ChildNodes)
             {
