@@ -36,7 +36,7 @@ namespace MelsaVia.Business
                     // to a new object.
                     File.Create(filePath).Dispose();
                     T objF = new T();
-                    _FileDataDict[filePath] = (object)objF;
+                    _FileDataDict[filePath] = objF;
                     return objF;
                 }
                 else
@@ -55,8 +55,7 @@ namespace MelsaVia.Business
         public SystemInfo GetSystemInfo()
         {
 
-            SystemInfo obj = GetFileObj<SystemInfo>(_SystemInfoPath);
-            return obj;
+            return GetFileObj<SystemInfo>(_SystemInfoPath);
         }
 
         /// <summary>
@@ -83,8 +82,7 @@ namespace MelsaVia.Business
             }
             // Shifted bytes are turned back into text, so only inputs whose shifted bytes are
             // still valid UTF-8 decode back to the same string.
-            string strDecode = Encoding.UTF8.GetString(encbuff);
-            return strDecode;
+            return Encoding.UTF8.GetString(encbuff);
         }
         public string Decode(string secretStr)
         {
@@ -94,8 +92,7 @@ namespace MelsaVia.Business
             {
                 buff[i] = (byte)(buff[i] - 1);
             }
-            string str = Encoding.UTF8.GetString(buff);
-            return str;
+            return Encoding.UTF8.GetString(buff);
         }
         /// <summary>
         /// Writes plain JSON, unlike SaveFile2, so GetFileObj cannot read its output back.
@@ -127,8 +124,7 @@ namespace MelsaVia.Business
         {
             // Built from time of day, e.g. 13:45:07.123 gives 134507123; values repeat every day
             // and within one millisecond.
-            int id = Convert.ToInt32(DateTime.Now.ToString("HHmmssfff"));
-            return id;
+            return Convert.ToInt32(DateTime.Now.ToString("HHmmssfff"));
         }
 
         public bool UpdateUser(string userName, string oldPassWord, string newPassWord)
