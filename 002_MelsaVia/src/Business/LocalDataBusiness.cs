@@ -65,7 +65,7 @@ namespace MelsaVia.Business
         public void SaveSystemInfo(SystemInfo info)
         {
 
-            SaveFile2(_SystemInfoPath, info);
+            SaveEncodedFile(_SystemInfoPath, info);
         }
         /// <summary>
         /// Adds one to every UTF-8 byte; Decode subtracts one, so "a" (0x61) is stored as "b"
@@ -95,7 +95,7 @@ namespace MelsaVia.Business
             return Encoding.UTF8.GetString(buff);
         }
         /// <summary>
-        /// Writes plain JSON, unlike SaveFile2, so GetFileObj cannot read its output back.
+        /// Writes plain JSON, unlike SaveEncodedFile, so GetFileObj cannot read its output back.
         /// </summary>
         private void SaveFile(string filePath, object obj)
         {
@@ -110,7 +110,7 @@ namespace MelsaVia.Business
         /// The cache is updated with the same object after writing, so the next read returns it
         /// without decoding.
         /// </summary>
-        private void SaveFile2(string filePath, object obj)
+        private void SaveEncodedFile(string filePath, object obj)
         {
             lock (_dataPath)
             {

@@ -420,7 +420,7 @@ namespace MelsaVia.PlayerController
         /// </summary>
         /// <param name="filePath"></param>
         /// <param name="obj"></param>
-        private static void SaveFile2(string filePath, object obj)
+        private static void SaveEncodedFile(string filePath, object obj)
         {
             // The file holds shifted JSON, while GetFileObj reads plain JSON; a file written here
             // must be passed through Decode before parsing.
