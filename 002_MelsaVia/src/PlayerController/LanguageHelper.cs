@@ -119,31 +119,31 @@ namespace MelsaVia.PlayerController
                 {
                     string key = item[0].ToString().Trim();
                     string type = item[1].ToString();
-                    string msg1 = "";
-                    // Any language not listed here leaves msg1 empty.
+                    string localizedText = "";
+                    // Any language not listed here leaves localizedText empty.
                     switch (enumLanguage)
                     {
                         case EnumLanguage.ENGLISH:
-                            msg1 = item[4].ToString();
+                            localizedText = item[4].ToString();
                             break;
                         case EnumLanguage.FRANCAIS:
-                            msg1 = item[3].ToString();
+                            localizedText = item[3].ToString();
                             break;
                         case EnumLanguage.日本語:
-                            msg1 = item[2].ToString();
+                            localizedText = item[2].ToString();
                             break;
                    
                         case EnumLanguage.中文简体:
-                            msg1 = item[5].ToString();
+                            localizedText = item[5].ToString();
                             break;
                     }
 
                     if (type == "Message")
                     {
                         // The first row wins when a key appears twice.
-                        if (!dicMsg.Keys.Contains(key) && msg1 != null)
+                        if (!dicMsg.Keys.Contains(key) && localizedText != null)
                         {
-                            dicMsg.Add(key, msg1);
+                            dicMsg.Add(key, localizedText);
                         }
                     }
                     else
@@ -190,7 +190,7 @@ namespace MelsaVia.PlayerController
                                 // Display items come from the localized text split on commas, e.g.
                                 // "Off, On" gives "Off" and "On" after trimming; their order must
                                 // match column 6 so indexes line up.
-                                List<string> Items = msg1.Split(',').ToList();
+                                List<string> Items = localizedText.Split(',').ToList();
                                 // A DataRow cell for an empty spreadsheet cell is DBNull, not
                                 // null, so this is normally true and an empty cell yields a
                                 // one-element list holding "".
@@ -213,22 +213,22 @@ namespace MelsaVia.PlayerController
                             else if (type == "TextBlock")
                             {
                                 var text = value as TextBlock;
-                                text.Text = msg1;
+                                text.Text = localizedText;
                                 if (!dicTextBlock.Keys.Contains(key))
                                 {
-                                    dicTextBlock.Add(key, msg1);
+                                    dicTextBlock.Add(key, localizedText);
                                 }
 
                             }
                             else if (type == "Button")
                             {
                                 var text = value as Button;
-                                text.Content = msg1;
+                                text.Content = localizedText;
                                 // Button texts go into dicTextBlock, so GetTextBlock also serves
                                 // button keys and dicBut stays empty.
                                 if (!dicTextBlock.Keys.Contains(key))
                                 {
-                                    dicTextBlock.Add(key, msg1);
+                                    dicTextBlock.Add(key, localizedText);
                                 }
 
                             }
@@ -256,18 +256,18 @@ namespace MelsaVia.PlayerController
             {
                 for (int i = 0; i < combox.ValueList.Count(); i++)
                 {
-                    var str1 = combox.ValueList[i];
+                    var value = combox.ValueList[i];
                     // Time zones match by substring, so a value such as "+08:00" finds the entry
                     // whose text contains it; the first match in list order wins.
                     if (comboxName == "drop_TIMEZONE")
                     {
-                        if (str.Contains(str1))
+                        if (str.Contains(value))
                         {
                             return i;
                         }
 
                     }
-                    if (str1 == str)
+                    if (value == str)
                     {
                         return i;
                     }
@@ -327,17 +327,17 @@ namespace MelsaVia.PlayerController
             comboBox.Items.Clear();
             // Uses the combo's Name to find its values, so the control name must match the
             // spreadsheet key.
-            EnglishCombox List = ListItme.Where(ee => ee.Name == comboBox.Name).FirstOrDefault();
+            EnglishCombox englishCombox = ListItme.Where(ee => ee.Name == comboBox.Name).FirstOrDefault();
             if (!count.HasValue)
             {
                 // A null count shows all values; a count larger than the list throws.
-                count = List.ValueList.Count;
+                count = englishCombox.ValueList.Count;
             }
 
 
             for (int i = 0; i < count; i++)
             {
-                comboBox.Items.Add(List.ValueList[i] + "fps");
+                comboBox.Items.Add(englishCombox.ValueList[i] + "fps");
             }
 
 
