@@ -222,8 +222,8 @@ namespace MelsaVia.PlayerController
                             }
                             else if (type == "Button")
                             {
-                                var text = value as Button;
-                                text.Content = localizedText;
+                                var button = value as Button;
+                                button.Content = localizedText;
                                 // Button texts go into dicTextBlock, so GetTextBlock also serves
                                 // button keys and dicBut stays empty.
                                 if (!dicTextBlock.Keys.Contains(key))
