@@ -383,25 +383,21 @@ namespace MelsaVia.PlayerController
         public static string Encode(string str)
         {
             byte[] bytStr = Encoding.UTF8.GetBytes(str);
-            string secretStr;
-            for (int i = 0; i <= ((bytStr.Length) - 1); i++)
+            for (int i = 0; i < bytStr.Length; i++)
             {
                 bytStr[i] = (byte)(bytStr[i] + 1);
             }
 
-            secretStr = Encoding.UTF8.GetString(bytStr);
-            return secretStr;
+            return Encoding.UTF8.GetString(bytStr);
         }
         public static string Decode(string secretStr)
         {
             byte[] bytStr = Encoding.UTF8.GetBytes(secretStr);
-            string str;
-            for (int i = 0; i <= ((bytStr.Length) - 1); i++)
+            for (int i = 0; i < bytStr.Length; i++)
             {
                 bytStr[i] = (byte)(bytStr[i] - 1);
             }
-            str = Encoding.UTF8.GetString(bytStr);
-            return str;
+            return Encoding.UTF8.GetString(bytStr);
         }
         /// <summary>
         /// 保存数据
