@@ -3,9 +3,6 @@ using System.Windows.Controls;
 
 namespace MelsaVia.PlayerController
 {
-    using System.Windows;
-    using System.Windows.Controls;
-
     /// <summary>
     /// Process-wide connection settings shared through static properties, so every window sees the
     /// same camera at once.
