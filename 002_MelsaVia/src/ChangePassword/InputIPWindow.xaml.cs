@@ -71,7 +71,7 @@ namespace MelsaVia.ChangePassword
         }
       
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Ck_Connect_Click(object sender, RoutedEventArgs e)
         {
             
 
