@@ -45,12 +45,12 @@ namespace MelsaVia.ChangePassword
             }
         }
 
-        private void CheckBox1_Click(object sender, RoutedEventArgs e)
+        private void ShowPassWord_Click(object sender, RoutedEventArgs e)
         {
             // IsChecked.Value throws if the box ever enters the indeterminate state.
-            SetStyle(OldPassWord, checkBox1.IsChecked.Value);
-            SetStyle(NewPassWord1, checkBox1.IsChecked.Value);
-            SetStyle(NewPassWord2, checkBox1.IsChecked.Value);
+            SetStyle(OldPassWord, ShowPassWord.IsChecked.Value);
+            SetStyle(NewPassWord1, ShowPassWord.IsChecked.Value);
+            SetStyle(NewPassWord2, ShowPassWord.IsChecked.Value);
 
         }
 
@@ -99,12 +99,12 @@ namespace MelsaVia.ChangePassword
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Exit_Click(object sender, RoutedEventArgs e)
         {
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Save_Click(object sender, RoutedEventArgs e)
         {
             // Only the second field is validated; it also covers the match with the first field.
             if (!RegexPassword(NewPassWord2))
