@@ -19,12 +19,12 @@ namespace MelsaVia
         private HowellPlayer player = new HowellPlayer();
         private LocalDataBusiness business = new LocalDataBusiness();
         private PlayerController.SystemInfo SystemInfo = new PlayerController.SystemInfo();
-        private List<string> loginErrorMsg = new List<string>();
-        int loginErrorCount = 0;
         /// <summary>
         /// Index i of this list is shown for SDK error -(i+1) after the mapping in the login
         /// handler; order matters.
         /// </summary>
+        private List<string> loginErrorMsg = new List<string>();
+        int loginErrorCount = 0;
         public LoginWindow()
         {
             this.InitializeComponent();
@@ -139,7 +139,7 @@ namespace MelsaVia
         /// <summary>
         /// Clears both password pairs before showing the change-password panel.
         /// </summary>
-        private void TextBlock_MouseDown(object sender, MouseButtonEventArgs e)
+        private void Tbl_ChangePassword_MouseDown(object sender, MouseButtonEventArgs e)
         {
             this.txt_NewPassword.Text = "";
             this.txt_Password.Text = "";
@@ -180,7 +180,7 @@ namespace MelsaVia
             }
 
         }
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void But_Exit_Click(object sender, RoutedEventArgs e)
         {
             Environment.Exit(0);
         }
@@ -229,7 +229,7 @@ namespace MelsaVia
         /// Going back on an unactivated device asks for the address again, because there is no
         /// login to return to.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void But_PasswordBack_Click(object sender, RoutedEventArgs e)
         {
             if (CameraStatus == 0)
             {
@@ -291,7 +291,7 @@ namespace MelsaVia
 
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void But_PasswordOK_Click(object sender, RoutedEventArgs e)
         {
             txt_PassWordTip.Text = "";
 
@@ -361,26 +361,25 @@ namespace MelsaVia
             }
             else if (CameraStatus == 1)
             {
-                HowellSDK._kx_tLogin logininfo1 = new HowellSDK._kx_tLogin();
-                logininfo1.logName = userName;
-                logininfo1.ntype = 0;
-                logininfo1.logPassword = password;
+                HowellSDK._kx_tLogin logininfo = new HowellSDK._kx_tLogin();
+                logininfo.logName = userName;
+                logininfo.ntype = 0;
+                logininfo.logPassword = password;
                 // The change call needs an open session, so it logs in with the old password
                 // first.
-                int result1 = player.HW_NET_LoginEx(txt_IpAddress.Text, 5198, ref logininfo1);
-                if (result1 < 0)
+                int result = player.HW_NET_LoginEx(txt_IpAddress.Text, 5198, ref logininfo);
+                if (result < 0)
                 {
                     txt_PassWordTip.Text = "Incorrect password";
                     return;
                 }
                 //将修改的参数放到结构体中用于传入函数
                 HowellSDK._kx_tUser user = new HowellSDK._kx_tUser();
-                user.logName = logininfo1.logName;
+                user.logName = logininfo.logName;
                 user.logPassword = password;
                 user.logNewPwd = newPassword;
                 // Uses the handle stored by the preceding login.
-                bool flag = player.HW_NET_CHANGE_PWD(player.LoginHandle, ref user);
-                if (flag)
+                if (player.HW_NET_CHANGE_PWD(player.LoginHandle, ref user))
                 {
                     PlayerHelper.IpAddress = CameraIP;
                     PlayerHelper.port = 5198;

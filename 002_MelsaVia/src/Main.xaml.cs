@@ -215,8 +215,7 @@ namespace MelsaVia
             info.cmd = kxIDD.ToString();
             info.cmdlen = info.cmd.Length;
 
-            bool isSet = player.HW_NET_KX_Command(player.LoginHandle, ref info);
-            if (isSet)
+            if (player.HW_NET_KX_Command(player.LoginHandle, ref info))
             {
                 return info.str;
             }
@@ -263,7 +262,7 @@ namespace MelsaVia
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void MenuButton_Click(object sender, RoutedEventArgs e)
         {
             var name = ((Button)sender).Name;
 
@@ -288,8 +287,8 @@ namespace MelsaVia
             }
             else
             {
-                List<Button> list1 = new List<Button>() { but_BackPlay, but_Real, but_SysSet };
-                foreach (Button item in list1)
+                List<Button> buttons = new List<Button>() { but_BackPlay, but_Real, but_SysSet };
+                foreach (Button item in buttons)
                 {
                     if (item.Name == name)
                     {
