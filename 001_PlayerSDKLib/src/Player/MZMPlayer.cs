@@ -34,7 +34,7 @@ namespace PlayerSDKLib.Player
         /// This instance's decode port; every playback, sound, capture and speed call goes through
         /// it.
         /// </summary>
-        int ttPort = 1;
+        int decodePort = 1;
         /// <summary>
         /// Keyed by the strings QueryFile returns, so PlayBackByRecordFile and DownloadByRecordFile
         /// only accept keys from the latest query.
@@ -84,7 +84,7 @@ namespace PlayerSDKLib.Player
                 // Retries every 500 ms for as long as the decoder's buffer is full, which blocks
                 // the SDK thread calling in; the same buffer is sent again each time. Data refused
                 // for another reason (the port not open or stopped) is dropped.
-                while (!ShenGuangPlaySDK.OV_Play_InputData(ttPort, pBuffer, BufferSize)
+                while (!ShenGuangPlaySDK.OV_Play_InputData(decodePort, pBuffer, BufferSize)
                     && ShenGuangPlaySDK.OV_Play_GetLastError() == ShenGuangPlaySDK.OV_PLAY_ERROR_BUFFER_FULL)
                 {
                     System.Threading.Thread.Sleep(500);
@@ -147,7 +147,7 @@ namespace PlayerSDKLib.Player
                 }
                 // The shared counter moves forward on every successful Login, so ports keep going
                 // up for the life of the process: 1, 2, 3 and so on.
-                ttPort = MZMPlayer.nextPort;
+                decodePort = MZMPlayer.nextPort;
                 MZMPlayer.nextPort++;
                 LoginHandle = loginHandle;
 
@@ -161,7 +161,7 @@ namespace PlayerSDKLib.Player
             }
             else
             {
-                ttPort = MZMPlayer.nextPort;
+                decodePort = MZMPlayer.nextPort;
                 MZMPlayer.nextPort++;
                 LoginHandle = item.LoginHandle;
                 item.Players.Add(this);
@@ -209,7 +209,7 @@ namespace PlayerSDKLib.Player
             MZMSDK.TRANSPOND_INFO trans_info = new MZMSDK.TRANSPOND_INFO();
             trans_info.channel = channel;
             trans_info.rate_type = streamType;
-            // Stream data arrives through dataBack into RealBack, which feeds ttPort; the decoder
+            // Stream data arrives through dataBack into RealBack, which feeds decodePort; the decoder
             // on that port is opened only after this call returns.
             RealHandle = MZMSDK.NS_NET_VideoTranspondStart(LoginHandle, dataBack, ref trans_info, hWnd, IntPtr.Zero);
             if (RealHandle == 0)
@@ -229,10 +229,10 @@ namespace PlayerSDKLib.Player
             }
 
             // Only the result of OV_Play_Play is returned; earlier failures are overwritten.
-            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_REALTIME);
+            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(decodePort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_REALTIME);
             // Opens the stream with a 2 MB (2 * 1024 * 1024 = 2097152 bytes) buffer.
-            b = ShenGuangPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
-            b = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
+            b = ShenGuangPlaySDK.OV_Play_OpenStream(decodePort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            b = ShenGuangPlaySDK.OV_Play_Play(decodePort, hWnd);
 
             PlayedItem played = new PlayedItem();
             played.PlayedChanel = channel;
@@ -259,23 +259,23 @@ namespace PlayerSDKLib.Player
                     OnPlayStoped(this, null);
             }
             // The decoder port is stopped even when the network stop fails.
-            ShenGuangPlaySDK.OV_Play_Stop(ttPort);
+            ShenGuangPlaySDK.OV_Play_Stop(decodePort);
             return ret;
         }
 
         public override bool CaptureImage(string fileName)
         {
-            return ShenGuangPlaySDK.OV_Play_GetCurrentImage(ttPort, fileName);
+            return ShenGuangPlaySDK.OV_Play_GetCurrentImage(decodePort, fileName);
         }
 
         public override bool OpenSound()
         {
-            return ShenGuangPlaySDK.OV_Play_PlaySound(ttPort);
+            return ShenGuangPlaySDK.OV_Play_PlaySound(decodePort);
         }
 
         public override bool CloseSound()
         {
-            return ShenGuangPlaySDK.OV_Play_StopSound(ttPort);
+            return ShenGuangPlaySDK.OV_Play_StopSound(decodePort);
         }
 
         public override bool PTZControl(int channel, PTZCommand command, int speed, bool isStop)
@@ -375,9 +375,9 @@ namespace PlayerSDKLib.Player
                 LastErrorCode = MZMSDK.NS_NET_GetLastErr();
                 return false;
             }
-            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_PLAYBACK);
-            b = ShenGuangPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
-            b = ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
+            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(decodePort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_PLAYBACK);
+            b = ShenGuangPlaySDK.OV_Play_OpenStream(decodePort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            b = ShenGuangPlaySDK.OV_Play_Play(decodePort, hWnd);
             return b;
         }
 
@@ -411,7 +411,7 @@ namespace PlayerSDKLib.Player
 
         public override bool PausePlayBack(bool isPause)
         {
-            return ShenGuangPlaySDK.OV_Play_Pause(ttPort, isPause);
+            return ShenGuangPlaySDK.OV_Play_Pause(decodePort, isPause);
         }
 
 
@@ -422,23 +422,23 @@ namespace PlayerSDKLib.Player
 
         public override bool StepPlayBack(bool IsStop)
         {
-            return ShenGuangPlaySDK.OV_Play_FrameStep(ttPort);
+            return ShenGuangPlaySDK.OV_Play_FrameStep(decodePort);
         }
 
         public override bool FastPlayBack()
         {
 
-            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(ttPort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_FAST_2);
+            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(decodePort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_FAST_2);
         }
 
         public override bool SlowPlayBack()
         {
-            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(ttPort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_SLOW_2);
+            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(decodePort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_SLOW_2);
         }
 
         public override bool NormalPlayBack()
         {
-            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(ttPort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_NORMAL);
+            return ShenGuangPlaySDK.OV_Play_SetPlaySpeed(decodePort, ShenGuangPlaySDK.OV_PLAY_SPEED.OV_SPEED_NORMAL);
         }
 
         /// <summary>
@@ -452,9 +452,9 @@ namespace PlayerSDKLib.Player
             // A path ending in a backslash is taken as a folder, and a name such as
             // MZM_20240101120000.bmp is added from the local time.
             if (sPicFileName.LastIndexOf("\\") == sPicFileName.Length - 1)
-                return ShenGuangPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+                return ShenGuangPlaySDK.OV_Play_GetCurrentImage(decodePort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
             else
-                return ShenGuangPlaySDK.OV_Play_GetCurrentImage(ttPort, sPicFileName);
+                return ShenGuangPlaySDK.OV_Play_GetCurrentImage(decodePort, sPicFileName);
 
         }
         /// <summary>
@@ -463,7 +463,7 @@ namespace PlayerSDKLib.Player
         /// <returns>文件播放总时长s</returns>
         public override int GetPlayFileTotalTime()
         {
-            return ShenGuangPlaySDK.OV_Play_GetFileTime(ttPort);
+            return ShenGuangPlaySDK.OV_Play_GetFileTime(decodePort);
         }
         /// <summary>
         /// 抓拍后获取文件当前时长
@@ -471,7 +471,7 @@ namespace PlayerSDKLib.Player
         /// <returns>文件播放当前时长</returns>
         public override int GetPlayFileCurrentTime()
         {
-            return ShenGuangPlaySDK.OV_Play_GetPlayedTime(ttPort);
+            return ShenGuangPlaySDK.OV_Play_GetPlayedTime(decodePort);
         }
         public override bool SetPlayFilePos(float pos)
         {
@@ -482,8 +482,8 @@ namespace PlayerSDKLib.Player
         public override int GetPlayFilePos()
         {
             // Gives a percentage: 30 played out of 120 total gives 25.
-            float playPos = ShenGuangPlaySDK.OV_Play_GetPlayedTime(ttPort);
-            float fileTotalTime = ShenGuangPlaySDK.OV_Play_GetFileTime(ttPort);
+            float playPos = ShenGuangPlaySDK.OV_Play_GetPlayedTime(decodePort);
+            float fileTotalTime = ShenGuangPlaySDK.OV_Play_GetFileTime(decodePort);
             // If the total time is 0 the float division gives NaN or infinity, and the int cast of
             // that is undefined.
             float pos = playPos / fileTotalTime * 100;
@@ -505,13 +505,13 @@ namespace PlayerSDKLib.Player
         {
             // Local files use the same decode port as live view and playback, so one instance
             // can't do more than one of these at once.
-            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(ttPort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_FILE);
-            b = ShenGuangPlaySDK.OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            bool b = ShenGuangPlaySDK.OV_Play_SetStreamOpenMode(decodePort, (int)ShenGuangPlaySDK.OV_PLAY_MODE.OV_STREAM_MODE_FILE);
+            b = ShenGuangPlaySDK.OV_Play_OpenStream(decodePort, IntPtr.Zero, 0, 2 * 1024 * 1024);
             // Only the file open result decides whether playback starts.
-            bool bNeedPlay = ShenGuangPlaySDK.OV_Play_OpenFile(ttPort, filePath);
+            bool bNeedPlay = ShenGuangPlaySDK.OV_Play_OpenFile(decodePort, filePath);
             if (bNeedPlay)
             {
-                return ShenGuangPlaySDK.OV_Play_Play(ttPort, hWnd);
+                return ShenGuangPlaySDK.OV_Play_Play(decodePort, hWnd);
             }
             else
                 return false;

@@ -8,7 +8,7 @@ namespace PlayerSDKLib.Player
 {
     /// <summary>
     /// Adapter for the second vendor SDK. The network SDK carries the stream and the OV_Play
-    /// decoder renders it on the decoder port ttPort.
+    /// decoder renders it on the decoder port decodePort.
     /// </summary>
     public class ShenGuangPlayer : RealPlayerBase
     {
@@ -69,7 +69,7 @@ namespace PlayerSDKLib.Player
         /// </summary>
         private static NetExceptionCallBack exceptionBack = null;
         //通道
-        private int ttPort = 1;
+        private int decodePort = 1;
         /// <summary>
         /// Static counter handing each Login a new decoder port. It only increases, so ports are
         /// never reused.
@@ -133,7 +133,7 @@ namespace PlayerSDKLib.Player
             // Retries every 500 ms while the decoder's buffer is full. This blocks the SDK
             // callback thread while the decoder stays full. Data refused for another reason (the
             // port not open or stopped) is dropped.
-            while (!OV_Play_InputData(ttPort, pBuffer, BufferSize) && OV_Play_GetLastError() == OV_PLAY_ERROR_BUFFER_FULL)
+            while (!OV_Play_InputData(decodePort, pBuffer, BufferSize) && OV_Play_GetLastError() == OV_PLAY_ERROR_BUFFER_FULL)
             {
                 Thread.Sleep(500);
             }
@@ -208,7 +208,7 @@ namespace PlayerSDKLib.Player
 
 
                 // Each Login, whether new or reused, moves this instance to a fresh decoder port.
-                ttPort = ShenGuangPlayer.nextPort;
+                decodePort = ShenGuangPlayer.nextPort;
                 ShenGuangPlayer.nextPort++;
                 LoginHandle = loginHandle;
 
@@ -221,7 +221,7 @@ namespace PlayerSDKLib.Player
             }
             else
             {
-                ttPort = ShenGuangPlayer.nextPort;
+                decodePort = ShenGuangPlayer.nextPort;
                 ShenGuangPlayer.nextPort++;
                 LoginHandle = loginItem.LoginHandle;
                 loginItem.Players.Add(this);
@@ -307,13 +307,13 @@ namespace PlayerSDKLib.Player
                 return false;
             }
             // 设置流模式
-            bool result = OV_Play_SetStreamOpenMode(ttPort, OV_PLAY_MODE_LIVESTREAM);
+            bool result = OV_Play_SetStreamOpenMode(decodePort, OV_PLAY_MODE_LIVESTREAM);
 
             // 开启码流
-            result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
+            result = OV_Play_OpenStream(decodePort, IntPtr.Zero, 0, 2 << 20);
 
             // 开始播放
-            result = OV_Play_Play(ttPort, hWnd);
+            result = OV_Play_Play(decodePort, hWnd);
 
             // This channel is recorded as in use, which blocks Logout until Stop removes it.
             PlayedItem item = new PlayedItem();
@@ -352,7 +352,7 @@ namespace PlayerSDKLib.Player
             }
 
             //停止解码播放
-            OV_Play_Stop(ttPort);
+            OV_Play_Stop(decodePort);
 
             return result;
         }
@@ -364,7 +364,7 @@ namespace PlayerSDKLib.Player
         /// <returns></returns>
         public override bool CaptureImage(string fileName)
         {
-            return OV_Play_GetCurrentImage(ttPort, fileName);
+            return OV_Play_GetCurrentImage(decodePort, fileName);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace PlayerSDKLib.Player
         /// <returns></returns>
         public override bool OpenSound()
         {
-            return OV_Play_PlaySound(ttPort);
+            return OV_Play_PlaySound(decodePort);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace PlayerSDKLib.Player
         /// <returns></returns>
         public override bool CloseSound()
         {
-            return OV_Play_StopSound(ttPort);
+            return OV_Play_StopSound(decodePort);
         }
 
         /// <summary>
@@ -457,9 +457,9 @@ namespace PlayerSDKLib.Player
                 return false;
             }
 
-            bool result = OV_Play_SetStreamOpenMode(ttPort, OV_PLAY_MODE_FILESTREAM);
-            result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
-            result = OV_Play_Play(ttPort, hWnd);
+            bool result = OV_Play_SetStreamOpenMode(decodePort, OV_PLAY_MODE_FILESTREAM);
+            result = OV_Play_OpenStream(decodePort, IntPtr.Zero, 0, 2 << 20);
+            result = OV_Play_Play(decodePort, hWnd);
 
             return result;
         }
@@ -501,42 +501,42 @@ namespace PlayerSDKLib.Player
 
         public override bool PausePlayBack(bool isPause)
         {
-            return OV_Play_Pause(ttPort, isPause);
+            return OV_Play_Pause(decodePort, isPause);
         }
 
         public override bool StepPlayBack(bool IsStop)
         {
-            return OV_Play_FrameStep(ttPort);
+            return OV_Play_FrameStep(decodePort);
         }
 
         public override bool FastPlayBack()
         {
-            return OV_Play_SetPlaySpeed(ttPort, OV_PLAY_SPEED.OV_SPEED_FAST_2);
+            return OV_Play_SetPlaySpeed(decodePort, OV_PLAY_SPEED.OV_SPEED_FAST_2);
         }
 
         public override bool SlowPlayBack()
         {
-            return OV_Play_SetPlaySpeed(ttPort, OV_PLAY_SPEED.OV_SPEED_SLOW_2);
+            return OV_Play_SetPlaySpeed(decodePort, OV_PLAY_SPEED.OV_SPEED_SLOW_2);
         }
 
         public override bool NormalPlayBack()
         {
-            return OV_Play_SetPlaySpeed(ttPort, OV_PLAY_SPEED.OV_SPEED_NORMAL);
+            return OV_Play_SetPlaySpeed(decodePort, OV_PLAY_SPEED.OV_SPEED_NORMAL);
         }
 
         public override bool RealCapturePicture(string sPicFileName)
         {
-            return OV_Play_GetCurrentImage(ttPort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
+            return OV_Play_GetCurrentImage(decodePort, sPicFileName + "MZM_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp");
         }
 
         public override int GetPlayFileTotalTime()
         {
-            return OV_Play_GetFileTime(ttPort);
+            return OV_Play_GetFileTime(decodePort);
         }
 
         public override int GetPlayFileCurrentTime()
         {
-            return OV_Play_GetPlayedTime(ttPort);
+            return OV_Play_GetPlayedTime(decodePort);
         }
 
         public override bool SetPlayFilePos(float pos)
@@ -547,8 +547,8 @@ namespace PlayerSDKLib.Player
 
         public override int GetPlayFilePos()
         {
-            float playedtime = OV_Play_GetPlayedTime(ttPort);
-            float filetime = OV_Play_GetFileTime(ttPort);
+            float playedtime = OV_Play_GetPlayedTime(decodePort);
+            float filetime = OV_Play_GetFileTime(decodePort);
             // Played time as a percentage of total file time. For example, 30 of 120 gives 25. If
             // the file time is 0 the float result is not finite, and the int cast gives an
             // undefined value.
@@ -606,12 +606,12 @@ namespace PlayerSDKLib.Player
         {
             // The same decoder port as live view and playback; only the file open result decides
             // whether playback starts.
-            bool result = OV_Play_SetStreamOpenMode(ttPort, (int)OV_PLAY_MODE.OV_STREAM_MODE_FILE);
-            result = OV_Play_OpenStream(ttPort, IntPtr.Zero, 0, 2 << 20);
-            bool bNeedPlay = OV_Play_OpenFile(ttPort, filePath);
+            bool result = OV_Play_SetStreamOpenMode(decodePort, (int)OV_PLAY_MODE.OV_STREAM_MODE_FILE);
+            result = OV_Play_OpenStream(decodePort, IntPtr.Zero, 0, 2 << 20);
+            bool bNeedPlay = OV_Play_OpenFile(decodePort, filePath);
             if (bNeedPlay)
             {
-                return OV_Play_Play(ttPort, hWnd);
+                return OV_Play_Play(decodePort, hWnd);
             }
             return false;
         }
